@@ -1,0 +1,6 @@
+public class SetBeneathICSMsg
+{
+    public SetBeneathICSMsg()
+    {
+    }
+}

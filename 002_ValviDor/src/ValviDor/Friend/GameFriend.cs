@@ -1,0 +1,6 @@
+namespace ValviDor.Friend
+{
+    public class GameFriend
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValviDor.UpMsg
+{
+    public class BaseGameInfoCSMsg
+    {
+        public BaseGameInfoCSMsg()
+        {
+        }
+    }
+}
