@@ -61,14 +61,18 @@ namespace UnityEngine
         public static int frameCount { get { return World.frame; } }
     }
 
-    public enum SleepTimeout { NeverSleep = -1, SystemSetting = -2 }
+    public sealed class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
 
     public static class Screen
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
-        public static int sleepTimeout { get; set; } = (int)SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public enum KeyCode

@@ -13,7 +13,10 @@ namespace UnityEngine
         static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>();
         static bool quitting;
 
-        public static TextWriter Out { get; set; } = Console.Out;
+        static TextWriter output;
+
+        /// <summary>Where Debug.Log and the commands write; standard output unless set.</summary>
+        public static TextWriter Out { get { return output ?? Console.Out; } set { output = value; } }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "ValviDor");
         public static string StreamingAssets { get; set; } = "";
