@@ -1,0 +1,31 @@
+// Stand-in for NGUI's UIEventTrigger: runs onPress / onRelease on a press and its end, and
+// onDragOver when a drag passes over the object.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIEventTrigger : MonoBehaviour
+{
+	public static UIEventTrigger current;
+
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
+	public List<EventDelegate> onDragOver = new List<EventDelegate>();
+
+	void OnPress(bool pressed)
+	{
+		Run(pressed ? onPress : onRelease);
+	}
+
+	void OnDragOver(GameObject go)
+	{
+		Run(onDragOver);
+	}
+
+	void Run(List<EventDelegate> list)
+	{
+		if (current != null) return;
+		current = this;
+		try { EventDelegate.Execute(list); }
+		finally { current = null; }
+	}
+}
