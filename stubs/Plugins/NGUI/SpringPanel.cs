@@ -17,7 +17,7 @@ public class SpringPanel : MonoBehaviour
 		float delta = mLastTime < 0f ? 0f : now - mLastTime;
 		mLastTime = now;
 		Vector3 before = transform.localPosition;
-		Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * delta));
+		Vector3 after = Vector3.Lerp(before, target, 1f - System.MathF.Exp(-strength * delta));
 		if ((after - target).sqrMagnitude < 0.01f)
 		{
 			after = target;

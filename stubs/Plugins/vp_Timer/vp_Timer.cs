@@ -7,7 +7,7 @@ public class vp_Timer : MonoBehaviour
 {
 	public delegate void Callback();
 
-	class Event
+	internal class Event
 	{
 		public int Id;
 		public float DueTime;
