@@ -144,7 +144,16 @@ namespace UnityEngine
             if (name == null)
                 return;
             if (commands.TryGetValue(name, out Action<string> handler))
-                handler(rest);
+            {
+                try
+                {
+                    handler(rest);
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IOException || e is OverflowException)
+                {
+                    Out.WriteLine(name + ": " + e.Message);
+                }
+            }
             else
                 Out.WriteLine("unknown command: " + name);
         }

@@ -52,7 +52,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return objectName + " (" + GetType().FullName + ")";
+            return name + " (" + GetType().FullName + ")";
         }
 
         public static void Destroy(Object obj)

@@ -486,6 +486,10 @@ namespace UnityEngine
             {
                 co.done = true;
                 coroutines.Remove(co);
+                // A coroutine waiting on this one goes on in the same frame.
+                foreach (Coroutine waiter in coroutines.ToArray())
+                    if (waiter.waitFor == co && !waiter.done && resuming)
+                        Advance(waiter);
                 return;
             }
             object y = co.routine.Current;
@@ -501,7 +505,16 @@ namespace UnityEngine
                 co.waitFrame = frame + 1;
         }
 
+        static bool resuming;
+
         static void RunCoroutines(bool endOfFrame)
+        {
+            resuming = true;
+            try { ResumeCoroutines(endOfFrame); }
+            finally { resuming = false; }
+        }
+
+        static void ResumeCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
