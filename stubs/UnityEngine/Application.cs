@@ -28,7 +28,6 @@ namespace UnityEngine
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static NetworkReachability internetReachability { get { return Host.Reachability; } }
         public static int loadedLevel { get { return World.loadedLevel; } }
-        public static string loadedLevelName { get { return World.loadedLevelName; } }
         public static bool isLoadingLevel { get { return World.pendingLevel != null; } }
 
         public static void LoadLevel(string name)
@@ -45,11 +44,6 @@ namespace UnityEngine
         {
             if (index >= 0 && index < World.scenes.Count)
                 LoadLevel(World.scenes[index].Key);
-        }
-
-        public static void Quit()
-        {
-            Host.Quit();
         }
     }
 
@@ -103,7 +97,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Out.WriteLine(message); }
-        public static void LogWarning(object message) { Host.Out.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Host.Out.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Host.Out.WriteLine("Exception: " + exception); }
     }

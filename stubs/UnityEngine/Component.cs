@@ -84,7 +84,5 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { World.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return World.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return World.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
             this.className = className;
         }
 
-        T Answer<T>(string kind, string methodName, object[] args)
+        T Answer<T>(string methodName, object[] args)
         {
             Debug.Log("[android] " + className + "." + methodName + "(" + string.Join(", ", args ?? new object[0]) + ")");
             if (typeof(T) == typeof(AndroidJavaObject))
@@ -24,11 +24,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string methodName, params object[] args) { Answer<object>("call", methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { return Answer<T>("call", methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { Answer<object>("static", methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>("static", methodName, args); }
-        public T GetStatic<T>(string fieldName) { return Answer<T>("field", fieldName, null); }
+        public void Call(string methodName, params object[] args) { Answer<object>(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
+        public void CallStatic(string methodName, params object[] args) { Answer<object>(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
+        public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName, null); }
 
         public void Dispose() { }
     }

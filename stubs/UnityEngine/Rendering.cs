@@ -71,8 +71,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly System.Collections.Generic.Dictionary<string, Vector4> vectors = new System.Collections.Generic.Dictionary<string, Vector4>();
-
         public Material(Shader shader)
         {
             this.shader = shader;
@@ -81,12 +79,8 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
-
-        public Vector4 GetVector(string propertyName)
-        {
-            return vectors.TryGetValue(propertyName, out Vector4 v) ? v : Vector4.zero;
-        }
+        // The blur parameters only matter to a GPU.
+        public void SetVector(string propertyName, Vector4 vector) { }
     }
 
     public static class Graphics
@@ -128,7 +122,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
     }
 
     public class Animator : Behaviour
@@ -145,25 +138,16 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get { return 0f; } }
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
-            if (!mute && clip != null)
-                Debug.Log("[sound] " + clip.name + (loop ? " (loop)" : "") + " volume " + volume);
+            Debug.Log("[sound] " + (clip != null ? clip.name : "(no clip)"));
         }
-
-        public void Stop() { isPlaying = false; }
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }

@@ -38,12 +38,7 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        void SetParent(Transform p)
         {
             if (p == parentT)
                 return;
@@ -65,8 +60,7 @@ namespace UnityEngine
             {
                 World.roots.Add(go);
             }
-            if (worldPositionStays)
-                position = world;
+            position = world;
             World.SyncTree(go);
         }
 
@@ -80,8 +74,6 @@ namespace UnityEngine
                 return r;
             }
         }
-
-        public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index)
         {
@@ -123,7 +115,7 @@ namespace UnityEngine
 
         public void Rotate(Vector3 axis, float angle)
         {
-            euler += axis.normalized * angle;
+            euler += axis * (angle / axis.magnitude);
         }
 
         public void Translate(Vector3 translation)
@@ -131,7 +123,7 @@ namespace UnityEngine
             position += TransformDirection(translation);
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
+        Vector3 TransformDirection(Vector3 direction)
         {
             Vector3 d = Rotation(euler, direction);
             return parentT == null ? d : parentT.TransformDirection(d);

@@ -20,7 +20,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static int loadedLevel = -1;
-        internal static string loadedLevelName;
         internal static string pendingLevel;
 
         static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
@@ -33,6 +32,7 @@ namespace UnityEngine
             internal string name;
             internal double due;
             internal float repeat;
+            internal int frameAdded;
         }
 
         internal static void Reset()
@@ -47,7 +47,6 @@ namespace UnityEngine
             prefabs.Clear();
             assets.Clear();
             loadedLevel = -1;
-            loadedLevelName = null;
             pendingLevel = null;
             destroyQueue.Clear();
             coroutines.Clear();
@@ -540,7 +539,7 @@ namespace UnityEngine
                 Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            invokes.Add(new InvokeEntry { owner = owner, name = name, due = time + delay - 1e-6, repeat = repeat });
+            invokes.Add(new InvokeEntry { owner = owner, name = name, due = time + delay - 1e-6, repeat = repeat, frameAdded = frame });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string name)
@@ -559,7 +558,7 @@ namespace UnityEngine
             {
                 InvokeEntry next = null;
                 foreach (InvokeEntry i in invokes)
-                    if (i.due <= time && (next == null || i.due < next.due))
+                    if (i.due <= time && i.frameAdded < frame && (next == null || i.due < next.due))
                         next = i;
                 if (next == null)
                     return;
@@ -630,7 +629,6 @@ namespace UnityEngine
                     DestroyNow(root);
             Debug.Log("[scene] " + name);
             loadedLevel = index;
-            loadedLevelName = name;
             List<GameObject> before = new List<GameObject>(roots);
             deferSync++;
             try
