@@ -23,7 +23,14 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get { return Host.Platform; } }
-        public static string persistentDataPath { get { return Host.DataPath; } }
+        public static string persistentDataPath
+        {
+            get
+            {
+                System.IO.Directory.CreateDirectory(Host.DataPath);
+                return Host.DataPath;
+            }
+        }
         public static string streamingAssetsPath { get { return Host.StreamingAssets; } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static NetworkReachability internetReachability { get { return Host.Reachability; } }
@@ -38,12 +45,6 @@ namespace UnityEngine
                 return;
             }
             World.pendingLevel = name;
-        }
-
-        public static void LoadLevel(int index)
-        {
-            if (index >= 0 && index < World.scenes.Count)
-                LoadLevel(World.scenes[index].Key);
         }
     }
 

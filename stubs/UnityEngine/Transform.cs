@@ -54,7 +54,7 @@ namespace UnityEngine
             if (p != null)
             {
                 p.children.Add(this);
-                go.asset = p.go.asset;
+                SetAsset(p.go.asset);
             }
             else if (!go.asset)
             {
@@ -62,6 +62,13 @@ namespace UnityEngine
             }
             position = world;
             World.SyncTree(go);
+        }
+
+        void SetAsset(bool asset)
+        {
+            go.asset = asset;
+            foreach (Transform c in children)
+                c.SetAsset(asset);
         }
 
         public Transform root

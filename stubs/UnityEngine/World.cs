@@ -467,7 +467,6 @@ namespace UnityEngine
         static void Advance(Coroutine co)
         {
             co.waitFor = null;
-            co.waitWww = null;
             co.waitEndOfFrame = false;
             co.waitTime = 0;
             co.waitFrame = 0;

@@ -25,7 +25,6 @@ namespace UnityEngine
         internal double waitTime;
         internal bool waitEndOfFrame;
         internal Coroutine waitFor;
-        internal WWW waitWww;
     }
 
     public class AsyncOperation : YieldInstruction
