@@ -46,6 +46,12 @@ namespace UnityEngine
             }
             World.pendingLevel = name;
         }
+
+        /// <summary>Ends the run: the player sends OnApplicationQuit and reads no more commands.</summary>
+        public static void Quit()
+        {
+            Host.Quit();
+        }
     }
 
     public static class Time

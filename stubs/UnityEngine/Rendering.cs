@@ -143,10 +143,14 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
 
+        // A muted source plays silently.
         public void Play()
         {
-            Debug.Log("[sound] " + (clip != null ? clip.name : "(no clip)"));
+            if (!mute)
+                Debug.Log("[sound] " + (clip != null ? clip.name : "(no clip)") + (loop ? " (loop)" : ""));
         }
     }
 
