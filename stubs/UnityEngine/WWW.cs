@@ -45,6 +45,23 @@ namespace UnityEngine
         public float progress { get { return 1f; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes).TrimStart((char)0xFEFF); } }
 
+        // The picture's size comes from a PNG header; other data gives Unity's 8x8 "no image" texture.
+        public Texture2D texture
+        {
+            get
+            {
+                bool png = bytes.Length >= 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G';
+                Texture2D tex = png ? new Texture2D(BigEndian(16), BigEndian(20)) : new Texture2D(8, 8);
+                tex.name = url.Substring(url.LastIndexOf('/') + 1);
+                return tex;
+            }
+        }
+
+        int BigEndian(int at)
+        {
+            return bytes[at] << 24 | bytes[at + 1] << 16 | bytes[at + 2] << 8 | bytes[at + 3];
+        }
+
         public void Dispose() { }
     }
 }
