@@ -185,9 +185,14 @@ namespace TSDKNative
 
         static IEnumerable<FieldInfo> Fields(Type t)
         {
-            FieldInfo[] fs = t.GetFields(BindingFlags.Public | BindingFlags.Instance);
-            Array.Sort(fs, (x, y) => x.MetadataToken.CompareTo(y.MetadataToken));
-            return fs;
+            var all = new List<FieldInfo>();
+            for (Type c = t; c != null; c = c.BaseType)
+            {
+                FieldInfo[] own = c.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                Array.Sort(own, (x, y) => x.MetadataToken.CompareTo(y.MetadataToken));
+                all.InsertRange(0, own);
+            }
+            return all;
         }
 
         static bool IsEmpty(object v)
