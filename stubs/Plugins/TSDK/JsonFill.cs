@@ -171,10 +171,12 @@ namespace TSDKNative
             }
             sb.Append('{');
             bool first = true;
+            // Of a union only the members in use are shown.
+            bool union = o is HuanLeGameSo.TdrUnion;
             foreach (FieldInfo f in Fields(t))
             {
                 object v = f.GetValue(o);
-                if (v == null) continue;
+                if (v == null || union && IsEmpty(v)) continue;
                 if (!first) sb.Append(", ");
                 first = false;
                 sb.Append(f.Name).Append(": ");
