@@ -157,7 +157,7 @@ public class ActivityCenter : MonoBehaviour
         TSDKMessage.U2TMsgCommon requestMessage =
             new TSDKMessage.U2TMsgCommon();
         requestMessage.cmdId =
-            TSDKMessage.UnityToTSDK.GetRedDot;
+            (int)TSDKMessage.UnityToTSDK.GetRedDot;
         TSDKWrapper.Instance.OnTSDKMessage(requestMessage);
     }
 

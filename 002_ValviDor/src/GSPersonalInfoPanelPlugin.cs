@@ -103,7 +103,7 @@ public class GSPersonalInfoPanelPlugin : MonoBehaviour {
 				}, 5);
 			
 			TSDKMessage.U2TMsgRequestGiveGiftOnRank request = new TSDKMessage.U2TMsgRequestGiveGiftOnRank();
-			request.cmd = TSDKMessage.UnityToTSDK.GiveGiftOnRank;
+			request.cmd = (int)TSDKMessage.UnityToTSDK.GiveGiftOnRank;
 			request.sourceUin = LocalStorage.Uin;
 			// Nick and avatar go out as fixed size byte buffers of 256 and 1024.
 			request.sourceNick = TSDKWrapper.GetBytes(LocalStorage.NickString, 256);

@@ -725,6 +725,23 @@ namespace TSDKMessage {
 		ReqCancelGame = 427,
 		ReqStartMatchGame = 428,
 		LogMessage = 1000,
+		// Other names the callers use for codes above.
+		GetRedDot = ReqRedDot,
+		ItemExchange = ReqItemExchangeExecute,
+		ItemExchangeGetRecord = ReqItemExchangeGetRecord,
+		GiveGiftOnRank = ReqGiveGiftOnRank,
+		RollTextInfoReq = ReqRollText,
+		ReqFetchMatchSeriesConfig = ReqMatchSeries,
+		OnUnity_GiveDonerForAsk = ReqPresentDonerForAsk,
+		OnUnity_IgnoreDoner = ReqIgnoreDoner,
+		OnUnity_RequestCgi_GivenDonner = GiveDonner,
+		OnUnity_FetchRelationChain = ReqFetchRelationChain,
+		OnUnity_QueryPresentList = ReqQueryBeanList,
+		Friend_Action_23000 = ReqFriendAction,
+		Friend_ReadRequestList_23003 = ReqFriendRequestReadList,
+		Friend_Preference_GetReceiveRequest_23008 = ReqFriendPreferenceGetReceiveRequest,
+		Friend_Preference_SetReceiveRequest_23009 = ReqFriendPreferenceSetReceiveRequest,
+		Friend_GenericNotify_23010 = ReqFriendGenericNotifyRegister,
 	}
 
 	/// <summary>
