@@ -158,9 +158,10 @@ namespace HuanLeGameSo
         UnKnown = 4,
     }
 
-    /// <summary>Seat 4 is "no banker", as in PlaySceneData.</summary>
+    /// <summary>Local seats: the player is 1, and 4 is "no banker", as in PlaySceneData.</summary>
     public enum SeatPosition
     {
+        BOTTOM = 1,
         END = 4,
     }
 
