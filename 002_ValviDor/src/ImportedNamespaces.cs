@@ -3,9 +3,7 @@ namespace ValviDor.Ai { }
 namespace Rook { }
 namespace Same { }
 namespace Rules { }
-namespace Rules2 { }
 namespace ValviDor.NetWork { }
-namespace Ver { }
 namespace ValviDor.MaKaPai { }
 namespace ValviDor.Common { }
 namespace ValviDor.Presenter { }
