@@ -166,6 +166,8 @@ namespace HuanLeGameSo
         {
             int have = a == null ? 0 : a.Length;
             if (have > count) return TdrError.ErrorType.TDR_ERR_REFER_SURPASS_COUNT;
+            // sbyte[] shares byte[]'s layout, so both go as one block.
+            if (et == typeof(byte) || et == typeof(sbyte)) return dest.writeBytes((byte[])(object)a, count);
             for (int i = 0; i < count; i++)
             {
                 TdrError.ErrorType ret = PackValue(ref dest, et, i < have ? a.GetValue(i) : null, 0, cutVer);
@@ -177,6 +179,7 @@ namespace HuanLeGameSo
         private static TdrError.ErrorType UnpackArray(ref TdrReadBuf src, Array a, uint cutVer)
         {
             Type et = a.GetType().GetElementType();
+            if (et == typeof(byte) || et == typeof(sbyte)) return src.readBytes((byte[])(object)a, a.Length);
             for (int i = 0; i < a.Length; i++)
             {
                 object v = a.GetValue(i);

@@ -51,6 +51,16 @@ namespace ApolloTdr
             var r = Take(8, out var d); if (r == 0) BinaryPrimitives.WriteUInt64BigEndian(d, v); return r;
         }
         public TdrError.ErrorType writeInt64(long v) { return writeUInt64((ulong)v); }
+        /// <summary>count bytes: src's first ones, then zeros.</summary>
+        public TdrError.ErrorType writeBytes(byte[] src, int count)
+        {
+            var r = Take(count, out var d);
+            if (r != 0) return r;
+            int n = Math.Min(count, src == null ? 0 : src.Length);
+            new ReadOnlySpan<byte>(src, 0, n).CopyTo(d);
+            d.Slice(n).Clear();
+            return r;
+        }
         public TdrError.ErrorType writeFloat(float v) { return writeUInt32(BitConverter.SingleToUInt32Bits(v)); }
         public TdrError.ErrorType writeDouble(double v) { return writeUInt64(BitConverter.DoubleToUInt64Bits(v)); }
     }
@@ -112,6 +122,10 @@ namespace ApolloTdr
         public TdrError.ErrorType readInt64(ref long dest)
         {
             ulong v = 0; var r = readUInt64(ref v); dest = (long)v; return r;
+        }
+        public TdrError.ErrorType readBytes(byte[] dest, int count)
+        {
+            var r = Take(count, out var s); if (r == 0) s.CopyTo(dest); return r;
         }
         public TdrError.ErrorType readFloat(ref float dest)
         {
