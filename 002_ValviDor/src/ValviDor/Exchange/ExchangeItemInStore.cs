@@ -103,7 +103,7 @@ namespace ValviDor.Exchange
                                 {
                                     var uiRoot = UnityEngine.Object.FindObjectOfType<UIRoot>();
                                     var prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("Prefabs/Lobby/Exchange/ExchangeConfirmPhoneQQPopup");
-                                    var prefabChild = UnityEngine.NGUITools.AddChild(uiRoot.gameObject, prefab);
+                                    var prefabChild = NGUITools.AddChild(uiRoot.gameObject, prefab);
                                     var confirmPopup = prefabChild.GetComponent<ConfirmPhoneQQPopup>();
                                     // The popup receives null info when none has been saved, so it
                                     // must handle an empty form.
@@ -123,7 +123,7 @@ namespace ValviDor.Exchange
                                         // 已设置过个人信息
                                         var uiRoot = UnityEngine.Object.FindObjectOfType<UIRoot>();
                                         var prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("Prefabs/Lobby/Exchange/ExchangePersonalInfoPopup");
-                                        var prefabChild = UnityEngine.NGUITools.AddChild(uiRoot.gameObject, prefab);
+                                        var prefabChild = NGUITools.AddChild(uiRoot.gameObject, prefab);
                                         var confirmPopup = prefabChild.GetComponent<PersonalInfoPopup>();
                                         confirmPopup.Initialize(this.configEntry, info);
                                     }

@@ -233,7 +233,7 @@ namespace ValviDor.Exchange
                         for (int i = 0; i < message.nRecordNum; i++)
                         {
                             var prefab = (UnityEngine.GameObject)UnityEngine.Resources.Load("Prefabs/Lobby/Exchange/ExchangeRecordPopupEntry");
-                            var prefabChild = UnityEngine.NGUITools.AddChild(this.EntriesGrid.gameObject, prefab);
+                            var prefabChild = NGUITools.AddChild(this.EntriesGrid.gameObject, prefab);
                             var entry = prefabChild.GetComponent<ExchangeRecordPopupEntry>();
                             entry.SetData(message.astExchangeRecord[i]);
                             // The first entry loses its separator line so the list has no line
