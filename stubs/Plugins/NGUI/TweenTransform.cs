@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class TweenTransform : UITweener
 {
-	public Transform from;
-	public Transform to;
+	[HideInInspector] public Transform from;
+	[HideInInspector] public Transform to;
 
 	[System.NonSerialized] bool mCaptured;
 	[System.NonSerialized] Vector3 mPos;

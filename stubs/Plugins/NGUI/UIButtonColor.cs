@@ -5,7 +5,8 @@ public class UIButtonColor : MonoBehaviour
 {
 	public enum State { Normal, Hover, Pressed, Disabled }
 
-	public GameObject tweenTarget;
+	/// <summary>The object whose widget shows the state; this object when left empty.</summary>
+	[HideInInspector] public GameObject tweenTarget;
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
 	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);

@@ -3,15 +3,23 @@ using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
 {
-	public UIScrollView scrollView;
+	/// <summary>The scroll view above this object when left empty.</summary>
+	[HideInInspector] public UIScrollView scrollView;
+
+	UIScrollView Target
+	{
+		get { return scrollView != null ? scrollView : GetComponentInParent<UIScrollView>(); }
+	}
 
 	void OnPress(bool pressed)
 	{
-		if (scrollView != null && enabled) scrollView.Press(pressed);
+		UIScrollView sv = Target;
+		if (sv != null && enabled) sv.Press(pressed);
 	}
 
 	void OnDrag(Vector2 delta)
 	{
-		if (scrollView != null && enabled) scrollView.Drag(new Vector3(delta.x, delta.y, 0f));
+		UIScrollView sv = Target;
+		if (sv != null && enabled) sv.Drag(new Vector3(delta.x, delta.y, 0f));
 	}
 }

@@ -65,12 +65,6 @@ public class UILabel : UIWidget
 		set { base.width = value; if (mOverflow != Overflow.ResizeFreely) Measure(); }
 	}
 
-	public override void MakePixelPerfect()
-	{
-		Measure();
-		if (mOverflow != Overflow.ResizeFreely) SetDimensions(Mathf.CeilToInt(mPrintedSize.x), Mathf.CeilToInt(mPrintedSize.y));
-	}
-
 	void Measure()
 	{
 		string plain = NGUIText.StripSymbols(mText);

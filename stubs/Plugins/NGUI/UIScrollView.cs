@@ -22,15 +22,6 @@ public class UIScrollView : MonoBehaviour
 	[System.NonSerialized] Vector2 mStartOffset;
 	[System.NonSerialized] bool mDragStarted;
 
-	public UIPanel panel
-	{
-		get
-		{
-			Init();
-			return mPanel;
-		}
-	}
-
 	/// <summary>True when the content under the panel is taller than the clip region.</summary>
 	public bool shouldMoveVertically
 	{

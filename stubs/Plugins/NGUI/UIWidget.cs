@@ -30,12 +30,6 @@ public class UIWidget : UIRect
 		set { mDepth = value; }
 	}
 
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
-
 	/// <summary>Where the pivot sits in the widget: (0, 0) bottom left to (1, 1) top right.</summary>
 	public Vector2 pivotOffset
 	{
