@@ -9,7 +9,7 @@ public class UIScrollView : MonoBehaviour
 	public delegate void OnDragOverNotification(Vector3 offset);
 
 	public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
-	public UIScrollBar verticalScrollBar;
+	[HideInInspector] public UIScrollBar verticalScrollBar;
 
 	public OnDragNotification onDragStarted;
 	public OnDragNotification onDragFinished;

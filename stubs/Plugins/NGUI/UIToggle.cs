@@ -54,7 +54,7 @@ public class UIToggle : MonoBehaviour
 		if (group != 0 && state)
 		{
 			foreach (UIToggle tog in list.ToArray())
-				if (tog != this && tog.group == group) tog.Set(false);
+				if (tog != null && tog != this && tog.group == group) tog.Set(false);
 		}
 		mIsActive = state;
 		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
