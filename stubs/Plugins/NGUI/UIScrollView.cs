@@ -9,7 +9,7 @@ public class UIScrollView : MonoBehaviour
 	public delegate void OnDragOverNotification(Vector3 offset);
 
 	public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
-	public UIScrollBar verticalScrollBar;
+	[HideInInspector] public UIScrollBar verticalScrollBar;
 
 	public OnDragNotification onDragStarted;
 	public OnDragNotification onDragFinished;
@@ -21,15 +21,6 @@ public class UIScrollView : MonoBehaviour
 	[System.NonSerialized] Vector3 mStartPosition;
 	[System.NonSerialized] Vector2 mStartOffset;
 	[System.NonSerialized] bool mDragStarted;
-
-	public UIPanel panel
-	{
-		get
-		{
-			Init();
-			return mPanel;
-		}
-	}
 
 	/// <summary>True when the content under the panel is taller than the clip region.</summary>
 	public bool shouldMoveVertically
