@@ -28,7 +28,6 @@ namespace UnityEngine
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static NetworkReachability internetReachability { get { return Host.Reachability; } }
         public static int loadedLevel { get { return World.loadedLevel; } }
-        public static string loadedLevelName { get { return World.loadedLevelName; } }
         public static bool isLoadingLevel { get { return World.pendingLevel != null; } }
 
         public static void LoadLevel(string name)
@@ -46,11 +45,6 @@ namespace UnityEngine
             if (index >= 0 && index < World.scenes.Count)
                 LoadLevel(World.scenes[index].Key);
         }
-
-        public static void Quit()
-        {
-            Host.Quit();
-        }
     }
 
     public static class Time
@@ -61,14 +55,18 @@ namespace UnityEngine
         public static int frameCount { get { return World.frame; } }
     }
 
-    public enum SleepTimeout { NeverSleep = -1, SystemSetting = -2 }
+    public sealed class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
 
     public static class Screen
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
-        public static int sleepTimeout { get; set; } = (int)SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public enum KeyCode
@@ -99,7 +97,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Out.WriteLine(message); }
-        public static void LogWarning(object message) { Host.Out.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Host.Out.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Host.Out.WriteLine("Exception: " + exception); }
     }
