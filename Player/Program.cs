@@ -12,6 +12,10 @@ public static class Program
     {
         { "--platform", v => Host.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), v, true) },
         { "--data", v => Host.DataPath = Path.GetFullPath(v) },
+        { "--account", Apollo.StandIn.SetAccount },      // OPENID[:PLATFORM[:PF[:PFKEY[:ACCESSTOKEN[:PAYTOKEN]]]]], or none
+        { "--installed", Apollo.StandIn.SetInstalled },  // qq,wechat | qq | wechat | none
+        { "--notices", v => Apollo.StandIn.NoticesFile = Path.GetFullPath(v) },
+        { "--wakeup", Apollo.StandIn.SetWakeup },        // OPENID[:PLATFORM[:MESSAGEEXT[:KEY=VALUE,...]]]
     };
 
     public static int Main(string[] args)
@@ -19,6 +23,7 @@ public static class Program
         Host.Reset();
         Host.Platform = RuntimePlatform.Android;
         Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor");
+        Apollo.StandIn.Reset();
         for (int i = 0; i < args.Length; i++)
         {
             if (!options.TryGetValue(args[i], out Action<string> set) || i + 1 >= args.Length)
