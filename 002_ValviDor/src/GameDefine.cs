@@ -155,6 +155,7 @@ public enum PlayerType
 	Stranger = 2,
 	AccountFriend = 3,
 	InGameFriend = 4,
+	NotInGameFriend = 5,
 }
 
 public enum ROOM_TYPE
@@ -228,7 +229,8 @@ public enum TSoundType
 {
 	/// <summary>
 	/// Card2 sounds repeat the Card order offset by 15, so Card_K 12 gives Card2_K 27. Chat n is 48
-	/// + n. kSound_Count 101 covers values 0 to 100 and must stay last.
+	/// + n. kSound_Count 105 covers values 0 to 104 and must stay last; the names after it are
+	/// other names for the sounds above.
 	/// </summary>
 	kGenderSound_Card_A = 0,
 	kGenderSound_Card_2 = 1,
@@ -331,7 +333,26 @@ public enum TSoundType
 	kGameSound_Tuolaji = 98,
 	kGameSound_Welcome = 99,
 	kGameSound_GameBG = 100,
-	kSound_Count = 101,
+	kGenderSound_OthersChaodiBilled = 101,
+	kGenderSound_OthersChaodiRejected = 102,
+	kGenderSound_OurChaodiBilled = 103,
+	kGenderSound_OurChaodiRejected = 104,
+	kSound_Count = 105,
+	kGenderSound_Shuaipai = kGenderSound_ShuaiPai,
+	kGenderSound_SingleKill = kGenderSound_Shoot,
+	kGenderSound_ReKill = kGenderSound_ShootAgain,
+	kGenderSound_JiDan = kGenderSound_Shoot,
+	kGenderSound_JiDui = kGenderSound_ShootAgain,
+	kGameSound_PoSolved = kGameSound_PoFail,
+	kGameSound_PoBanker = kGameSound_PoSuccess,
+	kGameSound_DiePipi = kGameSound_PoFail,
+	kGameSound_ZhanggePipi = kGameSound_PoSuccess,
+	kGameSound_Game_BeanNotEnough = kGameSound_TooLess,
+	kGameSound_Game_BeanTooMuch = kGameSound_TooMuch,
+	kGameSound_PlayerChaoBeneath = kGenderSound_OthersChaodiBilled,
+	kGameSound_PlayerChaoBeneath2 = kGenderSound_OthersChaodiRejected,
+	kGameSound_TeammateChaoBeneath = kGenderSound_OurChaodiBilled,
+	kGameSound_TeammateChaoBeneath2 = kGenderSound_OurChaodiRejected,
 }
 
 /// <summary>

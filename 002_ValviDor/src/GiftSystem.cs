@@ -160,10 +160,10 @@ public class GiftSystem : MonoBehaviour
             Prompt.Show(prompt, Prompt.PromptPosition.CENTER, false);
         }
 
-        Ver content = new Ver(gift.version);
+        Ver0 content = new Ver0(gift.version);
         // A client older than the gift's version cannot play its animation, so a text line is
         // shown instead, and only when a charm-limit prompt was also shown.
-        if (Ver.Current < content)
+        if (Ver0.Current < content)
         {
             if (prompt != string.Empty)
             {

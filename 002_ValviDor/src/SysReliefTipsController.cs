@@ -37,12 +37,12 @@ public class SysReliefTipsController : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        Ver.LocalStorage.SysReliefBeansNotify += showReliefBeansTips;
+        LocalStorage.SysReliefBeansNotify += showReliefBeansTips;
     }
 
     void OnDisable()
     {
-        Ver.LocalStorage.SysReliefBeansNotify -= showReliefBeansTips;
+        LocalStorage.SysReliefBeansNotify -= showReliefBeansTips;
     }
 
     public void PrepareRegisterReliefBeans()

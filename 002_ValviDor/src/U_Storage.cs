@@ -406,6 +406,18 @@ public static class LocalStorage
     public static bool WXSwitchUser { get; set; }
 
     public static int CurrentApn;
+
+    /// <summary>
+    /// Values of CurrentApn: 0 none, 1 Wi-Fi, others mobile (as NetworkTime reads them).
+    /// </summary>
+    public static class ENetworkType
+    {
+        public const int ENetworkNone = 0;
+        public const int ENetworkWiFi = 1;
+        public const int ENetwork2G = 2;
+        public const int ENetwork3G = 3;
+        public const int ENetwork4G = 4;
+    }
     public static int networkStrength;
     public static uint networkDelayTime;
 

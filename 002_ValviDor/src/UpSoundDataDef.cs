@@ -117,6 +117,10 @@ public static class UpSoundDataDef
         "SpecBeanFly",
         "tuolaji",
         "MusicEx_Welcome",
-        "MusicEx_Normal"
+        "MusicEx_Normal",
+        "chaodiBilled_others",
+        "chaodiRejected_others",
+        "chaodiBilled_our",
+        "chaodiRejected_our"
     };
 }

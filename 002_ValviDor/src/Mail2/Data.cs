@@ -179,6 +179,31 @@ namespace Mail2
 	        }
 	    }
 
+	    /// <summary>
+	    /// Receives the friend mails one after another. The first failure stops the run and goes
+	    /// to onFailure; onFinally runs after onSuccess or onFailure.
+	    /// </summary>
+	    public static void FriendReceiveAll(Action onSuccess, Action<int?> onFailure, Action onFinally)
+	    {
+	        var pending = new Queue<Mail>(FriendMails);
+	        Action next = null;
+	        next = () =>
+	        {
+	            if (pending.Count == 0)
+	            {
+	                onSuccess();
+	                onFinally();
+	                return;
+	            }
+	            Receive(pending.Dequeue(), received => next(), errNo =>
+	            {
+	                onFailure(errNo);
+	                onFinally();
+	            });
+	        };
+	        next();
+	    }
+
 	    public static void Clear()
 	    {
 	        FriendMails.Clear();
@@ -244,7 +269,7 @@ namespace Mail2
 	            321660098,
 	            LocalStorage.NickString,
 	            LocalStorage.AvatarUrl,
-	            Ver.Current.VersionCode);
+	            Ver0.Current.VersionCode);
 
 	        Logger.Log(LOG_PREFIX + "Fetching friend mail.");
 

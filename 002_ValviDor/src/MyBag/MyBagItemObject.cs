@@ -41,18 +41,18 @@ namespace MyBag
 
 		public void Set(Item item)
 		{
-			var allTools = Data.AllAvailableItems(Item.Type.Tool);
-			var allTickets = Data.AllAvailableItems(Item.Type.Ticket);
+			var allTools = Data.AllAvailableItems(global::Item.Type.Tool);
+			var allTickets = Data.AllAvailableItems(global::Item.Type.Ticket);
 
 			this.item = item;
 
 			this.HideAllStyles();
 			switch (item.Type)
 			{
-				case Item.Type.Tool:
+				case global::Item.Type.Tool:
 					SetToolStyle(item, allTools);
 					break;
-				case Item.Type.Ticket:
+				case global::Item.Type.Ticket:
 					SetTicketStyle(item, allTickets);
 					// Only ticket rows subscribe; OnDestroy unsubscribes, so destroying the row is
 					// what stops the updates.

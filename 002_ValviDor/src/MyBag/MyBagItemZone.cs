@@ -24,8 +24,8 @@ namespace MyBag
 			for (int i = 0; i < items.Length; ++i)
 			{
 				var item = items[i];
-				if (type == MyBagPopup.TabType.GameTool && item.Type == Item.Type.Tool ||
-					type == MyBagPopup.TabType.Ticket && item.Type == Item.Type.Ticket)
+				if (type == MyBagPopup.TabType.GameTool && item.Type == global::Item.Type.Tool ||
+					type == MyBagPopup.TabType.Ticket && item.Type == global::Item.Type.Ticket)
 				{
 					var itemObj = AddNew(item);
 					if (!items_some)

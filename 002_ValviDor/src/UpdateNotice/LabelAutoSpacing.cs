@@ -31,6 +31,23 @@ namespace UpdateNotice
             
         }
 
+        /// <summary>
+        /// Adjusts after the label has laid out its new text (as Start does), then calls onDone.
+        /// </summary>
+        public void AdjustSpacing(System.Action onDone)
+        {
+            this.onDone = onDone;
+            this.Invoke("AdjustSpacingAndCallBack", 0.1f);
+        }
+
+        private System.Action onDone;
+
+        private void AdjustSpacingAndCallBack()
+        {
+            AdjustSpacing();
+            if (onDone != null) onDone();
+        }
+
 
     }
 

@@ -198,7 +198,7 @@ namespace ValviDor.Exchange
             string phone, qq, idCard;
             // Delivery exchanges use the stored personal info, so Data.Info must already be
             // loaded; other types use the numbers the caller passes in.
-            if (entry.Type == Config.Exchange.TYPE_DELIVERY)
+            if (entry.Type == Config.Exchange.Types.TYPE_DELIVERY)
             {
                 var info = Data.Info;
                 phone = info.Phone;

@@ -19,7 +19,7 @@ namespace ValviDor.Exchange
             this.exchangeEntry = exchangeEntry;
             switch (exchangeEntry.Type)
             {
-                case Config.Exchange.TYPE_PHONE:
+                case Config.Exchange.Types.TYPE_PHONE:
                     this.InfoLabel.text = string.Format("兑换{0}，兑换前请确认您的手机号码。", exchangeEntry.GetItemName);
                     if (personalInfo != null)
                     {
@@ -28,7 +28,7 @@ namespace ValviDor.Exchange
                         this.InputBox.value = personalInfo.Phone;
                     }
                     break;
-                case Config.Exchange.TYPE_QQ:
+                case Config.Exchange.Types.TYPE_QQ:
                     this.InfoLabel.text = string.Format("兑换{0}，兑换前请确认您的QQ号码。", exchangeEntry.GetItemName);
                     if (personalInfo != null)
                     {
@@ -51,10 +51,10 @@ namespace ValviDor.Exchange
                 var inputPhoneNumber = this.InputBox.value.Trim();
                 switch (this.exchangeEntry.Type)
                 {
-                    case Config.Exchange.TYPE_PHONE:
+                    case Config.Exchange.Types.TYPE_PHONE:
                         specifyPhone = inputPhoneNumber;
                         break;
-                    case Config.Exchange.TYPE_QQ:
+                    case Config.Exchange.Types.TYPE_QQ:
                         specifyQQ = inputPhoneNumber;
                         break;
                 }
@@ -81,10 +81,10 @@ namespace ValviDor.Exchange
                         string message;
                         switch (this.exchangeEntry.Type)
                         {
-                            case Config.Exchange.TYPE_PHONE:
+                            case Config.Exchange.Types.TYPE_PHONE:
                                 message = "兑换成功啦！话费在24小时内充值到账，请注意查收哦。";
                                 break;
-                            case Config.Exchange.TYPE_QQ:
+                            case Config.Exchange.Types.TYPE_QQ:
                                 message = "兑换成功啦！Q币在24小时内为您充值，请注意查收哦。";
                                 break;
                             default:
@@ -136,9 +136,9 @@ namespace ValviDor.Exchange
 			var s = this.InputBox.value.Trim();
 			switch (this.exchangeEntry.Type)
 			{
-				case Config.Exchange.TYPE_PHONE:
+				case Config.Exchange.Types.TYPE_PHONE:
 					return !PersonalInfo.Validator.EmptyTrimmed(s) && PersonalInfo.Validator.Phone(s);
-				case Config.Exchange.TYPE_QQ:
+				case Config.Exchange.Types.TYPE_QQ:
 					return !PersonalInfo.Validator.EmptyTrimmed(s) && PersonalInfo.Validator.QQNum(s);
 				default:
 					throw new InvalidOperationException();

@@ -1,0 +1,8 @@
+namespace Mail2
+{
+    public enum Type
+    {
+        FriendMail,
+        SystemMail,
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Online player counts per scene, from the RspOnlineNumber replies to the requests the match
+/// lobby sends (U2TMsgOnlineNumber). The reply handler is registered when the class is first used.
+/// </summary>
+public static class SceneOnlineNum
+{
+    public static event Action<uint, int> OnOnlineNumberUpdate = (id, value) => { };
+
+    private static readonly Dictionary<uint, int> Numbers = new Dictionary<uint, int>();
+
+    static SceneOnlineNum()
+    {
+        TSDKWrapper.Instance.RegisterMessageHandler<TSDKMessage.T2UMsgOnlineNumber>(TSDKMessage.TSDKToUnity.RspOnlineNumber, false, OnOnlineNumber);
+    }
+
+    /// <summary>
+    /// Null until a reply for the scene has arrived.
+    /// </summary>
+    public static int? GetOnlineNumber(uint sceneId)
+    {
+        int value;
+        return Numbers.TryGetValue(sceneId, out value) ? value : (int?)null;
+    }
+
+    private static void OnOnlineNumber(int length, TSDKMessage.T2UMsgOnlineNumber message)
+    {
+        uint sceneId = (uint)message.sceneID;
+        Numbers[sceneId] = message.onlineNum;
+        OnOnlineNumberUpdate(sceneId, message.onlineNum);
+    }
+}
