@@ -180,6 +180,19 @@ namespace ValviDor.Tests
         }
 
         [Fact]
+        public void TutorialStepNeedsTheExpectedCards()
+        {
+            UpCard[] hand = Cards("S5 S5 H3");
+            int[] expected = Codes("S5 S5");
+            hand[0].bSelect = true;
+            Assert.False(TutorialRules.SelectionMatchesExpected(hand, expected));
+            hand[1].bSelect = true;
+            Assert.True(TutorialRules.SelectionMatchesExpected(hand, expected));
+            hand[2].bSelect = true;
+            Assert.False(TutorialRules.SelectionMatchesExpected(hand, expected));
+        }
+
+        [Fact]
         public void HintsForLeadAndFollow()
         {
             var lead = HintAdapter.Hint_Lead_Multiple(Codes("H3 SK SA SA C4"), Heart, Two);
