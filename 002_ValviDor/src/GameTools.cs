@@ -6,41 +6,25 @@ using UnityEngine;
 public static class GameTools
 {
     /// <summary>
-    /// Loads "folder/name" from the resources (folder by kind, name by sound) and plays it on the
-    /// layer of its kind: background music loops on Background, voices replace each other on
-    /// Foreground, game effects overlap on Oneshot.
+    /// Loads "Sound/folder/name" from the resources (folder by kind, name by sound) and plays it on the
+    /// layer of its kind: background music (looping) on Background, game effects on Oneshot,
+    /// voices on Foreground. A new sound replaces the one playing on its layer.
     /// </summary>
     public static void PlaySound(TSoundKindType kind, TSoundType sound)
     {
-        string path = UpSoundDataDef.kSoundFolder[(int)kind] + "/" + UpSoundDataDef.kSoundName[(int)sound];
-        AudioClip clip = Resources.Load(path) as AudioClip;
+        string path = "Sound/" + UpSoundDataDef.kSoundFolder[(int)kind] + "/" + UpSoundDataDef.kSoundName[(int)sound];
+        AudioClip clip = Resources.Load<AudioClip>(path);
         if (clip == null)
         {
             Logger.Log("GameTools: sound {0} not found.", path);
             return;
         }
 
-        switch (kind)
-        {
-            case TSoundKindType.kSoundKind_Background:
-                {
-                    AudioSource source = AudioController.Instance.GetSource(AudioLayers.Background);
-                    source.clip = clip;
-                    source.Play();
-                }
-                break;
-            case TSoundKindType.kSoundKind_Male:
-            case TSoundKindType.kSoundKind_Female:
-                {
-                    AudioSource source = AudioController.Instance.GetSource(AudioLayers.Foreground);
-                    source.clip = clip;
-                    source.Play();
-                }
-                break;
-            default:
-                AudioController.Instance.GetSource(AudioLayers.Oneshot).PlayOneShot(clip);
-                break;
-        }
+        AudioLayers layer = kind == TSoundKindType.kSoundKind_Background ? AudioLayers.Background
+            : kind == TSoundKindType.kSoundKind_Game ? AudioLayers.Oneshot : AudioLayers.Foreground;
+        AudioSource source = AudioController.Instance.GetSource(layer);
+        source.clip = clip;
+        source.Play();
     }
 
     public static void Quit()

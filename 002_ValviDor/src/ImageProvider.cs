@@ -55,7 +55,8 @@ public class ImageProvider : MonoBehaviour
     }
 
     /// <summary>
-    /// The name is a resource name; its file extension (e.g. "hlsj_shop.png") is dropped.
+    /// The name is that of a texture under Textures/ in the resources; its file extension (e.g.
+    /// "hlsj_shop.png") is dropped.
     /// </summary>
     public void SetLocalImage(UITexture texture, string name)
     {
@@ -63,7 +64,7 @@ public class ImageProvider : MonoBehaviour
         {
             return;
         }
-        var image = Resources.Load(Path.ChangeExtension(name, null)) as Texture;
+        var image = Resources.Load<Texture>("Textures/" + Path.ChangeExtension(name, null));
         if (image != null)
         {
             texture.mainTexture = image;
