@@ -251,3 +251,35 @@ public struct RollItemInfo
     public byte[] szText;
 };
 }
+
+namespace TSDKMessage
+{
+// Requests only TSDKWrapper builds (sit down, friend lists, invitations).
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public struct U2TMsgUserSitDown
+{
+    public int cmdId;
+    public short seatId;
+};
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public struct U2TMsgRequestList
+{
+    public int cmdId;
+    public int startIndex;
+    public int itemNumber;
+};
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public struct U2TMsgFriendInvite
+{
+    public int cmdId;
+    public uint dwDestUin;
+    public int dwSceneID;
+    public int nTipsIndex;
+    public short m_shAlbumURLLen;
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = 254)]
+    public byte[] m_abAlbumURL;
+};
+}
