@@ -114,11 +114,6 @@ namespace UnityEngine
             Host.Out.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + (nl > 0 ? trace.Substring(0, nl) : trace).Trim());
         }
 
-        internal static bool Has(Component c, string name)
-        {
-            return FindMethod(c.GetType(), name, 0) != null;
-        }
-
         internal static void Message(Component c, string name)
         {
             MethodInfo m = FindMethod(c.GetType(), name, 0);
