@@ -58,11 +58,11 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + argCount;
+            (Type, string, int) key = (type, name, argCount);
             if (methodCache.TryGetValue(key, out MethodInfo found))
                 return found;
             for (Type t = type; t != null && found == null; t = t.BaseType)
@@ -577,10 +577,8 @@ namespace UnityEngine
             Input.pending = new HashSet<KeyCode>();
 
             List<MonoBehaviour> live = new List<MonoBehaviour>();
-            foreach (GameObject go in All(false))
-                foreach (Component c in go.components)
-                    if (c is MonoBehaviour mb && mb.enabledField && c.enabledNotified)
-                        live.Add(mb);
+            foreach (GameObject root in roots.ToArray())
+                CollectLive(root, live);
             foreach (MonoBehaviour mb in live)
                 if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed)
                 {
@@ -605,6 +603,17 @@ namespace UnityEngine
 
             if (pendingLevel != null)
                 LoadScene(pendingLevel);
+        }
+
+        static void CollectLive(GameObject go, List<MonoBehaviour> live)
+        {
+            if (go.destroyed || !go.active)
+                return;
+            foreach (Component c in go.components)
+                if (c is MonoBehaviour mb && mb.enabledField && c.enabledNotified)
+                    live.Add(mb);
+            foreach (Transform child in go.t.children)
+                CollectLive(child.go, live);
         }
 
         // ---- scenes and assets ----
