@@ -22,6 +22,8 @@ public class StartTests
         {
             Console.SetOut(stdout);
             Console.SetIn(stdin);
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
         }
         string text = output.ToString();
         Assert.Contains("[movie] Splash/logo.mp4", text);
