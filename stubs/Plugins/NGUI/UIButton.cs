@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIButton: runs onClick on a click unless disabled, and shows the sprite of
-// its state on the target sprite.
+// its state on the target sprite (the normal one is the sprite's name when first seen).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -32,12 +32,12 @@ public class UIButton : UIButtonColor
 	{
 		get
 		{
-			if (!mInitDone) OnInit();
+			Init();
 			return mNormalSprite;
 		}
 		set
 		{
-			if (!mInitDone) OnInit();
+			Init();
 			mNormalSprite = value;
 			if (mState == State.Normal) SetSprite(value);
 		}
@@ -57,7 +57,7 @@ public class UIButton : UIButtonColor
 
 	protected override void OnInit()
 	{
-		base.OnInit();
+		if (mSprite != null) return;
 		foreach (UISprite s in tweenTarget.GetComponents<UISprite>()) { mSprite = s; break; }
 		if (mSprite != null && mNormalSprite == null) mNormalSprite = mSprite.spriteName;
 	}
@@ -74,15 +74,15 @@ public class UIButton : UIButtonColor
 
 	public override void SetState(State state, bool immediate)
 	{
-		if (!mInitDone) OnInit();
+		Init();
 		if (mState == state) return;
 		base.SetState(state, immediate);
 		switch (state)
 		{
 			case State.Normal: SetSprite(mNormalSprite); break;
 			case State.Hover: SetSprite(string.IsNullOrEmpty(hoverSprite) ? mNormalSprite : hoverSprite); break;
-			case State.Pressed: SetSprite(string.IsNullOrEmpty(mPressedSprite) ? mNormalSprite : mPressedSprite); break;
-			case State.Disabled: SetSprite(string.IsNullOrEmpty(mDisabledSprite) ? mNormalSprite : mDisabledSprite); break;
+			case State.Pressed: SetSprite(mPressedSprite); break;
+			case State.Disabled: SetSprite(mDisabledSprite); break;
 		}
 	}
 

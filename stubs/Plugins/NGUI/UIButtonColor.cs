@@ -12,9 +12,9 @@ public class UIButtonColor : MonoBehaviour
 	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
 	[System.NonSerialized] protected State mState = State.Normal;
-	[System.NonSerialized] protected Color mDefaultColor;
-	[System.NonSerialized] protected bool mInitDone;
-	[System.NonSerialized] protected UIWidget mWidget;
+	[System.NonSerialized] Color mDefaultColor = Color.white;
+	[System.NonSerialized] bool mDefaultColorSet;
+	[System.NonSerialized] UIWidget mWidget;
 
 	public State state
 	{
@@ -26,13 +26,14 @@ public class UIButtonColor : MonoBehaviour
 	{
 		get
 		{
-			if (!mInitDone) OnInit();
+			Init();
 			return mDefaultColor;
 		}
 		set
 		{
-			if (!mInitDone) OnInit();
+			Init();
 			mDefaultColor = value;
+			mDefaultColorSet = true;
 			if (mState == State.Normal && mWidget != null) mWidget.color = value;
 		}
 	}
@@ -43,13 +44,28 @@ public class UIButtonColor : MonoBehaviour
 		set { enabled = value; }
 	}
 
-	protected virtual void OnInit()
+	void Awake() { Init(); }
+
+	/// <summary>
+	/// Finds the target's widget (and sprite) and takes its look as the normal one; a widget added
+	/// later is found on the next use.
+	/// </summary>
+	protected void Init()
 	{
-		mInitDone = true;
 		if (tweenTarget == null) tweenTarget = gameObject;
-		foreach (UIWidget w in tweenTarget.GetComponents<UIWidget>()) { mWidget = w; break; }
-		mDefaultColor = mWidget != null ? mWidget.color : Color.white;
+		if (mWidget == null)
+		{
+			foreach (UIWidget w in tweenTarget.GetComponents<UIWidget>())
+			{
+				mWidget = w;
+				if (!mDefaultColorSet) mDefaultColor = w.color;
+				break;
+			}
+		}
+		OnInit();
 	}
+
+	protected virtual void OnInit() { }
 
 	protected virtual void OnPress(bool isPressed)
 	{
@@ -59,7 +75,7 @@ public class UIButtonColor : MonoBehaviour
 
 	public virtual void SetState(State state, bool instant)
 	{
-		if (!mInitDone) OnInit();
+		Init();
 		if (mState == state) return;
 		mState = state;
 		if (mWidget == null) return;
