@@ -20,7 +20,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static int loadedLevel = -1;
-        internal static string loadedLevelName;
         internal static string pendingLevel;
 
         static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
@@ -33,6 +32,7 @@ namespace UnityEngine
             internal string name;
             internal double due;
             internal float repeat;
+            internal int frameAdded;
         }
 
         internal static void Reset()
@@ -47,7 +47,6 @@ namespace UnityEngine
             prefabs.Clear();
             assets.Clear();
             loadedLevel = -1;
-            loadedLevelName = null;
             pendingLevel = null;
             destroyQueue.Clear();
             coroutines.Clear();
@@ -113,11 +112,6 @@ namespace UnityEngine
             string trace = e.StackTrace ?? "";
             int nl = trace.IndexOf('\n');
             Host.Out.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + (nl > 0 ? trace.Substring(0, nl) : trace).Trim());
-        }
-
-        internal static bool Has(Component c, string name)
-        {
-            return FindMethod(c.GetType(), name, 0) != null;
         }
 
         internal static void Message(Component c, string name)
@@ -468,7 +462,6 @@ namespace UnityEngine
         static void Advance(Coroutine co)
         {
             co.waitFor = null;
-            co.waitWww = null;
             co.waitEndOfFrame = false;
             co.waitTime = 0;
             co.waitFrame = 0;
@@ -486,6 +479,10 @@ namespace UnityEngine
             {
                 co.done = true;
                 coroutines.Remove(co);
+                // A coroutine waiting on this one goes on in the same frame.
+                foreach (Coroutine waiter in coroutines.ToArray())
+                    if (waiter.waitFor == co && !waiter.done && resuming)
+                        Advance(waiter);
                 return;
             }
             object y = co.routine.Current;
@@ -501,7 +498,16 @@ namespace UnityEngine
                 co.waitFrame = frame + 1;
         }
 
+        static bool resuming;
+
         static void RunCoroutines(bool endOfFrame)
+        {
+            resuming = true;
+            try { ResumeCoroutines(endOfFrame); }
+            finally { resuming = false; }
+        }
+
+        static void ResumeCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
@@ -527,7 +533,7 @@ namespace UnityEngine
                 Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            invokes.Add(new InvokeEntry { owner = owner, name = name, due = time + delay - 1e-6, repeat = repeat });
+            invokes.Add(new InvokeEntry { owner = owner, name = name, due = time + delay - 1e-6, repeat = repeat, frameAdded = frame });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string name)
@@ -546,7 +552,7 @@ namespace UnityEngine
             {
                 InvokeEntry next = null;
                 foreach (InvokeEntry i in invokes)
-                    if (i.due <= time && (next == null || i.due < next.due))
+                    if (i.due <= time && i.frameAdded < frame && (next == null || i.due < next.due))
                         next = i;
                 if (next == null)
                     return;
@@ -617,7 +623,6 @@ namespace UnityEngine
                     DestroyNow(root);
             Debug.Log("[scene] " + name);
             loadedLevel = index;
-            loadedLevelName = name;
             List<GameObject> before = new List<GameObject>(roots);
             deferSync++;
             try
