@@ -60,6 +60,6 @@ public class PayWrapper
             Logger.Log("PayWrapper: no signed-in account, " + product + " not paid");
             return false;
         }
-        return Midas.MidasPay.Pay(info.OpenId, info.GetToken(ApolloTokenType.Pay).Value, info.Pf, info.PfKey, product, amount);
+        return Midas.MidasPay.Pay(info.OpenId, Helper.GetPayToken(info), info.Pf, info.PfKey, product, amount);
     }
 }
