@@ -1,6 +1,5 @@
 // Namespaces that lobby files import with `using` but take nothing from.
 namespace IPhone_Config { }
-namespace Smile { }
 namespace DataService { }
 namespace Poker.ImageProviders { }
 namespace Poker.Grid { }
@@ -9,6 +8,5 @@ namespace Config.I18N { }
 namespace Constants.API.Errno { }
 namespace Config.Sequence { }
 namespace ValviDor.Ranking { }
-namespace Smart { }
 namespace ValviDorCommon { }
 namespace GameMessage.Public { }
