@@ -23,12 +23,18 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get { return Host.Platform; } }
-        public static string persistentDataPath { get { return Host.DataPath; } }
+        public static string persistentDataPath
+        {
+            get
+            {
+                System.IO.Directory.CreateDirectory(Host.DataPath);
+                return Host.DataPath;
+            }
+        }
         public static string streamingAssetsPath { get { return Host.StreamingAssets; } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static NetworkReachability internetReachability { get { return Host.Reachability; } }
         public static int loadedLevel { get { return World.loadedLevel; } }
-        public static string loadedLevelName { get { return World.loadedLevelName; } }
         public static bool isLoadingLevel { get { return World.pendingLevel != null; } }
 
         public static void LoadLevel(string name)
@@ -41,12 +47,7 @@ namespace UnityEngine
             World.pendingLevel = name;
         }
 
-        public static void LoadLevel(int index)
-        {
-            if (index >= 0 && index < World.scenes.Count)
-                LoadLevel(World.scenes[index].Key);
-        }
-
+        /// <summary>Ends the run: the player sends OnApplicationQuit and reads no more commands.</summary>
         public static void Quit()
         {
             Host.Quit();
@@ -103,7 +104,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Out.WriteLine(message); }
-        public static void LogWarning(object message) { Host.Out.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Host.Out.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Host.Out.WriteLine("Exception: " + exception); }
     }

@@ -25,12 +25,9 @@ namespace UnityEngine
         internal double waitTime;
         internal bool waitEndOfFrame;
         internal Coroutine waitFor;
-        internal WWW waitWww;
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
     }
 }
