@@ -32,11 +32,12 @@ public static class Helper
     }
 
     /// <summary>
-    /// The token sent as "paytoken"; empty when the account holds none.
+    /// The token sent as "paytoken": QQ accounts have a pay token of their own, other accounts
+    /// pay with their access token. Empty when the account holds none.
     /// </summary>
     public static string GetPayToken(ApolloAccountInfo info)
     {
-        var token = info.GetToken(ApolloTokenType.Access);
+        var token = info.GetToken(info.Platform == ApolloPlatform.QQ ? ApolloTokenType.Pay : ApolloTokenType.Access);
         return token != null && token.Value != null ? token.Value : string.Empty;
     }
 

@@ -3,17 +3,26 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Online player counts per scene, from the RspOnlineNumber replies to the requests the match
-/// lobby sends (U2TMsgOnlineNumber). The reply handler is registered when the class is first used.
+/// lobby sends (U2TMsgOnlineNumber). The reply handler is (re-)registered whenever a listener
+/// subscribes, so it is in place before the lobby's request goes out.
 /// </summary>
 public static class SceneOnlineNum
 {
-    public static event Action<uint, int> OnOnlineNumberUpdate = (id, value) => { };
+    private static event Action<uint, int> onUpdate = (id, value) => { };
 
     private static readonly Dictionary<uint, int> Numbers = new Dictionary<uint, int>();
 
-    static SceneOnlineNum()
+    public static event Action<uint, int> OnOnlineNumberUpdate
     {
-        TSDKWrapper.Instance.RegisterMessageHandler<TSDKMessage.T2UMsgOnlineNumber>(TSDKMessage.TSDKToUnity.RspOnlineNumber, false, OnOnlineNumber);
+        add
+        {
+            TSDKWrapper.Instance.RegisterMessageHandler<TSDKMessage.T2UMsgOnlineNumber>(TSDKMessage.TSDKToUnity.RspOnlineNumber, false, OnOnlineNumber);
+            onUpdate += value;
+        }
+        remove
+        {
+            onUpdate -= value;
+        }
     }
 
     /// <summary>
@@ -29,6 +38,6 @@ public static class SceneOnlineNum
     {
         uint sceneId = (uint)message.sceneID;
         Numbers[sceneId] = message.onlineNum;
-        OnOnlineNumberUpdate(sceneId, message.onlineNum);
+        onUpdate(sceneId, message.onlineNum);
     }
 }

@@ -28,7 +28,7 @@ namespace ReturnBonus
                         fail(context, status);
                     }
                 },
-                () => fail(context, null), timeout);
+                () => fail(context, null), UnityEngine.Mathf.CeilToInt(timeout));
 
             TSDKMessage.U2TMsgCommon request = new TSDKMessage.U2TMsgCommon();
             request.cmdId = (int)TSDKMessage.UnityToTSDK.ReqReturnBonusReadTaskStatus;
