@@ -307,9 +307,15 @@ public class TSDKWrapper : MonoBehaviour
         OnTSDKMessage(new U2TMsgQueryPlayerMoney { cmdId = (int)UnityToTSDK.QueryPlayerMoney, uin = uin });
     }
 
+    /// <summary>
+    /// Midas marketing offers for the store. The pay path here (PayWrapper) reports none, so
+    /// the refresh leaves no first-pay or per-amount offer.
+    /// </summary>
     public void RefreshMidasInfo()
     {
-        PayWrapper.Instance.RefreshMpInfo();
+        LocalStorage.FirstMpInfo = null;
+        LocalStorage.UtpMpInfo = new List<StoreMPInfo>();
+        LocalStorage.IsRefreshMpInfo = true;
     }
 
     /// <summary>

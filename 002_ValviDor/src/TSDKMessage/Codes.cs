@@ -42,6 +42,19 @@ public enum UnityToTDR
     ReqFeedback = UnityToTSDK.SendFeedback,
 }
 
+public enum FriendErrorCode
+{
+    TSDK_GAME_FRIEND_SUCCESS = 0,
+}
+
+/// <summary>T2UFriendGenericNotify.notifyType; numbered here.</summary>
+public enum FriendGenericNotify
+{
+    GN_FRIEND_REQ_NEW = 1,
+    GN_FRIEND_REQ_ACCEPT = 2,
+    GN_FRIEND_REQ_REFUSE = 3,
+}
+
 public enum QUERY_DATA_RESULT
 {
     ROOM_CERTIFICATION_INVALID = 1,   // chosen; 0 is success

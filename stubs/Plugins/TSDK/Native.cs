@@ -1,0 +1,317 @@
+// Stands in for the native TSDK library and the game server behind it: takes (cmd, struct bytes)
+// from TSDKWrapper, prints each request and answers from a JSON rules file; replies come up on the
+// next frame. Config downloads are served from the shipped 002_ValviDor/Config files.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Text.Json;
+using TSDKMessage;
+using UnityEngine;
+
+namespace TSDKNative
+{
+    public static class Native
+    {
+        class Pending
+        {
+            public int frame;
+            public int cmd;
+            public byte[] data;
+        }
+
+        static readonly Queue<Pending> pending = new Queue<Pending>();
+        static JsonElement[] rules = new JsonElement[0];
+
+        /// <summary>Every request received since Install, as printed: "Name {fields}".</summary>
+        public static readonly List<string> Received = new List<string>();
+
+        // The layout of each request code. Codes sent with several layouts (the CGI codes) are
+        // recognised by size.
+        static readonly Dictionary<UnityToTSDK, Type> requests = new Dictionary<UnityToTSDK, Type>
+        {
+            { UnityToTSDK.Initialize, typeof(U2TMsgInitialize) },
+            { UnityToTSDK.ReSet, typeof(U2TMsgReset) },
+            { UnityToTSDK.CtLogin, typeof(U2TMsgCtLogin) },
+            { UnityToTSDK.SetLoginInfo, typeof(U2TMsgSetLoginInfo) },
+            { UnityToTSDK.SetAppInfo, typeof(U2TMsgSetAppInfo) },
+            { UnityToTSDK.QuickEnterGame, typeof(U2TMsgQuickEnterGame) },
+            { UnityToTSDK.SendEnterPrivateGame, typeof(U2TMsgQuickEnterGame) },
+            { UnityToTSDK.DownloadCfgIni, typeof(U2TMsgDownloadConfig) },
+            { UnityToTSDK.QueryPlayerMoney, typeof(U2TMsgQueryPlayerMoney) },
+            { UnityToTSDK.SendFeedback, typeof(U2TMsgSendFeedback) },
+            { UnityToTSDK.GetMailInfo, typeof(U2TMsgMailType) },
+            { UnityToTSDK.RequestOnlineNumber, typeof(U2TMsgOnlineNumber) },
+            { UnityToTSDK.EnterRoom, typeof(U2TMsgEnterRoom) },
+            { UnityToTSDK.ReqUserSitDown, typeof(U2TMsgUserSitDown) },
+            { UnityToTSDK.ReqGetItemInfo, typeof(U2TMsgRequestItemInfo) },
+            { UnityToTSDK.ReqRankList, typeof(U2TMsgRequestRankList) },
+            { UnityToTSDK.ReqPersonalInfo, typeof(U2TMsgRequestPersonalInfo) },
+            { UnityToTSDK.ReqIsGivenDonner, typeof(U2TIsGivenDonner) },
+            { UnityToTSDK.ReqChat, typeof(U2TMsgChat) },
+            { UnityToTSDK.ReqMissionAward, typeof(U2TMsgRequestMissionAward) },
+            { UnityToTSDK.ReqAllMissions, typeof(U2TMsgRequestMissionInfo) },
+            { UnityToTSDK.ReqMissionStatus, typeof(U2TMsgRequestMissionStatus) },
+            { UnityToTSDK.ReqFriendAction, typeof(U2TMsgFriendAction) },
+            { UnityToTSDK.ReqCustomizeConfig, typeof(U2TMsgCustomizeConfig) },
+            { UnityToTSDK.ReqFriendPreferenceSetReceiveRequest, typeof(U2TMsgFriendPreferenceSetReceiveRequest) },
+            { UnityToTSDK.ReqGiveGiftOnTable, typeof(U2TMsgRequestGiveGiftOnTable) },
+            { UnityToTSDK.ReqGiveGiftOnRank, typeof(U2TMsgRequestGiveGiftOnRank) },
+            { UnityToTSDK.ReqLLuckyWheelResult, typeof(U2TMsgLuckyWheelResult) },
+            { UnityToTSDK.ReqAskForBean, typeof(U2TMsgAskForBean) },
+            { UnityToTSDK.ReqQueryBeanList, typeof(U2TMsgQueryPresentList) },
+            { UnityToTSDK.ReqIgnoreDoner, typeof(U2TMsgIgnoreDoner) },
+            { UnityToTSDK.ReqPresentDonerForAsk, typeof(U2TMsgPresentDoner) },
+            { UnityToTSDK.SendGameMessage, typeof(U2TMsgGameMessage) },
+            { UnityToTSDK.ReqOnlineFriend, typeof(U2TMsgRequestList) },
+            { UnityToTSDK.ReqFriendTogetherList, typeof(U2TMsgRequestList) },
+            { UnityToTSDK.ReqQueryDateInfo, typeof(ReqQueryDateInfo) },
+            { UnityToTSDK.ReqFriendInvite, typeof(U2TMsgFriendInvite) },
+            { UnityToTSDK.RankCompetitionInfoReq, typeof(RankCompetitionInfoReq) },
+            { UnityToTSDK.ReqRollText, typeof(U2TReqRollText) },
+            { UnityToTSDK.ReqMatchSeries, typeof(ReqFetchSeriesList) },
+            { UnityToTSDK.ReqGameRank, typeof(ReqGameRank) },
+            { UnityToTSDK.ReqJoinGame, typeof(ReqJoinGame) },
+            { UnityToTSDK.ReqStartMatchGame, typeof(ReqStartGame) },
+            { UnityToTSDK.LogMessage, typeof(U2TMsgLog) },
+        };
+
+        /// <summary>
+        /// Starts a session: nothing pending, nothing received, the rules of this file, and the
+        /// player's "push FILE" command.
+        /// </summary>
+        public static void Install(string rulesFile)
+        {
+            pending.Clear();
+            Received.Clear();
+            LoadRules(rulesFile);
+            Host.AddCommand("push", file => Push(file.Trim().Trim('"')));
+        }
+
+        public static void LoadRules(string rulesFile)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(rulesFile)))
+            {
+                rules = doc.RootElement.GetProperty("rules").EnumerateArray().Select(r => r.Clone()).ToArray();
+            }
+        }
+
+        /// <summary>Sends the replies listed in FILE (a JSON array, as in a rule's "reply").</summary>
+        public static void Push(string file)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                foreach (JsonElement reply in doc.RootElement.EnumerateArray()) Reply(reply);
+            }
+        }
+
+        /// <summary>What the wrapper calls to hand a message down.</summary>
+        public static void Send(int cmd, byte[] data)
+        {
+            UnityToTSDK code = (UnityToTSDK)cmd;
+            string name = Enum.IsDefined(typeof(UnityToTSDK), code) ? code.ToString() : cmd.ToString();
+            object request = Unpack(code, data);
+            string fields;
+            if (request is U2TMsgGameMessage game)
+                fields = GameMessageCodec.DescribeRequest(game.messageBody, game.msgBodyLen);
+            else
+                fields = request != null ? JsonFill.Describe(request) : "(" + data.Length + " bytes)";
+            string line = name + " " + fields;
+            Received.Add(line);
+            Debug.Log("[server] <- " + line);
+
+            if (code == UnityToTSDK.DownloadCfgIni)
+                ServeConfig((U2TMsgDownloadConfig)request);
+            else if (code == UnityToTSDK.WhiteListPathQuery)
+                ServeLogConfig();
+
+            foreach (JsonElement rule in rules)
+            {
+                if (rule.GetProperty("on").GetString() != name) continue;
+                JsonElement match;
+                if (rule.TryGetProperty("match", out match) && !line.Contains(match.GetString())) continue;
+                JsonElement replies;
+                if (rule.TryGetProperty("reply", out replies))
+                    foreach (JsonElement reply in replies.EnumerateArray()) Reply(reply);
+                break;
+            }
+        }
+
+        /// <summary>What the wrapper calls each frame: the next message sent before this frame.</summary>
+        public static bool Receive(out int cmd, out byte[] data)
+        {
+            cmd = 0;
+            data = null;
+            if (pending.Count == 0 || pending.Peek().frame >= Time.frameCount) return false;
+            Pending next = pending.Dequeue();
+            cmd = next.cmd;
+            data = next.data;
+            return true;
+        }
+
+        static void Enqueue(TSDKToUnity code, object msg, string description)
+        {
+            byte[] data = msg == null ? new byte[0] : Pack(msg);
+            pending.Enqueue(new Pending { frame = Time.frameCount, cmd = (int)code, data = data });
+            Debug.Log("[server] -> " + code + (description == null ? "" : " " + description));
+        }
+
+        static void Enqueue(TSDKToUnity code, object msg)
+        {
+            Enqueue(code, msg, JsonFill.Describe(msg));
+        }
+
+        /// <summary>
+        /// {"code": TSDKToUnity name, "type": TSDKMessage struct, "fields": {...}}; "cgi": a JSON
+        /// body for a T2UResponseCgi; "game": a game notice for a T2UMsgGameMsg.
+        /// </summary>
+        static void Reply(JsonElement reply)
+        {
+            TSDKToUnity code = (TSDKToUnity)Enum.Parse(typeof(TSDKToUnity), reply.GetProperty("code").GetString());
+            JsonElement part;
+            object msg = null;
+            if (reply.TryGetProperty("type", out part))
+                msg = JsonFill.Create(MessageType(part.GetString()), EmptyObject);
+            else if (reply.TryGetProperty("cgi", out part))
+                msg = JsonFill.Create(typeof(T2UResponseCgi), EmptyObject);
+            if (reply.TryGetProperty("cgi", out part))
+            {
+                string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                SetField(msg, "result", 200);
+                SetField(msg, "serverTime", TextBytes(now, 32));
+                SetField(msg, "serverTimeLength", now.Length);
+                FieldInfo data = msg.GetType().GetField("data");
+                data.SetValue(msg, TextBytes(part.GetRawText(), ((byte[])data.GetValue(msg)).Length));
+            }
+            if (reply.TryGetProperty("game", out part))
+            {
+                byte[] body = GameMessageCodec.PackNotify(part);
+                byte[] buffer = new byte[32768];
+                Array.Copy(body, buffer, body.Length);
+                Enqueue(code, new T2UMsgGameMsg { nMessageLen = body.Length, byMessageBody = buffer }, part.GetRawText());
+                return;
+            }
+            if (reply.TryGetProperty("fields", out part))
+                JsonFill.Fill(msg, part);
+            Enqueue(code, msg, msg == null ? null : JsonFill.Describe(msg));
+        }
+
+        static readonly JsonElement EmptyObject = JsonDocument.Parse("{}").RootElement.Clone();
+
+        static Type MessageType(string name)
+        {
+            Type t = typeof(T2UMsgSelfInfo).Assembly.GetType("TSDKMessage." + name);
+            if (t == null) throw new ArgumentException("no message type TSDKMessage." + name);
+            return t;
+        }
+
+        static void SetField(object msg, string name, object value)
+        {
+            msg.GetType().GetField(name).SetValue(msg, value);
+        }
+
+        static byte[] TextBytes(string s, int size)
+        {
+            byte[] result = new byte[size];
+            if (s != null)
+            {
+                byte[] text = Encoding.UTF8.GetBytes(s);
+                Array.Copy(text, result, Math.Min(size, text.Length));
+            }
+            return result;
+        }
+
+        // The game hall downloads a config into the data folder's Config/ and reports it done.
+        static void ServeConfig(U2TMsgDownloadConfig req)
+        {
+            string name = Text(req.szFileName);
+            string source = Path.Combine(ShippedConfig(), name);
+            if (!File.Exists(source))
+            {
+                Debug.Log("[server] no config " + name);
+                return;
+            }
+            string folder = Path.Combine(Application.persistentDataPath, "Config");
+            Directory.CreateDirectory(folder);
+            File.Copy(source, Path.Combine(folder, name), true);
+            Enqueue(TSDKToUnity.RspDownloadCfgEnd, new T2UMsgDownloadConfig { shStuffID = req.shStuffID, szFileName = TextBytes(name, 128) });
+        }
+
+        // The log/update config goes to <data>/Log243/LogConfig.xml; the reply names the folder.
+        static void ServeLogConfig()
+        {
+            string folder = Application.persistentDataPath + "/";
+            string target = Path.Combine(folder, "Log243", "LogConfig.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(Path.Combine(ShippedConfig(), "Log243", "LogConfig.xml"), target, true);
+            Enqueue(TSDKToUnity.NotifyWhiteListPath, new T2UMsgWhiteListPath { Length = folder.Length, Path = TextBytes(folder, 1024) });
+        }
+
+        static string ShippedConfig()
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string candidate = Path.Combine(dir.FullName, "002_ValviDor", "Config");
+                if (Directory.Exists(candidate)) return candidate;
+            }
+            return Path.Combine(AppContext.BaseDirectory, "Config");
+        }
+
+        static string Text(byte[] buf)
+        {
+            int end = Array.IndexOf(buf, (byte)0);
+            return Encoding.UTF8.GetString(buf, 0, end < 0 ? buf.Length : end);
+        }
+
+        static object Unpack(UnityToTSDK code, byte[] data)
+        {
+            Type t;
+            if (!requests.TryGetValue(code, out t) || Marshal.SizeOf(t) != data.Length)
+            {
+                // A layout of this size, when only one request layout has it.
+                Type[] bySize = typeof(U2TMsgCommon).Assembly.GetTypes()
+                    .Where(x => x.IsValueType && x.Namespace == "TSDKMessage" && x.Name.StartsWith("U2T") && x.IsLayoutSequential && SizeOf(x) == data.Length)
+                    .ToArray();
+                t = bySize.Length == 1 ? bySize[0] : data.Length == 4 ? typeof(U2TMsgCommon) : null;
+            }
+            if (t == null) return null;
+            IntPtr ptr = Marshal.AllocHGlobal(data.Length);
+            try
+            {
+                Marshal.Copy(data, 0, ptr, data.Length);
+                return Marshal.PtrToStructure(ptr, t);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+
+        static int SizeOf(Type t)
+        {
+            try { return Marshal.SizeOf(t); }
+            catch (ArgumentException) { return -1; }
+        }
+
+        static byte[] Pack(object msg)
+        {
+            int size = Marshal.SizeOf(msg.GetType());
+            IntPtr ptr = Marshal.AllocHGlobal(size);
+            try
+            {
+                Marshal.Copy(new byte[size], 0, ptr, size);
+                Marshal.StructureToPtr(msg, ptr, false);
+                byte[] bytes = new byte[size];
+                Marshal.Copy(ptr, bytes, 0, size);
+                return bytes;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
+        }
+    }
+}
