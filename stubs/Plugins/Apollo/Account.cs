@@ -89,8 +89,19 @@ namespace Apollo
         public event AccountLoginHandle LoginEvent;
         public event AccountRefreshAtkHandle RefreshAtkEvent;
 
-        /// <summary>The sign-in the SDK holds: a saved one from the options, or the last Login.</summary>
-        private ApolloAccountInfo record = StandIn.SavedSignIn ? StandIn.Account(StandIn.Platform) : null;
+        /// <summary>The platform of the last Login; until then the saved sign-in of the options
+        /// counts, unless Logout dropped it.</summary>
+        private ApolloPlatform? signedIn;
+        private bool signedOut;
+
+        private ApolloAccountInfo Record()
+        {
+            if (signedIn.HasValue)
+            {
+                return StandIn.Account(signedIn.Value);
+            }
+            return StandIn.SavedSignIn && !signedOut ? StandIn.Account(StandIn.Platform) : null;
+        }
 
         public void Login(ApolloPlatform platform)
         {
@@ -108,7 +119,8 @@ namespace Apollo
             ApolloAccountInfo info = null;
             if (result == ApolloResult.Ok)
             {
-                record = info = StandIn.Account(platform);
+                signedIn = platform;
+                info = StandIn.Account(platform);
             }
             StandIn.Later(() => {
                 Debug.Log("Apollo: LoginEvent " + result + (info == null ? string.Empty : " " + info.OpenId));
@@ -122,16 +134,18 @@ namespace Apollo
         public void Logout()
         {
             Debug.Log("Apollo: Logout");
-            record = null;
+            signedIn = null;
+            signedOut = true;
         }
 
         public ApolloResult GetRecord(ref ApolloAccountInfo accountInfo)
         {
+            ApolloAccountInfo record = Record();
             if (record == null)
             {
                 return ApolloResult.NeedLogin;
             }
-            accountInfo = StandIn.Account(record.Platform);
+            accountInfo = record;
             return ApolloResult.Ok;
         }
 
@@ -151,6 +165,7 @@ namespace Apollo
         public void RefreshAccessToken()
         {
             Debug.Log("Apollo: RefreshAccessToken");
+            ApolloAccountInfo record = Record();
             StandIn.Later(() => {
                 if (RefreshAtkEvent != null)
                 {
