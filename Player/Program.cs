@@ -16,7 +16,10 @@ public static class Program
         { "--installed", Apollo.StandIn.SetInstalled },  // qq,wechat | qq | wechat | none
         { "--notices", v => Apollo.StandIn.NoticesFile = Path.GetFullPath(v) },
         { "--wakeup", Apollo.StandIn.SetWakeup },        // OPENID[:PLATFORM[:MESSAGEEXT[:KEY=VALUE,...]]]
+        { "--rules", v => RulesFile = Path.GetFullPath(v) }, // the server stand-in's rules (default Player/rules/default.json)
     };
+
+    public static string RulesFile;
 
     public static int Main(string[] args)
     {
@@ -50,6 +53,7 @@ public static class Program
         Host.AddScene("Loading", Loading);
         Host.AddScene("Tutorial", Tutorial);
         RegisterPrefabs();
+        TSDKNative.Native.Install(RulesFile);
     }
 
     static void Splash()
@@ -71,6 +75,7 @@ public static class Program
 
     static void Loading()
     {
+        Host.Root("Loading", typeof(global::Loading));
     }
 
     static void Tutorial()

@@ -80,14 +80,14 @@ namespace TSDKNative
         };
 
         /// <summary>
-        /// Starts a session: nothing pending, nothing received, the rules of this file, and the
-        /// player's "push FILE" command.
+        /// Starts a session: nothing pending, nothing received, the rules of this file (null: the
+        /// repository's Player/rules/default.json), and the player's "push FILE" command.
         /// </summary>
         public static void Install(string rulesFile)
         {
             pending.Clear();
             Received.Clear();
-            LoadRules(rulesFile);
+            LoadRules(rulesFile ?? FindInRepository(Path.Combine("Player", "rules", "default.json")));
             Host.AddCommand("push", file => Push(file.Trim().Trim('"')));
         }
 
@@ -252,12 +252,18 @@ namespace TSDKNative
 
         static string ShippedConfig()
         {
+            return FindInRepository(Path.Combine("002_ValviDor", "Config"));
+        }
+
+        // A path of the repository the program runs from (searched upwards from the executable).
+        static string FindInRepository(string relative)
+        {
             for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
-                string candidate = Path.Combine(dir.FullName, "002_ValviDor", "Config");
-                if (Directory.Exists(candidate)) return candidate;
+                string candidate = Path.Combine(dir.FullName, relative);
+                if (File.Exists(candidate) || Directory.Exists(candidate)) return candidate;
             }
-            return Path.Combine(AppContext.BaseDirectory, "Config");
+            throw new FileNotFoundException("not found above " + AppContext.BaseDirectory + ": " + relative);
         }
 
         static string Text(byte[] buf)
