@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using TSDKNative;
+using UnityEngine;
+using Xunit;
+
+public class NetTests
+{
+    static string data;
+
+    static void Start(string rules = null)
+    {
+        Host.Reset();
+        data = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+        Host.DataPath = data;
+        Apollo.StandIn.Reset();
+        LocalStorage.Reset();
+        ValviDor.Model.OtherMsgCenter.Instance.Destory();
+        Program.RulesFile = rules;
+        Program.Register();
+        Program.RulesFile = null;
+    }
+
+    static string Rules(string json)
+    {
+        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(file, json);
+        return file;
+    }
+
+    [Fact]
+    public void SavedSignInGoesThroughLoadingToTheLobbyWithTheServersPlayer()
+    {
+        Start();
+        Host.Start("Login");
+        Host.Wait(3);
+
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.Contains(Native.Received, l => l.StartsWith("SetLoginInfo") && l.Contains("standin-openid") && l.Contains("standin-access-token"));
+        Assert.Contains(Native.Received, l => l.StartsWith("GameLoginBegin"));
+        Assert.Equal(4, Native.Received.Count(l => l.StartsWith("DownloadCfgIni")));
+        Assert.Equal(10001u, LocalStorage.Uin);
+        Assert.Equal("小明", LocalStorage.NickString);
+        Assert.Equal(52000L, LocalStorage.Coin);
+        Assert.Equal(30L, LocalStorage.Diamond);
+        Assert.True(LocalStorage.VipStatus.Value.isQQVip);
+    }
+
+    [Fact]
+    public void PushedMessagesReachTheirHandlersOnTheNextFrame()
+    {
+        Start();
+        TSDKWrapper tsdk = TSDKWrapper.Instance;
+        string file = Rules("[{ \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 777 } }]");
+        Host.Execute("push " + file);
+        Assert.Null(LocalStorage.Coin);
+        Host.Frame();
+        Assert.Equal(777L, LocalStorage.Coin);
+    }
+
+    [Fact]
+    public void OneHandlerPerCodeAndAOnceHandlerRunsOnce()
+    {
+        Start();
+        TSDKWrapper tsdk = TSDKWrapper.Instance;
+        string first = null, second = null;
+        tsdk.RegisterMessageHandler<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, true, (len, m) => first += m.money + ";");
+        tsdk.RegisterMessageHandler<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, true, (len, m) => second += m.money + ";");
+        string file = Rules("[{ \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 5 } }]");
+        Host.Execute("push " + file);
+        Host.Execute("push " + file);
+        Host.Frame();
+        Host.Frame();
+
+        Assert.Null(first);
+        Assert.Equal("5;", second);
+        // The second message found no registered handler and fell to the wrapper's own.
+        Assert.Equal(5L, LocalStorage.Coin);
+    }
+
+    [Fact]
+    public void ATimedRequestWithNoReplyTimesOutOnTheVirtualClock()
+    {
+        Start(Rules("{ \"rules\": [] }"));
+        bool timedOut = false;
+        TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, (len, m) => { }, () => timedOut = true, 5);
+        TSDKWrapper.Instance.QueryPlayerMoney(1);
+        Host.Wait(4.5f);
+        Assert.False(timedOut);
+        Host.Wait(1);
+        Assert.True(timedOut);
+        Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 1}", Native.Received);
+    }
+
+    [Fact]
+    public void CgiRequestsAreAnsweredWithTheRulesJsonBody()
+    {
+        Start(Rules("{ \"rules\": [ { \"on\": \"ReportTutorialComplete\", \"match\": \"Common_Mission\", \"reply\": [ { \"code\": \"NotifyTutorialCompleteReport\", \"cgi\": { \"result\": 0, \"leftbean\": 2000 } } ] } ] }"));
+        foreach (ConfigProvider.Entry entry in ConfigProvider.Entries)
+        {
+            ConfigProvider.Instance.DownloadConfig(entry);
+        }
+        Host.Wait(0.5f);
+        string body = null;
+        CGIManager.RequestCgi(CGIType.Normal, "/cgi-bin/CommonMobileCGI/Common_Mission?", "cmd=finish",
+            TSDKMessage.UnityToTSDK.ReportTutorialComplete, TSDKMessage.TSDKToUnity.NotifyTutorialCompleteReport,
+            x => body = x, () => body = "failed");
+        Host.Wait(0.5f);
+        Assert.Equal("{ \"result\": 0, \"leftbean\": 2000 }", body);
+    }
+
+    [Fact]
+    public void GameRequestsArePackedForTheServer()
+    {
+        Start();
+        var value = new HuanLeGameSo.USJReqMsgTVValue();
+        value.stREQUEST_TRUST = new HuanLeGameSo.TCMD_REQUEST_TRUST();
+        value.stREQUEST_TRUST.chBTrust = 1;
+        TSDKWrapper.Instance.SendGameMessage((int)HuanLeGameSo.SJ_MSG_REQUEST_TYPE.CMD_REQUEST_TRUST, value);
+        Assert.Contains(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_TRUST") && l.Contains("chBTrust: 1"));
+    }
+}
