@@ -31,11 +31,11 @@ namespace ValviDor.Exchange
             var postData = "cmd=101";
             CGIManager.RequestCgi(
                 CGIType.Normal,
-                cgi: "/cgi-bin/CommonMobileCGI/Mobile_HappyDDZ_Activity_RegisterInfo",
-                postData: postData,
-                msgId: TSDKMessage.UnityToTSDK.ItemExchangeRegisterInfoGet,
-                callbackMsgId: TSDKMessage.TSDKToUnity.RspItemExchangeRegisterInfoGet,
-                successCallback: cgiResults =>
+                "/cgi-bin/CommonMobileCGI/Mobile_HappyDDZ_Activity_RegisterInfo",
+                postData,
+                TSDKMessage.UnityToTSDK.ItemExchangeRegisterInfoGet,
+                TSDKMessage.TSDKToUnity.RspItemExchangeRegisterInfoGet,
+                cgiResults =>
                 {
                     // A missing key or a wrong JSON type throws here, inside the success callback,
                     // so neither onSuccess nor onFailure gets called.
@@ -91,7 +91,7 @@ namespace ValviDor.Exchange
                         }
                     }
                 },
-                errorCallback: () =>
+                () =>
                 {
                     Logger.Log("Exchange, Adpt: RegisterInfoGet FAILED.");
                     if (onFailure != null)
@@ -109,11 +109,11 @@ namespace ValviDor.Exchange
             var postData = "cmd=102&info=" + personalInfo.GetBase64();
             CGIManager.RequestCgi(
                 CGIType.Normal,
-                cgi: "/cgi-bin/CommonMobileCGI/Mobile_HappyDDZ_Activity_RegisterInfo",
-                postData: postData,
-                msgId: TSDKMessage.UnityToTSDK.ItemExchangeRegisterInfoPut,
-                callbackMsgId: TSDKMessage.TSDKToUnity.RspItemExchangeRegisterInfoPut,
-                successCallback: cgiResults =>
+                "/cgi-bin/CommonMobileCGI/Mobile_HappyDDZ_Activity_RegisterInfo",
+                postData,
+                TSDKMessage.UnityToTSDK.ItemExchangeRegisterInfoPut,
+                TSDKMessage.TSDKToUnity.RspItemExchangeRegisterInfoPut,
+                cgiResults =>
                 {
                     var result = MiniJSON.Json.Deserialize(cgiResults) as Dictionary<string, object>;
                     var resultCode = (long)result["result"];
@@ -141,7 +141,7 @@ namespace ValviDor.Exchange
                         }
                     }
                 },
-                errorCallback: () =>
+                () =>
                 {
                     Logger.Log("Exchange, Adpt: RegisterInfoPut FAILED.");
                     if (onFailure != null)

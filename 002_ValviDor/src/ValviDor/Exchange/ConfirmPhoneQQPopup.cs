@@ -92,7 +92,7 @@ namespace ValviDor.Exchange
                         }
                         Alert.ShowAlert(
                             message,
-                            okCallback: () =>
+                            () =>
                             {
                                 this.Close();
                             });
@@ -117,12 +117,12 @@ namespace ValviDor.Exchange
                         }
                         Alert.ShowAlert(
                             message,
-                            okCallback: () =>
+                            () =>
                             {
                             });
                     });
             } else {
-				Alert.ShowAlert("您输入的号码有误，请检查。", okCallback: () => {} );
+				Alert.ShowAlert("您输入的号码有误，请检查。", () => {} );
             }
         }
 
