@@ -28,32 +28,40 @@ public class ConfigTests
     public void ShippedConfigsDownloadThroughTheGameHallAndGiveRoomsMatchesAndGoods()
     {
         Start();
-        LoginManager.CurrentPlatform = Apollo.ApolloPlatform.QQ;
+        LoginManager.CurrentPlatform = Apollo.ApolloPlatform.Wechat;
         string reloaded = null;
-        Action<string, ushort> onReload = (name, id) => reloaded += name + ";";
+        Action<string, ushort> onReload = (name, id) => reloaded += name + ":" + id + ";";
         ConfigProvider.OnConfigFileReloaded += onReload;
         try
         {
             DownloadAll();
+            Assert.Equal("PrivateConfig.xml:1;MatchConfig.xml:2;StoreConfig.xml:3;MissionConfig.xml:4;", reloaded);
+            // The QQ-only match is left out for a WeChat login.
+            Assert.Equal(new uint[] { 24311 }, ConfigProvider.Instance.GetConfig<Config.Match.Root>().OlympicMatch.Select(m => m.ID));
+
+            // The match lobby reloads its config the same way.
+            LoginManager.CurrentPlatform = Apollo.ApolloPlatform.QQ;
+            reloaded = null;
+            ConfigProvider.Instance.DownloadConfig(ConfigProvider.Instance.GetEntry<Config.Match.Root>());
+            Host.Wait(0.5f);
+            Assert.Equal("MatchConfig.xml:2;", reloaded);
         }
         finally
         {
             ConfigProvider.OnConfigFileReloaded -= onReload;
         }
-
-        Assert.Contains(Native.Received, line => line.StartsWith("DownloadCfgIni") && line.Contains("MatchConfig.xml"));
-        Assert.Equal("PrivateConfig.xml;MatchConfig.xml;StoreConfig.xml;MissionConfig.xml;", reloaded);
+        Assert.Contains(Native.Received, line => line.StartsWith("DownloadCfgIni") && line.Contains("StoreConfig.xml"));
         Assert.True(File.Exists(Path.Combine(ConfigProvider.DownloadFolder, "StoreConfig.xml")));
+
+        Config.Match.Root matches = ConfigProvider.Instance.GetConfig<Config.Match.Root>();
+        Assert.Equal(new uint[] { 24311, 24312 }, matches.OlympicMatch.Select(m => m.ID));
+        Assert.Equal(new uint[] { 20243 }, matches.ChallengeMatch.Select(m => m.ID));
 
         IOSPrivateConfig mic = ConfigProvider.Instance.GetConfig<IOSPrivateConfig>();
         Assert.Equal(new uint[] { 10243, 11243, 12243, 13243 }, mic.SceneDetailList.Where(s => s.FieldType == 3).Select(s => s.SceneID));
         Assert.Equal("连打-5起", mic.GetSceneName(11243));
         Assert.Equal("好友房", mic.GetSceneName(18243));
         Assert.Equal("欢乐挑战赛", mic.GetSceneName(20243));
-
-        Config.Match.Root matches = ConfigProvider.Instance.GetConfig<Config.Match.Root>();
-        Assert.Equal(new uint[] { 24311, 24312 }, matches.OlympicMatch.Select(m => m.ID));
-        Assert.Equal(new uint[] { 20243 }, matches.ChallengeMatch.Select(m => m.ID));
 
         StorePlatformConfig store = ConfigProvider.Instance.GetConfig<StoreConfig>().Config;
         Assert.Equal(new[] { "301", "302", "303" }, store.GetActiveItemSet("tools").Select(g => g.GoodIndex));
