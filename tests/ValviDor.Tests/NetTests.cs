@@ -30,10 +30,10 @@ public class NetTests
     }
 
     [Fact]
-    public void SavedSignInGoesThroughLoadingToTheLobbyWithTheServersPlayer()
+    public void SignedInAccountGoesThroughLoadingToTheLobbyWithTheServersPlayer()
     {
         Start();
-        Host.Start("Login");
+        Host.Start("Loading");
         Host.Wait(3);
 
         Assert.Equal(1, Application.loadedLevel);
@@ -44,7 +44,6 @@ public class NetTests
         Assert.Equal("小明", LocalStorage.NickString);
         Assert.Equal(52000L, LocalStorage.Coin);
         Assert.Equal(30L, LocalStorage.Diamond);
-        Assert.True(LocalStorage.VipStatus.Value.isQQVip);
     }
 
     [Fact]

@@ -28,13 +28,56 @@ namespace TSDKNative
                 ?? t.GetField(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             if (f == null)
                 throw new ArgumentException(t.Name + " has no field " + name);
-            f.SetValue(target, Convert(f.FieldType, f.GetValue(target), value, SizeConst(f)));
+            SetField(f, target, Convert(f.FieldType, GetField(f, target), value, SizeConst(f)));
         }
 
         /// <summary>A new value of type t from JSON; a struct's fixed-size buffers are allocated first.</summary>
         public static object Create(Type t, JsonElement e)
         {
             return Convert(t, null, e, 0);
+        }
+
+        // A Pack=1 struct without references keeps its packed layout in managed memory too, and
+        // FieldInfo.GetValue/SetValue fault (bus error) on its misaligned fields on ARM64; code
+        // the JIT compiles (ldfld/stfld through the unboxed struct) reads and writes them fine.
+        static readonly Dictionary<FieldInfo, Func<object, object>> getters = new Dictionary<FieldInfo, Func<object, object>>();
+        static readonly Dictionary<FieldInfo, Action<object, object>> setters = new Dictionary<FieldInfo, Action<object, object>>();
+
+        static object GetField(FieldInfo f, object o)
+        {
+            if (!f.DeclaringType.IsValueType) return f.GetValue(o);
+            Func<object, object> get;
+            if (!getters.TryGetValue(f, out get))
+            {
+                var dm = new System.Reflection.Emit.DynamicMethod("get_" + f.Name, typeof(object), new[] { typeof(object) }, f.DeclaringType.Module, true);
+                var il = dm.GetILGenerator();
+                il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+                il.Emit(System.Reflection.Emit.OpCodes.Unbox, f.DeclaringType);
+                il.Emit(System.Reflection.Emit.OpCodes.Ldfld, f);
+                if (f.FieldType.IsValueType) il.Emit(System.Reflection.Emit.OpCodes.Box, f.FieldType);
+                il.Emit(System.Reflection.Emit.OpCodes.Ret);
+                getters[f] = get = (Func<object, object>)dm.CreateDelegate(typeof(Func<object, object>));
+            }
+            return get(o);
+        }
+
+        static void SetField(FieldInfo f, object o, object value)
+        {
+            if (!f.DeclaringType.IsValueType) { f.SetValue(o, value); return; }
+            Action<object, object> set;
+            if (!setters.TryGetValue(f, out set))
+            {
+                var dm = new System.Reflection.Emit.DynamicMethod("set_" + f.Name, null, new[] { typeof(object), typeof(object) }, f.DeclaringType.Module, true);
+                var il = dm.GetILGenerator();
+                il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+                il.Emit(System.Reflection.Emit.OpCodes.Unbox, f.DeclaringType);
+                il.Emit(System.Reflection.Emit.OpCodes.Ldarg_1);
+                il.Emit(f.FieldType.IsValueType ? System.Reflection.Emit.OpCodes.Unbox_Any : System.Reflection.Emit.OpCodes.Castclass, f.FieldType);
+                il.Emit(System.Reflection.Emit.OpCodes.Stfld, f);
+                il.Emit(System.Reflection.Emit.OpCodes.Ret);
+                setters[f] = set = (Action<object, object>)dm.CreateDelegate(typeof(Action<object, object>));
+            }
+            set(o, value);
         }
 
         static int SizeConst(FieldInfo f)
@@ -51,12 +94,12 @@ namespace TSDKNative
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 int n = SizeConst(f);
-                if (!f.FieldType.IsArray || n <= 0 || f.GetValue(o) != null) continue;
+                if (!f.FieldType.IsArray || n <= 0 || GetField(f, o) != null) continue;
                 Type et = f.FieldType.GetElementType();
                 Array a = Array.CreateInstance(et, n);
                 if (et.IsValueType && !et.IsPrimitive && !et.IsEnum)
                     for (int i = 0; i < n; i++) a.SetValue(AllocBuffers(Activator.CreateInstance(et)), i);
-                f.SetValue(o, a);
+                SetField(f, o, a);
             }
             return o;
         }
@@ -175,7 +218,7 @@ namespace TSDKNative
             bool union = o is HuanLeGameSo.TdrUnion;
             foreach (FieldInfo f in Fields(t))
             {
-                object v = f.GetValue(o);
+                object v = GetField(f, o);
                 if (v == null || union && IsEmpty(v)) continue;
                 if (!first) sb.Append(", ");
                 first = false;
@@ -209,7 +252,7 @@ namespace TSDKNative
                 return true;
             }
             foreach (FieldInfo f in Fields(t))
-                if (!IsEmpty(f.GetValue(v))) return false;
+                if (!IsEmpty(GetField(f, v))) return false;
             return true;
         }
     }

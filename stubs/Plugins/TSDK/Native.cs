@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
@@ -179,12 +178,12 @@ namespace TSDKNative
                 msg = JsonFill.Create(typeof(T2UResponseCgi), EmptyObject);
             if (reply.TryGetProperty("cgi", out part))
             {
+                // A CGI reply: result 200, the server's clock, and the JSON body as text.
                 string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                SetField(msg, "result", 200);
-                SetField(msg, "serverTime", TextBytes(now, 32));
-                SetField(msg, "serverTimeLength", now.Length);
-                FieldInfo data = msg.GetType().GetField("data");
-                data.SetValue(msg, TextBytes(part.GetRawText(), ((byte[])data.GetValue(msg)).Length));
+                JsonFill.Fill(msg, JsonSerializer.SerializeToElement(new Dictionary<string, object>
+                {
+                    { "result", 200 }, { "serverTime", now }, { "serverTimeLength", now.Length }, { "data", part.GetRawText() }
+                }));
             }
             if (reply.TryGetProperty("game", out part))
             {
@@ -206,11 +205,6 @@ namespace TSDKNative
             Type t = typeof(T2UMsgSelfInfo).Assembly.GetType("TSDKMessage." + name);
             if (t == null) throw new ArgumentException("no message type TSDKMessage." + name);
             return t;
-        }
-
-        static void SetField(object msg, string name, object value)
-        {
-            msg.GetType().GetField(name).SetValue(msg, value);
         }
 
         static byte[] TextBytes(string s, int size)
