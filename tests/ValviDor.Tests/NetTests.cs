@@ -33,10 +33,8 @@ public class NetTests
     public void SignedInAccountGoesThroughLoadingToTheLobbyWithTheServersPlayer()
     {
         Start();
-        Host.Start("Loading");
-        Host.Wait(3);
+        SignIn();
 
-        Assert.Equal(1, Application.loadedLevel);
         Assert.Contains(Native.Received, l => l.StartsWith("SetLoginInfo") && l.Contains("standin-openid") && l.Contains("standin-access-token"));
         Assert.Contains(Native.Received, l => l.StartsWith("GameLoginBegin"));
         Assert.Equal(4, Native.Received.Count(l => l.StartsWith("DownloadCfgIni")));
@@ -46,16 +44,36 @@ public class NetTests
         Assert.Equal(30L, LocalStorage.Diamond);
     }
 
+    static void SignIn()
+    {
+        Host.Start("Loading");
+        Host.Wait(3);
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
     [Fact]
-    public void PushedMessagesReachTheirHandlersOnTheNextFrame()
+    public void APushedBalanceChangeRefreshesTheMoneyThroughTheSessionsMessageCenter()
     {
         Start();
-        TSDKWrapper tsdk = TSDKWrapper.Instance;
-        string file = Rules("[{ \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 777 } }]");
-        Host.Execute("push " + file);
-        Assert.Null(LocalStorage.Coin);
-        Host.Frame();
-        Assert.Equal(777L, LocalStorage.Coin);
+        SignIn();
+        Native.LoadRules(Rules("{ \"rules\": [ { \"on\": \"QueryPlayerMoney\", \"reply\": [ { \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 60000 } } ] } ] }"));
+        Host.Execute("push " + Rules("[ { \"code\": \"RspMessageChange\", \"type\": \"T2UMsgMessageChange\", \"fields\": { \"messageType\": 1 } } ]"));
+        Host.Wait(0.5f);
+        Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 10001}", Native.Received);
+        Assert.Equal(60000L, LocalStorage.Coin);
+    }
+
+    [Fact]
+    public void LogoutResetsTheGameHallAndReturnsToLoginSignedOut()
+    {
+        Start();
+        SignIn();
+        TSDKWrapper.Instance.Logout(true);
+        Host.Wait(0.5f);
+        Assert.Contains("ReSet {cmdId: 3, needNotifyServer: True}", Native.Received);
+        Assert.Equal(2, Application.loadedLevel);
+        Assert.Equal(0u, LocalStorage.Uin);
+        Assert.Null(LoginManager.GetAccountInfo());
     }
 
     [Fact]
