@@ -349,48 +349,48 @@ public class ActivitiesUI : MonoBehaviour
                 // remember-card icon with the item name when it has a remember-card entry,
                 // otherwise a generic icon and "游戏道具". Any other item keeps the default icon
                 // unless its Icon name is one of the four ticket names.
-                Receive.IconType iconType = Receive.IconType.Bean;
+                ValviDor.Effect.Receive.IconType iconType = ValviDor.Effect.Receive.IconType.Bean;
                 string tipsText = string.Empty;
                 switch (cfgItem.Type)
                 {
                 case Item.Type.Bean:
-                    iconType = Receive.IconType.Bean;
+                    iconType = ValviDor.Effect.Receive.IconType.Bean;
                     tipsText = string.Empty;
                     break;
                 case Item.Type.Diamond:
-                    iconType = Receive.IconType.Diamond;
+                    iconType = ValviDor.Effect.Receive.IconType.Diamond;
                     tipsText = string.Empty;
                     break;
                 case Item.Type.Tool:
                     if (cfgItem.RememberCard != null)
                     {
-                        iconType = Receive.IconType.Tool_RememberCard;
+                        iconType = ValviDor.Effect.Receive.IconType.Tool_RememberCard;
                         tipsText = cfgItem.Name;
                     }
                     else
                     {
-                        iconType = Receive.IconType.Default;
+                        iconType = ValviDor.Effect.Receive.IconType.Default;
                         tipsText = "游戏道具";
                     }
                     break;
                 default:
-                    iconType = Receive.IconType.Default;
+                    iconType = ValviDor.Effect.Receive.IconType.Default;
                     tipsText = cfgItem.Name;
                     if (cfgItem.Icon != null)
                     {
                         switch (cfgItem.Icon)
                         {
                         case "ticket_qbi":
-                            iconType = Receive.IconType.Ticket_QBi;
+                            iconType = ValviDor.Effect.Receive.IconType.Ticket_QBi;
                             break;
                         case "ticket_huafei":
-                            iconType = Receive.IconType.Ticket_Huafei;
+                            iconType = ValviDor.Effect.Receive.IconType.Ticket_Huafei;
                             break;
                         case "ticket_shiwu":
-                            iconType = Receive.IconType.Ticket_Shiwu;
+                            iconType = ValviDor.Effect.Receive.IconType.Ticket_Shiwu;
                             break;
                         case "ticket_zuanshi":
-                            iconType = Receive.IconType.Ticket_Zuanshi;
+                            iconType = ValviDor.Effect.Receive.IconType.Ticket_Zuanshi;
                             break;
                         }
                     }
@@ -399,7 +399,7 @@ public class ActivitiesUI : MonoBehaviour
                 GameObject prefab = Resources.Load("Prefabs/Receive") as GameObject;
                 UIRoot root = FindObjectOfType<UIRoot>();
                 GameObject obj = NGUITools.AddChild(root.gameObject, prefab);
-                Receive receive = obj.GetComponent<Receive>();
+                ValviDor.Effect.Receive receive = obj.GetComponent<ValviDor.Effect.Receive>();
                 receive.SetIcon(iconType);
                 receive.SetPrompt(tipsText, m_ManagementCardInfo.RewardNum);
                 

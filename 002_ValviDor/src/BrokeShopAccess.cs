@@ -34,7 +34,7 @@ public class BrokeShopAccess : MonoBehaviour
         Color c = button.defaultColor;
         c.a = 0f;
         button.defaultColor = c;
-        StoreNew.ShowStore();
+        StoreNew.ShowStore(0);
         // Remembers which marquee text was shown, so the button stays hidden until a different
         // text arrives.
         if (LocalStorage.LocalBrokeShopConfig != null && LocalStorage.LocalBrokeShopConfig.marqueeText != null)

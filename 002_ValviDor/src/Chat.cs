@@ -5,12 +5,6 @@ using System.Linq;
 using UnityEngine;
 using ValviDor.Model;
 
-public enum ChatType
-{
-    EXPRESSION,
-    COMMONLANGUAGE,
-    TEXT
-}
 
 
 /// <summary>

@@ -101,6 +101,7 @@ public enum GamingTimerType
 	PLAY_CARD_TIME_HINTTOUT = 5,
 	KOUDI_TIME = 6,
 	CHAODIPI_TIME = 7,
+	SHOW_CARDS_TIME = 8,
 }
 
 /// <summary>
@@ -358,6 +359,14 @@ public enum TSoundType
 /// <summary>
 /// Received is -1, so a default TaskLinkStatus is Doing.
 /// </summary>
+/// <summary>
+/// Status of the tutorial mission (81) as the server reports it; 2 means its award can be taken.
+/// </summary>
+public enum MissionStatType
+{
+	recievable = 2,
+}
+
 public enum TaskLinkStatus
 {
 	Received = -1,

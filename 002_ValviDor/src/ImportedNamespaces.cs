@@ -10,3 +10,5 @@ namespace Config.Sequence { }
 namespace ValviDor.Ranking { }
 namespace ValviDorCommon { }
 namespace GameMessage.Public { }
+namespace Logic { }
+namespace Rules.UI { }

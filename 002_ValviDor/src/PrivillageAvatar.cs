@@ -28,7 +28,7 @@ public class PrivillageAvatar : MonoBehaviour {
     /// A null parent or a parent without a UISprite ends in the NullReferenceException catch, which
     /// only logs.
     /// </summary>
-    public static void Attach(GameObject parent, String spriteName, Vector3 pos, int depth){
+    public static void Attach(GameObject parent, String spriteName, Vector3 pos, int depth = 0){
         try {
             var pa = parent.AddComponent<PrivillageAvatar>();
             pa.sp = spriteName;

@@ -249,7 +249,7 @@ public class Ranking : MonoBehaviour
         };
         scrollView.onDragFinished += OnDragFinished;
         GameObject rowPrefab = (GameObject)Resources.Load("Prefabs/Ranking Row");
-        ApolloAccountInfo account = new ApolloAccountInfo();
+        Apollo.ApolloAccountInfo account = new Apollo.ApolloAccountInfo();
         Apollo.IApollo.Instance.GetAccountService().GetRecord(ref account);
         
         UIFont TopRankWhiteClr = Resources.Load<GameObject>("Prefabs/Ranking White").GetComponent<UIFont>();

@@ -151,7 +151,7 @@ public static class RankingPersonalInfoWrapper
                     return;
                 }
                 // On a 5-second timeout the alert's button destroys the panel right away.
-                Alert.ShowAlert("连接失败，请检查您的网络。", () => { UnityEngine.Object.DestroyImmediate(panel); panel = null; }, alertType: AlertType.NORMAL);
+                Alert.ShowAlert("连接失败，请检查您的网络。", () => { UnityEngine.Object.DestroyImmediate(panel); panel = null; }, type: AlertType.NORMAL);
             },
             5
             );	// Invokes personal info updating

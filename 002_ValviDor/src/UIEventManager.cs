@@ -278,7 +278,7 @@ public class UIEventManager : Singleton<UIEventManager> {
 					TSDKWrapper.Instance.Logout (true);
 				}, delegate() {
 
-				}, Alert.AlertType.NORMAL);
+				}, AlertType.NORMAL);
 				return;
 			}
 			if (accountInfo.Platform == ApolloPlatform.QQ) {

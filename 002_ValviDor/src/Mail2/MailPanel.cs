@@ -11,6 +11,7 @@ using ValviDor.Effect;
 
 namespace Mail2
 {
+    using Receive = ValviDor.Effect.Receive;
     /// <summary>
     /// The mailbox screen: switches between friend and system tabs, rebuilds the list from Data,
     /// and opens the bean-giving screen.

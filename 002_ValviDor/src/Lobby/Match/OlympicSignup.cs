@@ -322,7 +322,7 @@ namespace Lobby.Match {
 				case StrategyOnError.GUIDE_REENTER:
 					// No DoDestroy on this path; the object stays alive while the game is
 					// re-entered.
-					QuickEnterGame.Enter();
+					QuickEnterGame.Enter(-1);
 					break;
 				default:
 					// Unreachable while every StrategyOnError value has a case above.

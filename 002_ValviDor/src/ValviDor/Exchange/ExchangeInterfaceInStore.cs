@@ -182,7 +182,7 @@ namespace ValviDor.Exchange
             {
                 message += string.Format("（{0}）", description);
             }
-            Alert.ShowAlert(message, okCallback: () => {});
+            Alert.ShowAlert(message, onConfirm: () => {});
         }
     }
 }

@@ -205,6 +205,18 @@ namespace ValviDor.Friend {
             }
         }
 
+        /// <summary>
+        /// 收到对好友列表的响应时做的事情。（好友列表尚未支持，只报告结果）
+        /// </summary>
+        private static void OnGetList(FriendManager Manager, TSDKMessage.T2UFriendList Msg)
+        {
+            if (Msg.result != (int)TSDKMessage.FriendErrorCode.TSDK_GAME_FRIEND_SUCCESS) {
+                global::Prompt.Show(string.Format("获取好友列表失败。（{0}）", Msg.result), global::Prompt.PromptPosition.CENTER);
+                return;
+            }
+            Logger.Log("Friend, List: friend list has been loaded.");
+        }
+
         private static void OnGenericNotify(FriendManager Manager, TSDKMessage.T2UFriendGenericNotify Msg)
         {
             Manager.Events.OnNotificationInvoke();

@@ -48,7 +48,7 @@ namespace ValviDor.Friend
 		/// </summary>
 		public event Action<ReadOnlyCollection<Request>> OnRefresh;
 		public event Action<Request> OnRemove;
-		public event Action OnAnyModification;
+		public event System.Action OnAnyModification;
 
 		#endregion
 

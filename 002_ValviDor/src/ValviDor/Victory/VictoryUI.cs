@@ -82,7 +82,7 @@ namespace ValviDor.Victory
             GameObject blurBackParent = NGUITools.AddChild(this.gameObject, blurBack);
             BlurBackground AddblurBackground = blurBackParent.GetComponent<BlurBackground>();
             AddblurBackground.gameObject.SetActive(true);
-            AddblurBackground.Blur();
+            AddblurBackground.Blur(null, null);
             AddblurBackground.Show();
 
             //CompetitionGameUI
