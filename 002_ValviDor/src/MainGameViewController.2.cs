@@ -1022,4 +1022,456 @@ public partial class MainGameViewController : MonoBehaviour
         
     }
 
+
+    //检查选牌：扣底时的张数，出牌时所选的牌是否合规，过河时是否选够五张
+    public void CheckSelectLogic()
+    {
+        //check处理 抄底牌
+        if ((psd.GameStatus == GAME_STATUS.GS_ORDER_GETBENEATH && psd.whoIsBanker == 1) ||
+            (psd.GameStatus == GAME_STATUS.GS_ANTIBENEATH_GETBENEATH && psd.whoIsOrderer == 1))
+        {
+            // The count label and button follow the selection. The button can only be pressed at
+            // exactly 8.
+            kouDiSelectingNum.text = UpCardTools.GetSelectNum(myCards).ToString();
+            kouDiBtn.isEnabled = UpCardTools.GetSelectNum(myCards) == 8;
+        }
+        else if (psd.GameStatus == GAME_STATUS.GS_GIVE && psd.whoisOnTurn == 1)
+        {
+            // A lead must be of one suit; a follow must have as many cards as the lead. The
+            // server judges the rest.
+            var selected = UpCardTools.GetSelectingCard(myCards);
+            byte shape = (byte)psd.m_OrderShape, number = (byte)psd.bankerTrumpNumber;
+            SetOutCardBtnEnable(selected != null && ValviDor.Rules.Analyze.DealType.Error != (psd.whoIsFirst == 1 || realGiveCards == null
+                ? Facade.Deal.Type(selected, shape, number)
+                : Facade.Deal.Type(realGiveCards, selected, shape, number)));
+        }
+        else if (psd.GameStatus == GAME_STATUS.GS_CROSS && fiveCrossObj != null)
+        {
+            // Five cards cross or are handed back; a hand with more than five trumps (or no trump
+            // suit) cannot cross.
+            bool five = UpCardTools.GetSelectNum(myCards) == 5;
+            btnConfirmCross.isEnabled = five;
+            btnCross.isEnabled = five && psd.m_OrderShape != 0 && Rules2.Adapter.GetCardsByShape.UpCard(myCards, 0,
+                (byte)psd.m_OrderShape, (byte)psd.bankerTrumpNumber).Length <= 5;
+        }
+    }
+
+    private void SetBigSpriteVisible(bool isVisible)
+    {
+        if (bigShowSprite != null)
+        {
+            bigShowSprite.SetActive(isVisible);
+        }
+    }
+
+    //大牌标识update
+    private void UpdateWhoIsBigger()
+    {
+        int whoisFirst = psd.whoIsFirst;
+        int whoIsGiveThis = psd.WhoIsGiveThisCards;
+        int bigLocalSeatId = psd.BigLocalSeatID;
+        if (bigLocalSeatId == -1)
+        {
+            SetBigSpriteVisible(false);
+            return;
+        }
+        if (psd.GameStatus == GAME_STATUS.GS_GIVE)
+        {
+            if (whoIsGiveThis == whoisFirst)
+            {
+                return;
+            }
+            if (null == bigShowSprite)
+            {
+                bigShowSprite = m_transform.FindChild("bigShowSprite").gameObject;
+            }
+            //大牌标识位置
+            int offsetX = (int)GetPlayerElementCenter(bigLocalSeatId).x;
+            int offsetY = (int)GetPlayerElementCenter(bigLocalSeatId).y;
+            int outCardCount = psd.GetCurrentOutCards()[bigLocalSeatId].Length;
+            if (bigLocalSeatId == 1)
+            {
+                // The marker goes over the last card of the bottom seat's centred row, using the
+                // same offset formula as the layout in UpdateOutCardUI.
+                offsetX += (cardMargin / -2) * (outCardCount - 1) + cardMargin * (outCardCount - 1);
+            }
+            if (bigLocalSeatId == 0)
+            {
+                offsetX += -OutCardGameObject.cardWidth - cardMargin * -1 - 40;
+            }
+            if (bigLocalSeatId == 2)
+            {
+                if (outCardCount > left_right_MaxCardNum - 5)
+                {
+                    outCardCount = outCardCount % 2 == 0 ? outCardCount / 2 : (outCardCount / 2) + 1;
+                }
+                offsetX += cardMargin * (outCardCount - 2) + OutCardGameObject.cardWidth + 40;
+            }
+            if (bigLocalSeatId == 3)
+            {
+                if (outCardCount <= top_MaxCardNum)
+                {
+                    offsetX += (cardMargin / -2) * (outCardCount - 1) + cardMargin * (outCardCount - 1);
+                }
+                else
+                {
+                    if (outCardCount > left_right_MaxCardNum)
+                    {
+                        outCardCount = outCardCount % 2 == 0 ? outCardCount / 2 : (outCardCount / 2) + 1;
+                        offsetY -= OutCardGameObject.cardHeight / 3;
+                    }
+                    offsetX += (cardMargin / -2) * (outCardCount - 1) + cardMargin * (outCardCount - 1)
+                        + ((outCardCount > 6) ? (outCardCount - top_MaxCardNum) * cardMargin / -2 : 0);
+                }
+            }
+            Vector3 pos = new Vector3(offsetX + 7, offsetY - 19, 0);
+            if (bigShowSprite != null)
+            {
+                bigShowSprite.transform.localPosition = pos;
+                SetBigSpriteVisible(true);
+            }
+        }
+    }
+
+    //显示扣下的底牌
+    private void ShowBeneathCards()
+    {
+        int[] getBeneathCards = psd.GetBeneathCards();
+        int getBeneathCardsNum = psd.GetBeneathCardsNum();
+        for (int i = 0; i < getBeneathCardsNum; i++)
+        {
+            beneathCards[i] = UpCardTools.ByteToCard((byte)getBeneathCards[i]);
+        }
+        beneathCards = UpCardTools.SortCards(psd.Get_LVL(), beneathCards);
+        for (int i = 0; i < getBeneathCardsNum; i++)
+        {
+            // The bottom cards are centred around the bottom seat's x, but drawn at the left
+            // seat's height.
+            int offset = (cardMargin / -2) * (getBeneathCardsNum - 1) + cardMargin * i;
+            DrawCard(true, beneathCards[i], offset + (int)GetPlayerElementCenter(1).x + 22, (int)GetPlayerElementCenter(0).y);
+        }
+    }
+
+    //清空底牌显示
+    private void ClearShowBeneathCards()
+    {
+        if (beneathCards != null && beneathCards.Length > 0)
+        {
+            for (int i = 0; i < beneathCards.Length; i++)
+            {
+                if (beneathCards[i] != null)
+                {
+                    beneathCards[i].m_Number = 0;
+                }
+            }
+        }
+    }
+
+    //显示上局出牌
+    private void ShowLastCards()
+    {
+        ClearOutCards();
+        UpdateOutCardUI(psd.GetLastOutCards());
+        bigShowSprite.GetComponent<UISprite>().enabled = false;
+    }
+
+    //清空显示上局出牌
+    private void ClearShowLastCards()
+    {
+        ClearOutCards();
+        UpdateOutCardUI(psd.GetCurrentOutCards());
+        bigShowSprite.GetComponent<UISprite>().enabled = true;
+    }
+
+    /// <summary>
+    /// This fills cardXArray with per-card x positions for the play phase. It widens the touched
+    /// card kind when the hand is crowded and keeps a uniform step otherwise.
+    /// </summary>
+    private void GetCardMargin()
+    {
+        int mScWidth = 1056;
+        int cardsNum = myCards.Length;
+        int otherCount = cardsNum - selectKindCount;
+        float kindCardMargin = 0;
+        float otherCardMargin = 0;
+        float addMargin = 0;
+        float averageCardH = 0;
+        if (cardsNum > 1)
+        {
+            averageCardH = mScWidth / (cardsNum - 1);
+        }
+        // 使用MAX_MARGIN_H居中计算方案
+        if (averageCardH > UpCard.MAX_MARGIN_H)
+        {
+            for (int i = 0; i < MarginArray.Length; i++)
+            {
+                MarginArray[i] = UpCard.MAX_MARGIN_H;
+            }
+        }
+        // 使用所选牌居中计算方案：该种牌中的间隔为MAX_MARGIN_H，而其他种牌间隔为MIN_MARGIN_H。
+        else if (selectKindStartIndex >= 0)
+        {
+            otherCardMargin = averageCardH * 0.85f;
+            if (otherCardMargin < UpCard.MIN_MARGIN_H)
+            {
+                otherCardMargin = UpCard.MIN_MARGIN_H;
+            }
+            kindCardMargin = (mScWidth - otherCardMargin * otherCount) / selectKindCount;
+            if (kindCardMargin > UpCard.MAX_MARGIN_H)
+            {
+                kindCardMargin = UpCard.MAX_MARGIN_H;
+                otherCardMargin = (mScWidth - kindCardMargin * selectKindCount) / otherCount;
+            }
+            for (int i = 0; i < MarginArray.Length; i++)
+            {
+                MarginArray[i] = otherCardMargin;
+            }
+            for (int i = selectKindStartIndex; i < selectKindEndIndex + 1; i++)
+            {
+                MarginArray[i] = kindCardMargin;
+            }
+        }
+        //默认计算方案，平均每张牌的宽度
+        else
+        {
+            for (int i = 0; i < MarginArray.Length; i++)
+            {
+                MarginArray[i] = averageCardH;
+            }
+        }
+        for (int i = 0; i < MarginArray.Length; i++)
+        {
+            cardXArray[i] = addMargin;
+            addMargin += MarginArray[i];
+        }
+    }
+
+    //按压触控（UpCardGameObject 按名字绑定）
+    private void onPressCard(GameObject go)
+    {
+        if (myCards == null || myCards.Length == 0)
+        {
+            return;
+        }
+        index_touch_start = -1;
+        index_touch_end = -1;
+        if (psd.GameStatus > GAME_STATUS.GS_SETTLE)
+        {
+            UpCardGameObject upCardGameObject = go.GetComponent<UpCardGameObject>();
+            if (upCardGameObject.Card.Disabled)
+            {
+                return;
+            }
+            upCardGameObject.Card.bHover = true;
+            index_touch_start = upCardGameObject.Card.index;
+            index_touch_end = index_touch_start;
+            if (psd.GameStatus == GAME_STATUS.GS_GIVE && Setting.isCardMarginOpen && !upCardGameObject.Card.bSelect)
+            {
+                onTouchedDownCard(upCardGameObject.Card.m_Kind);
+            }
+        }
+    }
+
+    //移动触控
+    private void OnDragOverCard(GameObject go)
+    {
+        if (myCards == null || myCards.Length == 0 || isExpandAnimation)
+        {
+            return;
+        }
+        if (psd.GameStatus > GAME_STATUS.GS_SETTLE)
+        {
+            index_touch_end = go.GetComponent<UpCardGameObject>().Card.index;
+            int cardsNum = myCards.Length;
+            if (index_touch_start >= 0 && index_touch_start < cardsNum && index_touch_end < cardsNum)
+            {
+                int m_start = Mathf.Min(index_touch_start, index_touch_end);
+                int m_end = Mathf.Max(index_touch_start, index_touch_end);
+                for (int j = 0; j < cardsNum; j++)
+                {
+                    // Disabled cards keep bHover true, which is how they stay visibly dimmed.
+                    myCards[j].bHover = myCards[j].Disabled;
+                }
+                for (int j = m_start; j <= m_end; j++)
+                {
+                    myCards[j].bHover = true;
+                }
+            }
+        }
+    }
+
+    //放开触控
+    private void OnReleaseCard(GameObject go)
+    {
+        if (myCards == null || myCards.Length == 0)
+        {
+            return;
+        }
+        if (psd.GameStatus > GAME_STATUS.GS_SETTLE && index_touch_start >= 0)
+        {
+            int m_start = Mathf.Min(index_touch_start, index_touch_end);
+            int m_end = Mathf.Max(index_touch_start, index_touch_end);
+            // A range that was all selected is deselected; otherwise every enabled card in it is
+            // selected.
+            bool flag = true;
+            for (int j = m_start; j <= m_end; j++)
+            {
+                if (!myCards[j].bSelect)
+                {
+                    flag = false;
+                }
+            }
+            for (int j = m_start; j <= m_end; j++)
+            {
+                myCards[j].bHover = myCards[j].Disabled;
+                myCards[j].bSelect = (!flag && !myCards[j].Disabled);
+            }
+            index_touch_start = -1;
+            index_touch_end = -1;
+            CheckSelectLogic();
+            UpdateMyCardUI();
+            GameTools.PlaySound(TSoundKindType.kSoundKind_Game, TSoundType.kGameSound_Dian);
+        }
+    }
+
+    private void onTouchedDownCard(byte selectKind)
+    {
+        if (!isExpandAnimation)
+        {
+            judgeSetCardAniType(selectKind);
+        }
+    }
+
+    private void clearSelectCardIndex()
+    {
+        selectKindStartIndex = selectKindEndIndex = -1;
+    }
+
+    private void judgeSetCardAniType(byte selectKind)
+    {
+        int len = myCards != null ? myCards.Length : 0;
+        byte[] kindCounts = new byte[5];
+        for (int i = 0; i < len; i++)
+        {
+            if (myCards[i].m_Kind < kindCounts.Length)
+            {
+                kindCounts[myCards[i].m_Kind]++;
+            }
+        }
+        selectKindCount = kindCounts[selectKind];
+        int[] selectKindStartEndIndex = GetSelectKindStartEndIndex(len, selectKind);
+        selectKindStartIndex = selectKindStartEndIndex[0];
+        selectKindEndIndex = selectKindStartEndIndex[1];
+        isExpandAnimation = true;
+        // A press blocks new kind expansion and drag-hover for 0.1s.
+        Invoke("delaySetisExpandAnimation", 0.1f);
+    }
+
+    private void delaySetisExpandAnimation()
+    {
+        isExpandAnimation = false;
+    }
+
+    /// <summary>
+    /// The first contiguous run of selectKind in the sorted hand as inclusive [start, end]; [0, 0]
+    /// when the kind is absent.
+    /// </summary>
+    private int[] GetSelectKindStartEndIndex(int size, byte selectKind)
+    {
+        int startIndex = -1, endIndex = 0;
+        for (int i = 0; i < size; i++)
+        {
+            if (myCards[i].m_Kind == selectKind)
+            {
+                if (startIndex < 0)
+                {
+                    startIndex = i;
+                }
+                endIndex = i;
+            }
+            else if (startIndex >= 0)
+            {
+                break;
+            }
+        }
+        return new int[] { Mathf.Max(startIndex, 0), endIndex };
+    }
+
+    #region 引导与提示
+
+    //引导次数加一并保存；本局不再显示
+    private void SetGuideTimes(int i)
+    {
+        GuideTimes[i]++;
+        IsGuideTimes[i] = false;
+        PlayerPrefs.SetInt("GuideTimes" + i, GuideTimes[i]);
+        PlayerPrefs.SetInt("GuideTimesBool" + i, 0);
+    }
+
+    //场次提示：普通场且配置中有该场次（与 InitSceneTip 的条件相同）
+    private bool SceneIsTip()
+    {
+        return psd.isNormalRoom && ConfigProvider.Instance.GetConfig<IOSPrivateConfig>().GetScene(LocalStorage.SceneId) != null;
+    }
+
+    //炒底引导气泡，前三次显示；点“不炒”时由 ClickGiveUpChaoDi 消掉
+    private void PrepareFandiTip()
+    {
+        if (bubble_tip != null || GuideTimes[10] >= 3 || !IsGuideTimes[10])
+        {
+            return;
+        }
+        SetGuideTimes(10);
+        bubble_tip = NGUITools.AddChild(gameObject, Resources.Load("Prefabs/Game/Bubble_GuideLine") as GameObject);
+        bubble_tip.name = "Bubble_GuideLine";
+        bubble_tip.GetComponent<RookieGuide>().ShowConstantTipAllTimes("可以选择炒底，也可以点“不炒”");
+    }
+
+    private void DestroyTips()
+    {
+        if (o_gamingTips != null) Destroy(o_gamingTips);
+        if (o_killTips != null) Destroy(o_killTips);
+        IsTips = false;
+    }
+
+    //跟牌时提示：没有首家的花色时可以用主牌毙，前三次显示
+    private void IsOutCardTips()
+    {
+        if (psd.whoIsFirst == 1 || realGiveCards == null || GuideTimes[1] >= 3 || !IsGuideTimes[1])
+        {
+            return;
+        }
+        AShape shape = Facade.Info.Shape(realGiveCards, (byte)psd.m_OrderShape, (byte)psd.bankerTrumpNumber);
+        if (!Facade.Info.Include(myCards, (byte)psd.m_OrderShape, (byte)psd.bankerTrumpNumber, shape))
+        {
+            SetGuideTimes(1);
+            o_killTips = ShowGuideTip("没有首家出的花色，可以出主牌毙");
+        }
+    }
+
+    //显示出牌分数：本轮桌上有分时提示，前三次显示
+    private void ScoreTips()
+    {
+        int score = 0;
+        foreach (var cards in psd.GetCurrentOutCards())
+        {
+            if (cards != null) score += psd.GetThisRoundScore(cards);
+        }
+        if (score == 0 || GuideTimes[2] >= 3 || !IsGuideTimes[2])
+        {
+            return;
+        }
+        SetGuideTimes(2);
+        o_gamingTips = ShowGuideTip(string.Format("本轮桌上有{0}分", score));
+    }
+
+    private GameObject ShowGuideTip(string text)
+    {
+        GameObject tip = NGUITools.AddChild(gameObject, Resources.Load("Prefabs/Game/Text_TrumpTip") as GameObject);
+        tip.GetComponent<RookieGuide>().ShowConstantTip(text);
+        IsTips = true;
+        return tip;
+    }
+
+    #endregion
 }

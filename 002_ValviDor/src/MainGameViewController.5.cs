@@ -521,13 +521,13 @@ public partial class MainGameViewController : MonoBehaviour
         Logger.Log("OnGetRemeberCardInfoFaild beyond");
     }
 
-    void OnStoreMessage(Store.StoreMessage msg)
+    void OnStoreMessage(StoreNew.StoreMessage msg)
     {
         //购买记牌器成功后主动隐藏商城，服务器会发送记牌器状态通知（重连接但逻辑上同样适用）
         Logger.Log("OnStoreMessage beyond psd.GameStatus:" + psd.GameStatus);
         switch (msg)
         {
-            case Store.StoreMessage.HIDE:
+            case StoreNew.StoreMessage.BuyTools:
                 // The record is requested only when the button is still hidden and the status is
                 // inside the same window used when enabling it.
                 if (!remeberCardUIButton.gameObject.activeInHierarchy && psd.GameStatus >= HuanLeGameSo.GAME_STATUS.GS_MING_START_HAND && psd.GameStatus <= HuanLeGameSo.GAME_STATUS.GS_QIANG_BANKER)
@@ -745,7 +745,7 @@ public partial class MainGameViewController : MonoBehaviour
     {
         Logger.Log("ShowStoreFromAddDou beyond");
         StoreNew.ShowStore(0);
-        store = FindObjectOfType<Store>();
+        store = FindObjectOfType<StoreNew>();
         store.OnStoreMessage += OnStoreMessage;
     }
 

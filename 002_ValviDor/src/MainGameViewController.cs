@@ -138,7 +138,7 @@ public partial class MainGameViewController : MonoBehaviour {
     private byte[] seatCardCompareBase;
     private byte[][] seatCardFlag;
     private bool ifRemeberCardVaild;
-    private Store store;
+    private StoreNew store;
     private bool giveCardFaild = true;
     private Transform cancelTrustSection;
     private UIButton opponentCardButton;
@@ -343,7 +343,7 @@ public partial class MainGameViewController : MonoBehaviour {
 		}
         if (psd.GameStatus == HuanLeGameSo.GAME_STATUS.GS_CROSS) {
             // A skipped cross only shows its tips; none of the normal restore below runs.
-            if (psd.CrossSkipReason != HuanLeGameSo.CROSS_SKIP_REASON.NONE) {
+            if (psd.CrossSkipReason != (short)HuanLeGameSo.CROSS_SKIP_REASON.NONE) {
                 ShowCrossTips(null);
                 return;
             }
