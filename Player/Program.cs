@@ -61,16 +61,55 @@ public static class Program
         Host.Root("Splash", typeof(global::Splash), typeof(VelmeDor.U3DAutomation.U3DAutomationBehaviour));
     }
 
+    // The lobby: the NGUI root holds the lobby's manager; the code opens its panels under the root
+    // by name and tests those names, so the root creates nothing it doesn't list. The bottom bar's
+    // buttons carry their own scripts; the mode buttons call the manager the scene wires them to.
     static void XuanChang()
     {
+        GameObject root = UIRoot();
+        Host.Strict(root, "Camera", "Entries");
+        Host.Child(root, "BackButton", Scripts("UIBackButton"));
+        GameObject bottomBar = Host.Child(root, "bottomBar");
+        Host.Child(bottomBar, "Mission", Scripts("MissionInGame"));
+        Host.Child(bottomBar, "Mail", Scripts("Mail2.MailPanelLaunchButtonRedDot"));
+        Host.Child(bottomBar, "MyBag", Scripts("MyBag.MyBagRefresh"));
+        Host.Child(bottomBar, "BuluoContainer", Scripts("Buluo"));
+        Host.Child(bottomBar, "ServiceContainer", Scripts("Service"));
+        Add(bottomBar, "Lobby.BottomNavigationBar");
+        Host.Child(Host.Child(root, "partitionContent"), "MatchButton", Scripts("TipOfMatchModeButton"));
+        Host.Child(Host.Child(Host.Child(root, "topBar"), "BrokeShopButton"), "BrokeShopAccess", Scripts("BrokeShopAccess"));
+        Host.Child(root, "ActivityCenter", Scripts("ActivityCenter"));
+        Host.Child(root, "Activities", Scripts("ActivitiesUI"));
+        Add(root, "UIEventManager", "AddQQorWXFriend", "Lobby.PopupsController");
+        Wire(Plain(root, "ModeSelectButtons", "ModeSelectButtons"), "LobbyManager", "UIEventManager");
+        Host.Root("InviteFriendManager", Scripts("InviteFriendManager"));
+        Host.Root("OlympicReminder", Scripts("Lobby.Match.OlympicReminder"));
     }
 
+    // Sign-in: the login bars under "Panel", whose LoginManager does the signing in.
     static void Login()
     {
+        GameObject root = UIRoot();
+        Host.Child(root, "Panel", Scripts("LoginManager"));
+        Add(root, "Login");
+        Host.Root("UpdateProgressCallback", Scripts("UpdateProgressCallback"));
     }
 
+    // The table: the view, its data and the overlays on the NGUI root (they fetch each other with
+    // GetComponent); the friend-room and match overlays start disabled, PlaySceneData enables them.
     static void NewMainGame()
     {
+        GameObject root = UIRoot();
+        Host.Strict(root, "Camera", "Background");
+        Host.Child(root, "Buttons/TipButton", Scripts("TipOutCardTest"));
+        Host.Child(root, "OnlyChoiceUI", Scripts("ValviDor.MainGame.OnlyChoiceUI"));
+        Host.Child(root, "Envelope", Scripts("MainGame.Friend.NewMainGame.EnvelopeController"));
+        Host.Child(root, "NetworkTime", Scripts("NetworkTime"));
+        Host.Child(root, "MissionButton", Scripts("MissionInGame"));
+        foreach (Type t in Scripts("FriendGameUI", "CompetitionGameUI"))
+            ((Behaviour)root.AddComponent(t)).enabled = false;
+        Add(root, "ValviDor.Model.CounterTimer", "ValviDor.Model.CardDataLogic", "ValviDor.Model.PlaySceneData", "GameRecord",
+            "MainGameViewController", "Chat", "GiftSystem");
     }
 
     static void Loading()
@@ -78,13 +117,80 @@ public static class Program
         Host.Root("Loading", typeof(global::Loading));
     }
 
+    // The practice game: the tutorial view and its scripted data, level table and clock on the NGUI root.
     static void Tutorial()
     {
+        GameObject root = UIRoot();
+        Add(root, "ValviDor.Model.TutorialPlaySceneData", "ValviDor.Model.TutorialCardDataLogic", "ValviDor.Model.TutorialCounterTimer",
+            "TutorialViewController");
+    }
+
+    // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
+    static GameObject UIRoot()
+    {
+        GameObject root = Host.Root("UI Root", typeof(global::UIRoot));
+        Host.Child(root, "Camera", typeof(Camera), typeof(UICamera));
+        return root;
+    }
+
+    // A scene names its scripts by class, as Unity's scene files do; a script whose class isn't built
+    // is missing, and Unity logs it and leaves it out.
+    static Type[] Scripts(params string[] names)
+    {
+        List<Type> types = new List<Type>();
+        foreach (string name in names)
+        {
+            Type t = typeof(global::Splash).Assembly.GetType(name);
+            if (t == null)
+                Debug.LogError("The referenced script (" + name + ") on this Behaviour is missing!");
+            else
+                types.Add(t);
+        }
+        return types.ToArray();
+    }
+
+    static void Add(GameObject go, params string[] scripts)
+    {
+        foreach (Type t in Scripts(scripts))
+            go.AddComponent(t);
+    }
+
+    // An object whose serialized references the scene sets (Wire): made plain, so nothing fills them.
+    static Component Plain(GameObject parent, string name, string script)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        Type[] t = Scripts(script);
+        return t.Length == 0 ? null : go.AddComponent(t[0]);
+    }
+
+    // A scene reference: the field named on the component points at the first object of that script.
+    static void Wire(Component c, string field, string script)
+    {
+        Type[] t = Scripts(script);
+        if (c != null && t.Length > 0)
+            c.GetType().GetField(field).SetValue(c, UnityEngine.Object.FindObjectOfType(t[0]));
     }
 
     // Prefabs whose own script does its work in Awake/Start without anyone fetching it: path -> component types.
     static void RegisterPrefabs()
     {
+        Prefab("Prefabs/SetingPanel", "Setting");
+        Prefab("Prefabs/guanyuPanel", "About");
+        Prefab("Prefabs/bangzhuPanel", "Help");
+        Prefab("Prefabs/Lobby/Mail/MailPanel", "Mail2.MailPanel");
+        Prefab("Prefabs/Popup/LuckyWheel", "LuckyWheel");
+        Prefab("Prefabs/TutorialAcceptAward", "TutorialAcceptAward");
+        Prefab("Prefabs/Game/LianDaStore", "LianDaStore");
+        Prefab("Prefabs/Game/Share Normal", "NormalShare");
+        Prefab("Prefabs/Match/MatchShare", "MatchShare");
+        Prefab("Prefabs/Game/Bubble Left", "ChatBubble");
+        Prefab("Prefabs/Game/Bubble Right", "ChatBubble");
+    }
+
+    static void Prefab(string path, params string[] scripts)
+    {
+        Host.AddPrefab(path, Scripts(scripts));
     }
 
     // The shipped StreamingAssets folder: 002_ValviDor/StreamingAssets in the repository above the executable.
