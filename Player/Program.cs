@@ -97,11 +97,17 @@ public static class Program
 
     // The table: the view, its data and the overlays on the NGUI root (they fetch each other with
     // GetComponent); the friend-room and match overlays start disabled, PlaySceneData enables them.
+    // The root holds the table's named parts and creates nothing else, so the panels the code opens
+    // under it by name are found only once opened.
     static void NewMainGame()
     {
         GameObject root = UIRoot();
-        Host.Strict(root, "Camera", "Background");
-        Host.Child(root, "Buttons/TipButton", Scripts("TipOutCardTest"));
+        Host.Strict(root, "Camera", "Background", "MainGameController", "XiaLaButton", "Time", "Timer", "DuiJuBox", "chaodi",
+            "xiabian", "youbian", "shangbian", "zuobian", "Zhuang0", "Zhuang1", "Zhuang2", "Zhuang3", "bigShowSprite", "BeishuSprite",
+            "FullScreenMasker", "PlayCardBtn", "KoudiBtn", "KanDiPaiButton", "ShangLunButton", "QuickGameButton", "Label(KOUDIPAITEXT)",
+            "Label(TextTip)", "Sprite(Ticket)", "MissionIcon", "RemeberCardSprite", "SceneTip", "tuoguanPanel", "Friend Function", "competition");
+        CallButtons(root);
+        Host.Child(Host.Child(root, "Buttons"), "TipButton", Scripts("TipOutCardTest"));
         Host.Child(root, "OnlyChoiceUI", Scripts("ValviDor.MainGame.OnlyChoiceUI"));
         Host.Child(root, "Envelope", Scripts("MainGame.Friend.NewMainGame.EnvelopeController"));
         Host.Child(root, "NetworkTime", Scripts("NetworkTime"));
@@ -121,6 +127,7 @@ public static class Program
     static void Tutorial()
     {
         GameObject root = UIRoot();
+        CallButtons(root);
         Add(root, "ValviDor.Model.TutorialPlaySceneData", "ValviDor.Model.TutorialCardDataLogic", "ValviDor.Model.TutorialCounterTimer",
             "TutorialViewController");
     }
@@ -131,6 +138,14 @@ public static class Program
         GameObject root = Host.Root("UI Root", typeof(global::UIRoot));
         Host.Child(root, "Camera", typeof(Camera), typeof(UICamera));
         return root;
+    }
+
+    // The trump-call bar's five buttons, in the order of PlaySceneData.GetCanCall: the four shapes, then the jokers.
+    static void CallButtons(GameObject root)
+    {
+        GameObject bar = Host.Child(root, "QiangZhuGroup");
+        foreach (string name in new[] { "heitao", "hongtao", "meihua", "fangkuai", "wang" })
+            Host.Child(bar, name, typeof(UIButton));
     }
 
     // A scene names its scripts by class, as Unity's scene files do; a script whose class isn't built
@@ -186,6 +201,9 @@ public static class Program
         Prefab("Prefabs/Match/MatchShare", "MatchShare");
         Prefab("Prefabs/Game/Bubble Left", "ChatBubble");
         Prefab("Prefabs/Game/Bubble Right", "ChatBubble");
+        // The result's score effects: a sprite and the amount's label.
+        Host.AddPrefab("Prefabs/Prefabs_effects/AddMoney", typeof(UISprite), typeof(UILabel));
+        Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
     }
 
     static void Prefab(string path, params string[] scripts)

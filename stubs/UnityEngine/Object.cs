@@ -116,7 +116,11 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return new List<Object>(World.FindAll(type, false)).ToArray();
+            // An array of the asked type, as Unity's (callers cast it with "as GameObject[]").
+            List<Object> found = new List<Object>(World.FindAll(type, false));
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
 
         public static Object Instantiate(Object original)
