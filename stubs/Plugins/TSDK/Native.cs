@@ -129,7 +129,8 @@ namespace TSDKNative
 
             foreach (JsonElement rule in rules)
             {
-                if (rule.GetProperty("on").GetString() != name) continue;
+                // By value, so either name of a code with two names matches.
+                if ((UnityToTSDK)Enum.Parse(typeof(UnityToTSDK), rule.GetProperty("on").GetString()) != code) continue;
                 JsonElement match;
                 if (rule.TryGetProperty("match", out match) && !line.Contains(match.GetString())) continue;
                 JsonElement replies;
