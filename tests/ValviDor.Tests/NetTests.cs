@@ -7,13 +7,10 @@ using Xunit;
 
 public class NetTests
 {
-    static string data;
-
     static void Start(string rules = null)
     {
         Host.Reset();
-        data = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-        Host.DataPath = data;
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
         Apollo.StandIn.Reset();
         LocalStorage.Reset();
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
@@ -29,6 +26,13 @@ public class NetTests
         return file;
     }
 
+    static void SignIn()
+    {
+        Host.Start("Loading");
+        Host.Wait(3);
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
     [Fact]
     public void SignedInAccountGoesThroughLoadingToTheLobbyWithTheServersPlayer()
     {
@@ -42,13 +46,6 @@ public class NetTests
         Assert.Equal("小明", LocalStorage.NickString);
         Assert.Equal(52000L, LocalStorage.Coin);
         Assert.Equal(30L, LocalStorage.Diamond);
-    }
-
-    static void SignIn()
-    {
-        Host.Start("Loading");
-        Host.Wait(3);
-        Assert.Equal(1, Application.loadedLevel);
     }
 
     [Fact]
@@ -74,6 +71,17 @@ public class NetTests
         Assert.Equal(2, Application.loadedLevel);
         Assert.Equal(0u, LocalStorage.Uin);
         Assert.Null(LoginManager.GetAccountInfo());
+    }
+
+    [Fact]
+    public void TheBrokeShopOfferComesFromTheCustomizeConfig()
+    {
+        Start();
+        SignIn();
+        TSDKWrapper.Instance.RequestBrokeShopConfig(true);
+        Host.Wait(0.5f);
+        Assert.Equal("破产特惠，半价买豆", LocalStorage.LocalBrokeShopConfig.marqueeText);
+        Assert.Equal("6", LocalStorage.LocalBrokeShopConfig.BrokeShopSet.Single().price);
     }
 
     [Fact]
