@@ -1,10 +1,33 @@
+using System;
+using System.IO;
 using System.Text.Json;
 using HuanLeGameSo;
 using TSDKNative;
+using UnityEngine;
 using Xunit;
 
 public class ProtocolTests
 {
+    [Fact]
+    public void AGameNoticeFromTheServerReachesGameMsgCenter()
+    {
+        Host.Reset();
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+        Program.Register();
+        ValviDor.Model.GameMsgCenter.Instance.Destory();
+        ValviDor.Model.GameMsgCenter center = ValviDor.Model.GameMsgCenter.Instance;
+        new GameObject("UI Root").AddComponent<UIRoot>();
+
+        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.push." + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(file, "[{ \"code\": \"NotifyGameMessage\", \"game\": { \"type\": \"CMD_NOTIFY_SCENE_INFO\", \"iNID\": 1 } }]");
+        Host.Execute("push " + file);
+        Host.Frame();
+        File.Delete(file);
+
+        // iNID 1 is "too few beans": the alert offers the store.
+        Assert.Contains("您的豆子太少啦，去商城买点吧", Host.Dump("UI Root"));
+    }
+
     [Fact]
     public void NoticeFromRulesJsonUnpacksWithItsFields()
     {
