@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using ValviDor.Model;
 using ValviDor.Rules;
@@ -50,6 +51,58 @@ namespace ValviDor.Tests
         static string Unable(string lead, string hand)
         {
             return Faces(Rules2.Adapter.UnableToChoose.Int(Codes(hand), Codes(lead), Heart, Two));
+        }
+
+        static HuanLeGameSo.TCMD_NOTIFY_GIVE_CARDS Play(int serverSeat, int nextSeat, string faces)
+        {
+            var play = new HuanLeGameSo.TCMD_NOTIFY_GIVE_CARDS { iWhogivethiscards = serverSeat, iWhoisonturn = nextSeat };
+            int[] codes = Codes(faces);
+            play.iCardnum = play.iM_realcardsnum = codes.Length;
+            codes.CopyTo(play.m_cards, 0);
+            codes.CopyTo(play.m_realcards, 0);
+            return play;
+        }
+
+        [Fact]
+        public void TheTableGreysForcesAndMarksTheKillThroughTheRules()
+        {
+            UnityEngine.Host.Reset();
+            UnityEngine.Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+            Program.Register();
+            var table = new UnityEngine.GameObject("Table");
+            table.AddComponent<CardDataLogic>();
+            table.AddComponent<CounterTimer>();
+            PlaySceneData psd = table.AddComponent<PlaySceneData>();
+            // Server seat 3 is this player (local seat 1); server seat 0 (local 2) leads.
+            foreach (short seat in new short[] { 3, 0, 1, 2 })
+            {
+                PlayerDataMgr.Instance.AddUserEnterPlayer(new TSDKMessage.T2UMsgUserEnter
+                {
+                    playerUin = seat == 3 ? LocalStorage.Uin : 900u + (uint)seat, seatId = seat, Nick = new byte[64], HeadUrl = new byte[256]
+                });
+            }
+            var game = new HuanLeGameSo.TCMD_NOTIFY_CURRENT_CARDINFO
+            {
+                dwGame_status = (int)HuanLeGameSo.GAME_STATUS.GS_GIVE, iTrumpshape = Heart, iTrumpNumber = Two, iM_playercardslenth = 3
+            };
+            for (int i = 0; i < 4; i++)
+            {
+                game.astCurRoundCards[i] = new HuanLeGameSo.CardInfo();
+                game.astLastRoundCards[i] = new HuanLeGameSo.CardInfo();
+            }
+            Codes("S9 SK H4").CopyTo(game.m_playercards, 0);
+            psd.NotifyCurrentCardInfo(game);
+
+            // A spade pair led against two spades: both must go (the short timer), the heart is greyed.
+            psd.NotifyGiveCards(Play(0, 3, "S5 S5"));
+            Assert.True(psd.MyOnlyChoice);
+            Assert.Equal("H4", Faces(psd.UnableToChoose));
+            psd.NotifyGiveCards(Play(3, 2, "S9 SK"));
+            Assert.Equal(2, psd.BigLocalSeatID);
+            // The next seat trumps the spade lead: it takes the trick with a kill mark.
+            psd.NotifyGiveCards(Play(2, 1, "H3 H3"));
+            Assert.Equal(0, psd.BigLocalSeatID);
+            Assert.Equal(1, psd.BeKilledNum);
         }
 
         [Fact]
