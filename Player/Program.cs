@@ -86,17 +86,36 @@ public static class Program
         Host.Root("OlympicReminder", Scripts("Lobby.Match.OlympicReminder"));
     }
 
-    // Sign-in: the login bars under "Panel", whose LoginManager does the signing in.
+    // Sign-in: the login bars under "Panel", whose LoginManager does the signing in; the bars'
+    // buttons call it as the scene binds them.
     static void Login()
     {
         GameObject root = UIRoot();
-        Host.Child(root, "Panel", Scripts("LoginManager"));
+        GameObject panel = Host.Child(root, "Panel", Scripts("LoginManager"));
+        Component manager = panel.GetComponents<MonoBehaviour>().Length > 0 ? panel.GetComponents<MonoBehaviour>()[0] : null;
+        foreach (string bar in new[] { "LoginBariAndroid", "LoginBariOSHasWeChat", "LoginBariOSNoWeChat" })
+        {
+            GameObject buttons = Host.Child(panel, bar);
+            Bind(Host.Child(buttons, "QQButton", typeof(UIButton)), manager, "onQQButtonClick");
+            Bind(Host.Child(buttons, "WeChatButton", typeof(UIButton)), manager, "onWeChatButtonClick");
+        }
         Add(root, "Login");
         Host.Root("UpdateProgressCallback", Scripts("UpdateProgressCallback"));
     }
 
+    // An inspector binding: a click on the button calls METHOD(button) on the script.
+    static void Bind(GameObject button, Component script, string method)
+    {
+        if (script == null)
+            return;
+        EventDelegate call = new EventDelegate((MonoBehaviour)script, method);
+        call.parameters[0].obj = button;
+        button.GetComponent<UIButton>().onClick.Add(call);
+    }
+
     // The table: the view, its data and the overlays on the NGUI root (they fetch each other with
-    // GetComponent); the friend-room and match overlays start disabled, PlaySceneData enables them.
+    // GetComponent); the friend-room and match overlays start disabled and their panels hidden,
+    // PlaySceneData enables them by room type.
     // The root holds the table's named parts and creates nothing else, so the panels the code opens
     // under it by name are found only once opened.
     static void NewMainGame()
@@ -106,7 +125,12 @@ public static class Program
             "xiabian", "youbian", "shangbian", "zuobian", "Zhuang0", "Zhuang1", "Zhuang2", "Zhuang3", "bigShowSprite", "BeishuSprite",
             "FullScreenMasker", "PlayCardBtn", "KoudiBtn", "KanDiPaiButton", "ShangLunButton", "QuickGameButton", "Label(KOUDIPAITEXT)",
             "Label(TextTip)", "Sprite(Ticket)", "MissionIcon", "RemeberCardSprite", "SceneTip", "tuoguanPanel", "Friend Function", "competition");
+        root.transform.Find("Friend Function").gameObject.SetActive(false);
+        root.transform.Find("competition").gameObject.SetActive(false);
         CallButtons(root);
+        GameObject menu = Host.Child(Host.Child(root.transform.Find("XiaLaButton").gameObject, "Panel"), "background1");
+        foreach (string name in new[] { "exitBtn", "settingBtn", "changTableBtn", "tuoguanBtn" })
+            Host.Child(menu, name, typeof(UIButton));
         Host.Child(Host.Child(root, "Buttons"), "TipButton", Scripts("TipOutCardTest"));
         Host.Child(root, "OnlyChoiceUI", Scripts("ValviDor.MainGame.OnlyChoiceUI"));
         Host.Child(root, "Envelope", Scripts("MainGame.Friend.NewMainGame.EnvelopeController"));
@@ -123,10 +147,16 @@ public static class Program
         Host.Root("Loading", typeof(global::Loading));
     }
 
-    // The practice game: the tutorial view and its scripted data, level table and clock on the NGUI root.
+    // The practice game: the tutorial view and its scripted data, level table and clock on the NGUI
+    // root. The tips start hidden; the view shows each one when the script reaches it.
     static void Tutorial()
     {
         GameObject root = UIRoot();
+        GameObject tips = Host.Child(root, "zany");
+        foreach (string name in new[] { "mask", "tipBox0", "tipBox20", "tipBox50", "tipBox60", "click5", "click30", "click90", "guideSprite70", "tipWireframe40" })
+            Host.Child(tips, name).SetActive(false);
+        foreach (string name in new[] { "Tip Box 01", "Tip Box 11", "Tip Label 11" })
+            Host.Child(root, name).SetActive(false);
         CallButtons(root);
         Add(root, "ValviDor.Model.TutorialPlaySceneData", "ValviDor.Model.TutorialCardDataLogic", "ValviDor.Model.TutorialCounterTimer",
             "TutorialViewController");
