@@ -16,7 +16,7 @@ public class StartTests
         {
             Console.SetOut(output);
             Console.SetIn(new StringReader("wait 1\nquit\n"));
-            Assert.Equal(0, Program.Main(new[] { "--data", data }));
+            Assert.Equal(0, Program.Main(new[] { "--data", data, "--account", "none" }));
         }
         finally
         {
