@@ -124,14 +124,6 @@ public enum EnterRoomResult
 namespace PartyProtocol { }
 namespace Http { }
 namespace ValviDor.PBCSharp { }
-namespace ValviDor.NetWork { }
-namespace GameMessage.Public { }
 namespace TSDKTypeDef { }
 namespace TSDKUI { }
-namespace DataService { }
 namespace GamePluginInterface { }
-namespace CustomerData { }
-namespace ProtoBuf { }
-namespace SkyGameKit { }
-namespace SGK { }
-namespace DG.Tweening { }
