@@ -181,7 +181,8 @@ namespace Mail2
 
 	    /// <summary>
 	    /// Receives the friend mails one after another. The first failure stops the run and goes
-	    /// to onFailure; onFinally runs after onSuccess or onFailure.
+	    /// to onFailure; onFinally runs after onSuccess or onFailure. Either way the friend mails
+	    /// are fetched again, so the list shows what is left.
 	    /// </summary>
 	    public static void FriendReceiveAll(Action onSuccess, Action<int?> onFailure, Action onFinally)
 	    {
@@ -191,12 +192,14 @@ namespace Mail2
 	        {
 	            if (pending.Count == 0)
 	            {
+	                Fetch(Type.FriendMail);
 	                onSuccess();
 	                onFinally();
 	                return;
 	            }
 	            Receive(pending.Dequeue(), received => next(), errNo =>
 	            {
+	                Fetch(Type.FriendMail);
 	                onFailure(errNo);
 	                onFinally();
 	            });
