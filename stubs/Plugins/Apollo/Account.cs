@@ -107,7 +107,7 @@ namespace Apollo
         {
             Debug.Log("Apollo: Login " + platform);
             // The QR-code flow signs in to WeChat without the app; the apps must be installed.
-            ApolloResult result = ApolloResult.Ok;
+            ApolloResult result = StandIn.LoginResult;
             if (platform == ApolloPlatform.QRWechat)
             {
                 platform = ApolloPlatform.Wechat;

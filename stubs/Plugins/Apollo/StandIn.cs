@@ -24,6 +24,8 @@ namespace Apollo
         public static string NoticesFile;
         /// <summary>A platform wake-up handed to the first quick-login notify that is set.</summary>
         public static ApolloWakeupInfo Wakeup;
+        /// <summary>What the platform answers a login when the app is there (a test sets cancel, network or busy).</summary>
+        public static ApolloResult LoginResult;
 
         static StandIn()
         {
@@ -44,6 +46,7 @@ namespace Apollo
             WechatInstalled = true;
             NoticesFile = null;
             Wakeup = null;
+            LoginResult = ApolloResult.Ok;
             IApollo.Drop();
         }
 

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using TSDKNative;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A fresh program for a job test: the host, the stand-ins and the session reset, the scene
+/// table registered, the printed lines kept in Output.</summary>
+static class JobRun
+{
+    public static StringWriter Output;
+
+    public static void Reset(string rules = null)
+    {
+        Host.Reset();
+        Output = new StringWriter();
+        Host.Out = Output;
+        Host.Platform = RuntimePlatform.Android;
+        Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+        Apollo.StandIn.Reset();
+        LocalStorage.Reset();
+        ValviDor.Model.OtherMsgCenter.Instance.Destory();
+        Program.RulesFile = rules;
+        Program.Register();
+        Program.RulesFile = null;
+    }
+
+    public static string Rules(string json)
+    {
+        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(file, json);
+        return file;
+    }
+
+    /// <summary>Starts at Login, as the splash leaves it, and runs until the scene settles.</summary>
+    public static void Login(float seconds = 1)
+    {
+        Host.Start("Login");
+        Host.Wait(seconds);
+    }
+
+    /// <summary>Signs in with the saved account and waits in the lobby.</summary>
+    public static void Lobby()
+    {
+        Login(3);
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
+    public static string Screen()
+    {
+        return Host.Dump();
+    }
+
+    /// <summary>The text of the alert on screen, or null.</summary>
+    public static string AlertText()
+    {
+        GameObject label = Host.Find("UI Root/Alert/AlertBox/TitleAndInfo");
+        return label == null ? null : label.GetComponent<UILabel>().text;
+    }
+}
