@@ -1136,6 +1136,8 @@ public partial class MainGameViewController : MonoBehaviour
     //显示扣下的底牌
     private void ShowBeneathCards()
     {
+        // The result shows the bottom cards again while the bottom view may still show them.
+        ClearShowBeneathCards();
         int[] getBeneathCards = psd.GetBeneathCards();
         int getBeneathCardsNum = psd.GetBeneathCardsNum();
         for (int i = 0; i < getBeneathCardsNum; i++)

@@ -133,13 +133,76 @@ public class TableJobTests : IDisposable
         Assert.Contains("InGameSettingPanel", Host.Dump());
     }
 
-    [Fact]
-    public void TheLastTrickButtonShowsThePreviousTrick()
+    // Our ace of spades leads; the other three follow with spades and the trick is ours.
+    void PlayOneTrick()
     {
         ToPlay();
         Tap(14);
         Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
+    }
+
+    [Fact]
+    public void TheLastTrickButtonShowsTheFinishedTrickForAWhile()
+    {
+        PlayOneTrick();
+        Assert.Equal("Out_CardPool\n", Host.Dump("Out_CardPool"));
         Run("tap \"UI Root/ShangLunButton\"");
-        Assert.Contains("Out_Card", Host.Dump());
+        string shown = Host.Dump("Out_CardPool");
+        Assert.Equal(4, shown.Split("Shape sprite \"黑桃\"").Length - 1);
+        Assert.Contains("Number sprite \"1\"", shown);
+        Run("wait 3");
+        Assert.Equal("Out_CardPool\n", Host.Dump("Out_CardPool"));
+    }
+
+    // The bottom cards asked for just before the settlement: the result shows them once, and
+    // none stay on the table after it.
+    [Fact]
+    public void TheBottomCardsViewShowsTheBuriedCardsAndLeavesNoneBehindAtTheResult()
+    {
+        PlayOneTrick();
+        Run("tap \"UI Root/KanDiPaiButton\"");
+        Assert.Equal(8, Host.Dump("Out_CardPool").Split("  Out_Card").Length - 1);
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 1");
+        Assert.Equal(8, Host.Dump("Out_CardPool").Split("  Out_Card").Length - 1);
+        Run("wait 6");
+        Assert.Contains("GameWin", Host.Dump("UI Root"));
+        Assert.Equal("Out_CardPool\n", Host.Dump("Out_CardPool"));
+    }
+
+    [Fact]
+    public void TheSettlementShowsTheWinTheLevelsAndTheBeans()
+    {
+        PlayOneTrick();
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 7");
+        string result = Host.Dump("UI Root/GameWin");
+        // The banker's side kept the opponents at 0 points: up three levels, a "big light".
+        Assert.Contains("shengjiLabel label \"升3级\"", result);
+        Assert.Contains("xiaoGuang sprite \"daguang\"", result);
+        Assert.Contains("money_scoreLabel label \"+ 1200\"", result);
+        Assert.Contains("AddMoney sprite \"\" label \"+1200\"", Host.Dump("UI Root"));
+    }
+
+    [Fact]
+    public void TheNetworkIndicatorShowsTheConnectionAndThePing()
+    {
+        ToTable();
+        Push("[{\"code\": \"NotifyNetworkChange\", \"type\": \"T2UNetworkChange\", \"fields\": {\"currentApn\": 1}}," +
+            " {\"code\": \"NotifyNetworkPingTime\", \"type\": \"T2UNetworkPingTime\", \"fields\": {\"status\": 0, \"time\": 250}}]");
+        Host.Wait(0.5f);
+        string shown = Host.Dump("UI Root/NetworkTime");
+        Assert.Contains("name label \"WIFI网络\"", shown);
+        Assert.Contains("time label \"250ms\"", shown);
+    }
+
+    [Fact]
+    public void TableChatSendsAPhraseAndShowsTheOthersBubbles()
+    {
+        ToTable();
+        Run("send \"UI Root\" SwitchChatSection", "tap \"UI Root/chatPrefab/Background/Word Content/commonLanguagePrefab\"");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqChat") && l.Contains("playerId: 101") && l.Contains("type: 3, talkId: 0"));
+        // The partner (player 103, across the table) sends the fourth phrase.
+        Push("[{\"code\": \"OnNotifyChat\", \"type\": \"T2UOnChat\", \"fields\": {\"tableId\": 7, \"playerId\": 103, \"type\": 3, \"talkId\": 3}}]");
+        Host.Wait(0.5f);
+        Assert.Contains("Word label \"快点吧，我等的花儿都要谢了\"", Host.Dump("UI Root/Bubble Right"));
     }
 }
