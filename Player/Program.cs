@@ -234,6 +234,36 @@ public static class Program
         // The result's score effects: a sprite and the amount's label.
         Host.AddPrefab("Prefabs/Prefabs_effects/AddMoney", typeof(UISprite), typeof(UILabel));
         Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
+        // The store's tabs in the order of StoreNew.GoodsType, each tab's change selecting it; the
+        // goods grid sits in the store's scroll view.
+        MonoBehaviour store = Tabs("Prefabs/StoreNew", "StoreNew", "toggleList", "UISelectTab", "coinTab", "diamondTab", "toolsTab", "exchangeTab");
+        if (store != null)
+        {
+            Transform view = store.transform.Find("Scroll View");
+            view.gameObject.AddComponent<UIScrollView>();
+            ((GameObject)store.GetType().GetField("goodsGrid").GetValue(store)).transform.parent = view;
+        }
+    }
+
+    // A prefab's tab list as its inspector sets it: the list field holds the toggles named by these
+    // fields (in order), and each toggle's change calls METHOD(toggle) on the script.
+    static MonoBehaviour Tabs(string path, string script, string list, string method, params string[] toggles)
+    {
+        Type[] t = Scripts(script);
+        if (t.Length == 0)
+            return null;
+        Host.AddPrefab(path, t);
+        MonoBehaviour owner = (MonoBehaviour)((GameObject)Resources.Load(path)).GetComponent(t[0]);
+        System.Collections.IList items = (System.Collections.IList)t[0].GetField(list).GetValue(owner);
+        foreach (string field in toggles)
+        {
+            UIToggle toggle = (UIToggle)t[0].GetField(field).GetValue(owner);
+            items.Add(toggle);
+            EventDelegate call = new EventDelegate(owner, method);
+            call.parameters[0].obj = toggle;
+            toggle.onChange.Add(call);
+        }
+        return owner;
     }
 
     static void Prefab(string path, params string[] scripts)

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>The lobby jobs' start: a fresh program with the lobby rules (Player/rules/lobby.json),
+/// signed in with the saved account and waiting in the lobby.</summary>
+static class LobbyJobRun
+{
+    public static void Lobby()
+    {
+        JobRun.Reset(RulesFile("lobby.json"));
+        JobRun.Lobby();
+    }
+
+    public static string RulesFile(string name)
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            if (File.Exists(Path.Combine(dir.FullName, "Player", "rules", name)))
+                return Path.Combine(dir.FullName, "Player", "rules", name);
+        throw new FileNotFoundException(name);
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+            Host.Execute(command);
+    }
+}

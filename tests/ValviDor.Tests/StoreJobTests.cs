@@ -1,0 +1,34 @@
+using System.Linq;
+using TSDKNative;
+using UnityEngine;
+using Xunit;
+
+public class StoreJobTests
+{
+    [Fact]
+    public void BuyingBeansWithDiamondsAsksFirstThenShowsTheNewBalance()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/coinTab\"", "wait 1",
+            "tap \"UI Root/Store/Scroll View/goodsGrid/101/BuyButton\"");
+        Assert.Equal("你想以[c35588]10[-]钻石兑换1万欢乐豆？", JobRun.AlertText());
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("ExchangeItem"));
+
+        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ExchangeItem") && l.Contains("MobilePay_BuyItemByDiamond") && l.Contains("goodsindex=101&"));
+        Assert.Equal("购买成功", JobRun.AlertText());
+        Assert.Contains("coinLabel label \"62000\"", Host.Dump("UI Root/Store/coinLabel"));
+        Assert.Contains("diamondLabel label \"20\"", Host.Dump("UI Root/diamondLabel"));
+    }
+
+    [Fact]
+    public void ACardCounterTheServerRefusesShowsTheTextOfItsCode()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/toolsTab\"", "wait 1",
+            "tap \"UI Root/Store/Scroll View/goodsGrid/301/BuyButton\"", "tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ExchangeItem") && l.Contains("goodsindex=301&"));
+        Assert.Equal("您还不能够买它哦", JobRun.AlertText());
+        Assert.Contains("diamondLabel label \"30\"", Host.Dump("UI Root/diamondLabel"));
+    }
+}
