@@ -242,11 +242,15 @@ public static class Program
             Transform view = store.transform.Find("Scroll View");
             view.gameObject.AddComponent<UIScrollView>();
             ((GameObject)store.GetType().GetField("goodsGrid").GetValue(store)).transform.parent = view;
+            ((UIButton)store.GetType().GetField("myBagButton").GetValue(store)).onClick.Add(new EventDelegate(store, "ShowMyBag"));
         }
+        // The bag's tools and tickets tabs.
+        Tabs("Prefabs/MyBagPopup", "MyBag.MyBagPopup", "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
     }
 
-    // A prefab's tab list as its inspector sets it: the list field holds the toggles named by these
-    // fields (in order), and each toggle's change calls METHOD(toggle) on the script.
+    // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named
+    // by these fields or children (in order), one group, and each toggle's change calls METHOD on the script
+    // (with the toggle, when METHOD takes it).
     static MonoBehaviour Tabs(string path, string script, string list, string method, params string[] toggles)
     {
         Type[] t = Scripts(script);
@@ -254,15 +258,24 @@ public static class Program
             return null;
         Host.AddPrefab(path, t);
         MonoBehaviour owner = (MonoBehaviour)((GameObject)Resources.Load(path)).GetComponent(t[0]);
-        System.Collections.IList items = (System.Collections.IList)t[0].GetField(list).GetValue(owner);
-        foreach (string field in toggles)
+        System.Reflection.FieldInfo field = t[0].GetField(list);
+        UIToggle[] tabs = new UIToggle[toggles.Length];
+        int group = path.GetHashCode();
+        for (int i = 0; i < toggles.Length; i++)
         {
-            UIToggle toggle = (UIToggle)t[0].GetField(field).GetValue(owner);
-            items.Add(toggle);
+            System.Reflection.FieldInfo named = t[0].GetField(toggles[i]);
+            tabs[i] = named != null ? (UIToggle)named.GetValue(owner) : owner.transform.Find(toggles[i]).gameObject.AddComponent<UIToggle>();
+            tabs[i].group = group;
             EventDelegate call = new EventDelegate(owner, method);
-            call.parameters[0].obj = toggle;
-            toggle.onChange.Add(call);
+            if (call.parameters.Length > 0)
+                call.parameters[0].obj = tabs[i];
+            tabs[i].onChange.Add(call);
         }
+        if (field.FieldType.IsArray)
+            field.SetValue(owner, tabs);
+        else
+            foreach (UIToggle tab in tabs)
+                ((System.Collections.IList)field.GetValue(owner)).Add(tab);
         return owner;
     }
 

@@ -31,4 +31,18 @@ public class StoreJobTests
         Assert.Equal("您还不能够买它哦", JobRun.AlertText());
         Assert.Contains("diamondLabel label \"30\"", Host.Dump("UI Root/diamondLabel"));
     }
+
+    [Fact]
+    public void TheStoresBagButtonListsTheToolsAndThenTheEmptyTicketsTab()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/myBagButton\"", "wait 1");
+        string bag = Host.Dump("UI Root/MyBagPopup");
+        Assert.Contains("Name label \"一次性记牌器\"\n          Time label \"剩余3个\"", bag);
+
+        LobbyJobRun.Run("tap \"UI Root/MyBagPopup/TicketsTab\"", "wait 1");
+        bag = Host.Dump("UI Root/MyBagPopup");
+        Assert.DoesNotContain("MyBagItem2", bag);
+        Assert.Contains("NoItemText label \"空空如也，快去玩游戏获取吧！\"", bag);
+    }
 }
