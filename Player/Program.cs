@@ -81,6 +81,7 @@ public static class Program
         Host.Child(root, "ActivityCenter", Scripts("ActivityCenter"));
         Host.Child(root, "Activities", Scripts("ActivitiesUI"));
         Add(root, "UIEventManager", "AddQQorWXFriend", "Lobby.PopupsController");
+        Empty(root, "UIEventManager", "rankingNormal");
         Wire(Plain(root, "ModeSelectButtons", "ModeSelectButtons"), "LobbyManager", "UIEventManager");
         Host.Root("InviteFriendManager", Scripts("InviteFriendManager"));
         Host.Root("OlympicReminder", Scripts("Lobby.Match.OlympicReminder"));
@@ -200,6 +201,19 @@ public static class Program
             go.AddComponent(t);
     }
 
+    // A reference the scene leaves empty, because the code fills it (before the scene's Awake runs).
+    static void Empty(GameObject go, string script, string field)
+    {
+        Type[] t = Scripts(script);
+        if (t.Length == 0)
+            return;
+        Component c = go.GetComponent(t[0]);
+        GameObject filled = t[0].GetField(field).GetValue(c) as GameObject;
+        if (filled != null)
+            UnityEngine.Object.DestroyImmediate(filled);
+        t[0].GetField(field).SetValue(c, null);
+    }
+
     // An object whose serialized references the scene sets (Wire): made plain, so nothing fills them.
     static Component Plain(GameObject parent, string name, string script)
     {
@@ -224,6 +238,7 @@ public static class Program
         Prefab("Prefabs/guanyuPanel", "About");
         Prefab("Prefabs/bangzhuPanel", "Help");
         Prefab("Prefabs/Lobby/Mail/MailPanel", "Mail2.MailPanel");
+        Prefab("Prefabs/Ranking Normal", "Ranking");
         Prefab("Prefabs/Popup/LuckyWheel", "LuckyWheel");
         Prefab("Prefabs/TutorialAcceptAward", "TutorialAcceptAward");
         Prefab("Prefabs/Game/LianDaStore", "LianDaStore");

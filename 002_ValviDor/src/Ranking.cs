@@ -762,7 +762,7 @@ public class Ranking : MonoBehaviour
             return;
         }
 
-        uint[] outUin = new uint[1];
+        uint[] outUin = new uint[30];
         outUin[0] = (uint)targetUin;
         TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgPresentBean>(TSDKMessage.TSDKToUnity.OnNotifyGiveDonerForAsk, (int lLen, TSDKMessage.T2UMsgPresentBean message) =>
         {
