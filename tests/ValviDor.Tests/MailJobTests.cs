@@ -19,4 +19,20 @@ public class MailJobTests
         Assert.DoesNotContain("RedDot", Host.Dump("UI Root/bottomBar/Mail"));
         Assert.Contains("diamondLabel label \"35\"", Host.Dump("UI Root/diamondLabel"));
     }
+
+    [Fact]
+    public void TheMailPanelListsFriendsAskingForBeansAndGivesToOne()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("send \"UI Root\" ShowMail", "wait 1", "send \"UI Root/MailPanel\" ShowPresentBeanUI", "wait 1");
+        Assert.Null(Host.Find("UI Root/MailPanel"));
+        Assert.Contains("FriendCount label \"索豆好友：1个\"\n  BeanCount label \"索豆数量：500\"\n  GiveGrid\n    FriendPrefab\n      NameLabel label \"小红\"",
+            Host.Dump("UI Root/GiveBeanPrefab"));
+
+        LobbyJobRun.Run("send \"UI Root/GiveBeanPrefab/GiveGrid/FriendPrefab\" Give", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("OnUnity_GiveDonerForAsk") && l.Contains("PresentFriendList: [20002]"));
+        Assert.Equal("成功赠送好友[小红]500欢乐豆。", JobRun.AlertText());
+        Assert.Contains("FriendCount label \"索豆好友：0个\"", Host.Dump("UI Root/GiveBeanPrefab"));
+        Assert.Null(Host.Find("UI Root/GiveBeanPrefab/GiveGrid/FriendPrefab"));
+    }
 }
