@@ -28,13 +28,13 @@ public class NetTests
 
     static void SignIn()
     {
-        Host.Start("Loading");
+        Host.Start("Login");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
     }
 
     [Fact]
-    public void SignedInAccountGoesThroughLoadingToTheLobbyWithTheServersPlayer()
+    public void ASavedSignInGoesThroughLoadingToTheLobbyWithTheServersPlayer()
     {
         Start();
         SignIn();
@@ -44,8 +44,10 @@ public class NetTests
         Assert.Equal(4, Native.Received.Count(l => l.StartsWith("DownloadCfgIni")));
         Assert.Equal(10001u, LocalStorage.Uin);
         Assert.Equal("小明", LocalStorage.NickString);
-        Assert.Equal(52000L, LocalStorage.Coin);
-        Assert.Equal(30L, LocalStorage.Diamond);
+        string lobby = Host.Dump("UI Root");
+        Assert.Contains("nickLabel label \"小明\"", lobby);
+        Assert.Contains("coinLabel label \"52000\"", lobby);
+        Assert.Contains("VIPMark sprite \"QQVIPIcon_avatar\"", lobby);
     }
 
     [Fact]
@@ -77,7 +79,6 @@ public class NetTests
     public void TheBrokeShopOfferComesFromTheCustomizeConfig()
     {
         Start();
-        SignIn();
         TSDKWrapper.Instance.RequestBrokeShopConfig(true);
         Host.Wait(0.5f);
         Assert.Equal("破产特惠，半价买豆", LocalStorage.LocalBrokeShopConfig.marqueeText);
