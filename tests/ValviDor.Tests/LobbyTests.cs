@@ -54,7 +54,8 @@ public class LobbyTests
     [Fact]
     public void EnteringTheCasualRoomShowsTheLoadingOverlayUntilTheTableLoads()
     {
-        EnterLobby();
+        // The server holds its answer until the test pushes it.
+        EnterLobby("{ \"on\": \"QuickEnterGame\" }");
         Host.Execute("send \"UI Root/ModeSelectButtons\" EnterXiuxian");
 
         Assert.Contains("EnterRoomLoading", Host.Dump("UI Root"));
