@@ -52,6 +52,22 @@ public class LobbyTests
     }
 
     [Fact]
+    public void MusicSwitchedOffInTheSettingsKeepsTheTableSilent()
+    {
+        StringWriter output = EnterLobby();
+        Host.Execute("tap \"UI Root/topBar/SettingButton\"");
+        Host.Wait(0.5f);
+        Host.Execute("tap \"UI Root/SetingPanel/yinyueswitch\"");
+        Assert.Contains("yinyueswitch sprite \"UI_Screen06_shezhi_off_01\"", Host.Dump("UI Root/SetingPanel"));
+
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterXiuxian");
+        Host.Wait(2);
+        Assert.Equal(3, Application.loadedLevel);
+        string text = output.ToString();
+        Assert.DoesNotContain("[sound] MusicEx_Normal", text.Substring(text.IndexOf("[scene] NewMainGame", StringComparison.Ordinal)));
+    }
+
+    [Fact]
     public void EnteringTheCasualRoomShowsTheLoadingOverlayUntilTheTableLoads()
     {
         // The server holds its answer until the test pushes it.
