@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIEventTrigger : MonoBehaviour
 {
-	public static UIEventTrigger current;
+	static UIEventTrigger current;
 
 	public List<EventDelegate> onPress = new List<EventDelegate>();
 	public List<EventDelegate> onRelease = new List<EventDelegate>();

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
+	static UIInput current;
 
 	public UILabel label;
 	public Color activeTextColor = Color.white;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIPlayAnimation : MonoBehaviour
 {
-	public static UIPlayAnimation current;
+	static UIPlayAnimation current;
 
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 

@@ -36,7 +36,7 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 
-	public bool isAnchored
+	bool isAnchored
 	{
 		get { return leftAnchor.target || rightAnchor.target || topAnchor.target || bottomAnchor.target; }
 	}

@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class UIToggle : MonoBehaviour
 {
-	public static List<UIToggle> list = new List<UIToggle>();
-	public static UIToggle current;
+	static List<UIToggle> list = new List<UIToggle>();
+	static UIToggle current;
 
 	public int group = 0;
 	public UIWidget activeSprite;

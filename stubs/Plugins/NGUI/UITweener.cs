@@ -5,7 +5,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public static UITweener current;
+	static UITweener current;
 
 	public float delay = 0f;
 	public float duration = 1f;
