@@ -5,33 +5,45 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class LobbyTests
+public class LobbyTests : IDisposable
 {
-    // Signs in through Loading with the default rules (plus any extra rules first) and waits in the lobby.
-    static StringWriter EnterLobby(string extraRules = null)
+    readonly StringWriter output = new StringWriter();
+    readonly string data = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+
+    // Signs in from Login with the saved account and the default rules (plus any extra rules
+    // first), and waits in the lobby.
+    void EnterLobby(string extraRules = null)
     {
-        StringWriter output = new StringWriter();
         Host.Reset();
         Host.Out = output;
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+        Host.DataPath = data;
         Apollo.StandIn.Reset();
         LocalStorage.Reset();
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
+        ValviDor.Model.GameMsgCenter.Instance.Destory();
         Program.RulesFile = extraRules == null ? null : Rules(extraRules);
         Program.Register();
         Program.RulesFile = null;
-        Host.Start("Loading");
-        Host.Wait(3);
+        Host.Start("Login");
+        Host.Wait(4);
         Assert.Equal(1, Application.loadedLevel);
-        return output;
+    }
+
+    public void Dispose()
+    {
+        Host.Start("Splash");
+        Host.Out = null;
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
     }
 
     // The repository's default rules with these rules in front (the first rule for a code wins).
-    static string Rules(string rulesJson)
+    string Rules(string rulesJson)
     {
         string defaults = File.ReadAllText(Path.Combine(Repository(), "Player", "rules", "default.json"));
         int start = defaults.IndexOf('[') + 1;
-        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");
+        Directory.CreateDirectory(data);
+        string file = Path.Combine(data, "rules.json");
         File.WriteAllText(file, defaults.Substring(0, start) + rulesJson + "," + defaults.Substring(start));
         return file;
     }
@@ -46,7 +58,7 @@ public class LobbyTests
     [Fact]
     public void TheLobbyPlaysItsWelcomeMusicInALoop()
     {
-        StringWriter output = EnterLobby();
+        EnterLobby();
         string text = output.ToString();
         Assert.Contains("[sound] MusicEx_Welcome (loop)", text.Substring(text.IndexOf("[scene] XuanChang", StringComparison.Ordinal)));
     }
@@ -54,7 +66,7 @@ public class LobbyTests
     [Fact]
     public void MusicSwitchedOffInTheSettingsKeepsTheTableSilent()
     {
-        StringWriter output = EnterLobby();
+        EnterLobby();
         Host.Execute("tap \"UI Root/topBar/SettingButton\"");
         Host.Wait(0.5f);
         Host.Execute("tap \"UI Root/SetingPanel/yinyueswitch\"");
@@ -76,7 +88,7 @@ public class LobbyTests
 
         Assert.Contains("EnterRoomLoading", Host.Dump("UI Root"));
         Assert.Contains(Native.Received, l => l.StartsWith("QuickEnterGame") && l.Contains("sceneId: 9243"));
-        string reply = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.push." + Guid.NewGuid().ToString("N") + ".json");
+        string reply = Path.Combine(data, "push.json");
         File.WriteAllText(reply, "[ { \"code\": \"RspEnterRoomSuccess\", \"type\": \"T2UMsgEnterRoom\", \"fields\": { \"iPlayerID\": 7, \"nRoomID\": 3 } } ]");
         Host.Execute("push " + reply);
         Host.Wait(1);
@@ -84,20 +96,40 @@ public class LobbyTests
         Assert.Equal(9243u, LocalStorage.SceneId);
     }
 
-    [Fact]
-    public void ReceiveAllTakesEachFriendMailInTurnThenFetchesTheMailAgain()
+    // Opens the mail panel with these friend mails (charm mails: "2,N" rewards, claimed with their
+    // msgid), claims them all, and returns the requests sent from then on, balance queries left out.
+    string[] ReceiveAll(string extraRules, params int[] charmMailIds)
     {
-        string mail = "{ \"uin\": \"20002\", \"nickName\": \"小红\", \"rewardInfo\": \"0,20\", \"btnCgiURL\": \"http://cgi.game.example/cgi-bin/CommonMobileCGI/Common_ReceiveFriendGift?uin=$UIN$\", \"msgID\": ";
-        EnterLobby("{ \"on\": \"GetFMailInfo\", \"reply\": [ { \"code\": \"RspFMailInfo\", \"type\": \"T2UMsgMailInfo\", \"fields\": { \"result\": 0, \"uin\": 10001, \"LeftNum\": 3, \"msgNum\": 2, \"msg\": [ " + mail + "1 }, " + mail + "2 } ] } } ] },"
+        string mails = string.Join(", ", charmMailIds.Select(id => "{ \"msgID\": " + id + ", \"uin\": \"20002\", \"nickName\": \"小红\", \"rewardInfo\": \"2,5\", "
+            + "\"btnCgiURL\": \"http://cgi.game.example/cgi-bin/CommonMobileCGI/Common_ReceiveFriendGift?uin=$UIN$\" }"));
+        EnterLobby("{ \"on\": \"GetFMailInfo\", \"reply\": [ { \"code\": \"RspFMailInfo\", \"type\": \"T2UMsgMailInfo\", \"fields\": { \"result\": 0, \"uin\": 10001, \"LeftNum\": 3, \"msgNum\": "
+            + charmMailIds.Length + ", \"msg\": [ " + mails + " ] } } ] }, " + extraRules
             + "{ \"on\": \"SendFMailReaded\", \"reply\": [ { \"code\": \"RspFMailReaded\", \"cgi\": { \"result\": 0 } } ] }");
         Host.Execute("send \"UI Root\" ShowMail");
         Host.Wait(0.5f);
         int before = Native.Received.Count;
-
         Host.Execute("send \"UI Root/MailPanel\" OnClick_FriendReceiveAllButton");
         Host.Wait(1);
+        return Native.Received.Skip(before).Where(l => !l.StartsWith("QueryPlayerMoney")).ToArray();
+    }
 
-        string[] sent = Native.Received.Skip(before).Select(l => l.Substring(0, l.IndexOf(' '))).Where(n => n != "QueryPlayerMoney").ToArray();
-        Assert.Equal(new[] { "SendFMailReaded", "SendFMailReaded", "GetFMailInfo" }, sent);
+    [Fact]
+    public void ReceiveAllTakesEachFriendMailInTurnThenFetchesTheMailAgain()
+    {
+        string[] sent = ReceiveAll("", 1, 2);
+        Assert.Equal(3, sent.Length);
+        // Newest first: at the same time, the higher id.
+        Assert.Contains("msgid=2", sent[0]);
+        Assert.Contains("msgid=1", sent[1]);
+        Assert.StartsWith("GetFMailInfo", sent[2]);
+    }
+
+    [Fact]
+    public void ReceiveAllStopsAtTheFirstRefusedMail()
+    {
+        string[] sent = ReceiveAll("{ \"on\": \"SendFMailReaded\", \"match\": \"msgid=2\", \"reply\": [ { \"code\": \"RspFMailReaded\", \"cgi\": { \"result\": 7 } } ] }, ", 1, 2, 3);
+        Assert.Equal(3, sent.Length);
+        Assert.Contains("msgid=2", sent[1]);
+        Assert.StartsWith("GetFMailInfo", sent[2]);
     }
 }
