@@ -230,8 +230,8 @@ public enum TSoundType
 {
 	/// <summary>
 	/// Card2 sounds repeat the Card order offset by 15, so Card_K 12 gives Card2_K 27. Chat n is 48
-	/// + n. kSound_Count 105 covers values 0 to 104 and must stay last; the names after it are
-	/// other names for the sounds above.
+	/// + n. kSound_Count 105 follows the last sound, 104, and indexes nothing; the names after it
+	/// are other names for sounds above it.
 	/// </summary>
 	kGenderSound_Card_A = 0,
 	kGenderSound_Card_2 = 1,
