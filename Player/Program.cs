@@ -68,22 +68,27 @@ public static class Program
     {
         GameObject root = UIRoot();
         Host.Strict(root, "Camera", "Entries");
-        Host.Child(root, "BackButton", Scripts("UIBackButton"));
+        Host.Child(root, "BackButton", typeof(UIBackButton));
         GameObject bottomBar = Host.Child(root, "bottomBar");
-        Host.Child(bottomBar, "Mission", Scripts("MissionInGame"));
-        Host.Child(bottomBar, "Mail", Scripts("Mail2.MailPanelLaunchButtonRedDot"));
-        Host.Child(bottomBar, "MyBag", Scripts("MyBag.MyBagRefresh"));
-        Host.Child(bottomBar, "BuluoContainer", Scripts("Buluo"));
-        Host.Child(bottomBar, "ServiceContainer", Scripts("Service"));
-        Add(bottomBar, "Lobby.BottomNavigationBar");
-        Host.Child(Host.Child(root, "partitionContent"), "MatchButton", Scripts("TipOfMatchModeButton"));
-        Host.Child(Host.Child(Host.Child(root, "topBar"), "BrokeShopButton"), "BrokeShopAccess", Scripts("BrokeShopAccess"));
-        Host.Child(root, "ActivityCenter", Scripts("ActivityCenter"));
-        Host.Child(root, "Activities", Scripts("ActivitiesUI"));
-        Add(root, "UIEventManager", "AddQQorWXFriend", "Lobby.PopupsController");
-        Wire(Plain(root, "ModeSelectButtons", "ModeSelectButtons"), "LobbyManager", "UIEventManager");
-        Host.Root("InviteFriendManager", Scripts("InviteFriendManager"));
-        Host.Root("OlympicReminder", Scripts("Lobby.Match.OlympicReminder"));
+        Host.Child(bottomBar, "Mission", typeof(MissionInGame));
+        Host.Child(bottomBar, "Mail", typeof(Mail2.MailPanelLaunchButtonRedDot));
+        Host.Child(bottomBar, "MyBag", typeof(MyBag.MyBagRefresh));
+        Host.Child(bottomBar, "BuluoContainer", typeof(Buluo));
+        Host.Child(bottomBar, "ServiceContainer", typeof(Service));
+        bottomBar.AddComponent<Lobby.BottomNavigationBar>();
+        Host.Child(Host.Child(root, "partitionContent"), "MatchButton", typeof(TipOfMatchModeButton));
+        Host.Child(Host.Child(Host.Child(root, "topBar"), "BrokeShopButton"), "BrokeShopAccess", typeof(BrokeShopAccess));
+        Host.Child(root, "ActivityCenter", typeof(ActivityCenter));
+        Host.Child(root, "Activities", typeof(ActivitiesUI));
+        root.AddComponent<UIEventManager>();
+        root.AddComponent<AddQQorWXFriend>();
+        root.AddComponent<Lobby.PopupsController>();
+        // Made plain, so that its manager reference is the scene's and not a filled-in placeholder.
+        GameObject modes = new GameObject("ModeSelectButtons");
+        modes.transform.parent = root.transform;
+        modes.AddComponent<ModeSelectButtons>().LobbyManager = root.GetComponent<UIEventManager>();
+        Host.Root("InviteFriendManager", typeof(InviteFriendManager));
+        Host.Root("OlympicReminder", typeof(Lobby.Match.OlympicReminder));
     }
 
     // Sign-in: the login bars under "Panel", whose LoginManager does the signing in; the bars'
@@ -91,33 +96,29 @@ public static class Program
     static void Login()
     {
         GameObject root = UIRoot();
-        GameObject panel = Host.Child(root, "Panel", Scripts("LoginManager"));
-        Component manager = panel.GetComponents<MonoBehaviour>().Length > 0 ? panel.GetComponents<MonoBehaviour>()[0] : null;
+        LoginManager manager = Host.Child(root, "Panel", typeof(LoginManager)).GetComponent<LoginManager>();
         foreach (string bar in new[] { "LoginBariAndroid", "LoginBariOSHasWeChat", "LoginBariOSNoWeChat" })
         {
-            GameObject buttons = Host.Child(panel, bar);
+            GameObject buttons = Host.Child(manager.gameObject, bar);
             Bind(Host.Child(buttons, "QQButton", typeof(UIButton)), manager, "onQQButtonClick");
             Bind(Host.Child(buttons, "WeChatButton", typeof(UIButton)), manager, "onWeChatButtonClick");
         }
-        Add(root, "Login");
-        Host.Root("UpdateProgressCallback", Scripts("UpdateProgressCallback"));
+        root.AddComponent<global::Login>();
+        Host.Root("UpdateProgressCallback", typeof(UpdateProgressCallback));
     }
 
     // An inspector binding: a click on the button calls METHOD(button) on the script.
-    static void Bind(GameObject button, Component script, string method)
+    static void Bind(GameObject button, MonoBehaviour script, string method)
     {
-        if (script == null)
-            return;
-        EventDelegate call = new EventDelegate((MonoBehaviour)script, method);
+        EventDelegate call = new EventDelegate(script, method);
         call.parameters[0].obj = button;
         button.GetComponent<UIButton>().onClick.Add(call);
     }
 
     // The table: the view, its data and the overlays on the NGUI root (they fetch each other with
     // GetComponent); the friend-room and match overlays start disabled and their panels hidden,
-    // PlaySceneData enables them by room type.
-    // The root holds the table's named parts and creates nothing else, so the panels the code opens
-    // under it by name are found only once opened.
+    // PlaySceneData enables them by room type. The root holds the table's named parts and creates
+    // nothing else, so the panels the code opens under it by name are found only once opened.
     static void NewMainGame()
     {
         GameObject root = UIRoot();
@@ -131,15 +132,20 @@ public static class Program
         GameObject menu = Host.Child(Host.Child(root.transform.Find("XiaLaButton").gameObject, "Panel"), "background1");
         foreach (string name in new[] { "exitBtn", "settingBtn", "changTableBtn", "tuoguanBtn" })
             Host.Child(menu, name, typeof(UIButton));
-        Host.Child(Host.Child(root, "Buttons"), "TipButton", Scripts("TipOutCardTest"));
-        Host.Child(root, "OnlyChoiceUI", Scripts("ValviDor.MainGame.OnlyChoiceUI"));
-        Host.Child(root, "Envelope", Scripts("MainGame.Friend.NewMainGame.EnvelopeController"));
-        Host.Child(root, "NetworkTime", Scripts("NetworkTime"));
-        Host.Child(root, "MissionButton", Scripts("MissionInGame"));
-        foreach (Type t in Scripts("FriendGameUI", "CompetitionGameUI"))
-            ((Behaviour)root.AddComponent(t)).enabled = false;
-        Add(root, "ValviDor.Model.CounterTimer", "ValviDor.Model.CardDataLogic", "ValviDor.Model.PlaySceneData", "GameRecord",
-            "MainGameViewController", "Chat", "GiftSystem");
+        Host.Child(Host.Child(root, "Buttons"), "TipButton", typeof(TipOutCardTest));
+        Host.Child(root, "OnlyChoiceUI", typeof(ValviDor.MainGame.OnlyChoiceUI));
+        Host.Child(root, "Envelope", typeof(MainGame.Friend.NewMainGame.EnvelopeController));
+        Host.Child(root, "NetworkTime", typeof(NetworkTime));
+        Host.Child(root, "MissionButton", typeof(MissionInGame));
+        root.AddComponent<FriendGameUI>().enabled = false;
+        root.AddComponent<CompetitionGameUI>().enabled = false;
+        root.AddComponent<ValviDor.Model.CounterTimer>();
+        root.AddComponent<ValviDor.Model.CardDataLogic>();
+        root.AddComponent<ValviDor.Model.PlaySceneData>();
+        root.AddComponent<GameRecord>();
+        root.AddComponent<MainGameViewController>();
+        root.AddComponent<Chat>();
+        root.AddComponent<GiftSystem>();
     }
 
     static void Loading()
@@ -158,8 +164,10 @@ public static class Program
         foreach (string name in new[] { "Tip Box 01", "Tip Box 11", "Tip Label 11" })
             Host.Child(root, name).SetActive(false);
         CallButtons(root);
-        Add(root, "ValviDor.Model.TutorialPlaySceneData", "ValviDor.Model.TutorialCardDataLogic", "ValviDor.Model.TutorialCounterTimer",
-            "TutorialViewController");
+        root.AddComponent<ValviDor.Model.TutorialPlaySceneData>();
+        root.AddComponent<ValviDor.Model.TutorialCardDataLogic>();
+        root.AddComponent<ValviDor.Model.TutorialCounterTimer>();
+        root.AddComponent<TutorialViewController>();
     }
 
     // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
@@ -178,67 +186,23 @@ public static class Program
             Host.Child(bar, name, typeof(UIButton));
     }
 
-    // A scene names its scripts by class, as Unity's scene files do; a script whose class isn't built
-    // is missing, and Unity logs it and leaves it out.
-    static Type[] Scripts(params string[] names)
-    {
-        List<Type> types = new List<Type>();
-        foreach (string name in names)
-        {
-            Type t = typeof(global::Splash).Assembly.GetType(name);
-            if (t == null)
-                Debug.LogError("The referenced script (" + name + ") on this Behaviour is missing!");
-            else
-                types.Add(t);
-        }
-        return types.ToArray();
-    }
-
-    static void Add(GameObject go, params string[] scripts)
-    {
-        foreach (Type t in Scripts(scripts))
-            go.AddComponent(t);
-    }
-
-    // An object whose serialized references the scene sets (Wire): made plain, so nothing fills them.
-    static Component Plain(GameObject parent, string name, string script)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        Type[] t = Scripts(script);
-        return t.Length == 0 ? null : go.AddComponent(t[0]);
-    }
-
-    // A scene reference: the field named on the component points at the first object of that script.
-    static void Wire(Component c, string field, string script)
-    {
-        Type[] t = Scripts(script);
-        if (c != null && t.Length > 0)
-            c.GetType().GetField(field).SetValue(c, UnityEngine.Object.FindObjectOfType(t[0]));
-    }
-
     // Prefabs whose own script does its work in Awake/Start without anyone fetching it: path -> component types.
     static void RegisterPrefabs()
     {
-        Prefab("Prefabs/SetingPanel", "Setting");
-        Prefab("Prefabs/guanyuPanel", "About");
-        Prefab("Prefabs/bangzhuPanel", "Help");
-        Prefab("Prefabs/Lobby/Mail/MailPanel", "Mail2.MailPanel");
-        Prefab("Prefabs/Popup/LuckyWheel", "LuckyWheel");
-        Prefab("Prefabs/TutorialAcceptAward", "TutorialAcceptAward");
-        Prefab("Prefabs/Game/LianDaStore", "LianDaStore");
-        Prefab("Prefabs/Game/Share Normal", "NormalShare");
-        Prefab("Prefabs/Match/MatchShare", "MatchShare");
-        Prefab("Prefabs/Game/Bubble Left", "ChatBubble");
-        Prefab("Prefabs/Game/Bubble Right", "ChatBubble");
+        Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
+        Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
+        Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
+        Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
+        Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
+        Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
+        Host.AddPrefab("Prefabs/Game/LianDaStore", typeof(LianDaStore));
+        Host.AddPrefab("Prefabs/Game/Share Normal", typeof(NormalShare));
+        Host.AddPrefab("Prefabs/Match/MatchShare", typeof(MatchShare));
+        Host.AddPrefab("Prefabs/Game/Bubble Left", typeof(ChatBubble));
+        Host.AddPrefab("Prefabs/Game/Bubble Right", typeof(ChatBubble));
         // The result's score effects: a sprite and the amount's label.
         Host.AddPrefab("Prefabs/Prefabs_effects/AddMoney", typeof(UISprite), typeof(UILabel));
         Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
-    }
-
-    static void Prefab(string path, params string[] scripts)
-    {
-        Host.AddPrefab(path, Scripts(scripts));
     }
 
     // The shipped StreamingAssets folder: 002_ValviDor/StreamingAssets in the repository above the executable.
