@@ -23,6 +23,7 @@ public class SceneTests : IDisposable
         LocalStorage.Reset();
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
+        ValviDor.MainGame.SJPoolManager.Instance.Destory();
         Program.RulesFile = rules == null ? null : Repository(Path.Combine("Player", "rules", rules));
         Program.Register();
         Program.RulesFile = null;
