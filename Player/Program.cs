@@ -80,13 +80,16 @@ public static class Program
         Host.Child(Host.Child(Host.Child(root, "topBar"), "BrokeShopButton"), "BrokeShopAccess", typeof(BrokeShopAccess));
         Host.Child(root, "ActivityCenter", typeof(ActivityCenter));
         Host.Child(root, "Activities", typeof(ActivitiesUI));
-        root.AddComponent<UIEventManager>();
+        UIEventManager lobby = root.AddComponent<UIEventManager>();
+        // The ranking panel is made by the lobby from its prefab: the scene leaves the reference empty.
+        UnityEngine.Object.DestroyImmediate(lobby.rankingNormal);
+        lobby.rankingNormal = null;
         root.AddComponent<AddQQorWXFriend>();
         root.AddComponent<Lobby.PopupsController>();
         // Made plain, so that its manager reference is the scene's and not a filled-in placeholder.
         GameObject modes = new GameObject("ModeSelectButtons");
         modes.transform.parent = root.transform;
-        modes.AddComponent<ModeSelectButtons>().LobbyManager = root.GetComponent<UIEventManager>();
+        modes.AddComponent<ModeSelectButtons>().LobbyManager = lobby;
         Host.Root("InviteFriendManager", typeof(InviteFriendManager));
         Host.Root("OlympicReminder", typeof(Lobby.Match.OlympicReminder));
     }
@@ -189,6 +192,14 @@ public static class Program
     // Prefabs whose own script does its work in Awake/Start without anyone fetching it: path -> component types.
     static void RegisterPrefabs()
     {
+        Host.AddPrefab("Prefabs/Prefabs_effects/EnterRoomLoading", typeof(EnterRoomLoading));
+        Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
+        Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
+        Host.AddPrefab("Prefabs/Store", typeof(Store));
+        Host.AddPrefab("Prefabs/FriendRequests", typeof(FriendRequestsUI));
+        Host.AddPrefab("Prefabs/Game/brokeShop", typeof(BrokeShop));
+        Host.AddPrefab("Prefabs/Game/InGameSettingPanel", typeof(InGameSetting));
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
