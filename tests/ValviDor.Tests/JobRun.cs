@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using TSDKNative;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,7 @@ static class JobRun
         Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
         Apollo.StandIn.Reset();
         LocalStorage.Reset();
+        LoginManager.CurrentPlatform = Apollo.ApolloPlatform.None;
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         Program.RulesFile = rules;
         Program.Register();
@@ -31,6 +33,24 @@ static class JobRun
         string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(file, json);
         return file;
+    }
+
+    /// <summary>A rules file: these rules (a JSON array) ahead of the default rules, which answer the rest.</summary>
+    public static string With(string rules)
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "Player", "rules", "default.json")))
+            dir = Path.GetDirectoryName(dir);
+        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Player", "rules", "default.json")));
+        JsonArray list = all["rules"].AsArray();
+        JsonArray extra = JsonNode.Parse(rules).AsArray();
+        for (int i = extra.Count - 1; i >= 0; i--)
+        {
+            JsonNode rule = extra[i];
+            extra.RemoveAt(i);
+            list.Insert(0, rule);
+        }
+        return Rules(all.ToJsonString());
     }
 
     /// <summary>Starts at Login, as the splash leaves it, and runs until the scene settles.</summary>
@@ -45,6 +65,18 @@ static class JobRun
     {
         Login(3);
         Assert.Equal(1, Application.loadedLevel);
+    }
+
+    /// <summary>The server stand-in sends these messages now (a JSON array).</summary>
+    public static void Push(string messages)
+    {
+        Host.Execute("push " + Rules(messages));
+        Host.Frame();
+    }
+
+    public static void Confirm()
+    {
+        Host.Execute("tap \"UI Root/Alert/AlertBox/ConfirmButton\"");
     }
 
     public static string Screen()
