@@ -81,9 +81,24 @@ public static class Program
         Host.Child(root, "ActivityCenter", Scripts("ActivityCenter"));
         Host.Child(root, "Activities", Scripts("ActivitiesUI"));
         Add(root, "UIEventManager", "AddQQorWXFriend", "Lobby.PopupsController");
+        Popups(root.GetComponent<Lobby.PopupsController>(), "Update.PopupController", "Lobby.NoticeBoard.PopupController",
+            "Lobby.Tutorial.EntryPopupController", "Lobby.Tutorial.CompletePopupController", "Lobby.DailyBonus.PopupController");
         Wire(Plain(root, "ModeSelectButtons", "ModeSelectButtons"), "LobbyManager", "UIEventManager");
         Host.Root("InviteFriendManager", Scripts("InviteFriendManager"));
         Host.Root("OlympicReminder", Scripts("Lobby.Match.OlympicReminder"));
+    }
+
+    // The popups the lobby shows in turn on entry (the controller's inspector list): each prefab
+    // carries its script and the destroy event that moves the chain on.
+    static void Popups(Lobby.PopupsController controller, params string[] scripts)
+    {
+        List<GameObject> prefabs = new List<GameObject>();
+        foreach (Type t in Scripts(scripts))
+        {
+            Host.AddPrefab("Prefabs/Popup/" + t.FullName, t, typeof(WithEvents.Destroy));
+            prefabs.Add(Resources.Load<GameObject>("Prefabs/Popup/" + t.FullName));
+        }
+        controller.PopupPrefabs = prefabs.ToArray();
     }
 
     // Sign-in: the login bars under "Panel", whose LoginManager does the signing in; the bars'

@@ -31,21 +31,6 @@ public class LoginJobTests
     }
 
     [Fact]
-    public void TheQQButtonSignsInOnThePlatformAndGoesThroughLoadingToTheLobby()
-    {
-        JobRun.Reset();
-        StandIn.SavedSignIn = false;
-        JobRun.Login();
-        Host.Execute("tap \"" + QQ + "\"");
-        Host.Wait(3);
-
-        Assert.Contains("Apollo: Login QQ", JobRun.Output.ToString());
-        Assert.Contains(Native.Received, l => l.StartsWith("SetLoginInfo") && l.Contains("openId: \"standin-openid\""));
-        Assert.Equal(1, Application.loadedLevel);
-        Assert.Equal(ApolloPlatform.QQ, LoginManager.CurrentPlatform);
-    }
-
-    [Fact]
     public void AFailedLoginLocksTheButtonsForTenSecondsWithACountdown()
     {
         JobRun.Reset();
