@@ -85,13 +85,27 @@ public static class Program
         UnityEngine.Object.DestroyImmediate(lobby.rankingNormal);
         lobby.rankingNormal = null;
         root.AddComponent<AddQQorWXFriend>();
-        root.AddComponent<Lobby.PopupsController>();
+        Popups(root.AddComponent<Lobby.PopupsController>(), typeof(Update.PopupController), typeof(Lobby.NoticeBoard.PopupController),
+            typeof(Lobby.Tutorial.EntryPopupController), typeof(Lobby.Tutorial.CompletePopupController), typeof(Lobby.DailyBonus.PopupController));
         // Made plain, so that its manager reference is the scene's and not a filled-in placeholder.
         GameObject modes = new GameObject("ModeSelectButtons");
         modes.transform.parent = root.transform;
         modes.AddComponent<ModeSelectButtons>().LobbyManager = lobby;
         Host.Root("InviteFriendManager", typeof(InviteFriendManager));
         Host.Root("OlympicReminder", typeof(Lobby.Match.OlympicReminder));
+    }
+
+    // The popups the lobby shows in turn on entry (the controller's inspector list): each prefab
+    // carries its script and the destroy event that moves the chain on.
+    static void Popups(Lobby.PopupsController controller, params Type[] scripts)
+    {
+        List<GameObject> prefabs = new List<GameObject>();
+        foreach (Type t in scripts)
+        {
+            Host.AddPrefab("Prefabs/Popup/" + t.FullName, t, typeof(WithEvents.Destroy));
+            prefabs.Add(Resources.Load<GameObject>("Prefabs/Popup/" + t.FullName));
+        }
+        controller.PopupPrefabs = prefabs.ToArray();
     }
 
     // Sign-in: the login bars under "Panel", whose LoginManager does the signing in; the bars'
