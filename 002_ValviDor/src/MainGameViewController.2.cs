@@ -1040,6 +1040,8 @@ public partial class MainGameViewController : MonoBehaviour
             // A lead must be of one suit; a follow must have as many cards as the lead. The
             // server judges the rest.
             var selected = UpCardTools.GetSelectingCard(myCards);
+            // The selection is what a timed-out turn plays (PlaySceneData.CounterTimerCallBack).
+            psd.SetSelectedCards(selected == null ? null : System.Array.ConvertAll(selected, c => UpCardTools.CardToByte(c)));
             byte shape = (byte)psd.m_OrderShape, number = (byte)psd.bankerTrumpNumber;
             SetOutCardBtnEnable(selected != null && ValviDor.Rules.Analyze.DealType.Error != (psd.whoIsFirst == 1 || realGiveCards == null
                 ? Facade.Deal.Type(selected, shape, number)

@@ -205,4 +205,91 @@ public class TableJobTests : IDisposable
         Host.Wait(0.5f);
         Assert.Contains("Word label \"快点吧，我等的花儿都要谢了\"", Host.Dump("UI Root/Bubble Right"));
     }
+
+    void ToResult()
+    {
+        PlayOneTrick();
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 7");
+    }
+
+    [Fact]
+    public void ContinueAfterTheResultReadiesForTheNextHand()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/jixuBtn\"", "wait 1");
+        Assert.Contains("ReqReady {cmdId: 101}", Native.Received);
+        Assert.DoesNotContain("GameWin", Host.Dump("UI Root"));
+    }
+
+    [Fact]
+    public void TheGameRecordListsTheSettledHand()
+    {
+        ToResult();
+        Run("send \"UI Root\" ShowGameRecord");
+        string record = Host.Dump("UI Root/gameRecordPrefab/Game Record Scroll");
+        Assert.Contains("Result 0 label \"胜\"", record);
+        Assert.Contains("Nick label \"小明\"\n      Coin label \"+1200\"", record);
+        Assert.Contains("Nick label \"陈小禾\"\n      Coin label \"-1200\"", record);
+    }
+
+    [Fact]
+    public void TheResultsShareButtonSharesTheBigLightPicture()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/xuanyaoBtn\"");
+        string share = Host.Dump("UI Root/share");
+        Assert.Contains("Word sprite \"specialshare_word_1_2\"", share);
+        Assert.Contains("Bean Number label \"+ 1200\"", share);
+        Run("tap \"UI Root/share/Share Session\"", "wait 1");
+        // The signed-in platform's session gets the captured picture.
+        Assert.Matches("Apollo: SendTo(QQWithPhoto QQ|WeixinWithPhoto WEIXIN_FRIEND) ", Output);
+    }
+
+    [Fact]
+    public void CounterBuryIsOfferedInTurnAndGivingUpTellsTheServer()
+    {
+        ToTable();
+        // The right-hand opponent takes the bottom and buries; the partner and the left pass.
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-chaodi.json")), "wait 1");
+        Assert.Contains("label label \"可以选择炒底，也可以点“不炒”\"", Host.Dump("UI Root/Bubble_GuideLine"));
+        Run("tap \"UI Root/chaodi/btnGiveUp\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUITEANTI {nTLVNum: 0, astTLVInfo: []}", Native.Received);
+        Assert.DoesNotContain("btnGiveUp", Host.Dump("UI Root/chaodi"));
+    }
+
+    // The left opponent trumps our spade ace (the 10 of spades scores for them) and leads: LEAD.
+    void FollowAfterATrumpedTrick(string lead)
+    {
+        ToPlay();
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-follow.json")));
+        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": " + lead.Split(',').Length + ", \"m_cards\": [" + lead + "], \"m_realcards\": [" + lead +
+            "], \"iM_realcardsnum\": " + lead.Split(',').Length + ", \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2") + "]");
+        Run("wait 3");
+    }
+
+    // A heart pair led: we hold four single hearts, so any two of them may follow and the rest is greyed.
+    [Fact]
+    public void FollowingAPairGreysTheCardsThatMayNotFollowAndPlaysTheChosenPair()
+    {
+        FollowAfterATrumpedTrick("39, 39");
+        Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
+        ValviDor.Model.UpCard[] hand = View.myCards;
+        Assert.All(hand, c => Assert.Equal(c.m_Shape != 2 || c.m_Number == 2, c.Disabled));
+        Assert.DoesNotContain(hand, c => c.bSelect);
+        Tap(17, 18);
+        Run("tap \"UI Root/PlayCardBtn\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_GIVE_CARDS {nTLVNum: 0, astTLVInfo: [], iCardnum: 2, iNRemainCardNum: 24, m_cards: [33, 44]}", Native.Received);
+    }
+
+    // A heart tractor led: our four hearts are the only legal follow.
+    [Fact]
+    public void FollowingATractorPreselectsTheOnlyLegalPlayAndPlaysItWhenTimeRunsOut()
+    {
+        FollowAfterATrumpedTrick("39, 39, 40, 40");
+        Assert.Contains("OnlyChoiceUI\n  Container", Host.Dump("UI Root/OnlyChoiceUI"));
+        Assert.Equal(new[] { 33, 44, 43, 41 }, View.myCards.Where(c => c.bSelect).Select(c => (int)c.ToServerCardCode()));
+        Run("wait 6");
+        Assert.Contains(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_TRUST_ON_GIVE_CARDS") && l.Contains("iCardsNum: 4"));
+    }
 }
