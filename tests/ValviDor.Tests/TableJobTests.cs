@@ -258,11 +258,16 @@ public class TableJobTests : IDisposable
     }
 
     // The left opponent trumps our spade ace (the 10 of spades scores for them) and leads: LEAD.
-    void FollowAfterATrumpedTrick(string lead)
+    void TrumpedTrick()
     {
         ToPlay();
         Tap(14);
         Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-follow.json")));
+    }
+
+    void FollowAfterATrumpedTrick(string lead)
+    {
+        TrumpedTrick();
         Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": " + lead.Split(',').Length + ", \"m_cards\": [" + lead + "], \"m_realcards\": [" + lead +
             "], \"iM_realcardsnum\": " + lead.Split(',').Length + ", \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2") + "]");
         Run("wait 3");
@@ -273,7 +278,6 @@ public class TableJobTests : IDisposable
     public void FollowingAPairGreysTheCardsThatMayNotFollowAndPlaysTheChosenPair()
     {
         FollowAfterATrumpedTrick("39, 39");
-        Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
         ValviDor.Model.UpCard[] hand = View.myCards;
         Assert.All(hand, c => Assert.Equal(c.m_Shape != 2 || c.m_Number == 2, c.Disabled));
         Assert.DoesNotContain(hand, c => c.bSelect);
@@ -291,5 +295,35 @@ public class TableJobTests : IDisposable
         Assert.Equal(new[] { 33, 44, 43, 41 }, View.myCards.Where(c => c.bSelect).Select(c => (int)c.ToServerCardCode()));
         Run("wait 6");
         Assert.Contains(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_TRUST_ON_GIVE_CARDS") && l.Contains("iCardsNum: 4"));
+    }
+
+    [Fact]
+    public void ATrumpKillShowsTheKillMarksAndTheTrickScoresForTheOpponents()
+    {
+        TrumpedTrick();
+        Run("wait 0.5");
+        string table = Host.Dump("UI Root");
+        Assert.Contains("\n  bile\n  feibiao\n", table);
+        Assert.Contains("[sound] bile", Output);
+        Assert.Equal(2, Data.BigLocalSeatID);
+        Run("wait 2");
+        Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
+    }
+
+    // The left opponent throws the king and a pair of tens in hearts; the throw fails and only
+    // the pair is played.
+    [Fact]
+    public void AFailedThrowShowsTheAttemptThenOnlyTheForcedCards()
+    {
+        TrumpedTrick();
+        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": 3, \"m_cards\": [45, 42, 42], \"m_realcards\": [42, 42], \"iM_realcardsnum\": 2," +
+            " \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2, \"chBfailshuaipai\": 1") + "]");
+        Run("wait 0.2");
+        Assert.Contains("[sound] shuaiPaiFailed", Output);
+        Assert.Equal(3, Host.Dump("Out_CardPool").Split("Shape sprite \"红桃\"").Length - 1);
+        Run("wait 1.5");
+        string shown = Host.Dump("Out_CardPool");
+        Assert.Equal(2, shown.Split("Number sprite \"10-\"").Length - 1);
+        Assert.DoesNotContain("13-", shown);
     }
 }
