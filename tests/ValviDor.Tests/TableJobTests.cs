@@ -60,19 +60,27 @@ public class TableJobTests : IDisposable
     string Output => output.ToString();
 
     // Quick play from the lobby: seated at a dealt table, the call bar up.
-    void ToTable(bool savedSignIn = true)
+    void ToTable(Func<string, string> rules = null)
     {
         Host.Reset();
         Host.Out = output;
         Host.DataPath = data;
         Host.Platform = RuntimePlatform.Android;
         Apollo.StandIn.Reset();
-        Apollo.StandIn.SavedSignIn = savedSignIn;
+        Apollo.StandIn.SavedSignIn = true;
         LocalStorage.Reset();
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
         Program.RulesFile = Repository(Path.Combine("Player", "rules", "table.json"));
+        if (rules != null)
+        {
+            // The table's rules with this test's change.
+            string file = Path.Combine(data, "rules.json");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(file, rules(File.ReadAllText(Program.RulesFile)));
+            Program.RulesFile = file;
+        }
         Program.Register();
         Program.RulesFile = null;
         Host.Start("Loading");
@@ -83,9 +91,9 @@ public class TableJobTests : IDisposable
     }
 
     // We call diamonds, take the bottom as banker and bury the eight bottom cards again: our lead.
-    void ToPlay()
+    void ToPlay(Func<string, string> rules = null)
     {
-        ToTable();
+        ToTable(rules);
         Run("tap \"UI Root/QiangZhuGroup/fangkuai\"", "wait 12");
         Tap(18, 19, 20, 25, 26, 31, 32, 33);
         Run("tap \"UI Root/KoudiBtn\"", "wait 2");
@@ -325,5 +333,21 @@ public class TableJobTests : IDisposable
         string shown = Host.Dump("Out_CardPool");
         Assert.Equal(2, shown.Split("Number sprite \"10-\"").Length - 1);
         Assert.DoesNotContain("13-", shown);
+    }
+
+    // With the card counter in the bag, the table offers it; the cards played so far are dimmed.
+    [Fact]
+    public void TheCardCounterOwnedInTheBagShowsThePlayedCardsDimmed()
+    {
+        ToPlay(rules => rules.Replace("\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 0}",
+            "\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 1, \"infos\": [{\"seq\": 1, \"iD\": 3002, \"count\": 1}]}"));
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
+        Run("tap \"UI Root/RemeberCardSprite\"");
+        Assert.Contains("ColorBackgroundSprite", Host.Dump("UI Root/RemeberCardSprite/BackgroundWidget"));
+        var grid = Host.Find("UI Root/RemeberCardSprite/BackgroundWidget/ColorBackgroundSprite").GetComponentsInChildren<UISprite>()
+            .Where(sprite => sprite.gameObject.name == "CardSprite" && sprite.alpha == 0.15f)
+            .Select(sprite => sprite.transform.Find("NumLabel").GetComponent<UILabel>().text);
+        Assert.Equal(new[] { "A", "Q", "10", "9" }, grid);
     }
 }
