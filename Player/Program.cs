@@ -229,6 +229,7 @@ public static class Program
         Prefab("Prefabs/Game/LianDaStore", "LianDaStore");
         Prefab("Prefabs/Game/Share Normal", "NormalShare");
         Prefab("Prefabs/Game/Share Special", "SpecialShare");
+        Prefab("Prefabs/Game/brokeShop", "BrokeShop");
         Prefab("Prefabs/Match/MatchShare", "MatchShare");
         Prefab("Prefabs/Game/Bubble Left", "ChatBubble");
         Prefab("Prefabs/Game/Bubble Right", "ChatBubble");

@@ -60,7 +60,7 @@ public class TableJobTests : IDisposable
     string Output => output.ToString();
 
     // Quick play from the lobby: seated at a dealt table, the call bar up.
-    void ToTable(Func<string, string> rules = null)
+    void ToTable(Func<string, string> rules = null, string mode = "EnterClassic")
     {
         Host.Reset();
         Host.Out = output;
@@ -86,14 +86,14 @@ public class TableJobTests : IDisposable
         Host.Start("Loading");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
-        Run("send \"UI Root/ModeSelectButtons\" EnterClassic", "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
+        Run("send \"UI Root/ModeSelectButtons\" " + mode, "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
         Assert.Equal(3, Application.loadedLevel);
     }
 
     // We call diamonds, take the bottom as banker and bury the eight bottom cards again: our lead.
-    void ToPlay(Func<string, string> rules = null)
+    void ToPlay(Func<string, string> rules = null, string mode = "EnterClassic")
     {
-        ToTable(rules);
+        ToTable(rules, mode);
         Run("tap \"UI Root/QiangZhuGroup/fangkuai\"", "wait 12");
         Tap(18, 19, 20, 25, 26, 31, 32, 33);
         Run("tap \"UI Root/KoudiBtn\"", "wait 2");
@@ -349,5 +349,45 @@ public class TableJobTests : IDisposable
             .Where(sprite => sprite.gameObject.name == "CardSprite" && sprite.alpha == 0.15f)
             .Select(sprite => sprite.transform.Find("NumLabel").GetComponent<UILabel>().text);
         Assert.Equal(new[] { "A", "Q", "10", "9" }, grid);
+    }
+
+    // A continuous-play (连打) room: the server says our beans ran out; after the hand the
+    // diamond-for-beans offer counts down, and declining it quits the run.
+    [Fact]
+    public void ContinuousPlayOffersBeansWhenOursRunOutAndDecliningQuitsTheRun()
+    {
+        ToPlay(mode: "EnterLianda");
+        Assert.Equal(11243u, LocalStorage.SceneId);
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
+        Push("[" + Game("CMD_NOTIFY_CONTINUOUS_EVENT", "\"nEventID\": 3, \"iChair\": 1, \"Value\": [0, 0, 0, 0]") + "]");
+        Run("wait 0.5");
+        Assert.Contains("Tips label \"您的豆子不足，游戏结束\"", Host.Dump("UI Root/UTips"));
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 9");
+        Assert.Contains("TitleAndInfo label \"豆子不足，赶紧使用10钻石兑换\\n1万豆子继续挑战吧！", Host.Dump("UI Root/LianDaStore"));
+        Run("tap \"UI Root/LianDaStore/AlertBox/CancelButton\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUIT_CONTINUOUS {nTLVNum: 0, astTLVInfo: [], nSeatID: 1}", Native.Received);
+    }
+
+    // The server refuses the seat for too few beans: the broke shop (the default rules' offer)
+    // sells beans at half price for diamonds.
+    [Fact]
+    public void TooFewBeansToSitOpensTheBrokeShopOffer()
+    {
+        ToTable(rules =>
+        {
+            System.Text.Json.Nodes.JsonNode table = System.Text.Json.Nodes.JsonNode.Parse(rules);
+            System.Text.Json.Nodes.JsonNode offer = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Repository(Path.Combine("Player", "rules", "default.json"))))["rules"]
+                .AsArray().First(r => (string)r["on"] == "ReqCustomizeConfig");
+            table["rules"].AsArray().Add(offer.DeepClone());
+            return table.ToJsonString();
+        });
+        Push("[{\"code\": \"NotifySitDownResult\", \"type\": \"T2UOnSitDownResult\", \"fields\": {\"dwResultID\": 10810}}]");
+        Run("wait 1");
+        string shop = Host.Dump("UI Root/brokeShop");
+        Assert.Contains("Label label \"2万豆子\"", shop);
+        Assert.Contains("Price label \"6\"", shop);
+        Run("tap \"UI Root/brokeShop/douzi0/btnBuy\"");
+        Assert.Contains("你想以[c35588]6[-]钻石兑换2万欢乐豆？", Host.Dump("UI Root/Alert"));
     }
 }
