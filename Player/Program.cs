@@ -148,7 +148,9 @@ public static class Program
         root.AddComponent<GameRecord>();
         root.AddComponent<MainGameViewController>();
         root.AddComponent<Chat>();
-        root.AddComponent<GiftSystem>();
+        // Gifts fly between the seats' avatars, in local seat order: right, me, left, partner.
+        root.AddComponent<GiftSystem>().playerFaces = Array.ConvertAll(new[] { "youbian", "xiabian", "zuobian", "shangbian" },
+            seat => root.transform.Find(seat + "/Sprite"));
     }
 
     static void Loading()

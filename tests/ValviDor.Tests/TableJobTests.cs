@@ -390,4 +390,20 @@ public class TableJobTests : IDisposable
         Run("tap \"UI Root/brokeShop/douzi0/btnBuy\"");
         Assert.Contains("你想以[c35588]6[-]钻石兑换2万欢乐豆？", Host.Dump("UI Root/Alert"));
     }
+
+    // A flower for the right-hand player from the profile opened on the avatar; the server's
+    // notice flies the flower between the faces and shows the charm change.
+    [Fact]
+    public void AGiftFromTheProfileIsSentAndItsNoticeShowsTheFlowerAndTheCharm()
+    {
+        ToTable();
+        Run("tap \"UI Root/youbian/Sprite\"", "wait 1", "tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"");
+        Assert.Contains("ReqGiveGiftOnTable {cmd: 228, targetUin: 10004, tableId: 7, itemId: 1, nickName: \"小明\"}", Native.Received);
+        Push("[{\"code\": \"OnNotifyGiveGiftOnTable\", \"type\": \"T2UMsgNotifyGiveGiftOnTable\", \"fields\": {\"sourceUin\": 10001, \"targetUin\": 10004," +
+            " \"itemId\": 1, \"sourceCharmDelta\": 0, \"sourceCharmResult\": 0, \"targetCharmDelta\": 1, \"targetCharmResult\": 0}}]");
+        Run("wait 0.5");
+        string table = Host.Dump("UI Root");
+        Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
+        Assert.Contains("Charm Delta label \"+1\"", table);
+    }
 }
