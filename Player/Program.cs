@@ -162,7 +162,9 @@ public static class Program
         root.AddComponent<GameRecord>();
         root.AddComponent<MainGameViewController>();
         root.AddComponent<Chat>();
-        root.AddComponent<GiftSystem>();
+        // Gifts fly between the seats' avatars, in local seat order: right, me, left, partner.
+        root.AddComponent<GiftSystem>().playerFaces = Array.ConvertAll(new[] { "youbian", "xiabian", "zuobian", "shangbian" },
+            seat => root.transform.Find(seat + "/Sprite"));
     }
 
     static void Loading()
@@ -222,6 +224,7 @@ public static class Program
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
         Host.AddPrefab("Prefabs/Game/LianDaStore", typeof(LianDaStore));
         Host.AddPrefab("Prefabs/Game/Share Normal", typeof(NormalShare));
+        Host.AddPrefab("Prefabs/Game/Share Special", typeof(SpecialShare));
         Host.AddPrefab("Prefabs/Match/MatchShare", typeof(MatchShare));
         Host.AddPrefab("Prefabs/Game/Bubble Left", typeof(ChatBubble));
         Host.AddPrefab("Prefabs/Game/Bubble Right", typeof(ChatBubble));
