@@ -231,6 +231,49 @@ public static class Program
         // The result's score effects: a sprite and the amount's label.
         Host.AddPrefab("Prefabs/Prefabs_effects/AddMoney", typeof(UISprite), typeof(UILabel));
         Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
+        // The store's tabs in the order of StoreNew.GoodsType, each tab's change selecting it; the
+        // goods grid sits in the store's scroll view.
+        MonoBehaviour store = Tabs("Prefabs/StoreNew", "StoreNew", "toggleList", "UISelectTab", "coinTab", "diamondTab", "toolsTab", "exchangeTab");
+        if (store != null)
+        {
+            Transform view = store.transform.Find("Scroll View");
+            view.gameObject.AddComponent<UIScrollView>();
+            ((GameObject)store.GetType().GetField("goodsGrid").GetValue(store)).transform.parent = view;
+            ((UIButton)store.GetType().GetField("myBagButton").GetValue(store)).onClick.Add(new EventDelegate(store, "ShowMyBag"));
+        }
+        // The bag's tools and tickets tabs.
+        Tabs("Prefabs/MyBagPopup", "MyBag.MyBagPopup", "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+    }
+
+    // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named
+    // by these fields or children (in order), one group, and each toggle's change calls METHOD on the script
+    // (with the toggle, when METHOD takes it).
+    static MonoBehaviour Tabs(string path, string script, string list, string method, params string[] toggles)
+    {
+        Type[] t = Scripts(script);
+        if (t.Length == 0)
+            return null;
+        Host.AddPrefab(path, t);
+        MonoBehaviour owner = (MonoBehaviour)((GameObject)Resources.Load(path)).GetComponent(t[0]);
+        System.Reflection.FieldInfo field = t[0].GetField(list);
+        UIToggle[] tabs = new UIToggle[toggles.Length];
+        int group = path.GetHashCode();
+        for (int i = 0; i < toggles.Length; i++)
+        {
+            System.Reflection.FieldInfo named = t[0].GetField(toggles[i]);
+            tabs[i] = named != null ? (UIToggle)named.GetValue(owner) : owner.transform.Find(toggles[i]).gameObject.AddComponent<UIToggle>();
+            tabs[i].group = group;
+            EventDelegate call = new EventDelegate(owner, method);
+            if (call.parameters.Length > 0)
+                call.parameters[0].obj = tabs[i];
+            tabs[i].onChange.Add(call);
+        }
+        if (field.FieldType.IsArray)
+            field.SetValue(owner, tabs);
+        else
+            foreach (UIToggle tab in tabs)
+                ((System.Collections.IList)field.GetValue(owner)).Add(tab);
+        return owner;
     }
 
     // The shipped StreamingAssets folder: 002_ValviDor/StreamingAssets in the repository above the executable.
