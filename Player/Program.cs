@@ -197,6 +197,7 @@ public static class Program
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
         Host.AddPrefab("Prefabs/Game/LianDaStore", typeof(LianDaStore));
         Host.AddPrefab("Prefabs/Game/Share Normal", typeof(NormalShare));
+        Host.AddPrefab("Prefabs/Game/Share Special", typeof(SpecialShare));
         Host.AddPrefab("Prefabs/Match/MatchShare", typeof(MatchShare));
         Host.AddPrefab("Prefabs/Game/Bubble Left", typeof(ChatBubble));
         Host.AddPrefab("Prefabs/Game/Bubble Right", typeof(ChatBubble));
