@@ -233,7 +233,7 @@ public static class Program
         Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
         // The store's tabs in the order of StoreNew.GoodsType, each tab's change selecting it; the
         // goods grid sits in the store's scroll view.
-        MonoBehaviour store = Tabs("Prefabs/StoreNew", "StoreNew", "toggleList", "UISelectTab", "coinTab", "diamondTab", "toolsTab", "exchangeTab");
+        MonoBehaviour store = Tabs("Prefabs/StoreNew", typeof(StoreNew), "toggleList", "UISelectTab", "coinTab", "diamondTab", "toolsTab", "exchangeTab");
         if (store != null)
         {
             Transform view = store.transform.Find("Scroll View");
@@ -242,17 +242,15 @@ public static class Program
             ((UIButton)store.GetType().GetField("myBagButton").GetValue(store)).onClick.Add(new EventDelegate(store, "ShowMyBag"));
         }
         // The bag's tools and tickets tabs.
-        Tabs("Prefabs/MyBagPopup", "MyBag.MyBagPopup", "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+        Tabs("Prefabs/MyBagPopup", typeof(MyBag.MyBagPopup), "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
     }
 
     // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named
     // by these fields or children (in order), one group, and each toggle's change calls METHOD on the script
     // (with the toggle, when METHOD takes it).
-    static MonoBehaviour Tabs(string path, string script, string list, string method, params string[] toggles)
+    static MonoBehaviour Tabs(string path, Type script, string list, string method, params string[] toggles)
     {
-        Type[] t = Scripts(script);
-        if (t.Length == 0)
-            return null;
+        Type[] t = { script };
         Host.AddPrefab(path, t);
         MonoBehaviour owner = (MonoBehaviour)((GameObject)Resources.Load(path)).GetComponent(t[0]);
         System.Reflection.FieldInfo field = t[0].GetField(list);
