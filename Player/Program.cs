@@ -243,6 +243,14 @@ public static class Program
         }
         // The bag's tools and tickets tabs.
         Tabs("Prefabs/MyBagPopup", typeof(MyBag.MyBagPopup), "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+        // The mission panel's cards lie in a grid inside its scroll view.
+        Host.AddPrefab("Prefabs/MissionSystemGUI", typeof(MissionSystemGUI));
+        Resources.Load<GameObject>("Prefabs/MissionSystemGUI").GetComponent<MissionSystemGUI>().MissionListScrollView.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        // A mission card's button carries only its UIButton: the card adds the award or exchange script.
+        Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
+        GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;
+        Host.Strict(missionButton);
+        missionButton.AddComponent<UIButton>();
     }
 
     // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named

@@ -45,4 +45,21 @@ public class StoreJobTests
         Assert.DoesNotContain("MyBagItem2", bag);
         Assert.Contains("NoItemText label \"空空如也，快去玩游戏获取吧！\"", bag);
     }
+
+    [Fact]
+    public void ClaimingAFinishedMissionPlaysTheRewardAndClearsTheRedDot()
+    {
+        const string Cards = "UI Root/MissionSystemGUI/MissionListScrollView/Grid";
+        LobbyJobRun.Lobby();
+        Assert.Contains("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
+        LobbyJobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1");
+        string cards = Host.Dump(Cards);
+        Assert.Contains("missionTitleLable label \"每日对局\"", cards);
+        Assert.Contains("ProgressLabel label \"2/5\"", cards);
+
+        LobbyJobRun.Run("tap \"" + Cards + "/MissionItem/MissionCommonButtonGo\"", "wait 1");
+        Assert.Contains("ReqMissionAward {cmdId: 206, missionID: 1, missionType: 2}", Native.Received);
+        Assert.Contains("Receive\n    Item_bean\n    Number Shadow\n      Number label \"X1000\"", Host.Dump("UI Root/MissionSystemGUI"));
+        Assert.DoesNotContain("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
+    }
 }
