@@ -246,6 +246,13 @@ public static class Program
         // The mission panel's cards lie in a grid inside its scroll view.
         Host.AddPrefab("Prefabs/MissionSystemGUI", typeof(MissionSystemGUI));
         Resources.Load<GameObject>("Prefabs/MissionSystemGUI").GetComponent<MissionSystemGUI>().MissionListScrollView.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        // A profile's gift grid lies in a scroll view; a gift item shows its discount on the label
+        // inside its "pop" badge.
+        Host.AddPrefab("Prefabs/PersonalInfoPanel", typeof(GSPersonalInfoPanelPlugin));
+        GSPersonalInfoPanelPlugin profile = Resources.Load<GameObject>("Prefabs/PersonalInfoPanel").GetComponent<GSPersonalInfoPanelPlugin>();
+        profile.transform.Find("Box/propbg/other").gameObject.AddComponent<UIScrollView>();
+        GameObject gift = profile.giftItemPrefab;
+        gift.AddComponent<GiftItemUI>().pop.transform.Find("Label").gameObject.AddComponent<UILabel>();
         // A mission card's button carries only its UIButton: the card adds the award or exchange script.
         Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
         GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;

@@ -20,4 +20,21 @@ public class SocialJobTests
         Assert.Contains("GiveButton sprite \"yisongButton\"\n  NO. label \"1\"", Host.Dump(Rows + "/Ranking Row/Background"));
         Assert.NotNull(Host.Find("UI Root/Alert Sns/AlertBox/ConfirmButton"));
     }
+
+    [Fact]
+    public void ARankingFaceOpensTheFriendsProfileWhereAGiftIsSent()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"" + Rows + "/Ranking Row/Background/Face\"", "wait 1");
+        Assert.Contains("ReqPersonalInfo {cmdId: 202, uin: 20002, accountType: 2, clientType: 64}", Native.Received);
+        string profile = Host.Dump("UI Root/PersonalInfoPanel/Box");
+        Assert.Contains("NicknameField label \"小红\"", profile);
+        Assert.Contains("WinRateField label \"62.50%\"", profile);
+        Assert.Contains("car\n          icon sprite \"car\"\n          beanCost label \"800\"\n          chamCount label \"+10\"\n          pop\n            Label label \"8折\"", profile);
+
+        LobbyJobRun.Run("tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"", "wait 0.2");
+        Assert.Contains(Native.Received, l => l.StartsWith("GiveGiftOnRank") && l.Contains("itemId: 1, targetUin: 20002"));
+        Assert.Contains("lblPromptText label \"礼物赠送成功，魅力值+1\"", Host.Dump("UI Root"));
+        Assert.Null(Host.Find("UI Root/PersonalInfoPanel"));
+    }
 }
