@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using TSDKNative;
 using UnityEngine;
 using Xunit;
@@ -12,7 +13,13 @@ public class ConfigTests
         Host.Reset();
         Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
         Program.Register();
-        Native.Install(null);
+    }
+
+    static string Shipped(string name)
+    {
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "002_ValviDor", "Config"))) dir = dir.Parent;
+        return File.ReadAllText(Path.Combine(dir.FullName, "002_ValviDor", "Config", name));
     }
 
     static void DownloadAll()
@@ -85,5 +92,16 @@ public class ConfigTests
         Assert.True(UpdateCritieria.Filter(UpdateCritieria.UpdateWay.Compelled, out info));
         Assert.Equal("http://download.game.example/ValviDor.apk", info.Url);
         Assert.False(UpdateCritieria.Filter(UpdateCritieria.UpdateWay.Alternative));
+    }
+
+    [Fact]
+    public void ShippedLuckyWheelAndLoginRewardsReadAsTheWheelReadsThem()
+    {
+        // The game hall sends these two in the message body; LuckyWheel reads them this way.
+        LuckyWheelConfig wheel = (LuckyWheelConfig)new XmlSerializer(typeof(LuckyWheelConfig)).Deserialize(new StringReader(Shipped("LuckyWheel.xml")));
+        Assert.Equal(12, wheel.MaxRouletteItem);
+        Assert.Equal(12, wheel.RouletteItems.Length);
+        LoginRewardsConfig login = (LoginRewardsConfig)new XmlSerializer(typeof(LoginRewardsConfig)).Deserialize(new StringReader(Shipped("LoginRewards.xml")));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, login.LoginRewardsItems.Select(item => item.strDayIndex));
     }
 }
