@@ -12,6 +12,9 @@ public class StartTests
         TextReader stdin = Console.In;
         StringWriter output = new StringWriter();
         string data = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
+        // The statics a new process would start with; Main prints to the console.
+        JobRun.Reset();
+        Host.Out = null;
         try
         {
             Console.SetOut(output);
