@@ -8,13 +8,6 @@ using Xunit;
 
 public class ConfigTests
 {
-    static void Start()
-    {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-        Program.Register();
-    }
-
     static string Shipped(string name)
     {
         DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
@@ -34,7 +27,7 @@ public class ConfigTests
     [Fact]
     public void ShippedConfigsDownloadThroughTheGameHallAndGiveRoomsMatchesAndGoods()
     {
-        Start();
+        JobRun.Reset();
         LoginManager.CurrentPlatform = Apollo.ApolloPlatform.Wechat;
         string reloaded = null;
         Action<string, ushort> onReload = (name, id) => reloaded += name + ":" + id + ";";
@@ -79,7 +72,7 @@ public class ConfigTests
     [Fact]
     public void UpdateCheckAsksForAnUpdateOnlyWhenTheLogConfigDoes()
     {
-        Start();
+        JobRun.Reset();
         // The game hall copies its log config to <data>/Log243/LogConfig.xml and names the folder.
         TSDKWrapper.Instance.QueryWhitelistPath();
         Host.Wait(0.5f);
