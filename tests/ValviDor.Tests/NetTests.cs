@@ -51,6 +51,26 @@ public class NetTests
     }
 
     [Fact]
+    public void ASignInOnTheLoginScreenIsTakenToTheLobbyWithoutAnAccountHandOff()
+    {
+        Start();
+        Apollo.StandIn.SetAccount("none");
+        Host.Start("Login");
+        Host.Wait(1);
+        // What LoginManager's PC login does with the typed id and password.
+        LocalStorage.Reset();
+        TSDKWrapper.Instance.PrepareLoginHandler();
+        TSDKWrapper.Instance.OnTSDKMessage(new TSDKMessage.U2TMsgCtLogin { cmdId = 4, uin = TSDKWrapper.GetBytes("10002", 20), pwd = TSDKWrapper.GetBytes("pw", 20) });
+        Host.Wait(3);
+
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.Contains("CtLogin {cmdId: 4, uin: \"10002\", pwd: \"pw\"}", Native.Received);
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("SetLoginInfo"));
+        Assert.Equal(10002u, LocalStorage.Uin);
+        Assert.Equal("测试员", LocalStorage.NickString);
+    }
+
+    [Fact]
     public void APushedBalanceChangeRefreshesTheMoneyThroughTheSessionsMessageCenter()
     {
         Start();
