@@ -85,13 +85,27 @@ public static class Program
         UnityEngine.Object.DestroyImmediate(lobby.rankingNormal);
         lobby.rankingNormal = null;
         root.AddComponent<AddQQorWXFriend>();
-        root.AddComponent<Lobby.PopupsController>();
+        Popups(root.AddComponent<Lobby.PopupsController>(), typeof(Update.PopupController), typeof(Lobby.NoticeBoard.PopupController),
+            typeof(Lobby.Tutorial.EntryPopupController), typeof(Lobby.Tutorial.CompletePopupController), typeof(Lobby.DailyBonus.PopupController));
         // Made plain, so that its manager reference is the scene's and not a filled-in placeholder.
         GameObject modes = new GameObject("ModeSelectButtons");
         modes.transform.parent = root.transform;
         modes.AddComponent<ModeSelectButtons>().LobbyManager = lobby;
         Host.Root("InviteFriendManager", typeof(InviteFriendManager));
         Host.Root("OlympicReminder", typeof(Lobby.Match.OlympicReminder));
+    }
+
+    // The popups the lobby shows in turn on entry (the controller's inspector list): each prefab
+    // carries its script and the destroy event that moves the chain on.
+    static void Popups(Lobby.PopupsController controller, params Type[] scripts)
+    {
+        List<GameObject> prefabs = new List<GameObject>();
+        foreach (Type t in scripts)
+        {
+            Host.AddPrefab("Prefabs/Popup/" + t.FullName, t, typeof(WithEvents.Destroy));
+            prefabs.Add(Resources.Load<GameObject>("Prefabs/Popup/" + t.FullName));
+        }
+        controller.PopupPrefabs = prefabs.ToArray();
     }
 
     // Sign-in: the login bars under "Panel", whose LoginManager does the signing in; the bars'
@@ -148,7 +162,9 @@ public static class Program
         root.AddComponent<GameRecord>();
         root.AddComponent<MainGameViewController>();
         root.AddComponent<Chat>();
-        root.AddComponent<GiftSystem>();
+        // Gifts fly between the seats' avatars, in local seat order: right, me, left, partner.
+        root.AddComponent<GiftSystem>().playerFaces = Array.ConvertAll(new[] { "youbian", "xiabian", "zuobian", "shangbian" },
+            seat => root.transform.Find(seat + "/Sprite"));
     }
 
     static void Loading()
@@ -208,12 +224,54 @@ public static class Program
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
         Host.AddPrefab("Prefabs/Game/LianDaStore", typeof(LianDaStore));
         Host.AddPrefab("Prefabs/Game/Share Normal", typeof(NormalShare));
+        Host.AddPrefab("Prefabs/Game/Share Special", typeof(SpecialShare));
         Host.AddPrefab("Prefabs/Match/MatchShare", typeof(MatchShare));
         Host.AddPrefab("Prefabs/Game/Bubble Left", typeof(ChatBubble));
         Host.AddPrefab("Prefabs/Game/Bubble Right", typeof(ChatBubble));
         // The result's score effects: a sprite and the amount's label.
         Host.AddPrefab("Prefabs/Prefabs_effects/AddMoney", typeof(UISprite), typeof(UILabel));
         Host.AddPrefab("Prefabs/Prefabs_effects/DeleteMoney", typeof(UISprite), typeof(UILabel));
+        // The store's tabs in the order of StoreNew.GoodsType, each tab's change selecting it; the
+        // goods grid sits in the store's scroll view.
+        MonoBehaviour store = Tabs("Prefabs/StoreNew", typeof(StoreNew), "toggleList", "UISelectTab", "coinTab", "diamondTab", "toolsTab", "exchangeTab");
+        if (store != null)
+        {
+            Transform view = store.transform.Find("Scroll View");
+            view.gameObject.AddComponent<UIScrollView>();
+            ((GameObject)store.GetType().GetField("goodsGrid").GetValue(store)).transform.parent = view;
+            ((UIButton)store.GetType().GetField("myBagButton").GetValue(store)).onClick.Add(new EventDelegate(store, "ShowMyBag"));
+        }
+        // The bag's tools and tickets tabs.
+        Tabs("Prefabs/MyBagPopup", typeof(MyBag.MyBagPopup), "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+    }
+
+    // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named
+    // by these fields or children (in order), one group, and each toggle's change calls METHOD on the script
+    // (with the toggle, when METHOD takes it).
+    static MonoBehaviour Tabs(string path, Type script, string list, string method, params string[] toggles)
+    {
+        Type[] t = { script };
+        Host.AddPrefab(path, t);
+        MonoBehaviour owner = (MonoBehaviour)((GameObject)Resources.Load(path)).GetComponent(t[0]);
+        System.Reflection.FieldInfo field = t[0].GetField(list);
+        UIToggle[] tabs = new UIToggle[toggles.Length];
+        int group = path.GetHashCode();
+        for (int i = 0; i < toggles.Length; i++)
+        {
+            System.Reflection.FieldInfo named = t[0].GetField(toggles[i]);
+            tabs[i] = named != null ? (UIToggle)named.GetValue(owner) : owner.transform.Find(toggles[i]).gameObject.AddComponent<UIToggle>();
+            tabs[i].group = group;
+            EventDelegate call = new EventDelegate(owner, method);
+            if (call.parameters.Length > 0)
+                call.parameters[0].obj = tabs[i];
+            tabs[i].onChange.Add(call);
+        }
+        if (field.FieldType.IsArray)
+            field.SetValue(owner, tabs);
+        else
+            foreach (UIToggle tab in tabs)
+                ((System.Collections.IList)field.GetValue(owner)).Add(tab);
+        return owner;
     }
 
     // The shipped StreamingAssets folder: 002_ValviDor/StreamingAssets in the repository above the executable.
