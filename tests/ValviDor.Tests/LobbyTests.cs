@@ -96,6 +96,19 @@ public class LobbyTests : IDisposable
         Assert.Equal(9243u, LocalStorage.SceneId);
     }
 
+    [Fact]
+    public void AFreeSpinLeftTodayOpensTheLuckyWheelAmongTheEntryPopups()
+    {
+        EnterLobby("{ \"on\": \"ReqLuckyWheelStatus\", \"reply\": [ { \"code\": \"OnNotifyLuckyWheelStatus\", \"type\": \"T2UMsgLuckyWheelStatus\", "
+            + "\"fields\": { \"iRet\": 0, \"iSucLoginDay\": 3, \"iConfigID\": 5, \"iFreeCount\": 1 } } ] }");
+        Host.Wait(3);
+
+        Assert.NotNull(Host.Find("UI Root/LuckyWheel"));
+        // The wheel takes the status the popup fetched, with the broke-shop config besides.
+        Assert.Single(Native.Received, l => l.StartsWith("ReqLuckyWheelStatus"));
+        Assert.Contains("ReqCustomizeConfig {cmdId: 217, iConfigNum: 3, iConfigIDs: [5, 100, 2]}", Native.Received);
+    }
+
     // Opens the mail panel with these friend mails (charm mails: "2,N" rewards, claimed with their
     // msgid), claims them all, and returns the requests sent from then on, balance queries left out.
     string[] ReceiveAll(string extraRules, params int[] charmMailIds)
