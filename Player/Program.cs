@@ -56,9 +56,12 @@ public static class Program
         TSDKNative.Native.Install(RulesFile);
     }
 
+    // The first scene, loaded once: also the object the native side reports update checks and
+    // downloads to (it keeps itself across scenes).
     static void Splash()
     {
         Host.Root("Splash", typeof(global::Splash), typeof(VelmeDor.U3DAutomation.U3DAutomationBehaviour));
+        Host.Root("UpdateProgressCallback", typeof(UpdateProgressCallback));
     }
 
     // The lobby: the NGUI root holds the lobby's manager; the code opens its panels under the root
@@ -107,7 +110,6 @@ public static class Program
             Bind(Host.Child(buttons, "WeChatButton", typeof(UIButton)), manager, "onWeChatButtonClick");
         }
         root.AddComponent<global::Login>();
-        Host.Root("UpdateProgressCallback", typeof(UpdateProgressCallback));
     }
 
     // An inspector binding: a click on the button calls METHOD(button) on the script.
