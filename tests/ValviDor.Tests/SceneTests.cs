@@ -109,6 +109,16 @@ public class SceneTests : IDisposable
     }
 
     [Fact]
+    public void TheLobbyOpensItsStoreOnceHowEverOftenItIsAskedFor()
+    {
+        ToLobby();
+        Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/topBar/Add Diamond Button\"", "wait 1");
+        string screen = Host.Dump("UI Root");
+        Assert.Equal(screen.IndexOf("\n  Store\n", StringComparison.Ordinal), screen.LastIndexOf("\n  Store\n", StringComparison.Ordinal));
+        Assert.Contains("\n  Store\n    goodsGrid\n", screen);
+    }
+
+    [Fact]
     public void QuickPlaySeatsThePlayerAtADealtTableAndOffersTheCalls()
     {
         ToTable();
