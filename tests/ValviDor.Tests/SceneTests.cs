@@ -115,7 +115,7 @@ public class SceneTests : IDisposable
         Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/topBar/Add Diamond Button\"", "wait 1");
         string screen = Host.Dump("UI Root");
         Assert.Equal(screen.IndexOf("\n  Store\n", StringComparison.Ordinal), screen.LastIndexOf("\n  Store\n", StringComparison.Ordinal));
-        Assert.Contains("\n  Store\n    goodsGrid\n", screen);
+        Assert.Contains("myBagButton", Host.Dump("UI Root/Store"));
     }
 
     [Fact]
