@@ -182,13 +182,18 @@ public static class Program
         GameObject tips = Host.Child(root, "zany");
         foreach (string name in new[] { "mask", "tipBox0", "tipBox20", "tipBox50", "tipBox60", "click5", "click30", "click90", "guideSprite70", "tipWireframe40" })
             Host.Child(tips, name).SetActive(false);
-        foreach (string name in new[] { "Tip Box 01", "Tip Box 11", "Tip Label 11" })
-            Host.Child(root, name).SetActive(false);
+        GameObject firstTip = Host.Child(root, "Tip Box 01", typeof(UIButton));
+        GameObject roundTip = Host.Child(root, "Tip Box 11", typeof(UIButton));
+        Host.Child(root, "Tip Label 11").SetActive(false);
         CallButtons(root);
         root.AddComponent<ValviDor.Model.TutorialPlaySceneData>();
         root.AddComponent<ValviDor.Model.TutorialCardDataLogic>();
         root.AddComponent<ValviDor.Model.TutorialCounterTimer>();
-        root.AddComponent<TutorialViewController>();
+        TutorialViewController view = root.AddComponent<TutorialViewController>();
+        firstTip.GetComponent<UIButton>().onClick.Add(new EventDelegate(view, "OnTutorialTipBoxClicked0"));
+        Bind(roundTip, view, "OnTutorialTipBoxClicked");
+        firstTip.SetActive(false);
+        roundTip.SetActive(false);
     }
 
     // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.

@@ -165,7 +165,7 @@ public class SceneTests : IDisposable
         ToTutorial();
         Run("wait 5", "tap \"UI Root/zany/click5\"", "wait 10", "tap \"UI Root/zany/mask\"",
             "tap \"UI Root/MainGameController/MyCard/L_Card018\"", "tap \"UI Root/zany/click90\"", "wait 2",
-            "send \"UI Root\" OnTutorialTipBoxClicked0", "tap \"UI Root/MainGameController/MyCard/L_Card014\"", "tap \"UI Root/PlayCardBtn\"",
+            "tap \"UI Root/Tip Box 01\"", "tap \"UI Root/MainGameController/MyCard/L_Card014\"", "tap \"UI Root/PlayCardBtn\"",
             "wait 18");
         Assert.Contains("shengjiLabel label \"升1级\"", Host.Dump("UI Root/TutorialGameWin"));
         Run("tap \"UI Root/TutorialGameWin/jixuBtn\"", "wait 1");
