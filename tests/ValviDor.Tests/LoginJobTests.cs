@@ -6,8 +6,13 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class LoginJobTests
+public class LoginJobTests : IDisposable
 {
+    public void Dispose()
+    {
+        Host.Out = null;
+    }
+
     const string QQ = "UI Root/Panel/LoginBariAndroid/QQButton";
     const string WeChat = "UI Root/Panel/LoginBariAndroid/WeChatButton";
 
