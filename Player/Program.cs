@@ -238,6 +238,7 @@ public static class Program
         Prefab("Prefabs/SetingPanel", "Setting");
         Prefab("Prefabs/guanyuPanel", "About");
         Prefab("Prefabs/bangzhuPanel", "Help");
+        Prefab("Prefabs/fankuiPanel", "Feedback");
         Prefab("Prefabs/Lobby/Mail/MailPanel", "Mail2.MailPanel");
         Prefab("Prefabs/Popup/LuckyWheel", "LuckyWheel");
         Prefab("Prefabs/TutorialAcceptAward", "TutorialAcceptAward");

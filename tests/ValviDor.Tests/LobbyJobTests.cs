@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using TSDKNative;
+using UnityEngine;
+using Xunit;
+
+public class LobbyJobTests : IDisposable
+{
+    const string Rooms = "UI Root/zoneList/XuanChang/RoomScrollView/Grid/";
+
+    public void Dispose()
+    {
+        Host.Out = null;
+    }
+
+    static int Sent(string prefix)
+    {
+        return Native.Received.Count(l => l.StartsWith(prefix));
+    }
+
+    [Fact]
+    public void ComingBackFromARoomReopensItsRoomListUnderTheTopBar()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        LocalStorage.SceneId = 3243;
+        Application.LoadLevel("XuanChang");
+        Host.Wait(1);
+
+        string screen = Host.Dump("UI Root");
+        Assert.Contains("coinLabel label \"52000\"", screen);
+        Assert.Contains("VIPMark sprite \"QQVIPIcon_avatar\"", screen);
+        Assert.Contains("XuanChangTitle sprite \"Top-Title-0\"", screen);
+        Assert.Contains("difen label \"底分200\"", Host.Dump(Rooms + "Room2"));
+        Assert.Null(Host.Find("UI Root/partitionContent"));
+    }
+
+    [Fact]
+    public void TheRoomListChecksTheBeansBeforeEnteringARoom()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterClassic");
+        Assert.Contains("Info label \"5千-10万豆\"", Host.Dump(Rooms + "Room1"));
+        Assert.Contains("tuijianchangci", Host.Dump(Rooms + "Room1"));
+
+        Host.Execute("tap \"" + Rooms + "Room3\"");
+        Assert.Contains("BeanNotInRangeIconPanel", Host.Dump(Rooms + "Room3"));
+        Assert.Equal(0, Sent("QuickEnterGame"));
+        Host.Wait(2.5f);
+        Assert.DoesNotContain("BeanNotInRangeIconPanel", Host.Dump(Rooms + "Room3"));
+
+        Host.Execute("tap \"" + Rooms + "Room1\"");
+        Assert.Contains("QuickEnterGame {cmdId: 9, sceneId: 2243, isQuery: False}", Native.Received);
+    }
+
+    [Fact]
+    public void AnUnfinishedGameElsewhereIsOfferedAndReEntered()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"QuickEnterGame\", \"match\": \"sceneId: 2243\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"iResultID\": 0, \"dwSceneID\": 3243 } } ] },"
+            + " { \"on\": \"QuickEnterGame\", \"reply\": [ { \"code\": \"RspEnterRoomSuccess\", \"type\": \"T2UMsgEnterRoom\", \"fields\": { \"iPlayerID\": 101, \"nRoomID\": 1, \"isInGame\": 1 } } ] } ]"));
+        JobRun.Lobby();
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterClassic");
+        Host.Execute("tap \"" + Rooms + "Room1\"");
+        Host.Frame();
+        Assert.Equal("您在[ff9900]经典-中级[-]有未完成的游戏，是否重回？", JobRun.AlertText());
+
+        JobRun.Confirm();
+        Host.Wait(1);
+        Assert.Contains("QuickEnterGame {cmdId: 9, sceneId: 3243, isQuery: False}", Native.Received);
+        Assert.Equal(3, Application.loadedLevel);
+        Assert.Equal(3243u, LocalStorage.SceneId);
+        Assert.True(LocalStorage.IsInGame);
+    }
+
+    [Fact]
+    public void BackGoesFromTheRoomListToTheModesAndThenAsksToSignOut()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterClassic");
+        Host.Execute("tap \"UI Root/BackButton\"");
+        Assert.NotNull(Host.Find("UI Root/partitionContent"));
+        Assert.Null(JobRun.AlertText());
+
+        Host.Execute("tap \"UI Root/BackButton\"");
+        Assert.Equal("您确定要退出到登录选择界面么？", JobRun.AlertText());
+        JobRun.Confirm();
+        Host.Wait(1);
+        Assert.Contains("ReSet {cmdId: 3, needNotifyServer: True}", Native.Received);
+        Assert.Equal(2, Application.loadedLevel);
+        Assert.Equal(0u, LocalStorage.SceneId);
+    }
+}
