@@ -35,13 +35,29 @@ static class JobRun
         return file;
     }
 
+    /// <summary>A file of the repository.</summary>
+    public static string Repository(string relative)
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, relative)))
+            dir = Path.GetDirectoryName(dir);
+        return Path.Combine(dir, relative);
+    }
+
+    /// <summary>The update config the game hall keeps (as a whitelist update names it), asking for this version.</summary>
+    public static void UpdateConfig(string minVersion, string newVersion)
+    {
+        string config = Path.Combine(Host.DataPath, "Update", "LogConfig.xml");
+        Directory.CreateDirectory(Path.GetDirectoryName(config));
+        string shipped = File.ReadAllText(Repository(Path.Combine("002_ValviDor", "Config", "Log243", "LogConfig.xml")));
+        File.WriteAllText(config, shipped.Replace("MiniVersion=\"2.9.0\"", "MiniVersion=\"" + minVersion + "\"").Replace("CurrVersion=\"2.9.23\"", "CurrVersion=\"" + newVersion + "\""));
+        PlayerPrefs.SetString("LogConfigPath", config);
+    }
+
     /// <summary>A rules file: these rules (a JSON array) ahead of the default rules, which answer the rest.</summary>
     public static string With(string rules)
     {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Player", "rules", "default.json")))
-            dir = Path.GetDirectoryName(dir);
-        JsonNode all = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Player", "rules", "default.json")));
+        JsonNode all = JsonNode.Parse(File.ReadAllText(Repository(Path.Combine("Player", "rules", "default.json"))));
         JsonArray list = all["rules"].AsArray();
         JsonArray extra = JsonNode.Parse(rules).AsArray();
         for (int i = extra.Count - 1; i >= 0; i--)

@@ -93,3 +93,78 @@ public class LobbyJobTests : IDisposable
         Assert.Equal(0u, LocalStorage.SceneId);
     }
 }
+
+public class LobbyPopupJobTests : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Out = null;
+    }
+
+    [Fact]
+    public void AnOptionalUpdateIsTheFirstLobbyPopupAndClosingItMovesOn()
+    {
+        JobRun.Reset();
+        JobRun.UpdateConfig("2.9.0", "3.0.1");
+        JobRun.Lobby();
+        Host.Wait(1);
+        Assert.Contains("发现新版本，是否更新？", Host.Dump("UI Root/Update_Alternative"));
+        Assert.NotNull(Host.Find("UI Root/DummyMask"));
+        Assert.DoesNotContain("Popups, Controller: Displaying popup #1.", JobRun.Output.ToString());
+
+        Host.Execute("send \"UI Root/Update_Alternative\" CloseBoard");
+        Host.Wait(1);
+        Assert.Null(Host.Find("UI Root/Update_Alternative"));
+        Assert.Contains("Popups, Controller: Displaying popup #2.", JobRun.Output.ToString());
+    }
+
+    [Fact]
+    public void ATextNoticeInItsTimeShowsOnceAndEnteringARoomEndsThePopups()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"GameLoginBegin\", \"reply\": [ { \"code\": \"NotifyLoginUin\", \"type\": \"T2UMsgSetLoginUin\", \"fields\": { \"loginUin\": 20001 } }, { \"code\": \"RspGameLoginEnd\" } ] } ]"));
+        Apollo.StandIn.NoticesFile = JobRun.Rules("[ { \"ContentType\": \"APO_CONTENTTYPE_TEXT\", \"MsgScene\": \"2\", \"StartTime\": \"0\", \"EndTime\": \"4102444800\", \"MsgTitle\": \"维护公告\", \"MsgContent\": \"今晚两点停机维护。\", \"MsgUrl\": \"\" },"
+            + " { \"ContentType\": \"APO_CONTENTTYPE_TEXT\", \"MsgScene\": \"2\", \"StartTime\": \"0\", \"EndTime\": \"1\", \"MsgTitle\": \"过期公告\", \"MsgContent\": \"旧\", \"MsgUrl\": \"\" } ]");
+        JobRun.Lobby();
+        Host.Wait(1);
+        string board = Host.Dump("UI Root/Notice_Board");
+        Assert.Contains("TitleLabel label \"维护公告\"", board);
+        Assert.Contains("ContentLabel label \"今晚两点停机维护。\"", board);
+
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterXiuxian");
+        Host.Wait(1);
+        Assert.Null(Host.Find("UI Root/Notice_Board"));
+        Assert.Null(Host.Find("UI Root/DummyMask"));
+        Assert.DoesNotContain("过期公告", JobRun.Output.ToString());
+    }
+
+    [Fact]
+    public void ANewPlayerIsOfferedTheTutorialAndItsStartButtonOpensIt()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"ReqMissionStatus\", \"match\": \"nTransparent: 1\", \"reply\": [ { \"code\": \"OnNotifyTutorialMissionStatus\", \"type\": \"T2UMsgMissionStatusMgr\", \"fields\": { \"resultID\": 0, \"uin\": 10001, \"transparent\": 1, \"gameID\": 243, \"missionNum\": 1,"
+            + " \"missionStatus\": [ { \"gameID\": 243, \"missionID\": 81, \"missionStatus\": 2, \"countValueNum\": 1, \"countValue\": [0] } ] } } ] } ]"));
+        JobRun.Lobby();
+        Host.Wait(1);
+        Assert.NotNull(Host.Find("UI Root/LeadingTutorialHead"));
+
+        Host.Execute("tap \"UI Root/LeadingTutorialHead/Start\"");
+        Host.Wait(1);
+        Assert.Equal(5, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void BackFromTheTutorialTheCompletionPopupShowsOnce()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        // The tutorial's end leaves the flag and loads the lobby.
+        LocalStorage.IsShowTutorialEnd = true;
+        Application.LoadLevel("XuanChang");
+        Host.Wait(2);
+        Assert.NotNull(Host.Find("UI Root/LeadingTutorialTail"));
+        Assert.False(LocalStorage.IsShowTutorialEnd);
+        Host.Execute("tap \"UI Root/LeadingTutorialTail/Close\"");
+        Host.Wait(1);
+        Assert.Null(Host.Find("UI Root/LeadingTutorialTail"));
+        Assert.Contains("Popups, Controller: Displaying popup #4.", JobRun.Output.ToString());
+    }
+}
