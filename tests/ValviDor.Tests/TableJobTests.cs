@@ -60,32 +60,40 @@ public class TableJobTests : IDisposable
     string Output => output.ToString();
 
     // Quick play from the lobby: seated at a dealt table, the call bar up.
-    void ToTable(bool savedSignIn = true)
+    void ToTable(Func<string, string> rules = null, string mode = "EnterClassic")
     {
         Host.Reset();
         Host.Out = output;
         Host.DataPath = data;
         Host.Platform = RuntimePlatform.Android;
         Apollo.StandIn.Reset();
-        Apollo.StandIn.SavedSignIn = savedSignIn;
+        Apollo.StandIn.SavedSignIn = true;
         LocalStorage.Reset();
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
         Program.RulesFile = Repository(Path.Combine("Player", "rules", "table.json"));
+        if (rules != null)
+        {
+            // The table's rules with this test's change.
+            string file = Path.Combine(data, "rules.json");
+            Directory.CreateDirectory(data);
+            File.WriteAllText(file, rules(File.ReadAllText(Program.RulesFile)));
+            Program.RulesFile = file;
+        }
         Program.Register();
         Program.RulesFile = null;
         Host.Start("Loading");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
-        Run("send \"UI Root/ModeSelectButtons\" EnterClassic", "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
+        Run("send \"UI Root/ModeSelectButtons\" " + mode, "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
         Assert.Equal(3, Application.loadedLevel);
     }
 
     // We call diamonds, take the bottom as banker and bury the eight bottom cards again: our lead.
-    void ToPlay()
+    void ToPlay(Func<string, string> rules = null, string mode = "EnterClassic")
     {
-        ToTable();
+        ToTable(rules, mode);
         Run("tap \"UI Root/QiangZhuGroup/fangkuai\"", "wait 12");
         Tap(18, 19, 20, 25, 26, 31, 32, 33);
         Run("tap \"UI Root/KoudiBtn\"", "wait 2");
@@ -204,5 +212,198 @@ public class TableJobTests : IDisposable
         Push("[{\"code\": \"OnNotifyChat\", \"type\": \"T2UOnChat\", \"fields\": {\"tableId\": 7, \"playerId\": 103, \"type\": 3, \"talkId\": 3}}]");
         Host.Wait(0.5f);
         Assert.Contains("Word label \"快点吧，我等的花儿都要谢了\"", Host.Dump("UI Root/Bubble Right"));
+    }
+
+    void ToResult()
+    {
+        PlayOneTrick();
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 7");
+    }
+
+    [Fact]
+    public void ContinueAfterTheResultReadiesForTheNextHand()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/jixuBtn\"", "wait 1");
+        Assert.Contains("ReqReady {cmdId: 101}", Native.Received);
+        Assert.DoesNotContain("GameWin", Host.Dump("UI Root"));
+    }
+
+    [Fact]
+    public void TheGameRecordListsTheSettledHand()
+    {
+        ToResult();
+        Run("send \"UI Root\" ShowGameRecord");
+        string record = Host.Dump("UI Root/gameRecordPrefab/Game Record Scroll");
+        Assert.Contains("Result 0 label \"胜\"", record);
+        Assert.Contains("Nick label \"小明\"\n      Coin label \"+1200\"", record);
+        Assert.Contains("Nick label \"陈小禾\"\n      Coin label \"-1200\"", record);
+    }
+
+    [Fact]
+    public void TheResultsShareButtonSharesTheBigLightPicture()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/xuanyaoBtn\"");
+        string share = Host.Dump("UI Root/share");
+        Assert.Contains("Word sprite \"specialshare_word_1_2\"", share);
+        Assert.Contains("Bean Number label \"+ 1200\"", share);
+        Run("tap \"UI Root/share/Share Session\"", "wait 1");
+        // The signed-in platform's session gets the captured picture.
+        Assert.Matches("Apollo: SendTo(QQWithPhoto QQ|WeixinWithPhoto WEIXIN_FRIEND) ", Output);
+    }
+
+    [Fact]
+    public void CounterBuryIsOfferedInTurnAndGivingUpTellsTheServer()
+    {
+        ToTable();
+        // The right-hand opponent takes the bottom and buries; the partner and the left pass.
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-chaodi.json")), "wait 1");
+        Assert.Contains("label label \"可以选择炒底，也可以点“不炒”\"", Host.Dump("UI Root/Bubble_GuideLine"));
+        Run("tap \"UI Root/chaodi/btnGiveUp\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUITEANTI {nTLVNum: 0, astTLVInfo: []}", Native.Received);
+        Assert.DoesNotContain("btnGiveUp", Host.Dump("UI Root/chaodi"));
+    }
+
+    // The left opponent trumps our spade ace (the 10 of spades scores for them) and leads: LEAD.
+    void TrumpedTrick()
+    {
+        ToPlay();
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-follow.json")));
+    }
+
+    void FollowAfterATrumpedTrick(string lead)
+    {
+        TrumpedTrick();
+        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": " + lead.Split(',').Length + ", \"m_cards\": [" + lead + "], \"m_realcards\": [" + lead +
+            "], \"iM_realcardsnum\": " + lead.Split(',').Length + ", \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2") + "]");
+        Run("wait 3");
+    }
+
+    // A heart pair led: we hold four single hearts, so any two of them may follow and the rest is greyed.
+    [Fact]
+    public void FollowingAPairGreysTheCardsThatMayNotFollowAndPlaysTheChosenPair()
+    {
+        FollowAfterATrumpedTrick("39, 39");
+        ValviDor.Model.UpCard[] hand = View.myCards;
+        Assert.All(hand, c => Assert.Equal(c.m_Shape != 2 || c.m_Number == 2, c.Disabled));
+        Assert.DoesNotContain(hand, c => c.bSelect);
+        Tap(17, 18);
+        Run("tap \"UI Root/PlayCardBtn\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_GIVE_CARDS {nTLVNum: 0, astTLVInfo: [], iCardnum: 2, iNRemainCardNum: 24, m_cards: [33, 44]}", Native.Received);
+    }
+
+    // A heart tractor led: our four hearts are the only legal follow.
+    [Fact]
+    public void FollowingATractorPreselectsTheOnlyLegalPlayAndPlaysItWhenTimeRunsOut()
+    {
+        FollowAfterATrumpedTrick("39, 39, 40, 40");
+        Assert.Contains("OnlyChoiceUI\n  Container", Host.Dump("UI Root/OnlyChoiceUI"));
+        Assert.Equal(new[] { 33, 44, 43, 41 }, View.myCards.Where(c => c.bSelect).Select(c => (int)c.ToServerCardCode()));
+        Run("wait 6");
+        Assert.Contains(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_TRUST_ON_GIVE_CARDS") && l.Contains("iCardsNum: 4"));
+    }
+
+    [Fact]
+    public void ATrumpKillShowsTheKillMarksAndTheTrickScoresForTheOpponents()
+    {
+        TrumpedTrick();
+        Run("wait 0.5");
+        string table = Host.Dump("UI Root");
+        Assert.Contains("\n  bile\n  feibiao\n", table);
+        Assert.Contains("[sound] bile", Output);
+        Assert.Equal(2, Data.BigLocalSeatID);
+        Run("wait 2");
+        Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
+    }
+
+    // The left opponent throws the king and a pair of tens in hearts; the throw fails and only
+    // the pair is played.
+    [Fact]
+    public void AFailedThrowShowsTheAttemptThenOnlyTheForcedCards()
+    {
+        TrumpedTrick();
+        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": 3, \"m_cards\": [45, 42, 42], \"m_realcards\": [42, 42], \"iM_realcardsnum\": 2," +
+            " \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2, \"chBfailshuaipai\": 1") + "]");
+        Run("wait 0.2");
+        Assert.Contains("[sound] shuaiPaiFailed", Output);
+        Assert.Equal(3, Host.Dump("Out_CardPool").Split("Shape sprite \"红桃\"").Length - 1);
+        Run("wait 1.5");
+        string shown = Host.Dump("Out_CardPool");
+        Assert.Equal(2, shown.Split("Number sprite \"10-\"").Length - 1);
+        Assert.DoesNotContain("13-", shown);
+    }
+
+    // With the card counter in the bag, the table offers it; the cards played so far are dimmed.
+    [Fact]
+    public void TheCardCounterOwnedInTheBagShowsThePlayedCardsDimmed()
+    {
+        ToPlay(rules => rules.Replace("\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 0}",
+            "\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 1, \"infos\": [{\"seq\": 1, \"iD\": 3002, \"count\": 1}]}"));
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
+        Run("tap \"UI Root/RemeberCardSprite\"");
+        Assert.Contains("ColorBackgroundSprite", Host.Dump("UI Root/RemeberCardSprite/BackgroundWidget"));
+        var grid = Host.Find("UI Root/RemeberCardSprite/BackgroundWidget/ColorBackgroundSprite").GetComponentsInChildren<UISprite>()
+            .Where(sprite => sprite.gameObject.name == "CardSprite" && sprite.alpha == 0.15f)
+            .Select(sprite => sprite.transform.Find("NumLabel").GetComponent<UILabel>().text);
+        Assert.Equal(new[] { "A", "Q", "10", "9" }, grid);
+    }
+
+    // A continuous-play (连打) room: the server says our beans ran out; after the hand the
+    // diamond-for-beans offer counts down, and declining it quits the run.
+    [Fact]
+    public void ContinuousPlayOffersBeansWhenOursRunOutAndDecliningQuitsTheRun()
+    {
+        ToPlay(mode: "EnterLianda");
+        Assert.Equal(11243u, LocalStorage.SceneId);
+        Tap(14);
+        Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
+        Push("[" + Game("CMD_NOTIFY_CONTINUOUS_EVENT", "\"nEventID\": 3, \"iChair\": 1, \"Value\": [0, 0, 0, 0]") + "]");
+        Run("wait 0.5");
+        Assert.Contains("Tips label \"您的豆子不足，游戏结束\"", Host.Dump("UI Root/UTips"));
+        Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 9");
+        Assert.Contains("TitleAndInfo label \"豆子不足，赶紧使用10钻石兑换\\n1万豆子继续挑战吧！", Host.Dump("UI Root/LianDaStore"));
+        Run("tap \"UI Root/LianDaStore/AlertBox/CancelButton\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUIT_CONTINUOUS {nTLVNum: 0, astTLVInfo: [], nSeatID: 1}", Native.Received);
+    }
+
+    // The server refuses the seat for too few beans: the broke shop (the default rules' offer)
+    // sells beans at half price for diamonds.
+    [Fact]
+    public void TooFewBeansToSitOpensTheBrokeShopOffer()
+    {
+        ToTable(rules =>
+        {
+            System.Text.Json.Nodes.JsonNode table = System.Text.Json.Nodes.JsonNode.Parse(rules);
+            System.Text.Json.Nodes.JsonNode offer = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Repository(Path.Combine("Player", "rules", "default.json"))))["rules"]
+                .AsArray().First(r => (string)r["on"] == "ReqCustomizeConfig");
+            table["rules"].AsArray().Add(offer.DeepClone());
+            return table.ToJsonString();
+        });
+        Push("[{\"code\": \"NotifySitDownResult\", \"type\": \"T2UOnSitDownResult\", \"fields\": {\"dwResultID\": 10810}}]");
+        Run("wait 1");
+        string shop = Host.Dump("UI Root/brokeShop");
+        Assert.Contains("Label label \"2万豆子\"", shop);
+        Assert.Contains("Price label \"6\"", shop);
+        Run("tap \"UI Root/brokeShop/douzi0/btnBuy\"");
+        Assert.Contains("你想以[c35588]6[-]钻石兑换2万欢乐豆？", Host.Dump("UI Root/Alert"));
+    }
+
+    // A flower for the right-hand player from the profile opened on the avatar; the server's
+    // notice flies the flower between the faces and shows the charm change.
+    [Fact]
+    public void AGiftFromTheProfileIsSentAndItsNoticeShowsTheFlowerAndTheCharm()
+    {
+        ToTable();
+        Run("tap \"UI Root/youbian/Sprite\"", "wait 1", "tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"");
+        Assert.Contains("ReqGiveGiftOnTable {cmd: 228, targetUin: 10004, tableId: 7, itemId: 1, nickName: \"小明\"}", Native.Received);
+        Push("[{\"code\": \"OnNotifyGiveGiftOnTable\", \"type\": \"T2UMsgNotifyGiveGiftOnTable\", \"fields\": {\"sourceUin\": 10001, \"targetUin\": 10004," +
+            " \"itemId\": 1, \"sourceCharmDelta\": 0, \"sourceCharmResult\": 0, \"targetCharmDelta\": 1, \"targetCharmResult\": 0}}]");
+        Run("wait 0.5");
+        string table = Host.Dump("UI Root");
+        Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
+        Assert.Contains("Charm Delta label \"+1\"", table);
     }
 }
