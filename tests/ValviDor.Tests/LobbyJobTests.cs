@@ -168,3 +168,144 @@ public class LobbyPopupJobTests : IDisposable
         Assert.Contains("Popups, Controller: Displaying popup #4.", JobRun.Output.ToString());
     }
 }
+
+public class LobbyMenuJobTests : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Out = null;
+    }
+
+    [Fact]
+    public void SettingsSwitchTheMusicOffAndSignOutAfterAConfirm()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/topBar/SettingButton\"");
+        Assert.Contains("uin label \"10001\"", Host.Dump("UI Root/SetingPanel"));
+        Host.Execute("tap \"UI Root/SetingPanel/yinyueswitch\"");
+        Assert.Equal(0, PlayerPrefs.GetInt("mMusicVolume", 1));
+        Assert.Contains("yinyueswitch sprite \"UI_Screen06_shezhi_off_01\"", Host.Dump("UI Root/SetingPanel"));
+
+        Host.Execute("send \"UI Root/SetingPanel\" Logout");
+        Assert.Equal("确定要注销吗？", JobRun.AlertText());
+        JobRun.Confirm();
+        Host.Wait(1);
+        Assert.Equal(2, Application.loadedLevel);
+        Assert.Contains("ReSet {cmdId: 3, needNotifyServer: True}", Native.Received);
+    }
+
+    [Fact]
+    public void FeedbackIsSentWithTheDeviceAndTheLogFollowsOnSuccess()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"SendFeedback\", \"reply\": [ { \"code\": \"RspFeedbackResult\", \"type\": \"T2UMsgFeedbackResult\", \"fields\": { \"code\": 0, \"szContent\": \"{\\\"ret\\\": 0}\" } } ] } ]"));
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/topBar/SettingButton\"");
+        Host.Execute("tap \"UI Root/SetingPanel/fankui\"");
+        Host.Execute("type \"UI Root/fankuiPanel/content\" 牌<太>难打");
+        Host.Execute("send \"UI Root/fankuiPanel\" Send_Click");
+        Host.Wait(1);
+
+        Assert.Contains(Native.Received, l => l.StartsWith("SendFeedback {cmdId: 12, content: \"牌%26#60%3b太%26#62%3b难打\nNetwork%3a Unreachable\"") && l.Contains("deviceInfo: \"ValviDor console player"));
+        Assert.Contains(Native.Received, l => l.StartsWith("UploadLog"));
+        Assert.Contains("发送成功", Host.Dump("UI Root"));
+        Assert.Contains("content\n    label label \"\"", Host.Dump("UI Root/fankuiPanel"));
+    }
+
+    [Fact]
+    public void TheMoreMenuLaysOutTheEnabledEntriesAndOpensTheTribeAndService()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("send \"UI Root\" ShowMoreOption");
+        Assert.Equal(135f, Host.Find("UI Root/bottomBar/BuluoContainer").transform.localPosition.x);
+        Host.Execute("send \"UI Root/bottomBar/BuluoContainer\" ShowBuluo");
+        Host.Execute("send \"UI Root/bottomBar/ServiceContainer\" ShowService");
+        string output = JobRun.Output.ToString();
+        Assert.Contains("Apollo: OpenUrl http://xiaoqu.qq.com/cgi-bin/bar/qqgame/handle_ticket?", output);
+        Assert.Contains("Apollo: OpenUrl http://service.game.example/help", output);
+    }
+
+    [Fact]
+    public void MemberPrivilegesPayThroughMidasAndClaimTheGiftOnlyWhenPaid()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/Container/MemberEntry\"");
+        Assert.NotNull(Host.Find("UI Root/MembersPrivilege"));
+
+        Host.Execute("send \"UI Root/MembersPrivilege\" OnSVIPOpenClick");
+        Assert.Contains("Midas: pay svip APO_SERVICETYPE_UPGRADE for standin-openid (pf standin-pf): unpaid", JobRun.Output.ToString());
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("NotifySvrOpenVipGift"));
+
+        Midas.MidasPay.PayNextOrderForTest();
+        Host.Execute("send \"UI Root/MembersPrivilege\" OnSVIPOpenClick");
+        Assert.Contains(Native.Received, l => l.StartsWith("NotifySvrOpenVipGift") && l.Contains("OpenVipGift") && l.Contains("qqviptype=2&"));
+        Assert.StartsWith("开通成功。", JobRun.AlertText());
+    }
+}
+
+public class LobbyBackgroundJobTests : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Out = null;
+    }
+
+    [Fact]
+    public void LeavingAndResumingTheAppTellsTheServer()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Pause(true);
+        Host.Pause(false);
+        int enter = Native.Received.FindIndex(l => l.StartsWith("ReqEnterInterrupt"));
+        Assert.True(enter >= 0);
+        Assert.True(Native.Received.FindIndex(l => l.StartsWith("ReqLeaveInterrupt")) > enter);
+    }
+
+    [Fact]
+    public void ReliefBeansShowTheServersTipAtTheTop()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        JobRun.Push("[ { \"code\": \"NotifySysReliefBean\", \"type\": \"T2UMsgRelief\", \"fields\": { \"ResultStr\": \"系统赠送您2000欢乐豆\", \"msgType\": 1 } } ]");
+        Host.Wait(0.5f);
+        Assert.Contains("系统赠送您2000欢乐豆", Host.Dump("UI Root/UTips"));
+    }
+
+    [Fact]
+    public void AnInviteIsReportedAsTheUsersBehaviour()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("send \"UI Root\" CheckInvite");
+        JobRun.Confirm();
+        Host.Wait(0.5f);
+        Assert.Contains("Apollo: SendToQQ QSession", JobRun.Output.ToString());
+        Assert.Contains(Native.Received, l => l.StartsWith("UserBehaviorReport") && l.Contains("Common_UserBehaviorReport"));
+    }
+
+    [Fact]
+    public void APunishmentLogoutReasonShowsTheBanAndSignsOut()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        JobRun.Push("[ { \"code\": \"NotifyLogoutReason\", \"type\": \"T2UNotifyLogoutReason\", \"fields\": { \"nResultID\": 0, \"nReason\": 8 } } ]");
+        Assert.Equal("由于违规操作，账号被封停。请规范游戏行为。", JobRun.AlertText());
+        JobRun.Confirm();
+        Host.Wait(1);
+        Assert.Equal(2, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void ANewSystemMailPushFetchesTheSystemMailAgain()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        int before = Native.Received.Count(l => l.StartsWith("GetMailInfo"));
+        JobRun.Push("[ { \"code\": \"RspMessageChange\", \"type\": \"T2UMsgMessageChange\", \"fields\": { \"messageType\": 3 } } ]");
+        Host.Wait(0.5f);
+        Assert.Equal(before + 1, Native.Received.Count(l => l.StartsWith("GetMailInfo")));
+    }
+}
