@@ -226,6 +226,7 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
