@@ -72,6 +72,8 @@ public class TableJobTests : IDisposable
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
+        // The persistent friend manager went with the host: as in a fresh process, Login makes a new one.
+        typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Program.RulesFile = Repository(Path.Combine("Player", "rules", "table.json"));
         if (rules != null)
         {
@@ -83,7 +85,8 @@ public class TableJobTests : IDisposable
         }
         Program.Register();
         Program.RulesFile = null;
-        Host.Start("Loading");
+        // Login with the saved sign-in goes through Loading to the lobby.
+        Host.Start("Login");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
         Run("send \"UI Root/ModeSelectButtons\" " + mode, "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
@@ -405,5 +408,30 @@ public class TableJobTests : IDisposable
         string table = Host.Dump("UI Root");
         Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
         Assert.Contains("Charm Delta label \"+1\"", table);
+    }
+
+    // The result closed, the menu's change-table asks for another table, and the server seats
+    // and deals again.
+    [Fact]
+    public void ChangingTableAfterTheResultSeatsAndDealsAgain()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/tuichuButton\"", "tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/changTableBtn\"", "wait 14");
+        Assert.Equal(2, Native.Received.Count(l => l.StartsWith("ReqChangeTable")));
+        Assert.Equal(HuanLeGameSo.GAME_STATUS.GS_ORDER, Data.GameStatus);
+        Assert.Equal(25, View.myCards.Length);
+    }
+
+    // A seated player asks to be our friend: the envelope flies from their avatar to ours and
+    // opens the requests.
+    [Fact]
+    public void AFriendRequestFromTheTableShowsTheEnvelope()
+    {
+        ToTable();
+        Push("[{\"code\": \"OnNotifyFriendGenericNotify\", \"type\": \"T2UFriendGenericNotify\", \"fields\": {\"notifyType\": 1, \"uin\": 10004, \"accountType\": 0, \"nickname\": \"陈小禾\"}}]");
+        Run("wait 1");
+        Assert.Contains("\n  FriendRequestEnvelopeIcon", Host.Dump("UI Root"));
+        Run("tap \"UI Root/FriendRequestEnvelopeIcon\"");
+        Assert.Contains("FriendRequests", Host.Dump("UI Root"));
     }
 }
