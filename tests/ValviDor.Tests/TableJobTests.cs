@@ -72,8 +72,6 @@ public class TableJobTests : IDisposable
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
-        // The persistent friend manager went with the host: as in a fresh process, Login makes a new one.
-        typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Program.RulesFile = Repository(Path.Combine("Player", "rules", "table.json"));
         if (rules != null)
         {
@@ -422,16 +420,16 @@ public class TableJobTests : IDisposable
         Assert.Equal(25, View.myCards.Length);
     }
 
-    // A seated player asks to be our friend: the envelope flies from their avatar to ours and
-    // opens the requests.
+    // A five-trump-cross table: after the bury the cross starts instead of the play. We hold far
+    // more than five trumps, so the panel says we can't cross, and "no cross" tells the server.
     [Fact]
-    public void AFriendRequestFromTheTableShowsTheEnvelope()
+    public void TheFiveTrumpCrossTurnsAwayABigTrumpHandAndNoCrossQuitsIt()
     {
-        ToTable();
-        Push("[{\"code\": \"OnNotifyFriendGenericNotify\", \"type\": \"T2UFriendGenericNotify\", \"fields\": {\"notifyType\": 1, \"uin\": 10004, \"accountType\": 0, \"nickname\": \"陈小禾\"}}]");
-        Run("wait 1");
-        Assert.Contains("\n  FriendRequestEnvelopeIcon", Host.Dump("UI Root"));
-        Run("tap \"UI Root/FriendRequestEnvelopeIcon\"");
-        Assert.Contains("FriendRequests", Host.Dump("UI Root"));
+        ToPlay(rules => rules.Replace("{\"type\": \"CMD_NOTIFY_GIVE\"}",
+            "{\"type\": \"CMD_NOTIFY_CROSS_START\", \"nSkipReason\": 0, \"nGiveCardSecond\": 15, \"nReceiveCardSecond\": 15}"));
+        Assert.Equal(HuanLeGameSo.GAME_STATUS.GS_CROSS, Data.GameStatus);
+        Assert.Contains("Label label \"您不满足过河条件\"", Host.Dump("UI Root/FiveCross"));
+        Run("tap \"UI Root/FiveCross/NoCross\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUIT_CROSS {nTLVNum: 0, astTLVInfo: []}", Native.Received);
     }
 }
