@@ -432,4 +432,19 @@ public class TableJobTests : IDisposable
         Run("tap \"UI Root/FiveCross/NoCross\"");
         Assert.Contains("SendGameMessage CMD_REQUEST_QUIT_CROSS {nTLVNum: 0, astTLVInfo: []}", Native.Received);
     }
+
+    // The banker chose only two cards when the bury time ran out: the last six of the hand make
+    // up the eight.
+    [Fact]
+    public void WhenTheBuryTimeRunsOutTheChosenCardsAndTheHandsLastAreBuried()
+    {
+        ToTable();
+        Run("tap \"UI Root/QiangZhuGroup/fangkuai\"", "wait 12");
+        Tap(18, 19);
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
+        Run("wait 40");
+        string bury = Assert.Single(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
+        Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
+        Assert.EndsWith(", 54, 52, 51]}", bury);
+    }
 }
