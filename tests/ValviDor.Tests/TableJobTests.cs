@@ -260,7 +260,7 @@ public class TableJobTests : IDisposable
         ToTable();
         // The right-hand opponent takes the bottom and buries; the partner and the left pass.
         Run("push " + Repository(Path.Combine("Player", "rules", "table-chaodi.json")), "wait 1");
-        Assert.Contains("label label \"可以选择炒底，也可以点“不炒”\"", Host.Dump("UI Root/Bubble_GuideLine"));
+        Assert.Contains("btnGiveUp", Host.Dump("UI Root/chaodi"));
         Run("tap \"UI Root/chaodi/btnGiveUp\"");
         Assert.Contains("SendGameMessage CMD_REQUEST_QUITEANTI {nTLVNum: 0, astTLVInfo: []}", Native.Received);
         Assert.DoesNotContain("btnGiveUp", Host.Dump("UI Root/chaodi"));
@@ -446,5 +446,18 @@ public class TableJobTests : IDisposable
         string bury = Assert.Single(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
         Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
         Assert.EndsWith(", 54, 52, 51]}", bury);
+    }
+
+    // The day's "three games" mission is done during the hand: the table's mission button shows
+    // its tip.
+    [Fact]
+    public void AMissionDoneAtTheTableLightsTheMissionButton()
+    {
+        ToTable(rules => rules.Replace("\"gameID\": 243, \"missionNum\": 0}",
+            "\"gameID\": 243, \"missionNum\": 1, \"missionInfo\": [{\"missionID\": 1, \"missionType\": 2, \"missionStat\": 2}]}"));
+        Push("[{\"code\": \"BroadcastMissionStatus\", \"type\": \"T2UMissionProgress\", \"fields\": {\"m_uiUin\": 10001, \"m_shGameID\": 243," +
+            " \"m_shMissionID\": 1, \"m_shMissionStatus\": 3, \"m_i64ConditionValue\": 3}}]");
+        Run("wait 0.5");
+        Assert.Contains("Label label \"恭喜亲完成\"今日完成3局游戏\"任务哦！\"", Host.Dump("UI Root/MissionButton/Tips"));
     }
 }
