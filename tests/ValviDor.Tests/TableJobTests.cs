@@ -83,7 +83,8 @@ public class TableJobTests : IDisposable
         }
         Program.Register();
         Program.RulesFile = null;
-        Host.Start("Loading");
+        // Login with the saved sign-in goes through Loading to the lobby.
+        Host.Start("Login");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
         Run("send \"UI Root/ModeSelectButtons\" " + mode, "tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"", "wait 14");
@@ -259,7 +260,7 @@ public class TableJobTests : IDisposable
         ToTable();
         // The right-hand opponent takes the bottom and buries; the partner and the left pass.
         Run("push " + Repository(Path.Combine("Player", "rules", "table-chaodi.json")), "wait 1");
-        Assert.Contains("label label \"可以选择炒底，也可以点“不炒”\"", Host.Dump("UI Root/Bubble_GuideLine"));
+        Assert.Contains("btnGiveUp", Host.Dump("UI Root/chaodi"));
         Run("tap \"UI Root/chaodi/btnGiveUp\"");
         Assert.Contains("SendGameMessage CMD_REQUEST_QUITEANTI {nTLVNum: 0, astTLVInfo: []}", Native.Received);
         Assert.DoesNotContain("btnGiveUp", Host.Dump("UI Root/chaodi"));
@@ -405,5 +406,58 @@ public class TableJobTests : IDisposable
         string table = Host.Dump("UI Root");
         Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
         Assert.Contains("Charm Delta label \"+1\"", table);
+    }
+
+    // The result closed, the menu's change-table asks for another table, and the server seats
+    // and deals again.
+    [Fact]
+    public void ChangingTableAfterTheResultSeatsAndDealsAgain()
+    {
+        ToResult();
+        Run("tap \"UI Root/GameWin/tuichuButton\"", "tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/changTableBtn\"", "wait 14");
+        Assert.Equal(2, Native.Received.Count(l => l.StartsWith("ReqChangeTable")));
+        Assert.Equal(HuanLeGameSo.GAME_STATUS.GS_ORDER, Data.GameStatus);
+        Assert.Equal(25, View.myCards.Length);
+    }
+
+    // A five-trump-cross table: after the bury the cross starts instead of the play. We hold far
+    // more than five trumps, so the panel says we can't cross, and "no cross" tells the server.
+    [Fact]
+    public void TheFiveTrumpCrossTurnsAwayABigTrumpHandAndNoCrossQuitsIt()
+    {
+        ToPlay(rules => rules.Replace("{\"type\": \"CMD_NOTIFY_GIVE\"}",
+            "{\"type\": \"CMD_NOTIFY_CROSS_START\", \"nSkipReason\": 0, \"nGiveCardSecond\": 15, \"nReceiveCardSecond\": 15}"));
+        Assert.Equal(HuanLeGameSo.GAME_STATUS.GS_CROSS, Data.GameStatus);
+        Assert.Contains("Label label \"您不满足过河条件\"", Host.Dump("UI Root/FiveCross"));
+        Run("tap \"UI Root/FiveCross/NoCross\"");
+        Assert.Contains("SendGameMessage CMD_REQUEST_QUIT_CROSS {nTLVNum: 0, astTLVInfo: []}", Native.Received);
+    }
+
+    // The banker chose only two cards when the bury time ran out: the last six of the hand make
+    // up the eight.
+    [Fact]
+    public void WhenTheBuryTimeRunsOutTheChosenCardsAndTheHandsLastAreBuried()
+    {
+        ToTable();
+        Run("tap \"UI Root/QiangZhuGroup/fangkuai\"", "wait 12");
+        Tap(18, 19);
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
+        Run("wait 40");
+        string bury = Assert.Single(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
+        Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
+        Assert.EndsWith(", 54, 52, 51]}", bury);
+    }
+
+    // The day's "three games" mission is done during the hand: the table's mission button shows
+    // its tip.
+    [Fact]
+    public void AMissionDoneAtTheTableLightsTheMissionButton()
+    {
+        ToTable(rules => rules.Replace("\"gameID\": 243, \"missionNum\": 0}",
+            "\"gameID\": 243, \"missionNum\": 1, \"missionInfo\": [{\"missionID\": 1, \"missionType\": 2, \"missionStat\": 2}]}"));
+        Push("[{\"code\": \"BroadcastMissionStatus\", \"type\": \"T2UMissionProgress\", \"fields\": {\"m_uiUin\": 10001, \"m_shGameID\": 243," +
+            " \"m_shMissionID\": 1, \"m_shMissionStatus\": 3, \"m_i64ConditionValue\": 3}}]");
+        Run("wait 0.5");
+        Assert.Contains("Label label \"恭喜亲完成\"今日完成3局游戏\"任务哦！\"", Host.Dump("UI Root/MissionButton/Tips"));
     }
 }
