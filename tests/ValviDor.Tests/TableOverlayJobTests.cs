@@ -1,0 +1,49 @@
+using System;
+using TSDKNative;
+using UnityEngine;
+using Xunit;
+
+// The table's overlays (match, friend room) and side jobs, each reached as the program reaches it:
+// the saved sign-in, the lobby, quick play into the table (Table.Enter), then the job's own taps
+// and the server's pushed notices.
+public class TableOverlayJobTests : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Start("Splash");
+        Host.Out = null;
+    }
+
+    static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+            Host.Execute(command);
+    }
+
+    // Quick play finds us locked in the challenge match (20243): the lobby takes us back into it,
+    // where the match asks for its introduction and signs us up again.
+    const string Challenge =
+        "{ \"on\": \"QuickEnterGame\", \"match\": \"sceneId: 20243\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 20243, \"nSvrID\": 1, \"nRoomID\": 1 } }," +
+        " { \"code\": \"RspEnterRoomSuccess\", \"type\": \"T2UMsgEnterRoom\", \"fields\": { \"nRoomID\": 1, \"iPlayerID\": 101 } } ] }," +
+        "{ \"on\": \"QuickEnterGame\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 20243, \"nSvrID\": 1, \"nRoomID\": 1 } } ] }," +
+        "{ \"on\": \"ReqMatchIntroduction\", \"reply\": [ { \"code\": \"OnNotifyMatchIntroduction\", \"type\": \"RspMatchIntroduction\", \"fields\": { \"iQueryMatchSessionInterval\": 30000, \"iSecondsLimitToBuyBean\": 25, \"nStartPoint\": 1000 } } ] }," +
+        "{ \"on\": \"ReqMatchSignup\", \"reply\": [ { \"code\": \"OnNotifyMatchSignUp\", \"type\": \"RspSignUp\", \"fields\": { \"nResultID\": 0 } }," +
+        " { \"code\": \"OnNotifyMatchSignUpInfo\", \"type\": \"RspSignUpInfo\", \"fields\": { \"iInt32CurPlayerNum\": 3, \"iInt32LeftPlayerNum\": 1 } } ] }," +
+        "{ \"on\": \"ReqMatchQuit\", \"reply\": [ { \"code\": \"OnNotifyMatchQuit\", \"type\": \"RspSignUp\", \"fields\": { \"nResultID\": 0 } } ] }";
+
+    [Fact]
+    public void TheChallengeMatchShowsItsSignUpPageAndItsButtonQuitsTheMatch()
+    {
+        Table.Enter(Table.RulesWith("table.json", Challenge));
+        Host.Wait(1);
+        string page = Host.Dump("UI Root/competition");
+        Assert.Contains("Label label \"欢乐挑战赛\"", page);
+        Assert.Contains("award label \"20000欢乐豆\"", page);
+        Assert.Contains("rankTips label \"已报名[c][ffee5b]3[-][/c]人，还需[c][ffee5b]1[-][/c]人即可开始\"", page);
+        Assert.Contains("score label \"1000\"", page);
+        Run("tap \"UI Root/competition/rank/exitBtn\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqMatchQuit"));
+        Assert.DoesNotContain("rankTips", Host.Dump("UI Root/competition"));
+        Assert.Equal("enroll", Host.Find("UI Root/competition/rank/exitBtn").GetComponent<UIButton>().normalSprite);
+    }
+}
