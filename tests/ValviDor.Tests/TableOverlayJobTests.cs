@@ -46,4 +46,29 @@ public class TableOverlayJobTests : IDisposable
         Assert.DoesNotContain("rankTips", Host.Dump("UI Root/competition"));
         Assert.Equal("enroll", Host.Find("UI Root/competition/rank/exitBtn").GetComponent<UIButton>().normalSprite);
     }
+
+    // Quick play finds us in our friend room (18243, room R123456); nobody else has sat down yet.
+    const string FriendRoom =
+        "{ \"on\": \"QuickEnterGame\", \"match\": \"sceneId: 18243\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 18243, \"nSvrID\": 1, \"nRoomID\": 1 } }," +
+        " { \"code\": \"OnNotifyCreateFriendRoomInfo\", \"type\": \"T2UCreateRoomInfo\", \"fields\": { \"SceneId\": 18243, \"RoomId\": \"R123456\" } }," +
+        " { \"code\": \"RspEnterRoomSuccess\", \"type\": \"T2UMsgEnterRoom\", \"fields\": { \"nRoomID\": 1, \"iPlayerID\": 101 } } ] }," +
+        "{ \"on\": \"QuickEnterGame\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 18243, \"nSvrID\": 1, \"nRoomID\": 1 } } ] }," +
+        "{ \"on\": \"ReqChangeTable\", \"reply\": [ { \"code\": \"NotifyUserList\", \"type\": \"T2UMsgUserList\", \"fields\": { \"playerNum\": 1, \"userItem\": [" +
+        " { \"playerId\": 101, \"playerUin\": 10001, \"playerStatus\": 2, \"tableId\": 7, \"seatId\": 1, \"Nick\": \"小明\", \"llMoney\": 52000, \"gender\": 1 } ] } } ] }," +
+        "{ \"on\": \"ReqOnlineFriend\", \"reply\": [ { \"code\": \"OnNotifyOnlineFriend\", \"type\": \"COnlineFriendListRsp\", \"fields\": { \"friendNum\": 1, \"friendInfos\": [" +
+        " { \"unUin\": 20002, \"iAccountType\": 2, \"onlineState\": 1, \"nickName\": \"小红\" } ] } } ] }";
+
+    [Fact]
+    public void TheFriendRoomShowsItsRoomAndInvitesAnOnlineFriend()
+    {
+        Table.Enter(Table.RulesWith("table.json", FriendRoom));
+        Host.Wait(1);
+        string room = Host.Dump("UI Root/Friend Function");
+        Assert.Contains("Room Description label \"好友私人房不进行欢乐豆结算，本房间全[c][FFEE5B]免费[-][/c]哦！\"", room);
+        Assert.Contains("RoomID label \"房间:123456\"", room);
+        Run("tap \"UI Root/Friend Function/Invite Online Friend\"", "wait 1");
+        Assert.Contains("NickName label \"小红\"", Host.Dump("UI Root/Friend Function/Invite Friend Dialog"));
+        Run("tap \"UI Root/Friend Function/Invite Friend Dialog/Firend Scroll/Friend Row/btn\"");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqFriendInvite") && l.Contains("dwDestUin: 20002, dwSceneID: 18243"));
+    }
 }
