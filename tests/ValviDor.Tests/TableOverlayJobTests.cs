@@ -47,6 +47,27 @@ public class TableOverlayJobTests : IDisposable
         Assert.Equal("enroll", Host.Find("UI Root/competition/rank/exitBtn").GetComponent<UIButton>().normalSprite);
     }
 
+    // A challenge hand is dealt (the table's deal, pushed: no table change in a match) and settles;
+    // the match then says we are out, ninth of twelve. The result gives way to the eliminated
+    // screen, whose sign-up button enters the next match.
+    [Fact]
+    public void OutOfTheChallengeMatchAfterTheHandShowsTheRankAndSignsUpAgain()
+    {
+        Table.Enter(Table.RulesWith("table.json", Challenge));
+        Table.Push(Table.Replies("table.json", "ReqChangeTable"));
+        Run("wait 2", "push " + Table.Rules("table-settle.json"), "wait 1");
+        Table.Push("[ { \"code\": \"OnNotifyMatchMatchInfo\", \"type\": \"RspMatchInfo\", \"fields\": { \"iMatchSessionID\": 1, \"iPlayerStatus\": 2," +
+            " \"iPlayerRoundStatus\": 5, \"iGameIdx\": 1, \"iRank\": 9, \"iTotalPeople\": 12, \"iDieOutPoint\": 500 } } ]");
+        Run("wait 8");
+        Assert.Equal("no object: UI Root/EliminateRoot\n", Host.Dump("UI Root/EliminateRoot"));
+        Run("wait 4");
+        Assert.Contains("eliminateDescription label \"很遗憾，你在本局获得第[FFDC1D] 9 [FFFFFF]名，再接再厉吧！\"", Host.Dump("UI Root/EliminateRoot"));
+        int signUps = Native.Received.FindAll(l => l.StartsWith("ReqMatchSignup")).Count;
+        Run("tap \"UI Root/EliminateRoot/eliminatePanel/signUp_btn\"", "wait 1");
+        Assert.Equal(signUps + 1, Native.Received.FindAll(l => l.StartsWith("ReqMatchSignup")).Count);
+        Assert.Equal("no object: UI Root/EliminateRoot\n", Host.Dump("UI Root/EliminateRoot"));
+    }
+
     // Quick play finds us in our friend room (18243, room R123456); nobody else has sat down yet.
     const string FriendRoom =
         "{ \"on\": \"QuickEnterGame\", \"match\": \"sceneId: 18243\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 18243, \"nSvrID\": 1, \"nRoomID\": 1 } }," +

@@ -46,6 +46,16 @@ static class Table
         Assert.Equal(3, Application.loadedLevel);
     }
 
+    /// <summary>The replies a rules file gives to the first rule for this request, as a push file's JSON.</summary>
+    public static string Replies(string name, string on)
+    {
+        using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Rules(name))))
+            foreach (System.Text.Json.JsonElement rule in doc.RootElement.GetProperty("rules").EnumerateArray())
+                if (rule.GetProperty("on").GetString() == on)
+                    return rule.GetProperty("reply").GetRawText();
+        throw new ArgumentException(on);
+    }
+
     /// <summary>The server pushes these replies now (the "push" command's JSON array).</summary>
     public static void Push(string json)
     {
