@@ -92,4 +92,18 @@ public class TableOverlayJobTests : IDisposable
         Run("tap \"UI Root/Friend Function/Invite Friend Dialog/Firend Scroll/Friend Row/btn\"");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqFriendInvite") && l.Contains("dwDestUin: 20002, dwSceneID: 18243"));
     }
+
+    // 张三丰, seated across the table, asks to be our friend: an envelope flies to our avatar for a
+    // few seconds, and a tap on it opens the friend requests with his.
+    [Fact]
+    public void AFriendRequestFromTheTableShowsAnEnvelopeThatOpensTheRequests()
+    {
+        Table.Enter(Table.RulesWith("table.json", "{ \"on\": \"ReqFriendRequestReadList\", \"reply\": [ { \"code\": \"OnNotifyFriendRequestReadList\", \"type\": \"T2UFriendRequestList\"," +
+            " \"fields\": { \"result\": 0, \"requestCount\": 1, \"requests\": [ { \"uin\": 10003, \"accountType\": 2, \"nickname\": \"张三丰\" } ] } } ] }"));
+        Table.Push("[ { \"code\": \"OnNotifyFriendGenericNotify\", \"type\": \"T2UFriendGenericNotify\", \"fields\": { \"notifyType\": 1, \"uin\": 10003, \"accountType\": 2, \"nickname\": \"张三丰\" } } ]");
+        Run("wait 1", "tap \"UI Root/FriendRequestEnvelopeIcon\"", "wait 1");
+        Assert.Contains("张三丰", Host.Dump("UI Root/FriendRequests"));
+        Run("wait 6");
+        Assert.Equal("no object: UI Root/FriendRequestEnvelopeIcon\n", Host.Dump("UI Root/FriendRequestEnvelopeIcon"));
+    }
 }
