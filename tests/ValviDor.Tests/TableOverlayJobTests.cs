@@ -106,4 +106,21 @@ public class TableOverlayJobTests : IDisposable
         Run("wait 6");
         Assert.Equal("no object: UI Root/FriendRequestEnvelopeIcon\n", Host.Dump("UI Root/FriendRequestEnvelopeIcon"));
     }
+
+    // The lobby fetched today's missions ("今日完成%d局游戏", 3 games); at the table the server
+    // says it is done: the mission button lights up and tells so for 8 seconds.
+    [Fact]
+    public void AMissionDoneAtTheTableLightsTheMissionButtonAndTellsSoForAWhile()
+    {
+        Table.Enter(Table.RulesWith("table.json", "{ \"on\": \"ReqAllMissions\", \"reply\": [ { \"code\": \"OnNotifyAllMissions\", \"type\": \"T2UMissions\"," +
+            " \"fields\": { \"result\": 0, \"uin\": 10001, \"gameID\": 243, \"missionNum\": 1, \"missionInfo\": [ { \"missionID\": 1, \"missionType\": 2, \"missionStat\": 1 } ] } } ] }"));
+        GameObject button = Host.Find("UI Root/MissionButton");
+        Table.Push("[ { \"code\": \"BroadcastMissionStatus\", \"type\": \"T2UMissionProgress\", \"fields\": { \"m_uiUin\": 10001, \"m_shGameID\": 243," +
+            " \"m_shMissionID\": 1, \"m_shMissionStatus\": 3, \"m_i64ConditionValue\": 3 } } ]");
+        Run("wait 1");
+        Assert.Contains("Label label \"恭喜亲完成\"今日完成3局游戏\"任务哦！\"", Host.Dump("UI Root/MissionButton/Tips"));
+        Assert.Equal("renwu3", button.GetComponent<UIButton>().normalSprite);
+        Run("wait 8");
+        Assert.Equal("no object: UI Root/MissionButton/Tips\n", Host.Dump("UI Root/MissionButton/Tips"));
+    }
 }
