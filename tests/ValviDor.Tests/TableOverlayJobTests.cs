@@ -68,6 +68,21 @@ public class TableOverlayJobTests : IDisposable
         Assert.Equal("no object: UI Root/EliminateRoot\n", Host.Dump("UI Root/EliminateRoot"));
     }
 
+    // Signed up and waiting for the match (player status 1): leaving the table forfeits, so the
+    // menu's exit asks first; confirming leaves the room for the lobby.
+    [Fact]
+    public void LeavingTheChallengeMatchWhileSignedUpAsksFirst()
+    {
+        Table.Enter(Table.RulesWith("table.json", Challenge));
+        Table.Push("[ { \"code\": \"OnNotifyMatchMatchInfo\", \"type\": \"RspMatchInfo\", \"fields\": { \"iMatchSessionID\": -1, \"iPlayerStatus\": 1, \"iPlayerRoundStatus\": 6 } } ]");
+        Run("wait 1", "tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/exitBtn\"");
+        Assert.Equal("您当前正在比赛中，若退出则视为弃权，您确定退出吗？", JobRun.AlertText());
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("ReqLeaveRoom"));
+        Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqLeaveRoom"));
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
     // Quick play finds us in our friend room (18243, room R123456); nobody else has sat down yet.
     const string FriendRoom =
         "{ \"on\": \"QuickEnterGame\", \"match\": \"sceneId: 18243\", \"reply\": [ { \"code\": \"RspQuickGame\", \"type\": \"T2UResponseQuickgame\", \"fields\": { \"bIsLocked\": 1, \"dwSceneID\": 18243, \"nSvrID\": 1, \"nRoomID\": 1 } }," +
