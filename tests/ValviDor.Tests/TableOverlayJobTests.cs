@@ -138,4 +138,23 @@ public class TableOverlayJobTests : IDisposable
         Run("wait 8");
         Assert.Equal("no object: UI Root/MissionButton/Tips\n", Host.Dump("UI Root/MissionButton/Tips"));
     }
+
+    // Chosen from the room list (not quick play), a normal room shows the rookie picture guide on
+    // its first three visits only; the count is kept in the player's preferences.
+    [Fact]
+    public void TheRookiePictureGuideShowsOnTheFirstThreeVisitsToARoom()
+    {
+        Table.Lobby(Table.Rules("table.json"));
+        for (int visit = 1; visit <= 4; visit++)
+        {
+            Run("send \"UI Root/ModeSelectButtons\" EnterClassic", "tap \"UI Root/zoneList/XuanChang/RoomScrollView/Grid/Room1\"", "wait 2");
+            Assert.Equal(3, Application.loadedLevel);
+            Assert.Equal(visit <= 3, Host.Find("UI Root/Pic_Guide") != null);
+            Run("tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/exitBtn\"");
+            if (Host.Find("UI Root/Alert") != null)
+                Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"");
+            Run("wait 3");
+            Assert.Equal(1, Application.loadedLevel);
+        }
+    }
 }
