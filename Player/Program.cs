@@ -56,9 +56,12 @@ public static class Program
         TSDKNative.Native.Install(RulesFile);
     }
 
+    // The first scene, loaded once: also the object the native side reports update checks and
+    // downloads to (it keeps itself across scenes).
     static void Splash()
     {
         Host.Root("Splash", typeof(global::Splash), typeof(VelmeDor.U3DAutomation.U3DAutomationBehaviour));
+        Host.Root("UpdateProgressCallback", typeof(UpdateProgressCallback));
     }
 
     // The lobby: the NGUI root holds the lobby's manager; the code opens its panels under the root
@@ -121,7 +124,6 @@ public static class Program
             Bind(Host.Child(buttons, "WeChatButton", typeof(UIButton)), manager, "onWeChatButtonClick");
         }
         root.AddComponent<global::Login>();
-        Host.Root("UpdateProgressCallback", typeof(UpdateProgressCallback));
     }
 
     // An inspector binding: a click on the button calls METHOD(button) on the script.
@@ -180,13 +182,18 @@ public static class Program
         GameObject tips = Host.Child(root, "zany");
         foreach (string name in new[] { "mask", "tipBox0", "tipBox20", "tipBox50", "tipBox60", "click5", "click30", "click90", "guideSprite70", "tipWireframe40" })
             Host.Child(tips, name).SetActive(false);
-        foreach (string name in new[] { "Tip Box 01", "Tip Box 11", "Tip Label 11" })
-            Host.Child(root, name).SetActive(false);
+        GameObject firstTip = Host.Child(root, "Tip Box 01", typeof(UIButton));
+        GameObject roundTip = Host.Child(root, "Tip Box 11", typeof(UIButton));
+        Host.Child(root, "Tip Label 11").SetActive(false);
         CallButtons(root);
         root.AddComponent<ValviDor.Model.TutorialPlaySceneData>();
         root.AddComponent<ValviDor.Model.TutorialCardDataLogic>();
         root.AddComponent<ValviDor.Model.TutorialCounterTimer>();
-        root.AddComponent<TutorialViewController>();
+        TutorialViewController view = root.AddComponent<TutorialViewController>();
+        firstTip.GetComponent<UIButton>().onClick.Add(new EventDelegate(view, "OnTutorialTipBoxClicked0"));
+        Bind(roundTip, view, "OnTutorialTipBoxClicked");
+        firstTip.SetActive(false);
+        roundTip.SetActive(false);
     }
 
     // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
@@ -219,6 +226,7 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));

@@ -109,6 +109,16 @@ public class SceneTests : IDisposable
     }
 
     [Fact]
+    public void TheLobbyOpensItsStoreOnceHowEverOftenItIsAskedFor()
+    {
+        ToLobby();
+        Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/topBar/Add Diamond Button\"", "wait 1");
+        string screen = Host.Dump("UI Root");
+        Assert.Equal(screen.IndexOf("\n  Store\n", StringComparison.Ordinal), screen.LastIndexOf("\n  Store\n", StringComparison.Ordinal));
+        Assert.Contains("myBagButton", Host.Dump("UI Root/Store"));
+    }
+
+    [Fact]
     public void QuickPlaySeatsThePlayerAtADealtTableAndOffersTheCalls()
     {
         ToTable();
@@ -155,7 +165,7 @@ public class SceneTests : IDisposable
         ToTutorial();
         Run("wait 5", "tap \"UI Root/zany/click5\"", "wait 10", "tap \"UI Root/zany/mask\"",
             "tap \"UI Root/MainGameController/MyCard/L_Card018\"", "tap \"UI Root/zany/click90\"", "wait 2",
-            "send \"UI Root\" OnTutorialTipBoxClicked0", "tap \"UI Root/MainGameController/MyCard/L_Card014\"", "tap \"UI Root/PlayCardBtn\"",
+            "tap \"UI Root/Tip Box 01\"", "tap \"UI Root/MainGameController/MyCard/L_Card014\"", "tap \"UI Root/PlayCardBtn\"",
             "wait 18");
         Assert.Contains("shengjiLabel label \"升1级\"", Host.Dump("UI Root/TutorialGameWin"));
         Run("tap \"UI Root/TutorialGameWin/jixuBtn\"", "wait 1");
