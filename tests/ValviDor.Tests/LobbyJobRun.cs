@@ -9,6 +9,8 @@ static class LobbyJobRun
     public static void Lobby()
     {
         JobRun.Reset(RulesFile("lobby.json"));
+        // The friend manager is made once a process; the host reset dropped the last test's.
+        typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         JobRun.Lobby();
     }
 

@@ -37,4 +37,20 @@ public class SocialJobTests
         Assert.Contains("lblPromptText label \"礼物赠送成功，魅力值+1\"", Host.Dump("UI Root"));
         Assert.Null(Host.Find("UI Root/PersonalInfoPanel"));
     }
+
+    [Fact]
+    public void AcceptingAFriendRequestFromTheOwnProfileEmptiesTheRequestList()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/avatarFrame\"", "wait 1");
+        Assert.Contains("MyRequestsButton\n    Dot", Host.Dump("UI Root/PersonalInfoPanel/Box/ContentBackground/Friend"));
+        LobbyJobRun.Run("send \"UI Root/PersonalInfoPanel\" OpenFriendRequestsPopup", "wait 1");
+        Assert.Contains("Nickname label \"小李\"", Host.Dump("UI Root/FriendRequests/RequestGrid"));
+
+        LobbyJobRun.Run("send \"UI Root/FriendRequests/RequestGrid/FriendRequestItem\" AcceptAction", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqFriendAction {cmdId: 216, action: 2, uin: 20004"));
+        string requests = Host.Dump("UI Root/FriendRequests");
+        Assert.DoesNotContain("小李", requests);
+        Assert.Contains("NoItemPromptText label \"您还没有好友申请哦", requests);
+    }
 }
