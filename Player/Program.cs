@@ -261,11 +261,32 @@ public static class Program
         profile.transform.Find("Box/propbg/other").gameObject.AddComponent<UIScrollView>();
         GameObject gift = profile.giftItemPrefab;
         gift.AddComponent<GiftItemUI>().pop.transform.Find("Label").gameObject.AddComponent<UILabel>();
+        // The match lobby's kind tabs sit in the panel; the list the panel makes lays its rows out
+        // in a grid.
+        Lobby.Match.MatchLobbyPanel matchLobby = Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyPanel").GetComponent<Lobby.Match.MatchLobbyPanel>();
+        Lobby.Match.MatchTypeTab matchTabs = matchLobby.transform.Find("MatchTypeTab").gameObject.AddComponent<Lobby.Match.MatchTypeTab>();
+        Unfill(matchTabs, "Panel");
+        matchTabs.Panel = matchLobby;
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone));
+        Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll").transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        // A match row's major button (sign up, enter, play) is a child of the row.
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
+        Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
         // A mission card's button carries only its UIButton: the card adds the award or exchange script.
         Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
         GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;
         Host.Strict(missionButton);
         missionButton.AddComponent<UIButton>();
+    }
+
+    // A reference the prefab sets itself: no placeholder for it.
+    static void Unfill(Component c, string name)
+    {
+        System.Reflection.FieldInfo field = c.GetType().GetField(name);
+        Component filled = field.GetValue(c) as Component;
+        if (filled != null)
+            UnityEngine.Object.DestroyImmediate(filled.gameObject);
+        field.SetValue(c, null);
     }
 
     // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named

@@ -9,6 +9,9 @@ static class LobbyJobRun
     public static void Lobby()
     {
         JobRun.Reset(RulesFile("lobby.json"));
+        ValviDor.Model.GameMsgCenter.Instance.Destory();
+        ValviDor.MainGame.SJPoolManager.Instance.Destory();
+        global::Lobby.Match.MatchLobbyPanel.Type = global::Lobby.Match.MatchType.Olympic;
         // The friend manager is made once a process; the host reset dropped the last test's.
         typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         JobRun.Lobby();
