@@ -97,6 +97,19 @@ public class LobbyTests : IDisposable
     }
 
     [Fact]
+    public void ARoomThatRefusesTheEntryTakesTheOverlayAwayForTheFailureAlert()
+    {
+        EnterLobby("{ \"on\": \"QuickEnterGame\", \"reply\": [ { \"code\": \"RspEnterRoomFailed\" } ] }");
+        Host.Execute("send \"UI Root/ModeSelectButtons\" EnterXiuxian");
+        Host.Wait(0.5f);
+
+        string dump = Host.Dump("UI Root");
+        Assert.DoesNotContain("EnterRoomLoading", dump);
+        Assert.Contains("进入房间失败，请稍后再试。", dump);
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
+    [Fact]
     public void AFreeSpinLeftTodayOpensTheLuckyWheelAmongTheEntryPopups()
     {
         EnterLobby("{ \"on\": \"ReqLuckyWheelStatus\", \"reply\": [ { \"code\": \"OnNotifyLuckyWheelStatus\", \"type\": \"T2UMsgLuckyWheelStatus\", "
