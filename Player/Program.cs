@@ -216,6 +216,7 @@ public static class Program
     static void RegisterPrefabs()
     {
         Host.AddPrefab("Prefabs/Prefabs_effects/EnterRoomLoading", typeof(EnterRoomLoading));
+        Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
