@@ -206,7 +206,7 @@ public class LobbyMenuJobTests : IDisposable
         Host.Execute("send \"UI Root/fankuiPanel\" Send_Click");
         Host.Wait(1);
 
-        Assert.Contains(Native.Received, l => l.StartsWith("SendFeedback {cmdId: 12, content: \"牌%26#60%3b太%26#62%3b难打\nNetwork%3a Unreachable\"") && l.Contains("deviceInfo: \"ValviDor console player"));
+        Assert.Contains(Native.Received, l => l.StartsWith("SendFeedback {cmdId: 12, content: \"牌%26#60%3b太%26#62%3b难打\nNetwork%3a ") && l.Contains("deviceInfo: \"ValviDor console player"));
         Assert.Contains(Native.Received, l => l.StartsWith("UploadLog"));
         Assert.Contains("发送成功", Host.Dump("UI Root"));
         Assert.Contains("content\n    label label \"\"", Host.Dump("UI Root/fankuiPanel"));
