@@ -69,6 +69,9 @@ public class TableJobTests : IDisposable
         Apollo.StandIn.Reset();
         Apollo.StandIn.SavedSignIn = true;
         LocalStorage.Reset();
+        // The stores and broke shops of an earlier run went with the host without unsubscribing:
+        // as in a fresh process, the broke-shop offer starts with no listeners.
+        typeof(LocalStorage).GetField("LocalBrokeShopConfigChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
