@@ -322,8 +322,16 @@ public class TableJobTests : IDisposable
         Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
     }
 
-    // The left opponent throws the king and a pair of tens in hearts; the throw fails and only
-    // the pair is played.
+    // The left opponent throws the king and a pair of tens in hearts, and the throw stands.
+    [Fact]
+    public void ASuccessfulThrowPlaysTheThrowEffect()
+    {
+        FollowAfterATrumpedTrick("45, 42, 42");
+        Assert.Contains("[sound] shuaipai", Output);
+        Assert.Contains("\n  shuaipai\n", Host.Dump("UI Root"));
+    }
+
+    // The same throw fails: only the pair is played.
     [Fact]
     public void AFailedThrowShowsTheAttemptThenOnlyTheForcedCards()
     {
@@ -332,6 +340,7 @@ public class TableJobTests : IDisposable
             " \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2, \"chBfailshuaipai\": 1") + "]");
         Run("wait 0.2");
         Assert.Contains("[sound] shuaiPaiFailed", Output);
+        Assert.DoesNotContain("\n  shuaipai\n", Host.Dump("UI Root"));
         Assert.Equal(3, Host.Dump("Out_CardPool").Split("Shape sprite \"红桃\"").Length - 1);
         Run("wait 1.5");
         string shown = Host.Dump("Out_CardPool");
