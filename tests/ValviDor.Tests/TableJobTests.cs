@@ -115,6 +115,20 @@ public class TableJobTests : IDisposable
         Assert.Equal(4, Data.m_OrderShape);
     }
 
+    // The right-hand opponent calls clubs with one 2: our single 2s can't outbid a single call.
+    [Fact]
+    public void AnOpponentsCallTakesAwayTheSingleCallsWeCouldMake()
+    {
+        ToTable();
+        Assert.Contains("QiangZhuGroup\n  heitao\n  hongtao\n  fangkuai\n", Host.Dump("UI Root/QiangZhuGroup"));
+        Push("[" + Game("CMD_NOTIFY_ORDER", "\"iWhoeschair\": 0, \"iValue\": 2, \"iCharcard\": 50, \"iNum\": 1, \"iNAntiRatio\": 1") + "]");
+        Run("wait 0.5");
+        Assert.Equal(3, Data.m_OrderShape);
+        string bar = Host.Dump("UI Root/QiangZhuGroup");
+        Assert.DoesNotContain("heitao", bar);
+        Assert.DoesNotContain("fangkuai", bar);
+    }
+
     [Fact]
     public void BuryingSendsTheEightChosenCards()
     {
