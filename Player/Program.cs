@@ -182,13 +182,18 @@ public static class Program
         GameObject tips = Host.Child(root, "zany");
         foreach (string name in new[] { "mask", "tipBox0", "tipBox20", "tipBox50", "tipBox60", "click5", "click30", "click90", "guideSprite70", "tipWireframe40" })
             Host.Child(tips, name).SetActive(false);
-        foreach (string name in new[] { "Tip Box 01", "Tip Box 11", "Tip Label 11" })
-            Host.Child(root, name).SetActive(false);
+        GameObject firstTip = Host.Child(root, "Tip Box 01", typeof(UIButton));
+        GameObject roundTip = Host.Child(root, "Tip Box 11", typeof(UIButton));
+        Host.Child(root, "Tip Label 11").SetActive(false);
         CallButtons(root);
         root.AddComponent<ValviDor.Model.TutorialPlaySceneData>();
         root.AddComponent<ValviDor.Model.TutorialCardDataLogic>();
         root.AddComponent<ValviDor.Model.TutorialCounterTimer>();
-        root.AddComponent<TutorialViewController>();
+        TutorialViewController view = root.AddComponent<TutorialViewController>();
+        firstTip.GetComponent<UIButton>().onClick.Add(new EventDelegate(view, "OnTutorialTipBoxClicked0"));
+        Bind(roundTip, view, "OnTutorialTipBoxClicked");
+        firstTip.SetActive(false);
+        roundTip.SetActive(false);
     }
 
     // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
@@ -211,6 +216,7 @@ public static class Program
     static void RegisterPrefabs()
     {
         Host.AddPrefab("Prefabs/Prefabs_effects/EnterRoomLoading", typeof(EnterRoomLoading));
+        Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
@@ -221,6 +227,7 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
@@ -245,6 +252,14 @@ public static class Program
         }
         // The bag's tools and tickets tabs.
         Tabs("Prefabs/MyBagPopup", typeof(MyBag.MyBagPopup), "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+        // The mission panel's cards lie in a grid inside its scroll view.
+        Host.AddPrefab("Prefabs/MissionSystemGUI", typeof(MissionSystemGUI));
+        Resources.Load<GameObject>("Prefabs/MissionSystemGUI").GetComponent<MissionSystemGUI>().MissionListScrollView.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        // A mission card's button carries only its UIButton: the card adds the award or exchange script.
+        Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
+        GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;
+        Host.Strict(missionButton);
+        missionButton.AddComponent<UIButton>();
     }
 
     // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named

@@ -31,6 +31,9 @@ static class Table
         JobRun.Reset(rules);
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
+        // The friend manager is made once a process (its object kept across scenes); the host
+        // reset dropped the last test's, so the next use makes a new one with this session's handlers.
+        typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Host.Start("Loading");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
@@ -44,6 +47,16 @@ static class Table
         Host.Execute("tap \"UI Root/zoneList/DepthPanel/QuickGameButton\"");
         Host.Wait(2);
         Assert.Equal(3, Application.loadedLevel);
+    }
+
+    /// <summary>The replies a rules file gives to the first rule for this request, as a push file's JSON.</summary>
+    public static string Replies(string name, string on)
+    {
+        using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Rules(name))))
+            foreach (System.Text.Json.JsonElement rule in doc.RootElement.GetProperty("rules").EnumerateArray())
+                if (rule.GetProperty("on").GetString() == on)
+                    return rule.GetProperty("reply").GetRawText();
+        throw new ArgumentException(on);
     }
 
     /// <summary>The server pushes these replies now (the "push" command's JSON array).</summary>
