@@ -216,6 +216,7 @@ public static class Program
     static void RegisterPrefabs()
     {
         Host.AddPrefab("Prefabs/Prefabs_effects/EnterRoomLoading", typeof(EnterRoomLoading));
+        Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
@@ -226,6 +227,7 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
@@ -250,6 +252,14 @@ public static class Program
         }
         // The bag's tools and tickets tabs.
         Tabs("Prefabs/MyBagPopup", typeof(MyBag.MyBagPopup), "TabsToggle", "TabsToggle_OnValueChanged", "ToolsTab", "TicketsTab");
+        // The mission panel's cards lie in a grid inside its scroll view.
+        Host.AddPrefab("Prefabs/MissionSystemGUI", typeof(MissionSystemGUI));
+        Resources.Load<GameObject>("Prefabs/MissionSystemGUI").GetComponent<MissionSystemGUI>().MissionListScrollView.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        // A mission card's button carries only its UIButton: the card adds the award or exchange script.
+        Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
+        GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;
+        Host.Strict(missionButton);
+        missionButton.AddComponent<UIButton>();
     }
 
     // A prefab's tab list as its inspector sets it: the list (or array) field holds the toggles named

@@ -1,18 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using TSDKNative;
 using UnityEngine;
 using Xunit;
 
 public class ConfigTests
 {
-    static void Start()
+    static string Shipped(string name)
     {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-        Program.Register();
-        Native.Install(null);
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "002_ValviDor", "Config"))) dir = dir.Parent;
+        return File.ReadAllText(Path.Combine(dir.FullName, "002_ValviDor", "Config", name));
     }
 
     static void DownloadAll()
@@ -27,7 +27,7 @@ public class ConfigTests
     [Fact]
     public void ShippedConfigsDownloadThroughTheGameHallAndGiveRoomsMatchesAndGoods()
     {
-        Start();
+        JobRun.Reset();
         LoginManager.CurrentPlatform = Apollo.ApolloPlatform.Wechat;
         string reloaded = null;
         Action<string, ushort> onReload = (name, id) => reloaded += name + ":" + id + ";";
@@ -72,7 +72,7 @@ public class ConfigTests
     [Fact]
     public void UpdateCheckAsksForAnUpdateOnlyWhenTheLogConfigDoes()
     {
-        Start();
+        JobRun.Reset();
         // The game hall copies its log config to <data>/Log243/LogConfig.xml and names the folder.
         TSDKWrapper.Instance.QueryWhitelistPath();
         Host.Wait(0.5f);
@@ -85,5 +85,16 @@ public class ConfigTests
         Assert.True(UpdateCritieria.Filter(UpdateCritieria.UpdateWay.Compelled, out info));
         Assert.Equal("http://download.game.example/ValviDor.apk", info.Url);
         Assert.False(UpdateCritieria.Filter(UpdateCritieria.UpdateWay.Alternative));
+    }
+
+    [Fact]
+    public void ShippedLuckyWheelAndLoginRewardsReadAsTheWheelReadsThem()
+    {
+        // The game hall sends these two in the message body; LuckyWheel reads them this way.
+        LuckyWheelConfig wheel = (LuckyWheelConfig)new XmlSerializer(typeof(LuckyWheelConfig)).Deserialize(new StringReader(Shipped("LuckyWheel.xml")));
+        Assert.Equal(12, wheel.MaxRouletteItem);
+        Assert.Equal(12, wheel.RouletteItems.Length);
+        LoginRewardsConfig login = (LoginRewardsConfig)new XmlSerializer(typeof(LoginRewardsConfig)).Deserialize(new StringReader(Shipped("LoginRewards.xml")));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, login.LoginRewardsItems.Select(item => item.strDayIndex));
     }
 }
