@@ -19,6 +19,9 @@ public class TableJobTests : IDisposable
         if (Environment.GetEnvironmentVariable("TABLE_TEST_LOG") is string log)
             File.AppendAllText(log, output.ToString() + Host.Dump());
         Host.Out = null;
+        // The network state a test pushed is the process's: back to none, as LocalStorage starts.
+        LocalStorage.CurrentApn = 0;
+        LocalStorage.networkDelayTime = 0;
         if (Directory.Exists(data))
             Directory.Delete(data, true);
     }
