@@ -35,4 +35,23 @@ public class MailJobTests
         Assert.Contains("FriendCount label \"索豆好友：0个\"", Host.Dump("UI Root/GiveBeanPrefab"));
         Assert.Null(Host.Find("UI Root/GiveBeanPrefab/GiveGrid/FriendPrefab"));
     }
+
+    [Fact]
+    public void TooFewBeansForAGiftLeadsToAskingFriendsForBeans()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/ranking/Ranking Normal/Ranking Scroll/ViewUIGrid/Ranking Row/Background/Face\"", "wait 1",
+            "tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/car\"", "wait 1");
+        Assert.Equal("您的豆子太少啦，去商城买点吧", JobRun.AlertText());
+
+        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/CancelButton\"", "wait 1");
+        string friends = Host.Dump("UI Root/RequestBeanSprite/RequestBeanSprite/FriendListSprite/FriendListGrid");
+        Assert.Contains("NameLabel label \"小红\"", friends);
+        Assert.Contains("NameLabel label \"小刚\"", friends);
+
+        LobbyJobRun.Run("tap \"UI Root/RequestBeanSprite/RequestBeanSprite/SendSprite\"", "wait 1");
+        Assert.Contains("ReqAskForBean {cmdId: 234, Sequence: 0, FriendNumber: 2, FriendList: [20002, 20003]}", Native.Received);
+        Assert.Contains("Apollo: SendToQQGameFriend OPENID-20003 \"请求送豆\"", JobRun.Output.ToString());
+        Assert.Null(Host.Find("UI Root/RequestBeanSprite"));
+    }
 }
