@@ -62,4 +62,18 @@ public class StoreJobTests
         Assert.Contains("Receive\n    Item_bean\n    Number Shadow\n      Number label \"X1000\"", Host.Dump("UI Root/MissionSystemGUI"));
         Assert.DoesNotContain("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
     }
+
+    [Fact]
+    public void TheFirstChargeIconOpensItsOfferWhosePaymentStaysUnpaid()
+    {
+        LobbyJobRun.Lobby();
+        Assert.Contains("ActBtn1\n    lunpan_icon\n      lunpan_02\n  ActBtn2", Host.Dump("UI Root/Activities"));
+        LobbyJobRun.Run("tap \"UI Root/Activities/ActBtn2\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("GetFirstCharge") && l.Contains("source=200"));
+
+        LobbyJobRun.Run("tap \"UI Root/RechargeActivity/ClickButton\"", "wait 1");
+        Assert.Contains("Midas: pay diamond", JobRun.Output.ToString());
+        Assert.Contains(": unpaid", JobRun.Output.ToString());
+        Assert.Null(Host.Find("UI Root/RechargeActivity"));
+    }
 }
