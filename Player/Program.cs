@@ -273,6 +273,9 @@ public static class Program
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
+        // The friends-to-play panel holds the friends' private-room list.
+        Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
+        Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();
         // A mission card's button carries only its UIButton: the card adds the award or exchange script.
         Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
         GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;

@@ -53,4 +53,18 @@ public class SocialJobTests
         Assert.DoesNotContain("小李", requests);
         Assert.Contains("NoItemPromptText label \"您还没有好友申请哦", requests);
     }
+
+    [Fact]
+    public void FriendsToPlayListsAFriendsPrivateRoomAndEntersIt()
+    {
+        const string Row = "UI Root/FriendToPlayRoot/FriendPrivateRoom/Ranking Scroll/ViewUIGrid/FriendToPlayRoomRow/Background";
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        Assert.Contains("NO. label \"123456\"\n  NickName label \"总2人/好友1\"", Host.Dump(Row));
+
+        LobbyJobRun.Run("tap \"" + Row + "/EnterBtn\"", "wait 2");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
+        Assert.Equal(3, Application.loadedLevel);
+        Assert.Equal(2243u, LocalStorage.SceneId);
+    }
 }
