@@ -95,7 +95,7 @@ public class TableOverlayJobTests : IDisposable
         " { \"unUin\": 20002, \"iAccountType\": 2, \"onlineState\": 1, \"nickName\": \"小红\" } ] } } ] }";
 
     [Fact]
-    public void TheFriendRoomShowsItsRoomAndInvitesAnOnlineFriend()
+    public void TheFriendRoomShowsItsRoomInvitesAnOnlineFriendAndTellsWhenSheSits()
     {
         Table.Enter(Table.RulesWith("table.json", FriendRoom));
         Host.Wait(1);
@@ -106,6 +106,13 @@ public class TableOverlayJobTests : IDisposable
         Assert.Contains("NickName label \"小红\"", Host.Dump("UI Root/Friend Function/Invite Friend Dialog"));
         Run("tap \"UI Root/Friend Function/Invite Friend Dialog/Firend Scroll/Friend Row/btn\"");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqFriendInvite") && l.Contains("dwDestUin: 20002, dwSceneID: 18243"));
+        // She comes and sits down: the room says so, and her row shows her in the room.
+        Table.Push("[ { \"code\": \"NotifyUserEnter\", \"type\": \"T2UMsgUserEnter\", \"fields\": { \"playerId\": 102, \"playerUin\": 20002, \"playerStatus\": 2," +
+            " \"tableId\": 7, \"seatId\": 2, \"Nick\": \"小红\", \"llMoney\": 30000, \"gender\": 2 } } ]");
+        Run("wait 1");
+        room = Host.Dump("UI Root/Friend Function");
+        Assert.Contains("GameObject label \"玩家[c][FFEE5B]小红[-][/c]在房间中坐下啦\"", room);
+        Assert.Contains("NickName label \"小红\"\n        Label\n", room);
     }
 
     // 张三丰, seated across the table, asks to be our friend: an envelope flies to our avatar for a
