@@ -16,8 +16,6 @@ public class TableJobTests : IDisposable
 
     public void Dispose()
     {
-        if (Environment.GetEnvironmentVariable("TABLE_TEST_LOG") is string log)
-            File.AppendAllText(log, output.ToString() + Host.Dump());
         Host.Out = null;
         // The network state a test pushed is the process's: back to none, as LocalStorage starts.
         LocalStorage.CurrentApn = 0;
@@ -110,7 +108,7 @@ public class TableJobTests : IDisposable
     static ValviDor.Model.PlaySceneData Data => ValviDor.Model.PlaySceneData.Instance;
 
     [Fact]
-    public void CallingTrumpSendsTheCallAndShowsTheCalledTwo()
+    public void CallingTrumpSendsTheCallAndSetsTheTrumpSuit()
     {
         ToTable();
         Run("tap \"UI Root/QiangZhuGroup/fangkuai\"");
@@ -154,12 +152,17 @@ public class TableJobTests : IDisposable
         Assert.Contains("SendGameMessage CMD_REQUEST_TRUST {nTLVNum: 0, astTLVInfo: [], chBTrust: 0}", Native.Received);
     }
 
+    // The menu's settings panel; its music switch (bound in the panel) turns the music off.
     [Fact]
-    public void TheInGameSettingsOpenFromTheMenu()
+    public void TheInGameSettingsOpenFromTheMenuAndSwitchTheMusicOff()
     {
         ToPlay();
         Run("tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/settingBtn\"", "wait 1");
-        Assert.Contains("InGameSettingPanel", Host.Dump());
+        InGameSetting panel = Host.Find("UI Root/InGameSettingPanel").GetComponent<InGameSetting>();
+        Assert.Equal("Switch_on", panel.musicSpriteName);
+        Run("send \"UI Root/InGameSettingPanel\" MusicSwitch_Toggle");
+        Assert.Equal("Switch_off", panel.musicSpriteName);
+        Assert.Equal(0, PlayerPrefs.GetInt("mMusicVolume", 1));
     }
 
     // Our ace of spades leads; the other three follow with spades and the trick is ours.
