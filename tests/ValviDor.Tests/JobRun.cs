@@ -28,6 +28,13 @@ static class JobRun
         Program.RulesFile = null;
     }
 
+    /// <summary>Gives back what a later test expects untouched: the host's writer and the platform signed in.</summary>
+    public static void End()
+    {
+        Host.Out = null;
+        LoginManager.CurrentPlatform = Apollo.ApolloPlatform.None;
+    }
+
     public static string Rules(string json)
     {
         string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");

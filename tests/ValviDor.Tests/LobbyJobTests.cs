@@ -11,7 +11,7 @@ public class LobbyJobTests : IDisposable
 
     public void Dispose()
     {
-        Host.Out = null;
+        JobRun.End();
     }
 
     static int Sent(string prefix)
@@ -98,7 +98,7 @@ public class LobbyPopupJobTests : IDisposable
 {
     public void Dispose()
     {
-        Host.Out = null;
+        JobRun.End();
     }
 
     [Fact]
@@ -173,7 +173,7 @@ public class LobbyMenuJobTests : IDisposable
 {
     public void Dispose()
     {
-        Host.Out = null;
+        JobRun.End();
     }
 
     [Fact]
@@ -249,7 +249,7 @@ public class LobbyBackgroundJobTests : IDisposable
 {
     public void Dispose()
     {
-        Host.Out = null;
+        JobRun.End();
     }
 
     [Fact]

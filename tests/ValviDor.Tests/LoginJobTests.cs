@@ -10,7 +10,7 @@ public class LoginJobTests : IDisposable
 {
     public void Dispose()
     {
-        Host.Out = null;
+        JobRun.End();
     }
 
     const string QQ = "UI Root/Panel/LoginBariAndroid/QQButton";
