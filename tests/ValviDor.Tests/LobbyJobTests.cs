@@ -138,6 +138,24 @@ public class LobbyPopupJobTests : IDisposable
     }
 
     [Fact]
+    public void ANoticesQuickPlayLinkEntersTheRecommendedRoomOfItsMode()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"GameLoginBegin\", \"reply\": [ { \"code\": \"NotifyLoginUin\", \"type\": \"T2UMsgSetLoginUin\", \"fields\": { \"loginUin\": 20002 } },"
+            + " { \"code\": \"OnGetBeanAndDiamond\", \"type\": \"T2UMsgNotifyBeanDiamond\", \"fields\": { \"beanNumber\": 52000, \"diamondNumber\": 30 } }, { \"code\": \"RspGameLoginEnd\" } ] } ]"));
+        Apollo.StandIn.NoticesFile = JobRun.Rules("[ { \"ContentType\": \"APO_CONTENTTYPE_TEXT\", \"MsgScene\": \"2\", \"StartTime\": \"0\", \"EndTime\": \"4102444800\", \"MsgTitle\": \"经典场开张\", \"MsgContent\": \"快来玩\","
+            + " \"MsgUrl\": \"http://notice.example/goto/scenetype=eQuickGame&detailtype=0\" } ]");
+        JobRun.Lobby();
+        Host.Wait(1);
+        Assert.Contains("SkipButton", Host.Dump("UI Root/Notice_Board"));
+
+        Host.Execute("send \"UI Root/Notice_Board\" GotoCertainUrl");
+        Host.Wait(0.5f);
+        Assert.Contains("QuickEnterGame {cmdId: 9, sceneId: 2243, isQuery: False}", Native.Received);
+        Assert.Null(Host.Find("UI Root/Notice_Board"));
+        Assert.Null(Host.Find("UI Root/DummyMask"));
+    }
+
+    [Fact]
     public void ANewPlayerIsOfferedTheTutorialAndItsStartButtonOpensIt()
     {
         JobRun.Reset(JobRun.With("[ { \"on\": \"ReqMissionStatus\", \"match\": \"nTransparent: 1\", \"reply\": [ { \"code\": \"OnNotifyTutorialMissionStatus\", \"type\": \"T2UMsgMissionStatusMgr\", \"fields\": { \"resultID\": 0, \"uin\": 10001, \"transparent\": 1, \"gameID\": 243, \"missionNum\": 1,"
