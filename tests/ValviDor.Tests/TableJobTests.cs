@@ -19,6 +19,9 @@ public class TableJobTests : IDisposable
         if (Environment.GetEnvironmentVariable("TABLE_TEST_LOG") is string log)
             File.AppendAllText(log, output.ToString() + Host.Dump());
         Host.Out = null;
+        // The network state a test pushed is the process's: back to none, as LocalStorage starts.
+        LocalStorage.CurrentApn = 0;
+        LocalStorage.networkDelayTime = 0;
         if (Directory.Exists(data))
             Directory.Delete(data, true);
     }
@@ -69,6 +72,9 @@ public class TableJobTests : IDisposable
         Apollo.StandIn.Reset();
         Apollo.StandIn.SavedSignIn = true;
         LocalStorage.Reset();
+        // The stores and broke shops of an earlier run went with the host without unsubscribing:
+        // as in a fresh process, the broke-shop offer starts with no listeners.
+        typeof(LocalStorage).GetField("LocalBrokeShopConfigChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         ValviDor.Model.OtherMsgCenter.Instance.Destory();
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
@@ -110,6 +116,20 @@ public class TableJobTests : IDisposable
         Run("tap \"UI Root/QiangZhuGroup/fangkuai\"");
         Assert.Contains("SendGameMessage CMD_REQUEST_ORDER {nTLVNum: 0, astTLVInfo: [], iWhoeschair: 1, iCharcard: 66, iNum: 1}", Native.Received);
         Assert.Equal(4, Data.m_OrderShape);
+    }
+
+    // The right-hand opponent calls clubs with one 2: our single 2s can't outbid a single call.
+    [Fact]
+    public void AnOpponentsCallTakesAwayTheSingleCallsWeCouldMake()
+    {
+        ToTable();
+        Assert.Contains("QiangZhuGroup\n  heitao\n  hongtao\n  fangkuai\n", Host.Dump("UI Root/QiangZhuGroup"));
+        Push("[" + Game("CMD_NOTIFY_ORDER", "\"iWhoeschair\": 0, \"iValue\": 2, \"iCharcard\": 50, \"iNum\": 1, \"iNAntiRatio\": 1") + "]");
+        Run("wait 0.5");
+        Assert.Equal(3, Data.m_OrderShape);
+        string bar = Host.Dump("UI Root/QiangZhuGroup");
+        Assert.DoesNotContain("heitao", bar);
+        Assert.DoesNotContain("fangkuai", bar);
     }
 
     [Fact]
@@ -319,8 +339,16 @@ public class TableJobTests : IDisposable
         Assert.Contains("Label_this_score label \"10\"", Host.Dump("UI Root/DuiJuBox"));
     }
 
-    // The left opponent throws the king and a pair of tens in hearts; the throw fails and only
-    // the pair is played.
+    // The left opponent throws the king and a pair of tens in hearts, and the throw stands.
+    [Fact]
+    public void ASuccessfulThrowPlaysTheThrowEffect()
+    {
+        FollowAfterATrumpedTrick("45, 42, 42");
+        Assert.Contains("[sound] shuaipai", Output);
+        Assert.Contains("\n  shuaipai\n", Host.Dump("UI Root"));
+    }
+
+    // The same throw fails: only the pair is played.
     [Fact]
     public void AFailedThrowShowsTheAttemptThenOnlyTheForcedCards()
     {
@@ -329,6 +357,7 @@ public class TableJobTests : IDisposable
             " \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2, \"chBfailshuaipai\": 1") + "]");
         Run("wait 0.2");
         Assert.Contains("[sound] shuaiPaiFailed", Output);
+        Assert.DoesNotContain("\n  shuaipai\n", Host.Dump("UI Root"));
         Assert.Equal(3, Host.Dump("Out_CardPool").Split("Shape sprite \"红桃\"").Length - 1);
         Run("wait 1.5");
         string shown = Host.Dump("Out_CardPool");
