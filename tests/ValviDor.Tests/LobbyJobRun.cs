@@ -31,3 +31,14 @@ static class LobbyJobRun
             Host.Execute(command);
     }
 }
+
+/// <summary>A lobby job test ends its scene as a scene change does, so the lobby's objects drop their
+/// subscriptions to the session's events before the next test.</summary>
+public abstract class LobbyJobTest : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Start("Splash");
+        Host.Out = null;
+    }
+}

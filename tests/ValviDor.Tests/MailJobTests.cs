@@ -2,7 +2,7 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class MailJobTests
+public class MailJobTests : LobbyJobTest
 {
     [Fact]
     public void ReceivingASystemMailPlaysTheRewardAndClearsTheRedDot()

@@ -2,7 +2,7 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class MatchJobTests
+public class MatchJobTests : LobbyJobTest
 {
     const string Rows = "UI Root/MatchLobbyPanel/ListScrollContainer/MatchLobbyListScroll/Grid";
 

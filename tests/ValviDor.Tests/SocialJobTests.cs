@@ -2,7 +2,7 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class SocialJobTests
+public class SocialJobTests : LobbyJobTest
 {
     const string Rows = "UI Root/ranking/Ranking Normal/Ranking Scroll/ViewUIGrid";
 
@@ -63,6 +63,19 @@ public class SocialJobTests
         Assert.Contains("NO. label \"123456\"\n  NickName label \"总2人/好友1\"", Host.Dump(Row));
 
         LobbyJobRun.Run("tap \"" + Row + "/EnterBtn\"", "wait 2");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
+        Assert.Equal(3, Application.loadedLevel);
+        Assert.Equal(2243u, LocalStorage.SceneId);
+    }
+
+    [Fact]
+    public void AFriendsRoomInvitationOpensTheInviteBoxWhoseYesEntersTheRoom()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-invite.json"), "wait 1", "tap \"UI Root/friendToPlayInvite/bg\"", "wait 0.5");
+        Assert.Contains("NickName label \"小红\"", Host.Dump("UI Root/FriendToPlayInviteBox"));
+
+        LobbyJobRun.Run("tap \"UI Root/FriendToPlayInviteBox/YesBtn\"", "wait 2");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(2243u, LocalStorage.SceneId);

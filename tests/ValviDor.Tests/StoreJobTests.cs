@@ -3,7 +3,7 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class StoreJobTests
+public class StoreJobTests : LobbyJobTest
 {
     [Fact]
     public void BuyingBeansWithDiamondsAsksFirstThenShowsTheNewBalance()
