@@ -80,4 +80,17 @@ public class SocialJobTests : LobbyJobTest
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(2243u, LocalStorage.SceneId);
     }
+
+    [Fact]
+    public void TheRankingsInviteRowSharesAnInviteToAQQSessionAfterAConfirm()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"" + Rows + "/Add Row\"", "wait 1");
+        Assert.Equal("邀请好友一起玩，独乐乐不如众乐乐！", JobRun.AlertText());
+        Assert.DoesNotContain("Apollo: SendToQQ ", JobRun.Output.ToString());
+
+        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        Assert.Contains("Apollo: SendToQQ QSession \"[邀请]欢乐升级\"", JobRun.Output.ToString());
+        Assert.Contains(Native.Received, l => l.StartsWith("UserBehaviorReport") && l.Contains("snstype=0&"));
+    }
 }
