@@ -80,7 +80,7 @@ public class TSDKWrapper : MonoBehaviour
 
     #region Marshalling
 
-    static byte[] ToBytes(object msg)
+    internal static byte[] ToBytes(object msg)
     {
         int size = Marshal.SizeOf(msg.GetType());
         IntPtr ptr = Marshal.AllocHGlobal(size);
@@ -102,7 +102,7 @@ public class TSDKWrapper : MonoBehaviour
     /// <summary>
     /// A shorter payload leaves the rest of the struct zero, as a native buffer of the full size.
     /// </summary>
-    static object FromBytes(Type type, byte[] bytes)
+    internal static object FromBytes(Type type, byte[] bytes)
     {
         int size = Marshal.SizeOf(type);
         IntPtr ptr = Marshal.AllocHGlobal(size);

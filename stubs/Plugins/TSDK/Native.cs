@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Text.Json;
 using TSDKMessage;
 using UnityEngine;
@@ -154,7 +153,7 @@ namespace TSDKNative
 
         static void Enqueue(TSDKToUnity code, object msg, string description)
         {
-            byte[] data = msg == null ? new byte[0] : Pack(msg);
+            byte[] data = msg == null ? new byte[0] : TSDKWrapper.ToBytes(msg);
             pending.Enqueue(new Pending { frame = Time.frameCount, cmd = (int)code, data = data });
             Debug.Log("[server] -> " + code + (description == null ? "" : " " + description));
         }
@@ -208,21 +207,10 @@ namespace TSDKNative
             return t;
         }
 
-        static byte[] TextBytes(string s, int size)
-        {
-            byte[] result = new byte[size];
-            if (s != null)
-            {
-                byte[] text = Encoding.UTF8.GetBytes(s);
-                Array.Copy(text, result, Math.Min(size, text.Length));
-            }
-            return result;
-        }
-
         // The game hall downloads a config into the data folder's Config/ and reports it done.
         static void ServeConfig(U2TMsgDownloadConfig req)
         {
-            string name = Text(req.szFileName);
+            string name = TSDKWrapper.GetString(req.szFileName);
             string source = Path.Combine(ShippedConfig(), name);
             if (!File.Exists(source))
             {
@@ -232,7 +220,7 @@ namespace TSDKNative
             string folder = Path.Combine(Application.persistentDataPath, "Config");
             Directory.CreateDirectory(folder);
             File.Copy(source, Path.Combine(folder, name), true);
-            Enqueue(TSDKToUnity.RspDownloadCfgEnd, new T2UMsgDownloadConfig { shStuffID = req.shStuffID, szFileName = TextBytes(name, 128) });
+            Enqueue(TSDKToUnity.RspDownloadCfgEnd, new T2UMsgDownloadConfig { shStuffID = req.shStuffID, szFileName = TSDKWrapper.GetBytes(name, 128) });
         }
 
         // The log/update config goes to <data>/Log243/LogConfig.xml; the reply names the folder.
@@ -242,7 +230,7 @@ namespace TSDKNative
             string target = Path.Combine(folder, "Log243", "LogConfig.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(Path.Combine(ShippedConfig(), "Log243", "LogConfig.xml"), target, true);
-            Enqueue(TSDKToUnity.NotifyWhiteListPath, new T2UMsgWhiteListPath { Length = folder.Length, Path = TextBytes(folder, 1024) });
+            Enqueue(TSDKToUnity.NotifyWhiteListPath, new T2UMsgWhiteListPath { Length = folder.Length, Path = TSDKWrapper.GetBytes(folder, 1024) });
         }
 
         static string ShippedConfig()
@@ -261,12 +249,6 @@ namespace TSDKNative
             throw new FileNotFoundException("not found above " + AppContext.BaseDirectory + ": " + relative);
         }
 
-        static string Text(byte[] buf)
-        {
-            int end = Array.IndexOf(buf, (byte)0);
-            return Encoding.UTF8.GetString(buf, 0, end < 0 ? buf.Length : end);
-        }
-
         static object Unpack(UnityToTSDK code, byte[] data)
         {
             Type t;
@@ -278,41 +260,13 @@ namespace TSDKNative
                     .ToArray();
                 t = bySize.Length == 1 ? bySize[0] : data.Length == 4 ? typeof(U2TMsgCommon) : null;
             }
-            if (t == null) return null;
-            IntPtr ptr = Marshal.AllocHGlobal(data.Length);
-            try
-            {
-                Marshal.Copy(data, 0, ptr, data.Length);
-                return Marshal.PtrToStructure(ptr, t);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(ptr);
-            }
+            return t == null ? null : TSDKWrapper.FromBytes(t, data);
         }
 
         static int SizeOf(Type t)
         {
             try { return Marshal.SizeOf(t); }
             catch (ArgumentException) { return -1; }
-        }
-
-        static byte[] Pack(object msg)
-        {
-            int size = Marshal.SizeOf(msg.GetType());
-            IntPtr ptr = Marshal.AllocHGlobal(size);
-            try
-            {
-                Marshal.Copy(new byte[size], 0, ptr, size);
-                Marshal.StructureToPtr(msg, ptr, false);
-                byte[] bytes = new byte[size];
-                Marshal.Copy(ptr, bytes, 0, size);
-                return bytes;
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(ptr);
-            }
         }
     }
 }
