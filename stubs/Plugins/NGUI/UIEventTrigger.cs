@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIEventTrigger: runs onPress / onRelease on a press and its end, and
-// onDragOver when a drag passes over the object.
+// Stand-in for NGUI's UIEventTrigger: runs onPress / onRelease on a press and its end; onDragOver
+// is kept but never run (the player has no drag command).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,11 +14,6 @@ public class UIEventTrigger : MonoBehaviour
 	void OnPress(bool pressed)
 	{
 		Run(pressed ? onPress : onRelease);
-	}
-
-	void OnDragOver(GameObject go)
-	{
-		Run(onDragOver);
 	}
 
 	void Run(List<EventDelegate> list)

@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UIScrollView (this project's build: onDragOver hands on the drag offset).
-// Moving shifts the object and the opposite clip offset of its panel; a drag that
-// UIDragScrollView forwards raises the drag events.
+// Moving shifts the object and the opposite clip offset of its panel; the drag events are kept
+// but never raised (the player has no drag command).
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -20,7 +20,6 @@ public class UIScrollView : MonoBehaviour
 	[System.NonSerialized] bool mStarted;
 	[System.NonSerialized] Vector3 mStartPosition;
 	[System.NonSerialized] Vector2 mStartOffset;
-	[System.NonSerialized] bool mDragStarted;
 
 	/// <summary>True when the content under the panel is taller than the clip region.</summary>
 	public bool shouldMoveVertically
@@ -95,25 +94,5 @@ public class UIScrollView : MonoBehaviour
 		float moved = transform.localPosition.y - mStartPosition.y;
 		float range = Mathf.Max(1f, mPanel.baseClipRegion.w);
 		verticalScrollBar.value = Mathf.Clamp01(moved / range);
-	}
-
-	internal void Press(bool pressed)
-	{
-		if (pressed || !mDragStarted) return;
-		mDragStarted = false;
-		if (onDragFinished != null) onDragFinished();
-		if (onStoppedMoving != null) onStoppedMoving();
-	}
-
-	internal void Drag(Vector3 offset)
-	{
-		if (!enabled) return;
-		if (!mDragStarted)
-		{
-			mDragStarted = true;
-			if (onDragStarted != null) onDragStarted();
-		}
-		MoveRelative(offset);
-		if (onDragOver != null) onDragOver(offset);
 	}
 }
