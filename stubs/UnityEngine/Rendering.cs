@@ -126,14 +126,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly System.Collections.Generic.Dictionary<string, bool> bools = new System.Collections.Generic.Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) { bools[name] = value; }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool v) && v;
-        }
+        // Plays no animation, so a parameter changes nothing.
+        public void SetBool(string name, bool value) { }
     }
 
     public class AudioClip : Object

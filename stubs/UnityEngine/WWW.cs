@@ -41,8 +41,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes).TrimStart((char)0xFEFF); } }
 
         // The picture's size comes from a PNG header; other data gives Unity's 8x8 "no image" texture.
