@@ -234,7 +234,7 @@ public class TSDKWrapper : MonoBehaviour
         Own<T2UNetworkPingTime>(TSDKToUnity.NotifyNetworkPingTime, (len, msg) => LocalStorage.networkDelayTime = msg.time);
         Own<T2UMsgPunishInfo>(TSDKToUnity.RspPunish, (len, msg) =>
         {
-            LocalStorage.PunishExpiredTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(msg.expiredTime).ToLocalTime();
+            LocalStorage.PunishExpiredTime = Helper.TimestampToDateTime(msg.expiredTime);
         });
         Own<T2UMsgMissionStatusMgr>(TSDKToUnity.OnNotifyTutorialMissionStatus, (len, msg) =>
         {
