@@ -190,8 +190,7 @@ namespace TSDKNative
             if (o is string s) { sb.Append('"').Append(s).Append('"'); return; }
             if (o is byte[] bytes)
             {
-                int end = Array.IndexOf(bytes, (byte)0);
-                sb.Append('"').Append(Encoding.UTF8.GetString(bytes, 0, end < 0 ? bytes.Length : end)).Append('"');
+                sb.Append('"').Append(TSDKWrapper.GetString(bytes)).Append('"');
                 return;
             }
             if (t.IsEnum || t.IsPrimitive)
