@@ -167,7 +167,7 @@ public class LuckyWheel : MonoBehaviour
                                 if (y.customizeConfigContents[i].configLen > 0)
                                 {
                                     XmlSerializer deserializer = new XmlSerializer(typeof(LuckyWheelConfig));
-									TextReader reader = new StreamReader(new MemoryStream(y.customizeConfigContents[i].configContent));
+									TextReader reader = new StreamReader(new MemoryStream(y.customizeConfigContents[i].configContent, 0, y.customizeConfigContents[i].configLen));
                                     // With XmlResolver set to null, the reader does not fetch
                                     // external resources referenced from the XML.
                                     luckyWheelConfig = (LuckyWheelConfig)deserializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings { XmlResolver = null }));
@@ -178,7 +178,7 @@ public class LuckyWheel : MonoBehaviour
                                 if (y.customizeConfigContents[i].configLen > 0)
                                 {
                                     XmlSerializer deserializer = new XmlSerializer(typeof(LoginRewardsConfig));
-									TextReader reader = new StreamReader(new MemoryStream(y.customizeConfigContents[i].configContent));
+									TextReader reader = new StreamReader(new MemoryStream(y.customizeConfigContents[i].configContent, 0, y.customizeConfigContents[i].configLen));
                                     loginRewardsConfig = (LoginRewardsConfig)deserializer.Deserialize(XmlReader.Create(reader, new XmlReaderSettings { XmlResolver = null }));
                                 }
                             }

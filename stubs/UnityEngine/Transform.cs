@@ -15,7 +15,14 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return pos; } set { pos = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 localEulerAngles { get { return euler; } set { euler = value; } }
+        // Read back in 0..360, as Unity reports the angles of its stored rotation.
+        public Vector3 localEulerAngles { get { return new Vector3(Wrap(euler.x), Wrap(euler.y), Wrap(euler.z)); } set { euler = value; } }
+
+        static float Wrap(float angle)
+        {
+            angle %= 360f;
+            return angle < 0 ? angle + 360f : angle;
+        }
 
         public Vector3 position
         {

@@ -6,9 +6,9 @@ using UnityEngine;
 /// signed in with the saved account and waiting in the lobby.</summary>
 static class LobbyJobRun
 {
-    public static void Lobby()
+    public static void Lobby(string rules = null)
     {
-        JobRun.Reset(RulesFile("lobby.json"));
+        JobRun.Reset(rules ?? RulesFile("lobby.json"));
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
         global::Lobby.Match.MatchLobbyPanel.Type = global::Lobby.Match.MatchType.Olympic;
