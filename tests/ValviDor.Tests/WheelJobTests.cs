@@ -6,8 +6,8 @@ using Xunit;
 
 public class WheelJobTests : LobbyJobTest
 {
-    /// <summary>The lobby with the wheel's server answers (Player/rules/wheel.json) ahead of the default ones.</summary>
-    static void Lobby()
+    /// <summary>The lobby with the wheel's and the exchange's server answers (Player/rules/wheel.json) ahead of the default ones.</summary>
+    public static void Lobby()
     {
         LobbyJobRun.Lobby(JobRun.With(JsonNode.Parse(File.ReadAllText(LobbyJobRun.RulesFile("wheel.json")))["rules"].ToJsonString()));
     }
@@ -27,5 +27,25 @@ public class WheelJobTests : LobbyJobTest
         string prize = Host.Dump("UI Root/LuckyWheel/Receive/IconBg");
         Assert.Contains("LuckyReward\n    Label label \"钻石×2\"", prize);
         Assert.Contains("LoginReward\n    Label label \"欢乐豆×1000\"", prize);
+    }
+}
+
+public class ExchangeJobTests : LobbyJobTest
+{
+    [Fact]
+    public void ExchangingPhoneCreditAfterConfirmingTheNumberSendsTheExchangeAndShowsTheSuccess()
+    {
+        const string Item = "\"UI Root/Store/Scroll View/goodsGrid/ExchangeItemInStore\"";
+        WheelJobTests.Lobby();
+        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/exchangeTab\"", "wait 1");
+        Assert.Contains("Name label \"10元话费\"\n  InfoLabel label \"券×10 您有12张\"", Host.Dump("UI Root/Store/Scroll View/goodsGrid/ExchangeItemInStore"));
+
+        LobbyJobRun.Run("send " + Item + " ExchangeButton_OnClick", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ItemExchangeRegisterInfoGet") && l.Contains("body: \"cmd=101\""));
+        Assert.Contains("InfoLabel label \"兑换10元话费，兑换前请确认您的手机号码。\"", Host.Dump("UI Root/ExchangeConfirmPhoneQQPopup"));
+
+        LobbyJobRun.Run("type \"UI Root/ExchangeConfirmPhoneQQPopup/InputBox\" 13800138000", "send \"UI Root/ExchangeConfirmPhoneQQPopup\" DoExchange_OnClick", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqItemExchangeExecute {cmdId: 230, iExchangeID: 1, iSourceItemNum: 10, iSourceItemID: 5001") && l.Contains("szPhoneNum: \"13800138000\""));
+        Assert.Equal("兑换成功啦！话费在24小时内充值到账，请注意查收哦。", JobRun.AlertText());
     }
 }

@@ -60,6 +60,7 @@ namespace TSDKNative
             { UnityToTSDK.ReqGiveGiftOnRank, typeof(U2TMsgRequestGiveGiftOnRank) },
             { UnityToTSDK.ReqLLuckyWheelResult, typeof(U2TMsgLuckyWheelResult) },
             { UnityToTSDK.ReqAskForBean, typeof(U2TMsgAskForBean) },
+            { UnityToTSDK.ReqItemExchangeExecute, typeof(ValviDor.Exchange.Adapter.U2TItemExchange) },
             { UnityToTSDK.ReqQueryBeanList, typeof(U2TMsgQueryPresentList) },
             { UnityToTSDK.ReqIgnoreDoner, typeof(U2TMsgIgnoreDoner) },
             { UnityToTSDK.ReqPresentDonerForAsk, typeof(U2TMsgPresentDoner) },
@@ -202,7 +203,7 @@ namespace TSDKNative
 
         static Type MessageType(string name)
         {
-            Type t = typeof(T2UMsgSelfInfo).Assembly.GetType("TSDKMessage." + name);
+            Type t = typeof(T2UMsgSelfInfo).Assembly.GetType("TSDKMessage." + name) ?? typeof(T2UMsgSelfInfo).Assembly.GetType(name); // or a full name, for a project class's own reply type
             if (t == null) throw new ArgumentException("no message type TSDKMessage." + name);
             return t;
         }
