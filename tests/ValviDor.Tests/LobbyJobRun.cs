@@ -3,12 +3,12 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>The lobby jobs' start: a fresh program with the lobby rules (Player/rules/lobby.json),
-/// signed in with the saved account and waiting in the lobby.</summary>
+/// (or the rules file given), signed in with the saved account and waiting in the lobby.</summary>
 static class LobbyJobRun
 {
-    public static void Lobby()
+    public static void Lobby(string rules = null)
     {
-        JobRun.Reset(RulesFile("lobby.json"));
+        JobRun.Reset(rules ?? RulesFile("lobby.json"));
         ValviDor.Model.GameMsgCenter.Instance.Destory();
         ValviDor.MainGame.SJPoolManager.Instance.Destory();
         global::Lobby.Match.MatchLobbyPanel.Type = global::Lobby.Match.MatchType.Olympic;
