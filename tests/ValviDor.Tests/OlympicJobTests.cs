@@ -58,4 +58,20 @@ public class OlympicJobTests : LobbyJobTest
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(ROOM_TYPE.OLYMPIC_MATCH, QuickEnterGame.TypeFromSceneID(LocalStorage.SceneId));
     }
+
+    [Fact]
+    public void AnOlympicItemsDetailsShowItsRulesAndSignUp()
+    {
+        LobbyJobRun.Lobby(JobRun.With(Server));
+        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        LobbyJobRun.Run("send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
+        string details = Host.Dump("UI Root/MatchDetails");
+        Assert.Contains("Label1 label \"每天20:00开赛，满8人开赛\"", details);
+        Assert.Contains("RewardLabel label \"10元话费\"", details);
+        Assert.Contains("Label label \"报 名\"", details);
+
+        LobbyJobRun.Run("send \"UI Root/MatchDetails\" SignUpMatch", "wait 1");
+        Assert.Null(Host.Find("UI Root/MatchDetails"));
+        Assert.Equal("确定消耗500豆子报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
+    }
 }
