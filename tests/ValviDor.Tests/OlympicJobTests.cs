@@ -31,12 +31,14 @@ public class OlympicJobTests : LobbyJobTest
         Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 10001}", Native.Received);
     }
 
-    // The daily series' game 77 open for entering, the player signed up; the start gives the room.
+    // The daily series' game 77 open for entering, the player signed up, a reminder a minute before
+    // its start (100 s after the server's time); the start gives the room.
     const string Started = @"[
     { ""on"": ""ReqMatchSeries"", ""reply"": [
       { ""code"": ""OnNotifyMatchSeries"", ""type"": ""RspFetchSeriesList"", ""fields"": { ""nResultID"": 0, ""nSeriesListLen"": 1, ""astSeriesList"": [
         { ""iId"": 1001, ""iMinPlayer"": 8, ""iJoinCountdownTime"": 300, ""iStartCountdownTime"": 60, ""iServerTimeStamp"": 1797192000, ""nTicketLen"": 0,
-          ""stCurGame"": { ""iId"": 77, ""iStatus"": 3, ""iStartTime"": 1797192100, ""iIsAlreadyJoin"": 1, ""iPlayerNum"": 8 } } ] } }
+          ""stCurGame"": { ""iId"": 77, ""iStatus"": 3, ""iStartTime"": 1797192100, ""iIsAlreadyJoin"": 1, ""iPlayerNum"": 8 } } ],
+        ""nAlertConfigListLen"": 1, ""astAlertConfigList"": [ { ""iSeries_id"": 1001, ""szAlertConfigStr"": ""60"" } ] } }
     ] },
     { ""on"": ""ReqStartMatchGame"", ""reply"": [
       { ""code"": ""OnNotifyStartMatchGame"", ""type"": ""RspStartGame"", ""fields"": { ""nResultID"": 0,
@@ -73,5 +75,20 @@ public class OlympicJobTests : LobbyJobTest
         LobbyJobRun.Run("send \"UI Root/MatchDetails\" SignUpMatch", "wait 1");
         Assert.Null(Host.Find("UI Root/MatchDetails"));
         Assert.Equal("确定消耗500豆子报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
+    }
+
+    [Fact]
+    public void TheReminderOfAJoinedSeriesAsksToEnterThenEntersBeforeTheStart()
+    {
+        // The start 64 s away: the reminder's minute comes within its next check.
+        LobbyJobRun.Lobby(JobRun.With(Started.Replace("\"iStartTime\": 1797192100", "\"iStartTime\": 1797192064")));
+        LobbyJobRun.Run("wait 6");
+        Assert.Equal("您报名的[FF5904]每日话费赛[-]即将在[FF5904]1分钟[-]后开赛哦！是否立刻进入比赛房间？", JobRun.AlertText());
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("ReqStartMatchGame"));
+
+        LobbyJobRun.Run("wait 35");
+        Assert.Null(JobRun.AlertText());
+        Assert.Contains("ReqStartMatchGame {cmdId: 428, nSeriesId: 1001, nGameId: 77}", Native.Received);
+        Assert.Equal(3, Application.loadedLevel);
     }
 }
