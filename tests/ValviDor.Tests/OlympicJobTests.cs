@@ -91,4 +91,23 @@ public class OlympicJobTests : LobbyJobTest
         Assert.Contains("ReqStartMatchGame {cmdId: 428, nSeriesId: 1001, nGameId: 77}", Native.Received);
         Assert.Equal(3, Application.loadedLevel);
     }
+
+    [Fact]
+    public void WithoutTheTicketsTheSignupBuysThemWithBeansAndGuidesToTheStoreWhenShort()
+    {
+        // Two tickets (3001) or 1000 beans for them; the player holds no ticket, the server finds
+        // the beans short.
+        LobbyJobRun.Lobby(JobRun.With(Server
+            .Replace("\"nTicketLen\": 1, \"astTicket\": [ { \"iType\": 2, \"iId\": 0, \"iNum\": 500 } ]",
+                "\"nTicketLen\": 2, \"astTicket\": [ { \"iType\": 1, \"iId\": 3001, \"iNum\": 2 }, { \"iType\": 2, \"iId\": 0, \"iNum\": 1000 } ]")
+            .Replace("\"nResultID\": 0 } }\n    ] } ]", "\"nResultID\": 16663 } }\n    ] } ]")));
+        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        LobbyJobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 1");
+        Assert.Equal("您没有足够的门票，确定要消耗1000豆报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
+
+        JobRun.Confirm();
+        LobbyJobRun.Run("wait 1");
+        Assert.Equal("没有足够豆子了，快去充值再来报名吧！", JobRun.AlertText());
+        Assert.Null(Host.Find("UI Root/OlympicSignupSuccessAlert"));
+    }
 }
