@@ -21,7 +21,6 @@ namespace UnityEngine
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "ValviDor");
         public static string StreamingAssets { get; set; } = "";
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string IpAddress { get; set; } = "127.0.0.1";
 
         static Host()
         {

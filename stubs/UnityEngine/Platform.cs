@@ -40,7 +40,8 @@ namespace UnityEngine
 
     public struct NetworkPlayer
     {
-        public string ipAddress { get { return Host.IpAddress; } }
+        // The device's own address (the loopback).
+        public string ipAddress { get { return "127.0.0.1"; } }
     }
 
     public static class Network
