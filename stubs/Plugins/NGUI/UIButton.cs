@@ -12,7 +12,6 @@ public class UIButton : UIButtonColor
 	[System.NonSerialized] bool mClickable = true;
 	[System.NonSerialized] UISprite mSprite;
 	[System.NonSerialized] string mNormalSprite;
-	[HideInInspector] [SerializeField] string hoverSprite;
 	[HideInInspector] [SerializeField] string mPressedSprite;
 	[HideInInspector] [SerializeField] string mDisabledSprite;
 
@@ -79,8 +78,8 @@ public class UIButton : UIButtonColor
 		base.SetState(state, immediate);
 		switch (state)
 		{
-			case State.Normal: SetSprite(mNormalSprite); break;
-			case State.Hover: SetSprite(string.IsNullOrEmpty(hoverSprite) ? mNormalSprite : hoverSprite); break;
+			case State.Normal:
+			case State.Hover: SetSprite(mNormalSprite); break;
 			case State.Pressed: SetSprite(mPressedSprite); break;
 			case State.Disabled: SetSprite(mDisabledSprite); break;
 		}
