@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering and media types: textures, camera, material, animator, audio, renderer.
+// Stand-in for Unity's rendering and media types: textures, camera, material, animator, audio.
 // They keep the state the code reads back and log what a device would show or play.
 using System;
 
@@ -117,11 +117,6 @@ namespace UnityEngine
         {
             Debug.Log("[screen] " + name + " renders" + (targetTexture != null ? " into a " + targetTexture.width + "x" + targetTexture.height + " texture" : ""));
         }
-    }
-
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
     }
 
     public class Animator : Behaviour
