@@ -1,19 +1,15 @@
-// Stand-in for NGUI's UIGrid: lays its children out in rows of cells, in child order or sorted.
+// Stand-in for NGUI's UIGrid: lays its active children out in one row of cells, in child order or sorted.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
 
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool hideInactive = true;
 	public Comparison<Transform> onCustomSort;
 
 	[System.NonSerialized] bool mReposition;
@@ -33,12 +29,12 @@ public class UIGrid : MonoBehaviour
 		if (mReposition) Reposition();
 	}
 
-	/// <summary>The children to lay out (active ones when hideInactive), in layout order.</summary>
+	/// <summary>The active children, in layout order.</summary>
 	public List<Transform> GetChildList()
 	{
 		List<Transform> list = new List<Transform>();
 		foreach (Transform t in transform)
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+			if (t.gameObject.activeSelf) list.Add(t);
 		switch (sorting)
 		{
 			case Sorting.Alphabetic: Stable(list, (a, b) => string.CompareOrdinal(a.name, b.name)); break;
@@ -58,19 +54,10 @@ public class UIGrid : MonoBehaviour
 	public void Reposition()
 	{
 		mReposition = false;
-		int x = 0, y = 0;
+		int x = 0;
 		foreach (Transform t in GetChildList())
 		{
-			Vector3 pos = t.localPosition;
-			pos = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, pos.z)
-				: new Vector3(cellWidth * y, -cellHeight * x, pos.z);
-			t.localPosition = pos;
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
 		}
 	}
 }
