@@ -9,15 +9,11 @@ namespace Apollo
     {
         public string QQAppId;
         public string WXAppId;
-        public int MaxMessageBufferSize;
-        public string PluginName;
 
         public ApolloInfo(string qqAppId, string wxAppId, int maxMessageBufferSize, string pluginName)
         {
             QQAppId = qqAppId;
             WXAppId = wxAppId;
-            MaxMessageBufferSize = maxMessageBufferSize;
-            PluginName = pluginName;
         }
     }
 
