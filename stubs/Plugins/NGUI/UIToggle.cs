@@ -11,7 +11,6 @@ public class UIToggle : MonoBehaviour
 	public int group = 0;
 	public UIWidget activeSprite;
 	public bool startsActive = false;
-	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[System.NonSerialized] bool mIsActive = true;
@@ -23,7 +22,7 @@ public class UIToggle : MonoBehaviour
 		set
 		{
 			if (!mStarted) startsActive = value;
-			else if (group == 0 || value || optionCanBeNone) Set(value);
+			else if (group == 0 || value) Set(value);
 		}
 	}
 
