@@ -15,8 +15,9 @@ namespace UnityEngine
 
         static TextWriter output;
 
-        /// <summary>Where Debug.Log and the commands write; standard output unless set.</summary>
-        public static TextWriter Out { get { return output ?? Console.Out; } set { output = value; } }
+        /// <summary>Where Debug.Log and the commands write; standard output unless set. Synchronized, as
+        /// finalizers log from their own thread.</summary>
+        public static TextWriter Out { get { return output ?? Console.Out; } set { output = value == null ? null : TextWriter.Synchronized(value); } }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "ValviDor");
         public static string StreamingAssets { get; set; } = "";

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using TSDKNative;
 using UnityEngine;
@@ -13,6 +17,9 @@ static class JobRun
 
     public static void Reset(string rules = null)
     {
+        Statics.Restore();
+        // The pool manager stand-in's pools by name (kept in its one object), as a new process has none.
+        ((System.Collections.IDictionary)typeof(PathologicalGames.SpawnPoolsDict).GetField("mPools", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PathologicalGames.PoolManager.Pools)).Clear();
         Host.Reset();
         Output = new StringWriter();
         Host.Out = Output;
@@ -21,11 +28,58 @@ static class JobRun
         Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
         Apollo.StandIn.Reset();
         LocalStorage.Reset();
-        LoginManager.CurrentPlatform = Apollo.ApolloPlatform.None;
-        ValviDor.Model.OtherMsgCenter.Instance.Destory();
         Program.RulesFile = rules;
         Program.Register();
         Program.RulesFile = null;
+    }
+
+    /// <summary>
+    /// The static fields of the program, the engine and the stand-ins as a new process starts them
+    /// (read once, before any test runs): each field gets its first value back and each collection
+    /// that started empty is emptied, so nothing an earlier test left (singletons, settings, event
+    /// subscribers that are objects of that test) reaches the next one.
+    /// </summary>
+    internal static class Statics
+    {
+        static readonly List<(FieldInfo field, object value, int count)> start = new List<(FieldInfo, object, int)>();
+
+        [ModuleInitializer]
+        internal static void Read()
+        {
+            Assembly[] ours = new[] { "UnityEngine", "ValviDor", "VelmeDorU3DAutomation", "Player" }.Select(Assembly.Load).ToArray();
+            List<Type> types = new List<Type>();
+            foreach (Type type in ours.SelectMany(a => a.GetTypes()))
+                // A generic base's statics (Singleton<T>.instance) are held per closed type.
+                for (Type t = type; t != null && ours.Contains(t.Assembly); t = t.BaseType)
+                    if (!t.ContainsGenericParameters && !types.Contains(t))
+                        types.Add(t);
+            // Every type is set up first, as one type's start may subscribe to another's event.
+            foreach (Type type in types)
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (FieldInfo field in types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+                if (!field.IsLiteral)
+                {
+                    object value = field.GetValue(null);
+                    start.Add((field, value, Count(value)));
+                }
+        }
+
+        static int Count(object value)
+        {
+            PropertyInfo count = value == null || value is Delegate || value is string || value is Array ? null : value.GetType().GetProperty("Count");
+            return count != null && count.PropertyType == typeof(int) && value.GetType().GetMethod("Clear", Type.EmptyTypes) != null ? (int)count.GetValue(value) : -1;
+        }
+
+        public static void Restore()
+        {
+            foreach ((FieldInfo field, object value, int count) in start)
+            {
+                if (!field.IsInitOnly)
+                    field.SetValue(null, value);
+                if (count == 0)
+                    value.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
+            }
+        }
     }
 
     public static string Rules(string json)

@@ -14,16 +14,9 @@ public class LobbyTests : IDisposable
     // first), and waits in the lobby.
     void EnterLobby(string extraRules = null)
     {
-        Host.Reset();
+        JobRun.Reset(extraRules == null ? null : Rules(extraRules));
         Host.Out = output;
         Host.DataPath = data;
-        Apollo.StandIn.Reset();
-        LocalStorage.Reset();
-        ValviDor.Model.OtherMsgCenter.Instance.Destory();
-        ValviDor.Model.GameMsgCenter.Instance.Destory();
-        Program.RulesFile = extraRules == null ? null : Rules(extraRules);
-        Program.Register();
-        Program.RulesFile = null;
         Host.Start("Login");
         Host.Wait(4);
         Assert.Equal(1, Application.loadedLevel);

@@ -9,14 +9,7 @@ public class NetTests
 {
     static void Start(string rules = null)
     {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-        Apollo.StandIn.Reset();
-        LocalStorage.Reset();
-        ValviDor.Model.OtherMsgCenter.Instance.Destory();
-        Program.RulesFile = rules;
-        Program.Register();
-        Program.RulesFile = null;
+        JobRun.Reset(rules);
     }
 
     static string Rules(string json)

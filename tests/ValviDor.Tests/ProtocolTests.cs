@@ -11,10 +11,7 @@ public class ProtocolTests
     [Fact]
     public void AGameNoticeFromTheServerReachesGameMsgCenter()
     {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-        Program.Register();
-        ValviDor.Model.GameMsgCenter.Instance.Destory();
+        JobRun.Reset();
         ValviDor.Model.GameMsgCenter center = ValviDor.Model.GameMsgCenter.Instance;
         new GameObject("UI Root").AddComponent<UIRoot>();
 

@@ -66,9 +66,7 @@ namespace ValviDor.Tests
         [Fact]
         public void TheTableGreysForcesAndMarksTheKillThroughTheRules()
         {
-            UnityEngine.Host.Reset();
-            UnityEngine.Host.DataPath = Path.Combine(Path.GetTempPath(), "ValviDor.Tests." + Guid.NewGuid().ToString("N"));
-            Program.Register();
+            JobRun.Reset();
             var table = new UnityEngine.GameObject("Table");
             table.AddComponent<CardDataLogic>();
             table.AddComponent<CounterTimer>();

@@ -14,19 +14,10 @@ public class SceneTests : IDisposable
 
     void Start(string scene, string rules = null, bool savedSignIn = true)
     {
-        Host.Reset();
+        JobRun.Reset(rules == null ? null : Repository(Path.Combine("Player", "rules", rules)));
         Host.Out = output;
         Host.DataPath = data;
-        Host.Platform = RuntimePlatform.Android;
-        Apollo.StandIn.Reset();
         Apollo.StandIn.SavedSignIn = savedSignIn;
-        LocalStorage.Reset();
-        ValviDor.Model.OtherMsgCenter.Instance.Destory();
-        ValviDor.Model.GameMsgCenter.Instance.Destory();
-        ValviDor.MainGame.SJPoolManager.Instance.Destory();
-        Program.RulesFile = rules == null ? null : Repository(Path.Combine("Player", "rules", rules));
-        Program.Register();
-        Program.RulesFile = null;
         Host.Start(scene);
     }
 

@@ -19,9 +19,6 @@ public class TableJobTests : IDisposable
         if (Environment.GetEnvironmentVariable("TABLE_TEST_LOG") is string log)
             File.AppendAllText(log, output.ToString() + Host.Dump());
         Host.Out = null;
-        // The network state a test pushed is the process's: back to none, as LocalStorage starts.
-        LocalStorage.CurrentApn = 0;
-        LocalStorage.networkDelayTime = 0;
         if (Directory.Exists(data))
             Directory.Delete(data, true);
     }
@@ -65,30 +62,18 @@ public class TableJobTests : IDisposable
     // Quick play from the lobby: seated at a dealt table, the call bar up.
     void ToTable(Func<string, string> rules = null, string mode = "EnterClassic")
     {
-        Host.Reset();
-        Host.Out = output;
-        Host.DataPath = data;
-        Host.Platform = RuntimePlatform.Android;
-        Apollo.StandIn.Reset();
-        Apollo.StandIn.SavedSignIn = true;
-        LocalStorage.Reset();
-        // The stores and broke shops of an earlier run went with the host without unsubscribing:
-        // as in a fresh process, the broke-shop offer starts with no listeners.
-        typeof(LocalStorage).GetField("LocalBrokeShopConfigChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        ValviDor.Model.OtherMsgCenter.Instance.Destory();
-        ValviDor.Model.GameMsgCenter.Instance.Destory();
-        ValviDor.MainGame.SJPoolManager.Instance.Destory();
-        Program.RulesFile = Repository(Path.Combine("Player", "rules", "table.json"));
+        string file = Repository(Path.Combine("Player", "rules", "table.json"));
         if (rules != null)
         {
             // The table's rules with this test's change.
-            string file = Path.Combine(data, "rules.json");
+            string changed = Path.Combine(data, "rules.json");
             Directory.CreateDirectory(data);
-            File.WriteAllText(file, rules(File.ReadAllText(Program.RulesFile)));
-            Program.RulesFile = file;
+            File.WriteAllText(changed, rules(File.ReadAllText(file)));
+            file = changed;
         }
-        Program.Register();
-        Program.RulesFile = null;
+        JobRun.Reset(file);
+        Host.Out = output;
+        Host.DataPath = data;
         // Login with the saved sign-in goes through Loading to the lobby.
         Host.Start("Login");
         Host.Wait(3);

@@ -29,13 +29,6 @@ static class Table
     public static void Lobby(string rules)
     {
         JobRun.Reset(rules);
-        ValviDor.Model.GameMsgCenter.Instance.Destory();
-        ValviDor.MainGame.SJPoolManager.Instance.Destory();
-        // The friend manager is made once a process (its object kept across scenes) and refuses
-        // after an application quit; the host reset dropped the last test's, so the next use makes
-        // a new one with this session's handlers.
-        foreach (string flag in new[] { "_already_created", "_already_destroyed" })
-            typeof(FriendManager).GetField(flag, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Host.Start("Loading");
         Host.Wait(3);
         Assert.Equal(1, Application.loadedLevel);
