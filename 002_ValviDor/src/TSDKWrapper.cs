@@ -80,7 +80,7 @@ public class TSDKWrapper : MonoBehaviour
 
     #region Marshalling
 
-    static byte[] ToBytes(object msg)
+    internal static byte[] ToBytes(object msg)
     {
         int size = Marshal.SizeOf(msg.GetType());
         IntPtr ptr = Marshal.AllocHGlobal(size);
@@ -102,7 +102,7 @@ public class TSDKWrapper : MonoBehaviour
     /// <summary>
     /// A shorter payload leaves the rest of the struct zero, as a native buffer of the full size.
     /// </summary>
-    static object FromBytes(Type type, byte[] bytes)
+    internal static object FromBytes(Type type, byte[] bytes)
     {
         int size = Marshal.SizeOf(type);
         IntPtr ptr = Marshal.AllocHGlobal(size);
@@ -234,7 +234,7 @@ public class TSDKWrapper : MonoBehaviour
         Own<T2UNetworkPingTime>(TSDKToUnity.NotifyNetworkPingTime, (len, msg) => LocalStorage.networkDelayTime = msg.time);
         Own<T2UMsgPunishInfo>(TSDKToUnity.RspPunish, (len, msg) =>
         {
-            LocalStorage.PunishExpiredTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(msg.expiredTime).ToLocalTime();
+            LocalStorage.PunishExpiredTime = Helper.TimestampToDateTime(msg.expiredTime);
         });
         Own<T2UMsgMissionStatusMgr>(TSDKToUnity.OnNotifyTutorialMissionStatus, (len, msg) =>
         {

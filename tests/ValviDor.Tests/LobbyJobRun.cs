@@ -9,6 +9,9 @@ static class LobbyJobRun
     public static void Lobby()
     {
         JobRun.Reset(RulesFile("lobby.json"));
+        ValviDor.Model.GameMsgCenter.Instance.Destory();
+        ValviDor.MainGame.SJPoolManager.Instance.Destory();
+        global::Lobby.Match.MatchLobbyPanel.Type = global::Lobby.Match.MatchType.Olympic;
         // The friend manager is made once a process; the host reset dropped the last test's.
         typeof(FriendManager).GetField("_already_created", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         JobRun.Lobby();
@@ -26,5 +29,16 @@ static class LobbyJobRun
     {
         foreach (string command in commands)
             Host.Execute(command);
+    }
+}
+
+/// <summary>A lobby job test ends its scene as a scene change does, so the lobby's objects drop their
+/// subscriptions to the session's events before the next test.</summary>
+public abstract class LobbyJobTest : IDisposable
+{
+    public void Dispose()
+    {
+        Host.Start("Splash");
+        Host.Out = null;
     }
 }

@@ -2,7 +2,7 @@ using TSDKNative;
 using UnityEngine;
 using Xunit;
 
-public class SocialJobTests
+public class SocialJobTests : LobbyJobTest
 {
     const string Rows = "UI Root/ranking/Ranking Normal/Ranking Scroll/ViewUIGrid";
 
@@ -52,5 +52,45 @@ public class SocialJobTests
         string requests = Host.Dump("UI Root/FriendRequests");
         Assert.DoesNotContain("小李", requests);
         Assert.Contains("NoItemPromptText label \"您还没有好友申请哦", requests);
+    }
+
+    [Fact]
+    public void FriendsToPlayListsAFriendsPrivateRoomAndEntersIt()
+    {
+        const string Row = "UI Root/FriendToPlayRoot/FriendPrivateRoom/Ranking Scroll/ViewUIGrid/FriendToPlayRoomRow/Background";
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        Assert.Contains("NO. label \"123456\"\n  NickName label \"总2人/好友1\"", Host.Dump(Row));
+
+        LobbyJobRun.Run("tap \"" + Row + "/EnterBtn\"", "wait 2");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
+        Assert.Equal(3, Application.loadedLevel);
+        Assert.Equal(2243u, LocalStorage.SceneId);
+    }
+
+    [Fact]
+    public void AFriendsRoomInvitationOpensTheInviteBoxWhoseYesEntersTheRoom()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-invite.json"), "wait 1", "tap \"UI Root/friendToPlayInvite/bg\"", "wait 0.5");
+        Assert.Contains("NickName label \"小红\"", Host.Dump("UI Root/FriendToPlayInviteBox"));
+
+        LobbyJobRun.Run("tap \"UI Root/FriendToPlayInviteBox/YesBtn\"", "wait 2");
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
+        Assert.Equal(3, Application.loadedLevel);
+        Assert.Equal(2243u, LocalStorage.SceneId);
+    }
+
+    [Fact]
+    public void TheRankingsInviteRowSharesAnInviteToAQQSessionAfterAConfirm()
+    {
+        LobbyJobRun.Lobby();
+        LobbyJobRun.Run("tap \"" + Rows + "/Add Row\"", "wait 1");
+        Assert.Equal("邀请好友一起玩，独乐乐不如众乐乐！", JobRun.AlertText());
+        Assert.DoesNotContain("Apollo: SendToQQ ", JobRun.Output.ToString());
+
+        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        Assert.Contains("Apollo: SendToQQ QSession \"[邀请]欢乐升级\"", JobRun.Output.ToString());
+        Assert.Contains(Native.Received, l => l.StartsWith("UserBehaviorReport") && l.Contains("snstype=0&"));
     }
 }
