@@ -15,13 +15,13 @@ namespace UnityEngine
 
         static TextWriter output;
 
-        /// <summary>Where Debug.Log and the commands write; standard output unless set.</summary>
-        public static TextWriter Out { get { return output ?? Console.Out; } set { output = value; } }
+        /// <summary>Where Debug.Log and the commands write; standard output unless set. Synchronized, as
+        /// finalizers log from their own thread.</summary>
+        public static TextWriter Out { get { return output ?? Console.Out; } set { output = value == null ? null : TextWriter.Synchronized(value); } }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "ValviDor");
         public static string StreamingAssets { get; set; } = "";
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string IpAddress { get; set; } = "127.0.0.1";
 
         static Host()
         {
