@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>The lobby jobs' start: a fresh program with the lobby rules (Player/rules/lobby.json),
-/// signed in with the saved account and waiting in the lobby.</summary>
+/// (or the rules file given), signed in with the saved account and waiting in the lobby.</summary>
 static class LobbyJobRun
 {
     public static void Lobby(string rules = null)
