@@ -96,6 +96,13 @@ static class JobRun
         return file;
     }
 
+    /// <summary>Typed commands, one after another.</summary>
+    public static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+            Host.Execute(command);
+    }
+
     /// <summary>A file of the repository.</summary>
     public static string Repository(string relative)
     {

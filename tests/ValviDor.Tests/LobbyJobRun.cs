@@ -19,17 +19,9 @@ static class LobbyJobRun
 
     public static string RulesFile(string name)
     {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (File.Exists(Path.Combine(dir.FullName, "Player", "rules", name)))
-                return Path.Combine(dir.FullName, "Player", "rules", name);
-        throw new FileNotFoundException(name);
+        return JobRun.Repository(Path.Combine("Player", "rules", name));
     }
 
-    public static void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Host.Execute(command);
-    }
 }
 
 /// <summary>A lobby job test ends its scene as a scene change does, so the lobby's objects drop their

@@ -10,12 +10,12 @@ public class MatchJobTests : LobbyJobTest
     public void TheMatchLobbyListsTheOlympicSeriesThenTheChallengeMatches()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
         string rows = Host.Dump(Rows);
         Assert.Contains("Name label \"每日话费赛\"", rows);
         Assert.Contains("Name label \"会员周赛\"", rows);
 
-        LobbyJobRun.Run("send \"UI Root/MatchLobbyPanel/MatchTypeTab\" Click_Challenge", "wait 1");
+        JobRun.Run("send \"UI Root/MatchLobbyPanel/MatchTypeTab\" Click_Challenge", "wait 1");
         rows = Host.Dump(Rows);
         Assert.DoesNotContain("每日话费赛", rows);
         Assert.Contains("Name label \"欢乐挑战赛\"", rows);
@@ -27,10 +27,10 @@ public class MatchJobTests : LobbyJobTest
     public void AChallengeMatchsButtonEntersItsRoom()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2", "send \"UI Root/MatchLobbyPanel/MatchTypeTab\" Click_Challenge", "wait 1");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2", "send \"UI Root/MatchLobbyPanel/MatchTypeTab\" Click_Challenge", "wait 1");
         Assert.Contains("MajorButton\n    ButtonBackground sprite \"list_signup\"", Host.Dump(Rows + "/MatchListItem"));
 
-        LobbyJobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 2");
+        JobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 2");
         Assert.Contains("QuickEnterGame {cmdId: 9, sceneId: 20243, isQuery: False}", Native.Received);
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(20243u, LocalStorage.SceneId);

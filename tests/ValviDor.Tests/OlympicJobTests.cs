@@ -21,11 +21,11 @@ public class OlympicJobTests : LobbyJobTest
     public void AnOlympicItemsMajorButtonSignsUpAfterTheConfirm()
     {
         LobbyJobRun.Lobby(JobRun.With(Server));
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
-        LobbyJobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 1");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 1");
         Assert.Equal("确定消耗500豆子报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
         JobRun.Confirm();
-        LobbyJobRun.Run("wait 1");
+        JobRun.Run("wait 1");
         Assert.Contains("ReqJoinGame {cmdId: 426, nSeriesId: 1001, nGameId: 77, nIsCheckJoinTime: 0}", Native.Received);
         Assert.NotNull(Host.Find("UI Root/OlympicSignupSuccessAlert"));
         Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 10001}", Native.Received);
@@ -52,9 +52,9 @@ public class OlympicJobTests : LobbyJobTest
     public void AnOlympicItemsEnterButtonStartsTheGameAndEntersItsRoom()
     {
         LobbyJobRun.Lobby(JobRun.With(Started));
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
         Assert.Contains("ButtonBackground sprite \"list_enter\"", Host.Dump(Rows + "/MatchListItem/MajorButton"));
-        LobbyJobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 2");
+        JobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 2");
         Assert.Contains("ReqStartMatchGame {cmdId: 428, nSeriesId: 1001, nGameId: 77}", Native.Received);
         Assert.Contains(Native.Received, l => l.StartsWith("EnterRoom {cmdId: 36, shSvrID: 9, shRoomID: 4, unSceneID: 24311, shLifeStyle: 3"));
         Assert.Equal(3, Application.loadedLevel);
@@ -65,14 +65,14 @@ public class OlympicJobTests : LobbyJobTest
     public void AnOlympicItemsDetailsShowItsRulesAndSignUp()
     {
         LobbyJobRun.Lobby(JobRun.With(Server));
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
-        LobbyJobRun.Run("send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
         string details = Host.Dump("UI Root/MatchDetails");
         Assert.Contains("Label1 label \"每天20:00开赛，满8人开赛\"", details);
         Assert.Contains("RewardLabel label \"10元话费\"", details);
         Assert.Contains("Label label \"报 名\"", details);
 
-        LobbyJobRun.Run("send \"UI Root/MatchDetails\" SignUpMatch", "wait 1");
+        JobRun.Run("send \"UI Root/MatchDetails\" SignUpMatch", "wait 1");
         Assert.Null(Host.Find("UI Root/MatchDetails"));
         Assert.Equal("确定消耗500豆子报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
     }
@@ -82,11 +82,11 @@ public class OlympicJobTests : LobbyJobTest
     {
         // The start 64 s away: the reminder's minute comes within its next check.
         LobbyJobRun.Lobby(JobRun.With(Started.Replace("\"iStartTime\": 1797192100", "\"iStartTime\": 1797192064")));
-        LobbyJobRun.Run("wait 6");
+        JobRun.Run("wait 6");
         Assert.Equal("您报名的[FF5904]每日话费赛[-]即将在[FF5904]1分钟[-]后开赛哦！是否立刻进入比赛房间？", JobRun.AlertText());
         Assert.DoesNotContain(Native.Received, l => l.StartsWith("ReqStartMatchGame"));
 
-        LobbyJobRun.Run("wait 35");
+        JobRun.Run("wait 35");
         Assert.Null(JobRun.AlertText());
         Assert.Contains("ReqStartMatchGame {cmdId: 428, nSeriesId: 1001, nGameId: 77}", Native.Received);
         Assert.Equal(3, Application.loadedLevel);
@@ -101,12 +101,12 @@ public class OlympicJobTests : LobbyJobTest
             .Replace("\"nTicketLen\": 1, \"astTicket\": [ { \"iType\": 2, \"iId\": 0, \"iNum\": 500 } ]",
                 "\"nTicketLen\": 2, \"astTicket\": [ { \"iType\": 1, \"iId\": 3001, \"iNum\": 2 }, { \"iType\": 2, \"iId\": 0, \"iNum\": 1000 } ]")
             .Replace("\"nResultID\": 0 } }\n    ] } ]", "\"nResultID\": 16663 } }\n    ] } ]")));
-        LobbyJobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
-        LobbyJobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 1");
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("tap \"" + Rows + "/MatchListItem/MajorButton\"", "wait 1");
         Assert.Equal("您没有足够的门票，确定要消耗1000豆报名[FF5904]每日话费赛[-]吗？", JobRun.AlertText());
 
         JobRun.Confirm();
-        LobbyJobRun.Run("wait 1");
+        JobRun.Run("wait 1");
         Assert.Equal("没有足够豆子了，快去充值再来报名吧！", JobRun.AlertText());
         Assert.Null(Host.Find("UI Root/OlympicSignupSuccessAlert"));
     }

@@ -1,3 +1,4 @@
+using static JobRun;
 using System;
 using System.IO;
 using TSDKNative;
@@ -31,19 +32,7 @@ public class SceneTests : IDisposable
             Directory.Delete(data, true);
     }
 
-    static string Repository(string relative)
-    {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (File.Exists(Path.Combine(dir.FullName, relative)))
-                return Path.Combine(dir.FullName, relative);
-        throw new FileNotFoundException(relative);
-    }
 
-    void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Host.Execute(command);
-    }
 
     // The lobby after the saved sign-in, with the table's server rules.
     void ToLobby()

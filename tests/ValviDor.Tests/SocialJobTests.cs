@@ -14,7 +14,7 @@ public class SocialJobTests : LobbyJobTest
         Assert.Contains("NickName label \"小红\"\n      Face\n      Money label \"80000\"", ranking);
         Assert.Contains("GiveButton sprite \"yisongButton\"\n      NO. label \"3\"", ranking);
 
-        LobbyJobRun.Run("tap \"" + Rows + "/Ranking Row/Background/GiveButton\"", "wait 1");
+        JobRun.Run("tap \"" + Rows + "/Ranking Row/Background/GiveButton\"", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("OnUnity_RequestCgi_GivenDonner") && l.Contains("Common_GivenDonner") && l.Contains("RevUin: \"20002\""));
         Assert.Contains(Native.Received, l => l.StartsWith("OnUnity_GiveDonerForAsk") && l.Contains("PresentFriendList: [20002]"));
         Assert.Contains("GiveButton sprite \"yisongButton\"\n  NO. label \"1\"", Host.Dump(Rows + "/Ranking Row/Background"));
@@ -25,14 +25,14 @@ public class SocialJobTests : LobbyJobTest
     public void ARankingFaceOpensTheFriendsProfileWhereAGiftIsSent()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"" + Rows + "/Ranking Row/Background/Face\"", "wait 1");
+        JobRun.Run("tap \"" + Rows + "/Ranking Row/Background/Face\"", "wait 1");
         Assert.Contains("ReqPersonalInfo {cmdId: 202, uin: 20002, accountType: 2, clientType: 64}", Native.Received);
         string profile = Host.Dump("UI Root/PersonalInfoPanel/Box");
         Assert.Contains("NicknameField label \"小红\"", profile);
         Assert.Contains("WinRateField label \"62.50%\"", profile);
         Assert.Contains("car\n          icon sprite \"car\"\n          beanCost label \"800\"\n          chamCount label \"+10\"\n          pop\n            Label label \"8折\"", profile);
 
-        LobbyJobRun.Run("tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"", "wait 0.2");
+        JobRun.Run("tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"", "wait 0.2");
         Assert.Contains(Native.Received, l => l.StartsWith("GiveGiftOnRank") && l.Contains("itemId: 1, targetUin: 20002"));
         Assert.Contains("lblPromptText label \"礼物赠送成功，魅力值+1\"", Host.Dump("UI Root"));
         Assert.Null(Host.Find("UI Root/PersonalInfoPanel"));
@@ -42,12 +42,12 @@ public class SocialJobTests : LobbyJobTest
     public void AcceptingAFriendRequestFromTheOwnProfileEmptiesTheRequestList()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"UI Root/avatarFrame\"", "wait 1");
+        JobRun.Run("tap \"UI Root/avatarFrame\"", "wait 1");
         Assert.Contains("MyRequestsButton\n    Dot", Host.Dump("UI Root/PersonalInfoPanel/Box/ContentBackground/Friend"));
-        LobbyJobRun.Run("send \"UI Root/PersonalInfoPanel\" OpenFriendRequestsPopup", "wait 1");
+        JobRun.Run("send \"UI Root/PersonalInfoPanel\" OpenFriendRequestsPopup", "wait 1");
         Assert.Contains("Nickname label \"小李\"", Host.Dump("UI Root/FriendRequests/RequestGrid"));
 
-        LobbyJobRun.Run("send \"UI Root/FriendRequests/RequestGrid/FriendRequestItem\" AcceptAction", "wait 1");
+        JobRun.Run("send \"UI Root/FriendRequests/RequestGrid/FriendRequestItem\" AcceptAction", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqFriendAction {cmdId: 216, action: 2, uin: 20004"));
         string requests = Host.Dump("UI Root/FriendRequests");
         Assert.DoesNotContain("小李", requests);
@@ -59,10 +59,10 @@ public class SocialJobTests : LobbyJobTest
     {
         const string Row = "UI Root/FriendToPlayRoot/FriendPrivateRoom/Ranking Scroll/ViewUIGrid/FriendToPlayRoomRow/Background";
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        JobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
         Assert.Contains("NO. label \"123456\"\n  NickName label \"总2人/好友1\"", Host.Dump(Row));
 
-        LobbyJobRun.Run("tap \"" + Row + "/EnterBtn\"", "wait 2");
+        JobRun.Run("tap \"" + Row + "/EnterBtn\"", "wait 2");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(2243u, LocalStorage.SceneId);
@@ -72,10 +72,10 @@ public class SocialJobTests : LobbyJobTest
     public void AFriendsRoomInvitationOpensTheInviteBoxWhoseYesEntersTheRoom()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("push " + LobbyJobRun.RulesFile("friend-invite.json"), "wait 1", "tap \"UI Root/friendToPlayInvite/bg\"", "wait 0.5");
+        JobRun.Run("push " + LobbyJobRun.RulesFile("friend-invite.json"), "wait 1", "tap \"UI Root/friendToPlayInvite/bg\"", "wait 0.5");
         Assert.Contains("NickName label \"小红\"", Host.Dump("UI Root/FriendToPlayInviteBox"));
 
-        LobbyJobRun.Run("tap \"UI Root/FriendToPlayInviteBox/YesBtn\"", "wait 2");
+        JobRun.Run("tap \"UI Root/FriendToPlayInviteBox/YesBtn\"", "wait 2");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqQueryDateInfo") && l.Contains("szDateID: \"9123456\"") && l.Contains("szDateKey: \"KEY\""));
         Assert.Equal(3, Application.loadedLevel);
         Assert.Equal(2243u, LocalStorage.SceneId);
@@ -85,11 +85,11 @@ public class SocialJobTests : LobbyJobTest
     public void TheRankingsInviteRowSharesAnInviteToAQQSessionAfterAConfirm()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"" + Rows + "/Add Row\"", "wait 1");
+        JobRun.Run("tap \"" + Rows + "/Add Row\"", "wait 1");
         Assert.Equal("邀请好友一起玩，独乐乐不如众乐乐！", JobRun.AlertText());
         Assert.DoesNotContain("Apollo: SendToQQ ", JobRun.Output.ToString());
 
-        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        JobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
         Assert.Contains("Apollo: SendToQQ QSession \"[邀请]欢乐升级\"", JobRun.Output.ToString());
         Assert.Contains(Native.Received, l => l.StartsWith("UserBehaviorReport") && l.Contains("snstype=0&"));
     }

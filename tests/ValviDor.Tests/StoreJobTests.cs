@@ -9,12 +9,12 @@ public class StoreJobTests : LobbyJobTest
     public void BuyingBeansWithDiamondsAsksFirstThenShowsTheNewBalance()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/coinTab\"", "wait 1",
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/coinTab\"", "wait 1",
             "tap \"UI Root/Store/Scroll View/goodsGrid/101/BuyButton\"");
         Assert.Equal("你想以[c35588]10[-]钻石兑换1万欢乐豆？", JobRun.AlertText());
         Assert.DoesNotContain(Native.Received, l => l.StartsWith("ExchangeItem"));
 
-        LobbyJobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
+        JobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("ExchangeItem") && l.Contains("MobilePay_BuyItemByDiamond") && l.Contains("goodsindex=101&"));
         Assert.Equal("购买成功", JobRun.AlertText());
         Assert.Contains("coinLabel label \"62000\"", Host.Dump("UI Root/Store/coinLabel"));
@@ -25,7 +25,7 @@ public class StoreJobTests : LobbyJobTest
     public void ACardCounterTheServerRefusesShowsTheTextOfItsCode()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/toolsTab\"", "wait 1",
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/toolsTab\"", "wait 1",
             "tap \"UI Root/Store/Scroll View/goodsGrid/301/BuyButton\"", "tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("ExchangeItem") && l.Contains("goodsindex=301&"));
         Assert.Equal("您还不能够买它哦", JobRun.AlertText());
@@ -36,11 +36,11 @@ public class StoreJobTests : LobbyJobTest
     public void TheStoresBagButtonListsTheToolsAndThenTheEmptyTicketsTab()
     {
         LobbyJobRun.Lobby();
-        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/myBagButton\"", "wait 1");
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/myBagButton\"", "wait 1");
         string bag = Host.Dump("UI Root/MyBagPopup");
         Assert.Contains("Name label \"一次性记牌器\"\n          Time label \"剩余3个\"", bag);
 
-        LobbyJobRun.Run("tap \"UI Root/MyBagPopup/TicketsTab\"", "wait 1");
+        JobRun.Run("tap \"UI Root/MyBagPopup/TicketsTab\"", "wait 1");
         bag = Host.Dump("UI Root/MyBagPopup");
         Assert.DoesNotContain("MyBagItem2", bag);
         Assert.Contains("NoItemText label \"空空如也，快去玩游戏获取吧！\"", bag);
@@ -52,12 +52,12 @@ public class StoreJobTests : LobbyJobTest
         const string Cards = "UI Root/MissionSystemGUI/MissionListScrollView/Grid";
         LobbyJobRun.Lobby();
         Assert.Contains("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
-        LobbyJobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1");
+        JobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1");
         string cards = Host.Dump(Cards);
         Assert.Contains("missionTitleLable label \"每日对局\"", cards);
         Assert.Contains("ProgressLabel label \"2/5\"", cards);
 
-        LobbyJobRun.Run("tap \"" + Cards + "/MissionItem/MissionCommonButtonGo\"", "wait 1");
+        JobRun.Run("tap \"" + Cards + "/MissionItem/MissionCommonButtonGo\"", "wait 1");
         Assert.Contains("ReqMissionAward {cmdId: 206, missionID: 1, missionType: 2}", Native.Received);
         Assert.Contains("Receive\n    Item_bean\n    Number Shadow\n      Number label \"X1000\"", Host.Dump("UI Root/MissionSystemGUI"));
         Assert.DoesNotContain("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
@@ -68,10 +68,10 @@ public class StoreJobTests : LobbyJobTest
     {
         LobbyJobRun.Lobby();
         Assert.Contains("ActBtn1\n    lunpan_icon\n      lunpan_02\n  ActBtn2", Host.Dump("UI Root/Activities"));
-        LobbyJobRun.Run("tap \"UI Root/Activities/ActBtn2\"", "wait 1");
+        JobRun.Run("tap \"UI Root/Activities/ActBtn2\"", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("GetFirstCharge") && l.Contains("source=200"));
 
-        LobbyJobRun.Run("tap \"UI Root/RechargeActivity/ClickButton\"", "wait 1");
+        JobRun.Run("tap \"UI Root/RechargeActivity/ClickButton\"", "wait 1");
         Assert.Contains("Midas: pay diamond", JobRun.Output.ToString());
         Assert.Contains(": unpaid", JobRun.Output.ToString());
         Assert.Null(Host.Find("UI Root/RechargeActivity"));

@@ -1,3 +1,4 @@
+using static JobRun;
 using System;
 using System.IO;
 using System.Linq;
@@ -21,19 +22,7 @@ public class TableJobTests : IDisposable
             Directory.Delete(data, true);
     }
 
-    static string Repository(string relative)
-    {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (File.Exists(Path.Combine(dir.FullName, relative)))
-                return Path.Combine(dir.FullName, relative);
-        throw new FileNotFoundException(relative);
-    }
 
-    static void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Host.Execute(command);
-    }
 
     // The server pushes these messages now (the "push" command's JSON array).
     static void Push(string json)

@@ -1,3 +1,4 @@
+using static JobRun;
 using System;
 using TSDKNative;
 using UnityEngine;
@@ -14,11 +15,6 @@ public class TableOverlayJobTests : IDisposable
         Host.Out = null;
     }
 
-    static void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Host.Execute(command);
-    }
 
     // Quick play finds us locked in the challenge match (20243): the lobby takes us back into it,
     // where the match asks for its introduction and signs us up again.

@@ -10,10 +10,7 @@ static class Table
     /// <summary>The path of a rules or push file under Player/rules.</summary>
     public static string Rules(string name)
     {
-        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            if (File.Exists(Path.Combine(dir.FullName, "Player", "rules", name)))
-                return Path.Combine(dir.FullName, "Player", "rules", name);
-        throw new FileNotFoundException(name);
+        return JobRun.Repository(Path.Combine("Player", "rules", name));
     }
 
     /// <summary>A rules file: the named rules with these rules in front (the first rule for a code wins).</summary>

@@ -1,3 +1,4 @@
+using static JobRun;
 using System;
 using System.IO;
 using TSDKNative;
@@ -15,11 +16,6 @@ public class TutorialJobTests : IDisposable
         Host.Out = null;
     }
 
-    static void Run(params string[] commands)
-    {
-        foreach (string command in commands)
-            Host.Execute(command);
-    }
 
     static void ToTutorial(string rules = null)
     {

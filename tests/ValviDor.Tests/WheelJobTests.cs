@@ -16,13 +16,13 @@ public class WheelJobTests : LobbyJobTest
     public void TheWheelShowsItsPrizesAndAFreeSpinShowsTheServersPrize()
     {
         Lobby();
-        LobbyJobRun.Run("tap \"UI Root/Activities/ActBtn1\"", "wait 1");
+        JobRun.Run("tap \"UI Root/Activities/ActBtn1\"", "wait 1");
         string wheel = Host.Dump("UI Root/LuckyWheel/LuckyWheel");
         Assert.Contains("ContinuousDay label \"2\"", wheel);
         Assert.Contains("Label label \"1000豆\"\n          Texture\n          Sprite\n            Label label \"2天\"", wheel);
         Assert.Contains("5\n        Label label \"2钻石\"", wheel);
 
-        LobbyJobRun.Run("tap \"UI Root/LuckyWheel/LuckyWheel/wheel/go\"", "wait 10");
+        JobRun.Run("tap \"UI Root/LuckyWheel/LuckyWheel/wheel/go\"", "wait 10");
         Assert.Contains("ReqLLuckyWheelResult {cmdId: 233, iConfigID: 5, iDiamondCost: 2, iReserver: 0}", Native.Received);
         string prize = Host.Dump("UI Root/LuckyWheel/Receive/IconBg");
         Assert.Contains("LuckyReward\n    Label label \"钻石×2\"", prize);
@@ -37,14 +37,14 @@ public class ExchangeJobTests : LobbyJobTest
     {
         const string Item = "\"UI Root/Store/Scroll View/goodsGrid/ExchangeItemInStore\"";
         WheelJobTests.Lobby();
-        LobbyJobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/exchangeTab\"", "wait 1");
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/exchangeTab\"", "wait 1");
         Assert.Contains("Name label \"10元话费\"\n  InfoLabel label \"券×10 您有12张\"", Host.Dump("UI Root/Store/Scroll View/goodsGrid/ExchangeItemInStore"));
 
-        LobbyJobRun.Run("send " + Item + " ExchangeButton_OnClick", "wait 1");
+        JobRun.Run("send " + Item + " ExchangeButton_OnClick", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("ItemExchangeRegisterInfoGet") && l.Contains("body: \"cmd=101\""));
         Assert.Contains("InfoLabel label \"兑换10元话费，兑换前请确认您的手机号码。\"", Host.Dump("UI Root/ExchangeConfirmPhoneQQPopup"));
 
-        LobbyJobRun.Run("type \"UI Root/ExchangeConfirmPhoneQQPopup/InputBox\" 13800138000", "send \"UI Root/ExchangeConfirmPhoneQQPopup\" DoExchange_OnClick", "wait 1");
+        JobRun.Run("type \"UI Root/ExchangeConfirmPhoneQQPopup/InputBox\" 13800138000", "send \"UI Root/ExchangeConfirmPhoneQQPopup\" DoExchange_OnClick", "wait 1");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqItemExchangeExecute {cmdId: 230, iExchangeID: 1, iSourceItemNum: 10, iSourceItemID: 5001") && l.Contains("szPhoneNum: \"13800138000\""));
         Assert.Equal("兑换成功啦！话费在24小时内充值到账，请注意查收哦。", JobRun.AlertText());
     }
