@@ -165,8 +165,14 @@ public static class Program
         root.AddComponent<MainGameViewController>();
         root.AddComponent<Chat>();
         // Gifts fly between the seats' avatars, in local seat order: right, me, left, partner.
-        root.AddComponent<GiftSystem>().playerFaces = Array.ConvertAll(new[] { "youbian", "xiabian", "zuobian", "shangbian" },
+        GiftSystem gifts = root.AddComponent<GiftSystem>();
+        gifts.playerFaces = Array.ConvertAll(new[] { "youbian", "xiabian", "zuobian", "shangbian" },
             seat => root.transform.Find(seat + "/Sprite"));
+        // A charm change's tweens wait for its StartAnimation; the end of its fade closes it.
+        CharmChangeAnimation charm = gifts.charmAnimationPrefab.GetComponent<CharmChangeAnimation>();
+        TweenAlpha fade = charm.animation.GetComponent<TweenAlpha>();
+        fade.enabled = charm.animation.GetComponent<TweenPosition>().enabled = false;
+        fade.onFinished.Add(new EventDelegate(charm, "Close"));
     }
 
     static void Loading()

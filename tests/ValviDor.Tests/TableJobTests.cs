@@ -399,19 +399,27 @@ public class TableJobTests : IDisposable
     }
 
     // A flower for the right-hand player from the profile opened on the avatar; the server's
-    // notice flies the flower between the faces and shows the charm change.
+    // notices (ours and a car from the left) queue: the flower and its charm change first, the
+    // car three seconds later, once the flower's charm label has closed.
     [Fact]
     public void AGiftFromTheProfileIsSentAndItsNoticeShowsTheFlowerAndTheCharm()
     {
         ToTable();
         Run("tap \"UI Root/youbian/Sprite\"", "wait 1", "tap \"UI Root/PersonalInfoPanel/Box/propbg/other/Grid/flower\"");
         Assert.Contains("ReqGiveGiftOnTable {cmd: 228, targetUin: 10004, tableId: 7, itemId: 1, nickName: \"小明\"}", Native.Received);
-        Push("[{\"code\": \"OnNotifyGiveGiftOnTable\", \"type\": \"T2UMsgNotifyGiveGiftOnTable\", \"fields\": {\"sourceUin\": 10001, \"targetUin\": 10004," +
-            " \"itemId\": 1, \"sourceCharmDelta\": 0, \"sourceCharmResult\": 0, \"targetCharmDelta\": 1, \"targetCharmResult\": 0}}]");
+        string Notice(int source, int item, int charm) => "{\"code\": \"OnNotifyGiveGiftOnTable\", \"type\": \"T2UMsgNotifyGiveGiftOnTable\", \"fields\": {\"sourceUin\": " + source +
+            ", \"targetUin\": 10004, \"itemId\": " + item + ", \"sourceCharmDelta\": 0, \"sourceCharmResult\": 0, \"targetCharmDelta\": " + charm + ", \"targetCharmResult\": 0}}";
+        Push("[" + Notice(10001, 1, 1) + "," + Notice(10002, 3, 10) + "]");
         Run("wait 0.5");
         string table = Host.Dump("UI Root");
         Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
         Assert.Contains("Charm Delta label \"+1\"", table);
+        Assert.DoesNotContain("car0001", table);
+        Run("wait 3");
+        table = Host.Dump("UI Root");
+        Assert.Contains("giftAnimationPrefab sprite \"car0001\"", table);
+        Assert.Contains("Charm Delta label \"+10\"", table);
+        Assert.DoesNotContain("\"+1\"", table);
     }
 
     // The result closed, the menu's change-table asks for another table, and the server seats
