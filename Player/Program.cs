@@ -89,7 +89,8 @@ public static class Program
         lobby.rankingNormal = null;
         root.AddComponent<AddQQorWXFriend>();
         Popups(root.AddComponent<Lobby.PopupsController>(), typeof(Update.PopupController), typeof(Lobby.NoticeBoard.PopupController),
-            typeof(Lobby.Tutorial.EntryPopupController), typeof(Lobby.Tutorial.CompletePopupController), typeof(Lobby.DailyBonus.PopupController));
+            typeof(Lobby.Tutorial.EntryPopupController), typeof(Lobby.Tutorial.CompletePopupController), typeof(Lobby.DailyBonus.PopupController),
+            typeof(ReturnBonus.Lifetime));
         // Made plain, so that its manager reference is the scene's and not a filled-in placeholder.
         GameObject modes = new GameObject("ModeSelectButtons");
         modes.transform.parent = root.transform;
@@ -230,6 +231,13 @@ public static class Program
         Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
+        // The return bonus's panel: each label's text is its format (the top one's {0} the nickname,
+        // {1} the days away).
+        Host.AddPrefab("Prefabs/Popup/ReturnBonus", typeof(ReturnBonus.Panel), typeof(WithEvents.Destroy));
+        ReturnBonus.Panel.UIElements bonus = Resources.Load<GameObject>("Prefabs/Popup/ReturnBonus").GetComponent<ReturnBonus.Panel>().Elements;
+        bonus.TopPrompt.text = "{0} {1}";
+        foreach (UILabel label in new[] { bonus.LoginBonus, bonus.RequiredGamesPerDay, bonus.FirstDayBonus, bonus.SecondDayBonus, bonus.ThirdDayBonus })
+            label.text = "{0}";
         Host.AddPrefab("Prefabs/TutorialAcceptAward", typeof(TutorialAcceptAward));
         Host.AddPrefab("Prefabs/Game/LianDaStore", typeof(LianDaStore));
         Host.AddPrefab("Prefabs/Game/Share Normal", typeof(NormalShare));

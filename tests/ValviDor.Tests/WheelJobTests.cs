@@ -30,6 +30,25 @@ public class WheelJobTests : LobbyJobTest
     }
 }
 
+public class ReturnBonusJobTests : LobbyJobTest
+{
+    [Fact]
+    public void AfterTheWheelAReturningPlayerSeesTheReturnBonusAndClosingItEndsThePopups()
+    {
+        WheelJobTests.Lobby();
+        JobRun.Run("wait 2", "tap \"UI Root/LuckyWheel/LuckyWheel/bg/close\"", "wait 2");
+        const string Panel = "\"UI Root/ReturnBonus.Lifetime/ReturnBonus\"";
+        string shown = Host.Dump("UI Root/ReturnBonus.Lifetime/ReturnBonus");
+        foreach (string label in new[] { "TopPrompt label \"小明 15\"", "LoginBonus label \"3000\"", "RequiredGamesPerDay label \"3\"", "FirstDayBonus label \"2000\"", "ThirdDayBonus label \"5000\"" })
+            Assert.Contains(label, shown);
+
+        JobRun.Run("send " + Panel + " RefreshStatus", "wait 1", "send " + Panel + " Close", "wait 1");
+        Assert.Contains("ReqReturnBonusReadTaskStatus {cmdId: 225}", Native.Received);
+        Assert.Null(Host.Find("UI Root/ReturnBonus.Lifetime"));
+        Assert.Contains("Popups, Controller: End displaying popups.", JobRun.Output.ToString());
+    }
+}
+
 public class ExchangeJobTests : LobbyJobTest
 {
     [Fact]

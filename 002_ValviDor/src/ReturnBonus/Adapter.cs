@@ -1,3 +1,5 @@
+using System;
+
 namespace ReturnBonus
 {
     /// <summary>
@@ -9,29 +11,54 @@ namespace ReturnBonus
         private const string LOGPREFIX = "Return Bonus, Adpt: ";
 
         /// <summary>
+        /// Asks whether the player comes back after days away; ok gets a Response.Check.
+        /// </summary>
+        public void Check(Callback ok, Callback fail, object context, float timeout)
+        {
+            Request<Response.Check>(TSDKMessage.UnityToTSDK.ReqReturnBonusCheck, TSDKMessage.TSDKToUnity.OnNotifyReturnBonusCheck,
+                                    r => r.result, ok, fail, context, timeout);
+        }
+
+        /// <summary>
+        /// Reads the bonus amounts and the games a day the tasks require; ok gets a
+        /// Response.ConfigValues.
+        /// </summary>
+        public void ReadConfigValues(Callback ok, Callback fail, object context, float timeout)
+        {
+            Request<Response.ConfigValues>(TSDKMessage.UnityToTSDK.ReqReturnBonusReadConfigValues, TSDKMessage.TSDKToUnity.OnNotifyReturnBonusReadConfigValues,
+                                           r => r.result, ok, fail, context, timeout);
+        }
+
+        /// <summary>
         /// Reads the task status; ok gets a Response.Status, fail gets it too when the server
         /// refuses, or null after timeout seconds.
         /// </summary>
         public void ReadStatus(Callback ok, Callback fail, object context, float timeout)
         {
-            TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<Response.Status>(
-                TSDKMessage.TSDKToUnity.OnNotifyReturnBonusReadTaskStatus,
-                (int length, Response.Status status) =>
+            Request<Response.Status>(TSDKMessage.UnityToTSDK.ReqReturnBonusReadTaskStatus, TSDKMessage.TSDKToUnity.OnNotifyReturnBonusReadTaskStatus,
+                                     r => r.result, ok, fail, context, timeout);
+        }
+
+        private void Request<T>(TSDKMessage.UnityToTSDK cmd, TSDKMessage.TSDKToUnity reply, Func<T, int> result,
+                                Callback ok, Callback fail, object context, float timeout)
+        {
+            TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<T>(reply,
+                (int length, T response) =>
                 {
-                    if (status.result == 0)
+                    if (result(response) == 0)
                     {
-                        ok(context, status);
+                        ok(context, response);
                     }
                     else
                     {
-                        Logger.Log(LOGPREFIX + "Read status refused. ({0})", status.result);
-                        fail(context, status);
+                        Logger.Log(LOGPREFIX + "{0} refused. ({1})", cmd, result(response));
+                        fail(context, response);
                     }
                 },
                 () => fail(context, null), UnityEngine.Mathf.CeilToInt(timeout));
 
             TSDKMessage.U2TMsgCommon request = new TSDKMessage.U2TMsgCommon();
-            request.cmdId = (int)TSDKMessage.UnityToTSDK.ReqReturnBonusReadTaskStatus;
+            request.cmdId = (int)cmd;
             TSDKWrapper.Instance.OnTSDKMessage(request);
         }
     }
