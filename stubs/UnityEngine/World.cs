@@ -198,12 +198,12 @@ namespace UnityEngine
             return go;
         }
 
-        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type, bool hidden = false)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(HideInInspector), true))
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!hidden && f.IsDefined(typeof(HideInInspector), true)))
                         continue;
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
                         yield return f;
@@ -734,7 +734,7 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in SerializedFields(from.GetType()))
+            foreach (FieldInfo f in SerializedFields(from.GetType(), true))
                 if (IsSerializableType(f.FieldType))
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
