@@ -273,6 +273,10 @@ public static class Program
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
+        // The signup success box's labels hold the templates its Show fills.
+        Host.AddPrefab("Prefabs/Lobby/Match/OlympicSignupSuccessAlert", typeof(Lobby.Match.OlympicSignupSuccessAlert));
+        Lobby.Match.OlympicSignupSuccessAlert signedUp = Resources.Load<GameObject>("Prefabs/Lobby/Match/OlympicSignupSuccessAlert").GetComponent<Lobby.Match.OlympicSignupSuccessAlert>();
+        signedUp.LabelName.text = signedUp.LabelStartTime.text = signedUp.LabelFee.text = "{0}";
         // The friends-to-play panel holds the friends' private-room list.
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();

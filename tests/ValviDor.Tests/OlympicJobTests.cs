@@ -27,7 +27,10 @@ public class OlympicJobTests : LobbyJobTest
         JobRun.Confirm();
         JobRun.Run("wait 1");
         Assert.Contains("ReqJoinGame {cmdId: 426, nSeriesId: 1001, nGameId: 77, nIsCheckJoinTime: 0}", Native.Received);
-        Assert.NotNull(Host.Find("UI Root/OlympicSignupSuccessAlert"));
+        string box = Host.Dump("UI Root/OlympicSignupSuccessAlert");
+        Assert.Contains("LabelName label \"每日话费赛\"", box);
+        Assert.Contains("LabelStartTime label \"" + System.DateTimeOffset.FromUnixTimeSeconds(1797199200).LocalDateTime.ToString("M月d日 HH:mm") + "\"", box);
+        Assert.Contains("LabelFee label \"500欢乐豆\"", box);
         Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 10001}", Native.Received);
     }
 
