@@ -277,6 +277,10 @@ public static class Program
         Host.AddPrefab("Prefabs/Lobby/Match/OlympicSignupSuccessAlert", typeof(Lobby.Match.OlympicSignupSuccessAlert));
         Lobby.Match.OlympicSignupSuccessAlert signedUp = Resources.Load<GameObject>("Prefabs/Lobby/Match/OlympicSignupSuccessAlert").GetComponent<Lobby.Match.OlympicSignupSuccessAlert>();
         signedUp.LabelName.text = signedUp.LabelStartTime.text = signedUp.LabelFee.text = "{0}";
+        // The match details hold the Olympic ranking tab's page, which its toggle turns on.
+        Host.AddPrefab("Prefabs/MatchDetails", typeof(MatchDetailsPanel));
+        Lobby.Match.OlympicRankingPage ranking = Resources.Load<GameObject>("Prefabs/MatchDetails").transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
+        ranking.ToggleTabButton.onChange.Add(new EventDelegate(ranking, "OnValueChange"));
         // The friends-to-play panel holds the friends' private-room list.
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();

@@ -226,5 +226,6 @@ public class MatchDetailsPanel : MonoBehaviour
     private void SetMatchItem(MatchItem item)
     {
         this.item = item;
+        GetComponentInChildren<OlympicRankingPage>(true).SetMatchItem(item);
     }
 }

@@ -113,4 +113,26 @@ public class OlympicJobTests : LobbyJobTest
         Assert.Equal("没有足够豆子了，快去充值再来报名吧！", JobRun.AlertText());
         Assert.Null(Host.Find("UI Root/OlympicSignupSuccessAlert"));
     }
+
+    // The server ranks two players.
+    const string Ranks = @"
+    { ""on"": ""ReqGameRank"", ""reply"": [
+      { ""code"": ""OnNotifyGameRank"", ""type"": ""RspGameRank"", ""fields"": { ""nResultID"": 0, ""nRankListLen"": 2, ""astRankList"": [
+        { ""nRank"": 1, ""szNick"": ""阿福"", ""nScore"": 120 }, { ""nRank"": 2, ""szNick"": ""小美"", ""nScore"": 90 } ] } }
+    ] },";
+
+    [Fact]
+    public void TheRankingTabOfARunningOlympicMatchShowsTheServersRanking()
+    {
+        LobbyJobRun.Lobby(JobRun.With(Started.Replace("\"iStatus\": 3", "\"iStatus\": 4").Insert(1, Ranks)));
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
+        JobRun.Run("tap \"UI Root/MatchDetails/MatchDetailsSprite/OlympicRankingPage/ToggleTabButton\"", "wait 1");
+        Assert.Contains("ReqGameRank {cmdId: 424, nSeriesId: 1001, nGameId: 77, nStart: 0, nCount: 30}", Native.Received);
+        string page = Host.Dump("UI Root/MatchDetails/MatchDetailsSprite/OlympicRankingPage");
+        Assert.Contains("Rank label \"第1名\"\n", page);
+        Assert.Contains("Name label \"小美\"", page);
+        Assert.Contains("Score label \"90\"", page);
+        Assert.Contains("PromptLabel label \"\"", page);
+    }
 }
