@@ -212,16 +212,17 @@ namespace UnityEngine
 
         static bool IsSerializableClass(Type t)
         {
-            return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t)
+            return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && !t.IsGenericType && t.Assembly != typeof(object).Assembly
                 && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract;
         }
 
-        static bool IsSerializableType(Type t)
+        // An array or list of arrays or lists is not serialized.
+        static bool IsSerializableType(Type t, bool element = false)
         {
             if (t.IsArray)
-                return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
+                return !element && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), true);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-                return IsSerializableType(t.GetGenericArguments()[0]);
+                return !element && IsSerializableType(t.GetGenericArguments()[0], true);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                 || (t.IsValueType && t.Namespace == "UnityEngine") || IsSerializableClass(t);
         }
