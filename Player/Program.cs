@@ -220,6 +220,8 @@ public static class Program
         Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
+        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`).
+        Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
         Host.AddPrefab("Prefabs/Store", typeof(Store));
         Host.AddPrefab("Prefabs/FriendRequests", typeof(FriendRequestsUI));
@@ -276,7 +278,7 @@ public static class Program
         Lobby.Match.MatchTypeTab matchTabs = matchLobby.transform.Find("MatchTypeTab").gameObject.AddComponent<Lobby.Match.MatchTypeTab>();
         Unfill(matchTabs, "Panel");
         matchTabs.Panel = matchLobby;
-        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone));
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIDragScrollView));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll").transform.Find("Grid").gameObject.AddComponent<UIGrid>();
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));

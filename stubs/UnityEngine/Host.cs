@@ -254,6 +254,7 @@ namespace UnityEngine
         static void AddBuiltIns()
         {
             commands["tap"] = Tap;
+            commands["drag"] = Drag;
             commands["send"] = Send;
             commands["type"] = TypeText;
             commands["key"] = Key;
@@ -279,6 +280,20 @@ namespace UnityEngine
             Send(go, "OnPress", true);
             Send(go, "OnPress", false);
             Send(go, "OnClick");
+            Frame();
+        }
+
+        // A touch that goes down on the object, moves by DX DY over a frame and is let go.
+        static void Drag(string rest)
+        {
+            GameObject go = Target(rest, out rest);
+            if (go == null)
+                return;
+            string[] d = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            Send(go, "OnPress", true);
+            Send(go, "OnDrag", new Vector2(float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture)));
+            Frame();
+            Send(go, "OnPress", false);
             Frame();
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UIScrollView (this project's build: onDragOver hands on the drag offset).
-// Moving shifts the object and the opposite clip offset of its panel; the drag events are kept
-// but never raised (the player has no drag command).
+// Moving shifts the object and the opposite clip offset of its panel; a drag (from UIDragScrollView)
+// moves it and raises the drag events; it stops at once on release (no momentum or spring back).
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -20,6 +20,7 @@ public class UIScrollView : MonoBehaviour
 	[System.NonSerialized] bool mStarted;
 	[System.NonSerialized] Vector3 mStartPosition;
 	[System.NonSerialized] Vector2 mStartOffset;
+	[System.NonSerialized] bool mDragStarted;
 
 	/// <summary>True when the content under the panel is taller than the clip region.</summary>
 	public bool shouldMoveVertically
@@ -65,6 +66,30 @@ public class UIScrollView : MonoBehaviour
 			mPanel.clipOffset = co;
 		}
 		UpdateScrollbars();
+	}
+
+	/// <summary>A touch on the content goes down or up; the release finishes the drag.</summary>
+	public void Press(bool pressed)
+	{
+		if (!enabled || !gameObject.activeInHierarchy) return;
+		if (pressed) { mDragStarted = false; return; }
+		if (mDragStarted && onDragFinished != null) onDragFinished();
+		mDragStarted = false;
+		if (onStoppedMoving != null) onStoppedMoving();
+	}
+
+	/// <summary>The touch moved by this much: the content follows it.</summary>
+	public void Drag(Vector2 delta)
+	{
+		if (!enabled || !gameObject.activeInHierarchy) return;
+		if (!mDragStarted)
+		{
+			mDragStarted = true;
+			if (onDragStarted != null) onDragStarted();
+		}
+		Vector3 offset = new Vector3(delta.x, delta.y, 0f);
+		MoveRelative(offset);
+		if (onDragOver != null) onDragOver(offset);
 	}
 
 	/// <summary>Back to where the content started.</summary>
