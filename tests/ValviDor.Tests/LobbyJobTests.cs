@@ -327,3 +327,28 @@ public class LobbyBackgroundJobTests : IDisposable
         Assert.Equal(before + 1, Native.Received.Count(l => l.StartsWith("GetMailInfo")));
     }
 }
+
+public class PullToRefreshJobTests : LobbyJobTest
+{
+    [Fact]
+    public void PullingTheRankingDownRequestsItAgainAndRedrawsIt()
+    {
+        const string Scroll = "UI Root/ranking/Ranking Normal/Ranking Scroll";
+        LobbyJobRun.Lobby();
+        GameObject old = Host.Find(Scroll);
+        JobRun.Run("drag \"" + Scroll + "\" 0 -200");
+        Assert.Contains("ReqRankList {cmdId: 200, rankId: 24300, startIndex: 1, itemNumber: 30}", Native.Received);
+        Assert.True(old == null);
+        Assert.Contains("NickName label \"小红\"", Host.Dump(Scroll));
+    }
+
+    [Fact]
+    public void PullingTheMatchListDownDownloadsTheMatchConfigAgain()
+    {
+        LobbyJobRun.Lobby();
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        int before = Native.Received.Count(l => l.StartsWith("DownloadCfgIni") && l.Contains("MatchConfig.xml"));
+        JobRun.Run("drag \"UI Root/MatchLobbyPanel/ListScrollContainer/MatchLobbyListScroll\" 0 -200");
+        Assert.Equal(before + 1, Native.Received.Count(l => l.StartsWith("DownloadCfgIni") && l.Contains("MatchConfig.xml")));
+    }
+}
