@@ -151,7 +151,9 @@ public static class Program
         GameObject menu = Host.Child(Host.Child(root.transform.Find("XiaLaButton").gameObject, "Panel"), "background1");
         foreach (string name in new[] { "exitBtn", "settingBtn", "changTableBtn", "tuoguanBtn" })
             Host.Child(menu, name, typeof(UIButton));
-        Host.Child(Host.Child(root, "Buttons"), "TipButton", typeof(TipOutCardTest));
+        // The hint button sits on the play button, so it is enabled (and builds its hints) with our turn.
+        GameObject tip = Host.Child(root.transform.Find("PlayCardBtn").gameObject, "TipButton", typeof(UIButton), typeof(TipOutCardTest));
+        tip.GetComponent<UIButton>().onClick.Add(new EventDelegate(tip.GetComponent<TipOutCardTest>(), "StartTip"));
         Host.Child(root, "OnlyChoiceUI", typeof(ValviDor.MainGame.OnlyChoiceUI));
         Host.Child(root, "Envelope", typeof(MainGame.Friend.NewMainGame.EnvelopeController));
         Host.Child(root, "NetworkTime", typeof(NetworkTime));

@@ -139,6 +139,19 @@ public class TableJobTests : IDisposable
         Assert.Equal(0, PlayerPrefs.GetInt("mMusicVolume", 1));
     }
 
+    // Our lead: the hint button on the play button selects the strongest play of spades (the ace-king
+    // pair run), a second tap the next hint (the ace of hearts).
+    [Fact]
+    public void TheHintButtonSelectsTheHintedPlaysInTurn()
+    {
+        ToPlay();
+        string Selected() => string.Join(" ", View.myCards.Where(c => c.bSelect).Select(c => c.ToServerCardCode()));
+        Run("tap \"UI Root/PlayCardBtn/TipButton\"");
+        Assert.Equal("17 17 29 29", Selected());
+        Run("tap \"UI Root/PlayCardBtn/TipButton\"");
+        Assert.Equal("33", Selected());
+    }
+
     // Our ace of spades leads; the other three follow with spades and the trick is ours.
     void PlayOneTrick()
     {
