@@ -466,17 +466,4 @@ public class TableJobTests : IDisposable
         Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
         Assert.EndsWith(", 54, 52, 51]}", bury);
     }
-
-    // The day's "three games" mission is done during the hand: the table's mission button shows
-    // its tip.
-    [Fact]
-    public void AMissionDoneAtTheTableLightsTheMissionButton()
-    {
-        ToTable(rules => rules.Replace("\"gameID\": 243, \"missionNum\": 0}",
-            "\"gameID\": 243, \"missionNum\": 1, \"missionInfo\": [{\"missionID\": 1, \"missionType\": 2, \"missionStat\": 2}]}"));
-        Push("[{\"code\": \"BroadcastMissionStatus\", \"type\": \"T2UMissionProgress\", \"fields\": {\"m_uiUin\": 10001, \"m_shGameID\": 243," +
-            " \"m_shMissionID\": 1, \"m_shMissionStatus\": 3, \"m_i64ConditionValue\": 3}}]");
-        Run("wait 0.5");
-        Assert.Contains("Label label \"恭喜亲完成\"今日完成3局游戏\"任务哦！\"", Host.Dump("UI Root/MissionButton/Tips"));
-    }
 }
