@@ -222,6 +222,8 @@ public static class Program
         Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
+        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`).
+        Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
         Host.AddPrefab("Prefabs/Store", typeof(Store));
         Host.AddPrefab("Prefabs/FriendRequests", typeof(FriendRequestsUI));
@@ -278,11 +280,19 @@ public static class Program
         Lobby.Match.MatchTypeTab matchTabs = matchLobby.transform.Find("MatchTypeTab").gameObject.AddComponent<Lobby.Match.MatchTypeTab>();
         Unfill(matchTabs, "Panel");
         matchTabs.Panel = matchLobby;
-        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone));
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIDragScrollView));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll").transform.Find("Grid").gameObject.AddComponent<UIGrid>();
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
+        // The signup success box's labels hold the templates its Show fills.
+        Host.AddPrefab("Prefabs/Lobby/Match/OlympicSignupSuccessAlert", typeof(Lobby.Match.OlympicSignupSuccessAlert));
+        Lobby.Match.OlympicSignupSuccessAlert signedUp = Resources.Load<GameObject>("Prefabs/Lobby/Match/OlympicSignupSuccessAlert").GetComponent<Lobby.Match.OlympicSignupSuccessAlert>();
+        signedUp.LabelName.text = signedUp.LabelStartTime.text = signedUp.LabelFee.text = "{0}";
+        // The match details hold the Olympic ranking tab's page, which its toggle turns on.
+        Host.AddPrefab("Prefabs/MatchDetails", typeof(MatchDetailsPanel));
+        Lobby.Match.OlympicRankingPage ranking = Resources.Load<GameObject>("Prefabs/MatchDetails").transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
+        ranking.ToggleTabButton.onChange.Add(new EventDelegate(ranking, "OnValueChange"));
         // The friends-to-play panel holds the friends' private-room list.
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();

@@ -198,12 +198,12 @@ namespace UnityEngine
             return go;
         }
 
-        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type, bool hidden = false)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(HideInInspector), true))
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!hidden && f.IsDefined(typeof(HideInInspector), true)))
                         continue;
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
                         yield return f;
@@ -212,16 +212,17 @@ namespace UnityEngine
 
         static bool IsSerializableClass(Type t)
         {
-            return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t)
+            return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && !t.IsGenericType && t.Assembly != typeof(object).Assembly
                 && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract;
         }
 
-        static bool IsSerializableType(Type t)
+        // An array or list of arrays or lists is not serialized.
+        static bool IsSerializableType(Type t, bool element = false)
         {
             if (t.IsArray)
-                return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
+                return !element && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), true);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-                return IsSerializableType(t.GetGenericArguments()[0]);
+                return !element && IsSerializableType(t.GetGenericArguments()[0], true);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                 || (t.IsValueType && t.Namespace == "UnityEngine") || IsSerializableClass(t);
         }
@@ -734,7 +735,7 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in SerializedFields(from.GetType()))
+            foreach (FieldInfo f in SerializedFields(from.GetType(), true))
                 if (IsSerializableType(f.FieldType))
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
