@@ -160,4 +160,41 @@ public class TableOverlayJobTests : IDisposable
             Assert.Equal(1, Application.loadedLevel);
         }
     }
+
+    // The main server is lost at the dealt table (NotifyReconnectMainsvr status 0 reconnecting, 1 given up,
+    // 3 back in the game); the game hall's retry succeeds in the game.
+    const string Lost = "[ { \"code\": \"NotifyReconnectMainsvr\", \"type\": \"T2UReconnectMainsvr\", \"fields\": { \"iStatus\": {0} } } ]";
+    static readonly string Retry = "{ \"on\": \"ReqReconnectMainsvr\", \"reply\": " + Lost.Replace("{0}", "3") + " }";
+
+    // After 5 s of reconnecting the table says the network is unstable; when the hall gives up it
+    // offers to retry, which asks again; back in the game, the table asks for the game info again.
+    [Fact]
+    public void ALostMainServerPromptsOffersARetryAndResyncsTheTable()
+    {
+        Table.Enter(Table.RulesWith("table.json", Retry));
+        Push(Lost.Replace("{0}", "0"));
+        Run("wait 4.5");
+        Assert.DoesNotContain("网络不稳定，正在努力连接中...", Host.Dump());
+        Run("wait 1");
+        Assert.Contains("lblPromptText label \"网络不稳定，正在努力连接中...\"", Host.Dump());
+        Push(Lost.Replace("{0}", "1"));
+        Assert.Equal("网络连接不稳定，是否继续尝试重连？", JobRun.AlertText());
+        int infos = Native.Received.FindAll(l => l.StartsWith("SendGameMessage CMD_REQUEST_BASE_INFO")).Count;
+        Confirm();
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqReconnectMainsvr"));
+        Assert.Equal(infos + 1, Native.Received.FindAll(l => l.StartsWith("SendGameMessage CMD_REQUEST_BASE_INFO")).Count);
+        Assert.Contains("lblPromptText label \"重连成功，正在刷新...\"", Host.Dump());
+    }
+
+    // Leaving instead, in the middle of a hand, hands our cards to auto-play and leaves the room for the lobby.
+    [Fact]
+    public void LeavingALostMainServerMidHandTurnsAutoPlayOnAndGoesToTheLobby()
+    {
+        Table.Enter();
+        Push(Lost.Replace("{0}", "1"));
+        Run("tap \"UI Root/Alert/AlertBox/CancelButton\"", "wait 1");
+        int leave = Native.Received.FindIndex(l => l.StartsWith("ReqLeaveRoom"));
+        Assert.Equal("SendGameMessage CMD_REQUEST_TRUST {nTLVNum: 0, astTLVInfo: [], chBTrust: 1}", Native.Received[leave - 1]);
+        Assert.Equal(1, Application.loadedLevel);
+    }
 }
