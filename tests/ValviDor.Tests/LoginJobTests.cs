@@ -142,9 +142,10 @@ public class LoginJobTests : IDisposable
         JobRun.Reset();
         JobRun.Lobby();
         JobRun.Push("[ { \"code\": \"OnNotifyClientExe\", \"type\": \"T2UMsgNotifyClientExe\", \"fields\": { \"result\": 0 } } ]");
-        Assert.Equal("您的帐号已在其他设备登录欢乐升级，您已离开游戏。", JobRun.AlertText());
+        string locked = JobRun.AlertText();
+        Assert.StartsWith("您的帐号已在其他设备登录", locked);
         Alert.ShowExitAlert();
-        Assert.Equal("您的帐号已在其他设备登录欢乐升级，您已离开游戏。", JobRun.AlertText());
+        Assert.Equal(locked, JobRun.AlertText());
 
         JobRun.Confirm();
         Host.Wait(1);

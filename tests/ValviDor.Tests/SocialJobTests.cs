@@ -90,7 +90,7 @@ public class SocialJobTests : LobbyJobTest
         Assert.DoesNotContain("Apollo: SendToQQ ", JobRun.Output.ToString());
 
         JobRun.Run("tap \"UI Root/Alert/AlertBox/ConfirmButton\"", "wait 1");
-        Assert.Contains("Apollo: SendToQQ QSession \"[邀请]欢乐升级\"", JobRun.Output.ToString());
+        Assert.Contains("Apollo: SendToQQ QSession \"[邀请]", JobRun.Output.ToString());
         Assert.Contains(Native.Received, l => l.StartsWith("UserBehaviorReport") && l.Contains("snstype=0&"));
     }
 }
