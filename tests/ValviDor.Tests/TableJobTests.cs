@@ -359,8 +359,8 @@ public class TableJobTests : IDisposable
     [Fact]
     public void TheCardCounterOwnedInTheBagShowsThePlayedCardsDimmed()
     {
-        ToPlay(rules => rules.Replace("\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 0}",
-            "\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 1, \"infos\": [{\"seq\": 1, \"iD\": 3002, \"count\": 1}]}"));
+        ToPlay(rules => rules.Replace("\"rules\": [", "\"rules\": [{\"on\": \"ReqGetItemInfo\", \"reply\": [{\"code\": \"RspGetItemInfo\", \"type\": \"T2UMsgResponseItemInfos\", "
+            + "\"fields\": {\"result\": 0, \"uin\": 10001, \"count\": 1, \"infos\": [{\"seq\": 1, \"iD\": 3002, \"count\": 1}]}}]},"));
         Tap(14);
         Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
         Run("tap \"UI Root/RemeberCardSprite\"");
@@ -394,14 +394,7 @@ public class TableJobTests : IDisposable
     [Fact]
     public void TooFewBeansToSitOpensTheBrokeShopOffer()
     {
-        ToTable(rules =>
-        {
-            System.Text.Json.Nodes.JsonNode table = System.Text.Json.Nodes.JsonNode.Parse(rules);
-            System.Text.Json.Nodes.JsonNode offer = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Repository(Path.Combine("Player", "rules", "default.json"))))["rules"]
-                .AsArray().First(r => (string)r["on"] == "ReqCustomizeConfig");
-            table["rules"].AsArray().Add(offer.DeepClone());
-            return table.ToJsonString();
-        });
+        ToTable();
         Push("[{\"code\": \"NotifySitDownResult\", \"type\": \"T2UOnSitDownResult\", \"fields\": {\"dwResultID\": 10810}}]");
         Run("wait 1");
         string shop = Host.Dump("UI Root/brokeShop");

@@ -92,9 +92,18 @@ namespace TSDKNative
 
         public static void LoadRules(string rulesFile)
         {
+            rules = ReadRules(rulesFile);
+        }
+
+        // A file's rules, followed by those of the Player/rules file its "then" names.
+        static JsonElement[] ReadRules(string rulesFile)
+        {
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(rulesFile)))
             {
-                rules = doc.RootElement.GetProperty("rules").EnumerateArray().Select(r => r.Clone()).ToArray();
+                JsonElement[] own = doc.RootElement.GetProperty("rules").EnumerateArray().Select(r => r.Clone()).ToArray();
+                if (!doc.RootElement.TryGetProperty("then", out JsonElement then))
+                    return own;
+                return own.Concat(ReadRules(FindInRepository(Path.Combine("Player", "rules", then.GetString())))).ToArray();
             }
         }
 
