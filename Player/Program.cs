@@ -218,7 +218,7 @@ public static class Program
     {
         Host.AddPrefab("Prefabs/Prefabs_effects/EnterRoomLoading", typeof(EnterRoomLoading));
         Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
-        Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking), typeof(FriednScoreRanking));
+        Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
         // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`).
         Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
@@ -291,9 +291,11 @@ public static class Program
         Host.AddPrefab("Prefabs/MatchDetails", typeof(MatchDetailsPanel));
         Lobby.Match.OlympicRankingPage ranking = Resources.Load<GameObject>("Prefabs/MatchDetails").transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
         ranking.ToggleTabButton.onChange.Add(new EventDelegate(ranking, "OnValueChange"));
-        // The friends-to-play panel holds the friends' private-room list.
+        // The friends-to-play panel holds the friends' private-room list and the friend score
+        // ranking (its removal marks both to be fetched again).
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();
+        Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendScoreRanking").gameObject.AddComponent<FriednScoreRanking>();
         // A mission card's button carries only its UIButton: the card adds the award or exchange script.
         Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
         GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;

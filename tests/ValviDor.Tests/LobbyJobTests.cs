@@ -352,3 +352,20 @@ public class PullToRefreshJobTests : LobbyJobTest
         Assert.Equal(before + 1, Native.Received.Count(l => l.StartsWith("DownloadCfgIni") && l.Contains("MatchConfig.xml")));
     }
 }
+
+public class FriendScoreRankingJobTests : LobbyJobTest
+{
+    [Fact]
+    public void TheFriendsToPlayPanelRanksFriendsByScoreAndAFaceOpensTheProfile()
+    {
+        const string Rows = "UI Root/FriendToPlayRoot/FriendScoreRanking/Ranking Scroll/ViewUIGrid";
+        LobbyJobRun.Lobby();
+        JobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        Assert.Contains("RankCompetitionInfoReq {cmdId: 405, rankId: 24301, startIndex: -1, itemNumber: 30}", Native.Received);
+        Assert.Contains("NO. label \"1\"\n      NickName label \"小红\"\n      Face\n      Money label \"1250\"", Host.Dump(Rows));
+
+        JobRun.Run("tap \"" + Rows + "/FriendToRankingRow/Background/Face\"", "wait 1");
+        Assert.Contains("ReqPersonalInfo {cmdId: 202, uin: 20002, accountType: 2, clientType: 64}", Native.Received);
+        Assert.Contains("NicknameField label \"小红\"", Host.Dump("UI Root/PersonalInfoPanel/Box"));
+    }
+}
