@@ -296,6 +296,13 @@ public static class Program
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendPrivateRoom").gameObject.AddComponent<FriendPrivateRoom>();
         Resources.Load<GameObject>("Prefabs/FriendToPlayRoot").transform.Find("FriendScoreRanking").gameObject.AddComponent<FriednScoreRanking>();
+        // The exchange records' entries zone is their scroll view, which takes drags and holds the grid.
+        Host.AddPrefab("Prefabs/Lobby/Exchange/ExchangeRecordPopup", typeof(ValviDor.Exchange.ExchangeRecordPopup));
+        ValviDor.Exchange.ExchangeRecordPopup records = Resources.Load<GameObject>("Prefabs/Lobby/Exchange/ExchangeRecordPopup").GetComponent<ValviDor.Exchange.ExchangeRecordPopup>();
+        Unfill(records, "EntriesScrollView");
+        records.EntriesScrollView = records.EntriesZoneContainer.AddComponent<UIScrollView>();
+        records.EntriesZoneContainer.AddComponent<UIDragScrollView>();
+        records.EntriesGrid.transform.parent = records.EntriesZoneContainer.transform;
         // A mission card's button carries only its UIButton: the card adds the award or exchange script.
         Host.AddPrefab("Prefabs/MissionItem", typeof(MissionItem));
         GameObject missionButton = Resources.Load<GameObject>("Prefabs/MissionItem").GetComponent<MissionItem>().MissionCommonButtonGo;

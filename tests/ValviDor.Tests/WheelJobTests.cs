@@ -67,4 +67,19 @@ public class ExchangeJobTests : LobbyJobTest
         Assert.Contains(Native.Received, l => l.StartsWith("ReqItemExchangeExecute {cmdId: 230, iExchangeID: 1, iSourceItemNum: 10, iSourceItemID: 5001") && l.Contains("szPhoneNum: \"13800138000\""));
         Assert.Equal("兑换成功啦！话费在24小时内充值到账，请注意查收哦。", JobRun.AlertText());
     }
+
+    [Fact]
+    public void TheExchangeRecordsListThePrizesTakenAndAPullOnTheFirstPageSaysSo()
+    {
+        const string Popup = "UI Root/ExchangeRecordPopup";
+        WheelJobTests.Lobby();
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/exchangeTab\"", "wait 1",
+            "send \"UI Root/Store/ExchangeInterfaceInStore\" ExchangeRecord_OnClick", "wait 1");
+        Assert.Contains("ItemExchangeGetRecord {cmdId: 231, iFrom: 0, iTo: 30}", Native.Received);
+        Assert.Contains("GetItemNameLabel label \"纪念扑克\"\n        RecipientNameLabel label \"小明\"\n        DateLabel label \"2025/11/28\"", Host.Dump(Popup));
+
+        JobRun.Run("drag \"" + Popup + "/EntriesZoneContainer\" 0 -60");
+        Assert.Contains("TopReloadTipLabel label \"已经是第一页啦\"", Host.Dump(Popup));
+        Assert.Single(Native.Received, l => l.StartsWith("ItemExchangeGetRecord"));
+    }
 }

@@ -61,6 +61,7 @@ namespace TSDKNative
             { UnityToTSDK.ReqLLuckyWheelResult, typeof(U2TMsgLuckyWheelResult) },
             { UnityToTSDK.ReqAskForBean, typeof(U2TMsgAskForBean) },
             { UnityToTSDK.ReqItemExchangeExecute, typeof(ValviDor.Exchange.Adapter.U2TItemExchange) },
+            { UnityToTSDK.ReqItemExchangeGetRecord, typeof(ValviDor.Exchange.Adapter.U2TFetchExchangeRecord) },
             { UnityToTSDK.ReqQueryBeanList, typeof(U2TMsgQueryPresentList) },
             { UnityToTSDK.ReqIgnoreDoner, typeof(U2TMsgIgnoreDoner) },
             { UnityToTSDK.ReqPresentDonerForAsk, typeof(U2TMsgPresentDoner) },
