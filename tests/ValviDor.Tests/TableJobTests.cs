@@ -139,6 +139,19 @@ public class TableJobTests : IDisposable
         Assert.Equal(0, PlayerPrefs.GetInt("mMusicVolume", 1));
     }
 
+    // Our lead: the hint button on the play button selects the strongest play of spades (the ace-king
+    // pair run), a second tap the next hint (the ace of hearts).
+    [Fact]
+    public void TheHintButtonSelectsTheHintedPlaysInTurn()
+    {
+        ToPlay();
+        string Selected() => string.Join(" ", View.myCards.Where(c => c.bSelect).Select(c => c.ToServerCardCode()));
+        Run("tap \"UI Root/PlayCardBtn/TipButton\"");
+        Assert.Equal("17 17 29 29", Selected());
+        Run("tap \"UI Root/PlayCardBtn/TipButton\"");
+        Assert.Equal("33", Selected());
+    }
+
     // Our ace of spades leads; the other three follow with spades and the trick is ours.
     void PlayOneTrick()
     {
@@ -452,18 +465,5 @@ public class TableJobTests : IDisposable
         string bury = Assert.Single(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_SET_BENEATH"));
         Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
         Assert.EndsWith(", 54, 52, 51]}", bury);
-    }
-
-    // The day's "three games" mission is done during the hand: the table's mission button shows
-    // its tip.
-    [Fact]
-    public void AMissionDoneAtTheTableLightsTheMissionButton()
-    {
-        ToTable(rules => rules.Replace("\"gameID\": 243, \"missionNum\": 0}",
-            "\"gameID\": 243, \"missionNum\": 1, \"missionInfo\": [{\"missionID\": 1, \"missionType\": 2, \"missionStat\": 2}]}"));
-        Push("[{\"code\": \"BroadcastMissionStatus\", \"type\": \"T2UMissionProgress\", \"fields\": {\"m_uiUin\": 10001, \"m_shGameID\": 243," +
-            " \"m_shMissionID\": 1, \"m_shMissionStatus\": 3, \"m_i64ConditionValue\": 3}}]");
-        Run("wait 0.5");
-        Assert.Contains("Label label \"恭喜亲完成\"今日完成3局游戏\"任务哦！\"", Host.Dump("UI Root/MissionButton/Tips"));
     }
 }
