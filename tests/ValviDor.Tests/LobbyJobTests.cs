@@ -360,7 +360,7 @@ public class FriendScoreRankingJobTests : LobbyJobTest
     {
         const string Rows = "UI Root/FriendToPlayRoot/FriendScoreRanking/Ranking Scroll/ViewUIGrid";
         LobbyJobRun.Lobby();
-        JobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        JobRun.Run("tap \"UI Root/Activities/ActBtn0\"", "wait 2");
         Assert.Contains("RankCompetitionInfoReq {cmdId: 405, rankId: 24301, startIndex: -1, itemNumber: 30}", Native.Received);
         Assert.Contains("NO. label \"1\"\n      NickName label \"小红\"\n      Face\n      Money label \"1250\"", Host.Dump(Rows));
 
