@@ -1,15 +1,13 @@
-using System.IO;
-using System.Text.Json.Nodes;
 using TSDKNative;
 using UnityEngine;
 using Xunit;
 
 public class WheelJobTests : LobbyJobTest
 {
-    /// <summary>The lobby with the wheel's and the exchange's server answers (Player/rules/wheel.json) ahead of the default ones.</summary>
+    /// <summary>The lobby with the wheel's, the return bonus's and the exchange's server answers (Player/rules/wheel.json).</summary>
     public static void Lobby()
     {
-        LobbyJobRun.Lobby(JobRun.With(JsonNode.Parse(File.ReadAllText(LobbyJobRun.RulesFile("wheel.json")))["rules"].ToJsonString()));
+        LobbyJobRun.Lobby(LobbyJobRun.RulesFile("wheel.json"));
     }
 
     [Fact]
