@@ -14,7 +14,7 @@ public class LobbyTests : IDisposable
     // first), and waits in the lobby.
     void EnterLobby(string extraRules = null)
     {
-        JobRun.Reset(extraRules == null ? null : Rules(extraRules));
+        JobRun.Reset(extraRules == null ? null : Table.RulesWith("default.json", extraRules));
         Host.Out = output;
         Host.DataPath = data;
         Host.Start("Login");
@@ -28,24 +28,6 @@ public class LobbyTests : IDisposable
         Host.Out = null;
         if (Directory.Exists(data))
             Directory.Delete(data, true);
-    }
-
-    // The repository's default rules with these rules in front (the first rule for a code wins).
-    string Rules(string rulesJson)
-    {
-        string defaults = File.ReadAllText(Path.Combine(Repository(), "Player", "rules", "default.json"));
-        int start = defaults.IndexOf('[') + 1;
-        Directory.CreateDirectory(data);
-        string file = Path.Combine(data, "rules.json");
-        File.WriteAllText(file, defaults.Substring(0, start) + rulesJson + "," + defaults.Substring(start));
-        return file;
-    }
-
-    static string Repository()
-    {
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "Player", "rules"))) dir = dir.Parent;
-        return dir.FullName;
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using TSDKNative;
 using UnityEngine;
@@ -10,13 +9,6 @@ public class NetTests
     static void Start(string rules = null)
     {
         JobRun.Reset(rules);
-    }
-
-    static string Rules(string json)
-    {
-        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.rules." + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(file, json);
-        return file;
     }
 
     static void SignIn()
@@ -68,8 +60,8 @@ public class NetTests
     {
         Start();
         SignIn();
-        Native.LoadRules(Rules("{ \"rules\": [ { \"on\": \"QueryPlayerMoney\", \"reply\": [ { \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 60000 } } ] } ] }"));
-        Host.Execute("push " + Rules("[ { \"code\": \"RspMessageChange\", \"type\": \"T2UMsgMessageChange\", \"fields\": { \"messageType\": 1 } } ]"));
+        Native.LoadRules(JobRun.Rules("{ \"rules\": [ { \"on\": \"QueryPlayerMoney\", \"reply\": [ { \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 60000 } } ] } ] }"));
+        Host.Execute("push " + JobRun.Rules("[ { \"code\": \"RspMessageChange\", \"type\": \"T2UMsgMessageChange\", \"fields\": { \"messageType\": 1 } } ]"));
         Host.Wait(0.5f);
         Assert.Contains("QueryPlayerMoney {cmdId: 11, uin: 10001}", Native.Received);
         Assert.Equal(60000L, LocalStorage.Coin);
@@ -106,7 +98,7 @@ public class NetTests
         string first = null, second = null;
         tsdk.RegisterMessageHandler<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, true, (len, m) => first += m.money + ";");
         tsdk.RegisterMessageHandler<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, true, (len, m) => second += m.money + ";");
-        string file = Rules("[{ \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 5 } }]");
+        string file = JobRun.Rules("[{ \"code\": \"RspQueryMoney\", \"type\": \"T2UMsgQueryMoney\", \"fields\": { \"success\": true, \"money\": 5 } }]");
         Host.Execute("push " + file);
         Host.Execute("push " + file);
         Host.Frame();
@@ -121,7 +113,7 @@ public class NetTests
     [Fact]
     public void ATimedRequestWithNoReplyTimesOutOnTheVirtualClock()
     {
-        Start(Rules("{ \"rules\": [] }"));
+        Start(JobRun.Rules("{ \"rules\": [] }"));
         bool timedOut = false;
         TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgQueryMoney>(TSDKMessage.TSDKToUnity.RspQueryMoney, (len, m) => { }, () => timedOut = true, 5);
         TSDKWrapper.Instance.QueryPlayerMoney(1);
@@ -135,7 +127,7 @@ public class NetTests
     [Fact]
     public void CgiRequestsAreAnsweredWithTheRulesJsonBody()
     {
-        Start(Rules("{ \"rules\": [ { \"on\": \"ReportTutorialComplete\", \"match\": \"Common_Mission\", \"reply\": [ { \"code\": \"NotifyTutorialCompleteReport\", \"cgi\": { \"result\": 0, \"leftbean\": 2000 } } ] } ] }"));
+        Start(JobRun.Rules("{ \"rules\": [ { \"on\": \"ReportTutorialComplete\", \"match\": \"Common_Mission\", \"reply\": [ { \"code\": \"NotifyTutorialCompleteReport\", \"cgi\": { \"result\": 0, \"leftbean\": 2000 } } ] } ] }"));
         foreach (ConfigProvider.Entry entry in ConfigProvider.Entries)
         {
             ConfigProvider.Instance.DownloadConfig(entry);

@@ -24,15 +24,6 @@ public class TableJobTests : IDisposable
 
 
 
-    // The server pushes these messages now (the "push" command's JSON array).
-    static void Push(string json)
-    {
-        string file = Path.Combine(Path.GetTempPath(), "ValviDor.Tests.push." + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(file, json);
-        Host.Execute("push " + file);
-        File.Delete(file);
-    }
-
     static string Game(string type, string fields = "")
     {
         return "{\"code\": \"NotifyGameMessage\", \"game\": {\"type\": \"" + type + "\"" + (fields == "" ? "" : ", " + fields) + "}}";
@@ -96,7 +87,7 @@ public class TableJobTests : IDisposable
     {
         ToTable();
         Assert.Contains("QiangZhuGroup\n  heitao\n  hongtao\n  fangkuai\n", Host.Dump("UI Root/QiangZhuGroup"));
-        Push("[" + Game("CMD_NOTIFY_ORDER", "\"iWhoeschair\": 0, \"iValue\": 2, \"iCharcard\": 50, \"iNum\": 1, \"iNAntiRatio\": 1") + "]");
+        Table.Push("[" + Game("CMD_NOTIFY_ORDER", "\"iWhoeschair\": 0, \"iValue\": 2, \"iCharcard\": 50, \"iNum\": 1, \"iNAntiRatio\": 1") + "]");
         Run("wait 0.5");
         Assert.Equal(3, Data.m_OrderShape);
         string bar = Host.Dump("UI Root/QiangZhuGroup");
@@ -119,7 +110,7 @@ public class TableJobTests : IDisposable
         ToPlay();
         Run("tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/tuoguanBtn\"");
         Assert.Contains("SendGameMessage CMD_REQUEST_TRUST {nTLVNum: 0, astTLVInfo: [], chBTrust: 1}", Native.Received);
-        Push("[" + Game("CMD_NOTIFY_TRUST", "\"iSeatID\": 1, \"chBTrust\": 1") + "]");
+        Table.Push("[" + Game("CMD_NOTIFY_TRUST", "\"iSeatID\": 1, \"chBTrust\": 1") + "]");
         Host.Wait(0.5f);
         Assert.Contains("tuoguanPanel", Host.Dump("UI Root/tuoguanPanel"));
         Run("tap \"UI Root/tuoguanPanel/tuoguanBtn\"");
@@ -205,7 +196,7 @@ public class TableJobTests : IDisposable
     public void TheNetworkIndicatorShowsTheConnectionAndThePing()
     {
         ToTable();
-        Push("[{\"code\": \"NotifyNetworkChange\", \"type\": \"T2UNetworkChange\", \"fields\": {\"currentApn\": 1}}," +
+        Table.Push("[{\"code\": \"NotifyNetworkChange\", \"type\": \"T2UNetworkChange\", \"fields\": {\"currentApn\": 1}}," +
             " {\"code\": \"NotifyNetworkPingTime\", \"type\": \"T2UNetworkPingTime\", \"fields\": {\"status\": 0, \"time\": 250}}]");
         Host.Wait(0.5f);
         string shown = Host.Dump("UI Root/NetworkTime");
@@ -220,7 +211,7 @@ public class TableJobTests : IDisposable
         Run("send \"UI Root\" SwitchChatSection", "tap \"UI Root/chatPrefab/Background/Word Content/commonLanguagePrefab\"");
         Assert.Contains(Native.Received, l => l.StartsWith("ReqChat") && l.Contains("playerId: 101") && l.Contains("type: 3, talkId: 0"));
         // The partner (player 103, across the table) sends the fourth phrase.
-        Push("[{\"code\": \"OnNotifyChat\", \"type\": \"T2UOnChat\", \"fields\": {\"tableId\": 7, \"playerId\": 103, \"type\": 3, \"talkId\": 3}}]");
+        Table.Push("[{\"code\": \"OnNotifyChat\", \"type\": \"T2UOnChat\", \"fields\": {\"tableId\": 7, \"playerId\": 103, \"type\": 3, \"talkId\": 3}}]");
         Host.Wait(0.5f);
         Assert.Contains("Word label \"快点吧，我等的花儿都要谢了\"", Host.Dump("UI Root/Bubble Right"));
     }
@@ -287,7 +278,7 @@ public class TableJobTests : IDisposable
     void FollowAfterATrumpedTrick(string lead)
     {
         TrumpedTrick();
-        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": " + lead.Split(',').Length + ", \"m_cards\": [" + lead + "], \"m_realcards\": [" + lead +
+        Table.Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": " + lead.Split(',').Length + ", \"m_cards\": [" + lead + "], \"m_realcards\": [" + lead +
             "], \"iM_realcardsnum\": " + lead.Split(',').Length + ", \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2") + "]");
         Run("wait 3");
     }
@@ -343,7 +334,7 @@ public class TableJobTests : IDisposable
     public void AFailedThrowShowsTheAttemptThenOnlyTheForcedCards()
     {
         TrumpedTrick();
-        Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": 3, \"m_cards\": [45, 42, 42], \"m_realcards\": [42, 42], \"iM_realcardsnum\": 2," +
+        Table.Push("[" + Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": 3, \"m_cards\": [45, 42, 42], \"m_realcards\": [42, 42], \"iM_realcardsnum\": 2," +
             " \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2, \"chBfailshuaipai\": 1") + "]");
         Run("wait 0.2");
         Assert.Contains("[sound] shuaiPaiFailed", Output);
@@ -380,7 +371,7 @@ public class TableJobTests : IDisposable
         Assert.Equal(11243u, LocalStorage.SceneId);
         Tap(14);
         Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
-        Push("[" + Game("CMD_NOTIFY_CONTINUOUS_EVENT", "\"nEventID\": 3, \"iChair\": 1, \"Value\": [0, 0, 0, 0]") + "]");
+        Table.Push("[" + Game("CMD_NOTIFY_CONTINUOUS_EVENT", "\"nEventID\": 3, \"iChair\": 1, \"Value\": [0, 0, 0, 0]") + "]");
         Run("wait 0.5");
         Assert.Contains("Tips label \"您的豆子不足，游戏结束\"", Host.Dump("UI Root/UTips"));
         Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 9");
@@ -395,7 +386,7 @@ public class TableJobTests : IDisposable
     public void TooFewBeansToSitOpensTheBrokeShopOffer()
     {
         ToTable();
-        Push("[{\"code\": \"NotifySitDownResult\", \"type\": \"T2UOnSitDownResult\", \"fields\": {\"dwResultID\": 10810}}]");
+        Table.Push("[{\"code\": \"NotifySitDownResult\", \"type\": \"T2UOnSitDownResult\", \"fields\": {\"dwResultID\": 10810}}]");
         Run("wait 1");
         string shop = Host.Dump("UI Root/brokeShop");
         Assert.Contains("Label label \"2万豆子\"", shop);
@@ -415,7 +406,7 @@ public class TableJobTests : IDisposable
         Assert.Contains("ReqGiveGiftOnTable {cmd: 228, targetUin: 10004, tableId: 7, itemId: 1, nickName: \"小明\"}", Native.Received);
         string Notice(int source, int item, int charm) => "{\"code\": \"OnNotifyGiveGiftOnTable\", \"type\": \"T2UMsgNotifyGiveGiftOnTable\", \"fields\": {\"sourceUin\": " + source +
             ", \"targetUin\": 10004, \"itemId\": " + item + ", \"sourceCharmDelta\": 0, \"sourceCharmResult\": 0, \"targetCharmDelta\": " + charm + ", \"targetCharmResult\": 0}}";
-        Push("[" + Notice(10001, 1, 1) + "," + Notice(10002, 3, 10) + "]");
+        Table.Push("[" + Notice(10001, 1, 1) + "," + Notice(10002, 3, 10) + "]");
         Run("wait 0.5");
         string table = Host.Dump("UI Root");
         Assert.Contains("giftAnimationPrefab sprite \"flower0001\"", table);
