@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text.Json.Nodes;
 using TSDKNative;
 using UnityEngine;
 using Xunit;
@@ -125,16 +124,7 @@ static class JobRun
     /// <summary>A rules file: these rules (a JSON array) ahead of the default rules, which answer the rest.</summary>
     public static string With(string rules)
     {
-        JsonNode all = JsonNode.Parse(File.ReadAllText(Repository(Path.Combine("Player", "rules", "default.json"))));
-        JsonArray list = all["rules"].AsArray();
-        JsonArray extra = JsonNode.Parse(rules).AsArray();
-        for (int i = extra.Count - 1; i >= 0; i--)
-        {
-            JsonNode rule = extra[i];
-            extra.RemoveAt(i);
-            list.Insert(0, rule);
-        }
-        return Rules(all.ToJsonString());
+        return Rules("{ \"rules\": " + rules + ", \"then\": \"default.json\" }");
     }
 
     /// <summary>Starts at Login, as the splash leaves it, and runs until the scene settles.</summary>
