@@ -90,7 +90,10 @@ public static class CGIManager
                         Logger.Log("Bad serverTimeStr:" + serverTimeStr);
                     }
 
-                    onSuccess(TSDKWrapper.GetString(y.data, 0));
+                    if (onSuccess != null)
+                    {
+                        onSuccess(TSDKWrapper.GetString(y.data, 0));
+                    }
                 }
                 else //返却値が200以外なら、何かしらのエラーが発生
                 {

@@ -308,13 +308,18 @@ public class TSDKWrapper : MonoBehaviour
     }
 
     /// <summary>
-    /// Midas marketing offers for the store. The pay path here (PayWrapper) reports none, so
-    /// the refresh leaves no first-pay or per-amount offer.
+    /// Midas marketing info for the store: the diamonds to a unit of money, the first-purchase
+    /// offer and the per-amount offers.
     /// </summary>
     public void RefreshMidasInfo()
     {
-        LocalStorage.FirstMpInfo = null;
-        LocalStorage.UtpMpInfo = new List<StoreMPInfo>();
+        Func<Midas.MidasPay.Offer, StoreMPInfo> info = o => o == null ? null : new StoreMPInfo
+        {
+            Num = o.Num, SendType = o.SendType, SendRate = o.SendRate, SendNum = o.SendNum, Only = o.Only, ExSend = o.ExSend
+        };
+        LocalStorage.ShopRate = Midas.MidasPay.Rate;
+        LocalStorage.FirstMpInfo = info(Midas.MidasPay.FirstPurchase);
+        LocalStorage.UtpMpInfo = Midas.MidasPay.Offers.ConvertAll(o => info(o));
         LocalStorage.IsRefreshMpInfo = true;
     }
 

@@ -72,8 +72,21 @@ public class StoreJobTests : LobbyJobTest
         Assert.Contains(Native.Received, l => l.StartsWith("GetFirstCharge") && l.Contains("source=200"));
 
         JobRun.Run("tap \"UI Root/RechargeActivity/ClickButton\"", "wait 1");
-        Assert.Contains("Midas: pay diamond", JobRun.Output.ToString());
-        Assert.Contains(": unpaid", JobRun.Output.ToString());
+        Assert.Contains("Midas: pay diamond 60 for standin-openid (pf standin-pf): unpaid", JobRun.Output.ToString());
+        Assert.DoesNotContain("NullReferenceException", JobRun.Output.ToString());
         Assert.Null(Host.Find("UI Root/RechargeActivity"));
+    }
+
+    [Fact]
+    public void ADiamondItemWhosePriceAtTheMidasRateIsAnOffersAmountShowsTheOffer()
+    {
+        LobbyJobRun.Lobby();
+        Midas.MidasPay.Offers.Add(new Midas.MidasPay.Offer { Num = 300, SendType = 1, SendRate = 20 });
+        JobRun.Run("tap \"UI Root/topBar/Add Diamond Button\"", "wait 1", "tap \"UI Root/Store/diamondTab\"", "wait 1",
+            "tap \"UI Root/Store/Scroll View/goodsGrid/201/BuyButton\"", "wait 1");
+        Assert.Contains("Midas: pay diamond 60 for standin-openid (pf standin-pf): unpaid", JobRun.Output.ToString());
+        string goods = Host.Dump("UI Root/Store/Scroll View/goodsGrid");
+        Assert.Contains("Price label \"30\"\n    BuyButton\n    CountTimeLabel label \"\"\n    BlueTag\n      Description label \"多送20%\"", goods);
+        Assert.Equal(2, goods.Split("BlueTag").Length);
     }
 }
