@@ -58,7 +58,7 @@ namespace Lobby.Match {
         private const string LOG_PREFIX = "Olympic, Enter: ";
 
         /// <summary>
-        /// 调用后开始进入比赛房间流程，并显示进入房间的提示（<see cref="EnterRoomLoading.Show"/>）。
+        /// 调用后开始进入比赛房间流程，并显示进入房间的提示（<see cref="UI.ShowLoading"/>）。
         /// </summary>
         /// <param name="match">要进入的比赛（特指<see cref="Config.Match.MatchItem" />）</param>
         /// <param name="volatileSpecified">比赛的动态数据，用于发起进入比赛的请求。如果不指定将从配置中读取。</param>
@@ -66,7 +66,7 @@ namespace Lobby.Match {
             // A null match only logs and returns; no loading overlay is shown and no failure alert
             // appears.
             if (match != null) {
-                EnterRoomLoading.Show("正在进入比赛，请稍候…");
+                UI.ShowLoading();
 
                 // Read before any request is sent, because the overall match id saved on success
                 // comes from this root.
@@ -194,7 +194,7 @@ namespace Lobby.Match {
         /// </summary>
         private void OnFailure(Error err, int? errNo = null) {
             OnFinally();
-            EnterRoomLoading.Kill();
+            UI.ClearLoading();
 
             string prompt = null;
 
@@ -249,6 +249,37 @@ namespace Lobby.Match {
             var instance = FindObjectOfType<OlympicEnter>();
             if (instance != null) {
                 Destroy(instance.gameObject);
+            }
+        }
+
+        private static class UI {
+            public static void ShowLoading() {
+                var uiRoot = FindObjectOfType<UIRoot>();
+                var loading = uiRoot.gameObject.GetComponentInChildren<EnterRoomLoading>();
+
+                // An existing overlay is reused, so repeated calls do not stack loading screens.
+                if (!loading) {
+                    var prefab = Resources.Load("Prefabs/Prefabs_effects/EnterRoomLoading") as GameObject;
+                    var obj = NGUITools.AddChild(uiRoot.transform.gameObject, prefab);
+
+                    // Setup anchor
+                    // This will not work well in complex screen layout (where other controls are in the UIRoot)
+                    var mask = obj.transform.Find("Mask").gameObject.GetComponent<UISprite>();
+                    // Zero offsets on every side stretch the mask over the whole UIRoot.
+                    mask.SetAnchor(uiRoot.gameObject, 0, 0, 0, 0);
+
+                    var prompt = obj.transform.Find("Content/Text").gameObject.GetComponent<UILabel>();
+                    prompt.text = "正在进入比赛，请稍候…";
+                }
+            }
+
+            public static void ClearLoading() {
+                var uiRoot = FindObjectOfType<UIRoot>();
+                var loading = uiRoot.gameObject.GetComponentInChildren<EnterRoomLoading>();
+
+                if (loading) {
+                    Destroy(loading.gameObject);
+                }
             }
         }
 
