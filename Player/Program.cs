@@ -205,10 +205,10 @@ public static class Program
         roundTip.SetActive(false);
     }
 
-    // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
+    // The NGUI root every scene has ("UI Root", found by name and by type) with its panel and its camera.
     static GameObject UIRoot()
     {
-        GameObject root = Host.Root("UI Root", typeof(global::UIRoot));
+        GameObject root = Host.Root("UI Root", typeof(global::UIRoot), typeof(UIPanel));
         Host.Child(root, "Camera", typeof(Camera), typeof(UICamera));
         return root;
     }

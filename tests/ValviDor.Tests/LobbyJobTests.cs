@@ -119,6 +119,19 @@ public class LobbyPopupJobTests : IDisposable
     }
 
     [Fact]
+    public void AWhitelistUpdateOfferingANewerVersionShowsItsTitleAndText()
+    {
+        string config = JobRun.Repository(Path.Combine("Player", "rules", "update.xml"));
+        JobRun.Reset(JobRun.With("[ { \"on\": \"WhiteListPathQuery\", \"reply\": [ { \"code\": \"OnNotifyWhiteListUpdate\", \"type\": \"T2UMsgWhiteListUpdate\", \"fields\": { \"Length\": " + config.Length + ", \"LocalAddr\": \"" + config + "\" } } ] } ]"));
+        JobRun.Lobby();
+        Host.Wait(1);
+        string popup = Host.Dump("UI Root/Update_Alternative");
+        Assert.Contains("ContentLabel label \"发现新版本，是否更新？\"", popup);
+        Assert.Contains("TitleLabel label \"版本更新\"", popup);
+        Assert.DoesNotContain("NullReferenceException", JobRun.Output.ToString());
+    }
+
+    [Fact]
     public void ATextNoticeInItsTimeShowsOnceAndEnteringARoomEndsThePopups()
     {
         JobRun.Reset(JobRun.With("[ { \"on\": \"GameLoginBegin\", \"reply\": [ { \"code\": \"NotifyLoginUin\", \"type\": \"T2UMsgSetLoginUin\", \"fields\": { \"loginUin\": 20001 } }, { \"code\": \"RspGameLoginEnd\" } ] } ]"));
