@@ -238,7 +238,7 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
-        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback), typeof(FeedbackQQqun));
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         // The return bonus's panel: each label's text is its format (the top one's {0} the nickname,

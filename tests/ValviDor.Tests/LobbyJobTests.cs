@@ -244,6 +244,17 @@ public class LobbyMenuJobTests : IDisposable
     }
 
     [Fact]
+    public void FeedbackShowsTheQQGroupFallbackTextWhenItsPageDoesNotLoad()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/topBar/SettingButton\"");
+        Host.Execute("tap \"UI Root/SetingPanel/fankui\"");
+        Host.Wait(10);
+        Assert.Contains("Label label \"123456789\"", Host.Dump("UI Root/fankuiPanel"));
+    }
+
+    [Fact]
     public void TheMoreMenuLaysOutTheEnabledEntriesAndOpensTheTribeAndService()
     {
         JobRun.Reset();
