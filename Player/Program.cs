@@ -239,6 +239,9 @@ public static class Program
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
         Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback), typeof(FeedbackQQqun));
+        // The member privileges' boards: each text holds the percentage placeholder QQPrivilege fills in.
+        foreach (string board in new[] { "SVIPBoard", "VIPBoard" })
+            Resources.Load<GameObject>("Prefabs/MembersPrivilege").transform.Find(board + "/PriviledgeContent").gameObject.AddComponent<UILabel>().text = "-%";
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         // The return bonus's panel: each label's text is its format (the top one's {0} the nickname,

@@ -285,6 +285,18 @@ public class LobbyMenuJobTests : IDisposable
         Assert.Contains(Native.Received, l => l.StartsWith("NotifySvrOpenVipGift") && l.Contains("OpenVipGift") && l.Contains("qqviptype=2&"));
         Assert.StartsWith("开通成功。", JobRun.AlertText());
     }
+
+    [Fact]
+    public void MemberPrivilegesShowTheConfiguredPercentages()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/Container/MemberEntry\"");
+        Host.Wait(1);
+        string boards = Host.Dump("UI Root/MembersPrivilege");
+        Assert.Contains("SVIPBoard\n    PriviledgeContent label \"10%\"", boards);
+        Assert.Contains("VIPBoard\n    PriviledgeContent label \"5%\"", boards);
+    }
 }
 
 public class LobbyBackgroundJobTests : IDisposable
