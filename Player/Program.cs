@@ -205,10 +205,10 @@ public static class Program
         roundTip.SetActive(false);
     }
 
-    // The NGUI root every scene has ("UI Root", found by name and by type) with its camera.
+    // The NGUI root every scene has ("UI Root", found by name and by type) with its panel and its camera.
     static GameObject UIRoot()
     {
-        GameObject root = Host.Root("UI Root", typeof(global::UIRoot));
+        GameObject root = Host.Root("UI Root", typeof(global::UIRoot), typeof(UIPanel));
         Host.Child(root, "Camera", typeof(Camera), typeof(UICamera));
         return root;
     }
@@ -238,7 +238,10 @@ public static class Program
         Host.AddPrefab("Prefabs/SetingPanel", typeof(Setting));
         Host.AddPrefab("Prefabs/guanyuPanel", typeof(About));
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
-        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback));
+        Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback), typeof(FeedbackQQqun));
+        // The member privileges' boards: each text holds the percentage placeholder QQPrivilege fills in.
+        foreach (string board in new[] { "SVIPBoard", "VIPBoard" })
+            Resources.Load<GameObject>("Prefabs/MembersPrivilege").transform.Find(board + "/PriviledgeContent").gameObject.AddComponent<UILabel>().text = "-%";
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         // The return bonus's panel: each label's text is its format (the top one's {0} the nickname,

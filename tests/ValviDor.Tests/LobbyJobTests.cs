@@ -119,6 +119,19 @@ public class LobbyPopupJobTests : IDisposable
     }
 
     [Fact]
+    public void AWhitelistUpdateOfferingANewerVersionShowsItsTitleAndText()
+    {
+        string config = JobRun.Repository(Path.Combine("Player", "rules", "update.xml"));
+        JobRun.Reset(JobRun.With("[ { \"on\": \"WhiteListPathQuery\", \"reply\": [ { \"code\": \"OnNotifyWhiteListUpdate\", \"type\": \"T2UMsgWhiteListUpdate\", \"fields\": { \"Length\": " + config.Length + ", \"LocalAddr\": \"" + config + "\" } } ] } ]"));
+        JobRun.Lobby();
+        Host.Wait(1);
+        string popup = Host.Dump("UI Root/Update_Alternative");
+        Assert.Contains("ContentLabel label \"发现新版本，是否更新？\"", popup);
+        Assert.Contains("TitleLabel label \"版本更新\"", popup);
+        Assert.DoesNotContain("NullReferenceException", JobRun.Output.ToString());
+    }
+
+    [Fact]
     public void ATextNoticeInItsTimeShowsOnceAndEnteringARoomEndsThePopups()
     {
         JobRun.Reset(JobRun.With("[ { \"on\": \"GameLoginBegin\", \"reply\": [ { \"code\": \"NotifyLoginUin\", \"type\": \"T2UMsgSetLoginUin\", \"fields\": { \"loginUin\": 20001 } }, { \"code\": \"RspGameLoginEnd\" } ] } ]"));
@@ -231,6 +244,17 @@ public class LobbyMenuJobTests : IDisposable
     }
 
     [Fact]
+    public void FeedbackShowsTheQQGroupFallbackTextWhenItsPageDoesNotLoad()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/topBar/SettingButton\"");
+        Host.Execute("tap \"UI Root/SetingPanel/fankui\"");
+        Host.Wait(10);
+        Assert.Contains("Label label \"123456789\"", Host.Dump("UI Root/fankuiPanel"));
+    }
+
+    [Fact]
     public void TheMoreMenuLaysOutTheEnabledEntriesAndOpensTheTribeAndService()
     {
         JobRun.Reset();
@@ -260,6 +284,18 @@ public class LobbyMenuJobTests : IDisposable
         Host.Execute("send \"UI Root/MembersPrivilege\" OnSVIPOpenClick");
         Assert.Contains(Native.Received, l => l.StartsWith("NotifySvrOpenVipGift") && l.Contains("OpenVipGift") && l.Contains("qqviptype=2&"));
         Assert.StartsWith("开通成功。", JobRun.AlertText());
+    }
+
+    [Fact]
+    public void MemberPrivilegesShowTheConfiguredPercentages()
+    {
+        JobRun.Reset();
+        JobRun.Lobby();
+        Host.Execute("tap \"UI Root/Container/MemberEntry\"");
+        Host.Wait(1);
+        string boards = Host.Dump("UI Root/MembersPrivilege");
+        Assert.Contains("SVIPBoard\n    PriviledgeContent label \"10%\"", boards);
+        Assert.Contains("VIPBoard\n    PriviledgeContent label \"5%\"", boards);
     }
 }
 
