@@ -16,6 +16,8 @@ public static class Program
         { "--installed", Apollo.StandIn.SetInstalled },  // qq,wechat | qq | wechat | none
         { "--notices", v => Apollo.StandIn.NoticesFile = Path.GetFullPath(v) },
         { "--wakeup", Apollo.StandIn.SetWakeup },        // OPENID[:PLATFORM[:MESSAGEEXT[:KEY=VALUE,...]]]
+        { "--login-result", v => Apollo.StandIn.LoginResult = (Apollo.ApolloResult)Enum.Parse(typeof(Apollo.ApolloResult), v, true) }, // what a platform login answers (an ApolloResult name)
+        { "--reachability", v => Host.Reachability = (NetworkReachability)Enum.Parse(typeof(NetworkReachability), v, true) }, // Application.internetReachability
         { "--rules", v => RulesFile = Path.GetFullPath(v) }, // the server stand-in's rules (default Player/rules/default.json)
     };
 
@@ -124,6 +126,15 @@ public static class Program
             Bind(Host.Child(buttons, "QQButton", typeof(UIButton)), manager, "onQQButtonClick");
             Bind(Host.Child(buttons, "WeChatButton", typeof(UIButton)), manager, "onWeChatButtonClick");
         }
+        // The PC bar: the id and password fields, each showing its text on its "Label", and the login button.
+        GameObject pc = Host.Child(manager.gameObject, "CtLoginBar");
+        foreach (string field in new[] { "InputField(id)", "InputField(password)" })
+        {
+            UIInput input = Host.Child(pc, field, typeof(UIInput)).GetComponent<UIInput>();
+            Unfill(input, "label");
+            input.label = Host.Child(input.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+        }
+        Host.Child(pc, "LoginButton", typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(manager, "onPCLogin"));
         root.AddComponent<global::Login>();
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Android bridge (AndroidJavaClass/Object), Network.player and Resources.
-// Java calls are logged and answer default values; Resources.Load answers blank placeholder assets.
+// Java calls are logged and answer default values on every platform; Resources.Load answers blank placeholder assets.
 using System;
 using System.Collections.Generic;
 
@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args)
         {
-            if (Host.Platform != RuntimePlatform.Android)
-                throw new UnityException("AndroidJavaObject is only supported on Android (" + className + ")");
             this.className = className;
         }
 

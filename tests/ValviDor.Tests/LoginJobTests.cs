@@ -36,6 +36,22 @@ public class LoginJobTests : IDisposable
     }
 
     [Fact]
+    public void OnPcTheIdAndPasswordSignInThroughCtLoginAndAnEmptyIdSendsNothing()
+    {
+        JobRun.Reset();
+        Host.Platform = RuntimePlatform.WindowsPlayer;
+        StandIn.SavedSignIn = false;
+        JobRun.Login();
+        const string Bar = "UI Root/Panel/CtLoginBar/";
+        JobRun.Run("type \"" + Bar + "InputField(password)\" secret", "tap \"" + Bar + "LoginButton\"");
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("CtLogin"));
+
+        JobRun.Run("type \"" + Bar + "InputField(id)\" 10002", "tap \"" + Bar + "LoginButton\"", "wait 3");
+        Assert.Contains("CtLogin {cmdId: 4, uin: \"10002\", pwd: \"secret\"}", Native.Received);
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
+    [Fact]
     public void AFailedLoginLocksTheButtonsForTenSecondsWithACountdown()
     {
         JobRun.Reset();

@@ -1,5 +1,5 @@
 // The Apollo stand-in's settings, which the start options fill (--account, --installed, --notices,
-// --wakeup), and the runner that delivers its callbacks a frame later on the virtual clock.
+// --wakeup, --login-result), and the runner that delivers its callbacks a frame later on the virtual clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace Apollo
         public static string NoticesFile;
         /// <summary>A platform wake-up handed to the first quick-login notify that is set.</summary>
         public static ApolloWakeupInfo Wakeup;
-        /// <summary>What the platform answers a login when the app is there (a test sets cancel, network or busy).</summary>
+        /// <summary>What the platform answers a login when the app is there (--login-result sets cancel, network or busy).</summary>
         public static ApolloResult LoginResult;
 
         static StandIn()
