@@ -171,6 +171,7 @@ public static class Program
         Host.Child(root, "NetworkTime", typeof(NetworkTime));
         Host.Child(root, "MissionButton", typeof(MissionInGame));
         root.AddComponent<FriendGameUI>().enabled = false;
+        root.AddComponent<QGInviteFriends>(); // the friend room's invitation to a QQ / WeChat session
         root.AddComponent<CompetitionGameUI>().enabled = false;
         root.AddComponent<ValviDor.Model.CounterTimer>();
         root.AddComponent<ValviDor.Model.CardDataLogic>();

@@ -111,6 +111,14 @@ public class TableOverlayJobTests : IDisposable
         Assert.Contains("NickName label \"小红\"\n        Label\n", room);
     }
 
+    [Fact]
+    public void TheFriendRoomsSessionInviteSharesTheRoomToAQQSession()
+    {
+        Table.Enter(Table.RulesWith("table.json", FriendRoom));
+        Run("wait 1", "tap \"UI Root/Friend Function/Invite Session Friend\"", "tap \"UI Root/Alert/AlertBox/ConfirmButton\"");
+        Assert.Contains("Apollo: SendToQQ QSession \"[邀请]好友房\"", Output.ToString());
+    }
+
     // 张三丰, seated across the table, asks to be our friend: an envelope flies to our avatar for a
     // few seconds, and a tap on it opens the friend requests with his.
     [Fact]
