@@ -144,9 +144,9 @@ public class TableJobTests : IDisposable
     }
 
     // Our ace of spades leads; the other three follow with spades and the trick is ours.
-    void PlayOneTrick()
+    void PlayOneTrick(Func<string, string> rules = null)
     {
-        ToPlay();
+        ToPlay(rules);
         Tap(14);
         Run("tap \"UI Root/PlayCardBtn\"", "wait 1", "push " + Repository(Path.Combine("Player", "rules", "table-trick.json")), "wait 3");
     }
@@ -216,9 +216,9 @@ public class TableJobTests : IDisposable
         Assert.Contains("Word label \"快点吧，我等的花儿都要谢了\"", Host.Dump("UI Root/Bubble Right"));
     }
 
-    void ToResult()
+    void ToResult(Func<string, string> rules = null)
     {
-        PlayOneTrick();
+        PlayOneTrick(rules);
         Run("push " + Repository(Path.Combine("Player", "rules", "table-settle.json")), "wait 7");
     }
 
@@ -253,6 +253,18 @@ public class TableJobTests : IDisposable
         Run("tap \"UI Root/share/Share Session\"", "wait 1");
         // The signed-in platform's session gets the captured picture.
         Assert.Matches("Apollo: SendTo(QQWithPhoto QQ|WeixinWithPhoto WEIXIN_FRIEND) ", Output);
+    }
+
+    // The games mission (type 27, 5 games) has 3 done: leaving after the hand says 2 more earn its reward.
+    [Fact]
+    public void LeavingAfterTheHandWithAGamesMissionUnderWaySaysHowManyGamesAreLeft()
+    {
+        ToResult(rules => rules.Replace("\"rules\": [", "\"rules\": [{\"on\": \"ReqAllMissions\", \"reply\": [{\"code\": \"OnNotifyAllMissions\", \"type\": \"T2UMissions\", "
+            + "\"fields\": {\"result\": 0, \"missionNum\": 1, \"missionInfo\": [{\"missionID\": 4, \"missionType\": 27, \"missionStat\": 1}]}}]}, "
+            + "{\"on\": \"ReqMissionStatus\", \"match\": \"vecMissionID: [4]\", \"reply\": [{\"code\": \"OnNotifyMissionStatus\", \"type\": \"T2UMsgMissionStatusMgr\", "
+            + "\"fields\": {\"resultID\": 0, \"missionNum\": 1, \"missionStatus\": [{\"missionID\": 4, \"missionStatus\": 2, \"countValueNum\": 1, \"countValue\": [3]}]}}]},"));
+        Run("tap \"UI Root/XiaLaButton\"", "tap \"UI Root/XiaLaButton/Panel/background1/exitBtn\"");
+        Assert.Equal("再玩2局就可以领取3000欢乐豆哦！您确定要退出吗？", AlertText());
     }
 
     [Fact]
