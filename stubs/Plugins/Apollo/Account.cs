@@ -89,7 +89,7 @@ namespace Apollo
         public event AccountLoginHandle LoginEvent;
         public event AccountRefreshAtkHandle RefreshAtkEvent;
 
-        /// <summary>The platform of the last Login; until then the saved sign-in of the options
+        /// <summary>The platform of the last Login that answered Ok; until then the saved sign-in of the options
         /// counts, unless Logout dropped it.</summary>
         private ApolloPlatform? signedIn;
         private bool signedOut;
@@ -116,13 +116,13 @@ namespace Apollo
             {
                 result = ApolloResult.PlatformNotInstall;
             }
-            ApolloAccountInfo info = null;
-            if (result == ApolloResult.Ok)
-            {
-                signedIn = platform;
-                info = StandIn.Account(platform);
-            }
+            ApolloAccountInfo info = result == ApolloResult.Ok ? StandIn.Account(platform) : null;
             StandIn.Later(() => {
+                // The sign-in is saved when the login answers, not before.
+                if (info != null)
+                {
+                    signedIn = platform;
+                }
                 Debug.Log("Apollo: LoginEvent " + result + (info == null ? string.Empty : " " + info.OpenId));
                 if (LoginEvent != null)
                 {
