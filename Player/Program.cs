@@ -280,14 +280,19 @@ public static class Program
         profile.transform.Find("Box/propbg/other").gameObject.AddComponent<UIScrollView>();
         GameObject gift = profile.giftItemPrefab;
         gift.AddComponent<GiftItemUI>().pop.transform.Find("Label").gameObject.AddComponent<UILabel>();
-        // The match lobby's kind tabs sit in the panel; the list the panel makes lays its rows out
-        // in a grid.
+        // The match lobby's kind tabs sit in the panel and find its ticker themselves; the list the
+        // panel makes finds the panel above it and lays its rows out in a grid.
         Lobby.Match.MatchLobbyPanel matchLobby = Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyPanel").GetComponent<Lobby.Match.MatchLobbyPanel>();
         Lobby.Match.MatchTypeTab matchTabs = matchLobby.transform.Find("MatchTypeTab").gameObject.AddComponent<Lobby.Match.MatchTypeTab>();
         Unfill(matchTabs, "Panel");
+        Unfill(matchTabs, "RollCon");
+        Host.Strict(matchTabs.gameObject);
         matchTabs.Panel = matchLobby;
-        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIDragScrollView));
-        Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll").transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIScrollView), typeof(UIDragScrollView));
+        GameObject matchList = Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll");
+        matchList.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        Unfill(matchList.GetComponent<Lobby.Match.MatchListZone>(), "Panel");
+        Host.Strict(matchList);
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
@@ -318,7 +323,8 @@ public static class Program
         missionButton.AddComponent<UIButton>();
     }
 
-    // A reference the prefab sets itself: no placeholder for it.
+    // A reference the prefab sets itself: no placeholder for it (one left empty stays so in the
+    // instances of a strict object).
     static void Unfill(Component c, string name)
     {
         System.Reflection.FieldInfo field = c.GetType().GetField(name);

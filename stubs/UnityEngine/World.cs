@@ -696,7 +696,7 @@ namespace UnityEngine
                     if (pair.Key is Component from && !(from is Transform))
                         CopyFields(from, pair.Value, map);
                 foreach (KeyValuePair<Object, Object> pair in map)
-                    if (pair.Value is Component to && !(to is Transform) && to.go.placeholder)
+                    if (pair.Value is Component to && !(to is Transform) && to.go.placeholder && !to.go.strict)
                         Fill(to, to.go, 0);
             }
             finally

@@ -23,6 +23,25 @@ public class MatchJobTests : LobbyJobTest
         Assert.Contains("RequestOnlineNumber {cmdId: 34, shGameID: 20243}", Native.Received);
     }
 
+    // The ticker's text for the challenge matches (20243).
+    const string Ticker = @"[ { ""on"": ""RollTextInfoReq"", ""match"": ""nMatchId: 20243"", ""reply"": [
+      { ""code"": ""OnNotifyRollTextInfo"", ""type"": ""T2UResRollText"", ""fields"": { ""nMarqueeListLen"": 1, ""astMarqueeList"": [ { ""nTextLen"": 15, ""szText"": ""挑战赛开赛"" } ] } } ] } ]";
+
+    [Fact]
+    public void TheLobbyAsksOnceAndTheChallengeTabShowsItsTicker()
+    {
+        LobbyJobRun.Lobby(JobRun.With(Ticker));
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        Native.Received.Clear();
+        JobRun.Run("drag \"UI Root/MatchLobbyPanel/ListScrollContainer/MatchLobbyListScroll\" 0 -200", "wait 2");
+        Assert.Single(Native.Received, l => l.StartsWith("ReqMatchSeries"));
+        Assert.Single(Native.Received, l => l == "RequestOnlineNumber {cmdId: 34, shGameID: 20243}");
+
+        JobRun.Run("send \"UI Root/MatchLobbyPanel/MatchTypeTab\" Click_Challenge", "wait 1");
+        Assert.Single(Native.Received, l => l.StartsWith("RollTextInfoReq"));
+        Assert.Contains("RollText label \"挑战赛开赛\"", Host.Dump("UI Root/MatchLobbyPanel/Roll"));
+    }
+
     [Fact]
     public void AChallengeMatchsButtonEntersItsRoom()
     {
