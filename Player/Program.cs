@@ -300,10 +300,15 @@ public static class Program
         Host.AddPrefab("Prefabs/Lobby/Match/OlympicSignupSuccessAlert", typeof(Lobby.Match.OlympicSignupSuccessAlert));
         Lobby.Match.OlympicSignupSuccessAlert signedUp = Resources.Load<GameObject>("Prefabs/Lobby/Match/OlympicSignupSuccessAlert").GetComponent<Lobby.Match.OlympicSignupSuccessAlert>();
         signedUp.LabelName.text = signedUp.LabelStartTime.text = signedUp.LabelFee.text = "{0}";
-        // The match details hold the Olympic ranking tab's page, which its toggle turns on.
-        Host.AddPrefab("Prefabs/MatchDetails", typeof(MatchDetailsPanel));
-        Lobby.Match.OlympicRankingPage ranking = Resources.Load<GameObject>("Prefabs/MatchDetails").transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
+        // The match details' tabs for their three pages (the rules page's second); the Olympic
+        // ranking tab's page, which its toggle turns on, joins their group. The panel creates
+        // nothing but its close button.
+        MatchDetailsPanel details = (MatchDetailsPanel)Tabs("Prefabs/MatchDetails", typeof(MatchDetailsPanel), "TabButtons", "Tab_OnValueChange",
+            "MatchDetailsSprite/Tab1Button", "MatchDetailsSprite/Tab2Button", "MatchDetailsSprite/Tab3Button");
+        Lobby.Match.OlympicRankingPage ranking = details.transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
         ranking.ToggleTabButton.onChange.Add(new EventDelegate(ranking, "OnValueChange"));
+        ranking.ToggleTabButton.group = details.TabButtons[0].group;
+        Host.Strict(details.gameObject, "CloseSprite");
         // The friends-to-play panel holds the friends' private-room list and the friend score
         // ranking (its removal marks both to be fetched again).
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));

@@ -81,6 +81,22 @@ public class OlympicJobTests : LobbyJobTest
     }
 
     [Fact]
+    public void TheDetailsTabsSwitchAndTheDetailsSendNothingOfTheTable()
+    {
+        const string Tabs = "UI Root/MatchDetails/MatchDetailsSprite";
+        LobbyJobRun.Lobby(JobRun.With(Server));
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2", "send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
+        JobRun.Run("tap \"" + Tabs + "/Tab2Button\"");
+        Assert.True(Host.Find(Tabs + "/Tab2Button").GetComponent<UIToggle>().value);
+        JobRun.Run("tap \"" + Tabs + "/OlympicRankingPage/ToggleTabButton\"");
+        Assert.False(Host.Find(Tabs + "/Tab2Button").GetComponent<UIToggle>().value);
+
+        JobRun.Run("tap \"UI Root/MatchDetails/CloseSprite\"", "wait 1");
+        Assert.DoesNotContain("Exception: ", JobRun.Output.ToString());
+        Assert.DoesNotContain(Native.Received, l => l.StartsWith("SendGameMessage") || l.StartsWith("ReqLeaveRoom"));
+    }
+
+    [Fact]
     public void TheReminderOfAJoinedSeriesAsksToEnterThenEntersBeforeTheStart()
     {
         // The start 64 s away: the reminder's minute comes within its next check.
