@@ -228,8 +228,13 @@ public static class Program
         Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
-        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`).
+        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`), which shows
+        // five rows of 106 (530 high) laid out down its grid.
         Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
+        Resources.Load<GameObject>("Prefabs/Ranking Scroll").GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 300f, 530f);
+        UIGrid rankingRows = Resources.Load<GameObject>("Prefabs/Ranking Scroll").transform.Find("ViewUIGrid").gameObject.AddComponent<UIGrid>();
+        rankingRows.arrangement = UIGrid.Arrangement.Vertical;
+        rankingRows.cellHeight = 106f;
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
         Host.AddPrefab("Prefabs/Store", typeof(Store));
         Host.AddPrefab("Prefabs/FriendRequests", typeof(FriendRequestsUI));

@@ -368,4 +368,18 @@ public class FriendScoreRankingJobTests : LobbyJobTest
         Assert.Contains("ReqPersonalInfo {cmdId: 202, uin: 20002, accountType: 2, clientType: 64}", Native.Received);
         Assert.Contains("NicknameField label \"小红\"", Host.Dump("UI Root/PersonalInfoPanel/Box"));
     }
+
+    [Fact]
+    public void WithTheOwnRankLastTheRankingScrollsToItAndShowsTheRowsInView()
+    {
+        // Six players, the own rank (10001) last: five rows fit, so the list scrolls past the first.
+        string items = string.Join(", ", Enumerable.Range(1, 6).Select(r => "{ \"uin\": " + (r < 6 ? 20000 + r : 10001) + ", \"rank\": " + r + " }"));
+        LobbyJobRun.Lobby(JobRun.Rules("{ \"rules\": [ { \"on\": \"RankCompetitionInfoReq\", \"reply\": [ { \"code\": \"OnNotifyRankCompetitionInfo\", \"type\": \"T2UMsgScoreRankingListExtended\", \"fields\": "
+            + "{ \"result\": 0, \"nNodeNum\": 6, \"nMyRank\": 6, \"nRankingStart\": 1, \"nRankingEnd\": 6, \"items\": [" + items + "] } } ] } ], \"then\": \"lobby.json\" }"));
+        JobRun.Run("tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        string rows = Host.Dump("UI Root/FriendToPlayRoot/FriendScoreRanking/Ranking Scroll/ViewUIGrid");
+        Assert.DoesNotContain("NO. label \"1\"", rows);
+        for (int rank = 2; rank <= 6; rank++)
+            Assert.Contains("NO. label \"" + rank + "\"", rows);
+    }
 }

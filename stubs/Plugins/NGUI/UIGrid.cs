@@ -1,13 +1,17 @@
-// Stand-in for NGUI's UIGrid: lays its active children out in one row of cells, in child order or sorted.
+// Stand-in for NGUI's UIGrid: lays its active children out in cells, in child order or sorted, along
+// x (horizontal) or down y (vertical), starting a new line after maxPerLine cells (0: one line).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
+	public enum Arrangement { Horizontal, Vertical }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
 
+	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
+	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public Comparison<Transform> onCustomSort;
@@ -54,10 +58,12 @@ public class UIGrid : MonoBehaviour
 	public void Reposition()
 	{
 		mReposition = false;
-		int x = 0;
+		int x = 0, y = 0;
 		foreach (Transform t in GetChildList())
 		{
-			t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
+			t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z)
+				: new Vector3(cellWidth * y, -cellHeight * x, t.localPosition.z);
+			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}
 }
