@@ -240,8 +240,13 @@ public static class Program
         Host.AddPrefab("Prefabs/Game/UTips", typeof(UTips));
         Host.AddPrefab("Prefabs/Ranking Normal", typeof(Ranking));
         Host.AddPrefab("Prefabs/Ranking Guest", typeof(Ranking));
-        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`).
+        // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`), which shows
+        // five rows of 106 (530 high) laid out down its grid.
         Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
+        Resources.Load<GameObject>("Prefabs/Ranking Scroll").GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 300f, 530f);
+        UIGrid rankingRows = Resources.Load<GameObject>("Prefabs/Ranking Scroll").transform.Find("ViewUIGrid").gameObject.AddComponent<UIGrid>();
+        rankingRows.arrangement = UIGrid.Arrangement.Vertical;
+        rankingRows.cellHeight = 106f;
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
         Host.AddPrefab("Prefabs/Store", typeof(Store));
         Host.AddPrefab("Prefabs/FriendRequests", typeof(FriendRequestsUI));
@@ -295,14 +300,19 @@ public static class Program
         profile.transform.Find("Box/propbg/other").gameObject.AddComponent<UIScrollView>();
         GameObject gift = profile.giftItemPrefab;
         gift.AddComponent<GiftItemUI>().pop.transform.Find("Label").gameObject.AddComponent<UILabel>();
-        // The match lobby's kind tabs sit in the panel; the list the panel makes lays its rows out
-        // in a grid.
+        // The match lobby's kind tabs sit in the panel and find its ticker themselves; the list the
+        // panel makes finds the panel above it and lays its rows out in a grid.
         Lobby.Match.MatchLobbyPanel matchLobby = Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyPanel").GetComponent<Lobby.Match.MatchLobbyPanel>();
         Lobby.Match.MatchTypeTab matchTabs = matchLobby.transform.Find("MatchTypeTab").gameObject.AddComponent<Lobby.Match.MatchTypeTab>();
         Unfill(matchTabs, "Panel");
+        Unfill(matchTabs, "RollCon");
+        Host.Strict(matchTabs.gameObject);
         matchTabs.Panel = matchLobby;
-        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIDragScrollView));
-        Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll").transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyListScroll", typeof(Lobby.Match.MatchListZone), typeof(UIScrollView), typeof(UIDragScrollView));
+        GameObject matchList = Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchLobbyListScroll");
+        matchList.transform.Find("Grid").gameObject.AddComponent<UIGrid>();
+        Unfill(matchList.GetComponent<Lobby.Match.MatchListZone>(), "Panel");
+        Host.Strict(matchList);
         // A match row's major button (sign up, enter, play) is a child of the row.
         Host.AddPrefab("Prefabs/Lobby/Match/MatchListItem", typeof(Lobby.Match.MatchItemObject));
         Resources.Load<GameObject>("Prefabs/Lobby/Match/MatchListItem").transform.Find("MajorButton").gameObject.AddComponent<Lobby.Match.MatchItemMajorButton>();
@@ -310,10 +320,15 @@ public static class Program
         Host.AddPrefab("Prefabs/Lobby/Match/OlympicSignupSuccessAlert", typeof(Lobby.Match.OlympicSignupSuccessAlert));
         Lobby.Match.OlympicSignupSuccessAlert signedUp = Resources.Load<GameObject>("Prefabs/Lobby/Match/OlympicSignupSuccessAlert").GetComponent<Lobby.Match.OlympicSignupSuccessAlert>();
         signedUp.LabelName.text = signedUp.LabelStartTime.text = signedUp.LabelFee.text = "{0}";
-        // The match details hold the Olympic ranking tab's page, which its toggle turns on.
-        Host.AddPrefab("Prefabs/MatchDetails", typeof(MatchDetailsPanel));
-        Lobby.Match.OlympicRankingPage ranking = Resources.Load<GameObject>("Prefabs/MatchDetails").transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
+        // The match details' tabs for their three pages (the rules page's second); the Olympic
+        // ranking tab's page, which its toggle turns on, joins their group. The panel creates
+        // nothing but its close button.
+        MatchDetailsPanel details = (MatchDetailsPanel)Tabs("Prefabs/MatchDetails", typeof(MatchDetailsPanel), "TabButtons", "Tab_OnValueChange",
+            "MatchDetailsSprite/Tab1Button", "MatchDetailsSprite/Tab2Button", "MatchDetailsSprite/Tab3Button");
+        Lobby.Match.OlympicRankingPage ranking = details.transform.Find("MatchDetailsSprite/OlympicRankingPage").gameObject.AddComponent<Lobby.Match.OlympicRankingPage>();
         ranking.ToggleTabButton.onChange.Add(new EventDelegate(ranking, "OnValueChange"));
+        ranking.ToggleTabButton.group = details.TabButtons[0].group;
+        Host.Strict(details.gameObject, "CloseSprite");
         // The friends-to-play panel holds the friends' private-room list and the friend score
         // ranking (its removal marks both to be fetched again).
         Host.AddPrefab("Prefabs/FriendToPlayRoot", typeof(@global.OnlineFriendUI));
@@ -333,7 +348,8 @@ public static class Program
         missionButton.AddComponent<UIButton>();
     }
 
-    // A reference the prefab sets itself: no placeholder for it.
+    // A reference the prefab sets itself: no placeholder for it (one left empty stays so in the
+    // instances of a strict object).
     static void Unfill(Component c, string name)
     {
         System.Reflection.FieldInfo field = c.GetType().GetField(name);
