@@ -243,8 +243,9 @@ public static class Program
         // The rankings' and friends' rooms' lists are dragged on their scroll (`drag`), which shows
         // five rows of 106 (530 high) laid out down its grid.
         Host.AddPrefab("Prefabs/Ranking Scroll", typeof(UIDragScrollView));
-        Resources.Load<GameObject>("Prefabs/Ranking Scroll").GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 300f, 530f);
-        UIGrid rankingRows = Resources.Load<GameObject>("Prefabs/Ranking Scroll").transform.Find("ViewUIGrid").gameObject.AddComponent<UIGrid>();
+        GameObject rankingScroll = Resources.Load<GameObject>("Prefabs/Ranking Scroll");
+        rankingScroll.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 300f, 530f);
+        UIGrid rankingRows = rankingScroll.transform.Find("ViewUIGrid").gameObject.AddComponent<UIGrid>();
         rankingRows.arrangement = UIGrid.Arrangement.Vertical;
         rankingRows.cellHeight = 106f;
         Host.AddPrefab("Prefabs/Lobby/Match/MatchLobbyPanel", typeof(Lobby.Match.MatchLobbyPanel));
@@ -257,8 +258,9 @@ public static class Program
         Host.AddPrefab("Prefabs/bangzhuPanel", typeof(Help));
         Host.AddPrefab("Prefabs/fankuiPanel", typeof(Feedback), typeof(FeedbackQQqun));
         // The member privileges' boards: each text holds the percentage placeholder QQPrivilege fills in.
+        Transform privileges = Resources.Load<GameObject>("Prefabs/MembersPrivilege").transform;
         foreach (string board in new[] { "SVIPBoard", "VIPBoard" })
-            Resources.Load<GameObject>("Prefabs/MembersPrivilege").transform.Find(board + "/PriviledgeContent").gameObject.AddComponent<UILabel>().text = "-%";
+            privileges.Find(board + "/PriviledgeContent").gameObject.AddComponent<UILabel>().text = "-%";
         Host.AddPrefab("Prefabs/Lobby/Mail/MailPanel", typeof(Mail2.MailPanel));
         Host.AddPrefab("Prefabs/Popup/LuckyWheel", typeof(LuckyWheel));
         // The return bonus's panel: each label's text is its format (the top one's {0} the nickname,
