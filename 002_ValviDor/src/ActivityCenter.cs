@@ -388,8 +388,8 @@ public class ActivityCenter : MonoBehaviour
     private void OnLoadComplete(UniWebView webView, bool success, string errorMessage) 
     {
         Logger.Log("------OnLoadComplete----- :" + success);
-        // Clears the in-flight flag on both outcomes, but the pending ShowTimeOut is not
-        // cancelled; it finds isRefresh false and does nothing.
+        // Clears the in-flight flag and cancels the pending ShowTimeOut on both outcomes.
+        CancelInvoke("ShowTimeOut");
         isRefresh = false;
         if (success)
         {
