@@ -91,8 +91,7 @@ public class BlurBackground : MonoBehaviour
         backCamera.targetTexture = null;
 
         RenderTexture.active = null;
-        // The passes release the texture passed in, so m_renderTexture can end up pointing at a
-        // released temporary; the last blurred result is not kept.
+        // The passes write the blurred result back into the texture passed in.
         Blur(m_renderTexture);
 
         UITexture blurTexture = m_tfTextureBlur.gameObject.GetComponent<UITexture>();
@@ -108,6 +107,7 @@ public class BlurBackground : MonoBehaviour
     {
         // Scales the blur offset to the reduced size; downsample 1 gives 0.5.
         float widthMod = 1.0f / (1.0f * (1 << (downsample)));
+        RenderTexture source = cameraRenderTexture;
 
         blurMaterial.SetVector("_Parameter", new Vector4(blurSize * widthMod, -blurSize * widthMod, 0.0f, 0.0f));
         for (int i = 0; i < blurIterations; i++)
@@ -123,7 +123,8 @@ public class BlurBackground : MonoBehaviour
             // Shader passes 1 and 2 are the vertical and horizontal blurs; the shader must define
             // them.
             Graphics.Blit(cameraRenderTexture, rt, blurMaterial, 1);
-            RenderTexture.ReleaseTemporary(cameraRenderTexture);
+            if (cameraRenderTexture != source)
+                RenderTexture.ReleaseTemporary(cameraRenderTexture);
             cameraRenderTexture = rt;
 
             // horizontal blur
@@ -132,6 +133,11 @@ public class BlurBackground : MonoBehaviour
             Graphics.Blit(cameraRenderTexture, rt, blurMaterial, 2);
             RenderTexture.ReleaseTemporary(cameraRenderTexture);
             cameraRenderTexture = rt;
+        }
+        if (cameraRenderTexture != source)
+        {
+            Graphics.Blit(cameraRenderTexture, source);
+            RenderTexture.ReleaseTemporary(cameraRenderTexture);
         }
     }
 

@@ -85,6 +85,11 @@ namespace UnityEngine
 
     public static class Graphics
     {
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            Debug.Log("[screen] copy " + source.width + "x" + source.height);
+        }
+
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
         {
             Debug.Log("[screen] blit " + (source != null ? source.width + "x" + source.height : "screen") + " pass " + pass);
