@@ -71,10 +71,9 @@ public class Chat : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Unity's own hook is OnDestroy; with this spelling Unity does not call the method on its own,
-    /// so the handler stays registered unless it is called directly.
+    /// Unity calls OnDestroy when the component is destroyed, so the handler is unregistered then.
     /// </summary>
-    public void OnDestory()
+    public void OnDestroy()
     {
         if (TSDKWrapper.Instance != null)
         {
