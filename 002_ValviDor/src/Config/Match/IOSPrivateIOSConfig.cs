@@ -761,10 +761,10 @@ public class StorePlatformConfig
         // item at 10:00 and shows it at 10:00:01.
         return this.ItemSet.Where(
             item => (type == "all" || item.Type == type) &&
-            (item.Platform == string.Empty || item.Platform == activePlatform) &&
-            (item.Version == string.Empty || new Ver0(item.Version) <= Ver0.Current) &&
-            (item.OnShelf == string.Empty || DateTime.Parse(item.OnShelf) < serverTime) &&
-            (item.OffShelf == string.Empty || DateTime.Parse(item.OffShelf) > serverTime)
+            (string.IsNullOrEmpty(item.Platform) || item.Platform == activePlatform) &&
+            (string.IsNullOrEmpty(item.Version) || new Ver0(item.Version) <= Ver0.Current) &&
+            (string.IsNullOrEmpty(item.OnShelf) || DateTime.Parse(item.OnShelf) < serverTime) &&
+            (string.IsNullOrEmpty(item.OffShelf) || DateTime.Parse(item.OffShelf) > serverTime)
         );
     }
 }
