@@ -42,8 +42,8 @@ public static class Forum
             loginInfo.AppendFormat(template, apolloAccountInfo.OpenId, apolloAccountInfo.GetToken(ApolloTokenType.Access).Value, "YOUR_WECHAT_APP_ID", 2);
         }
 
-        // Base64 padding '=' is the only character later encoded; '+' and '/' are left raw in the
-        // URL.
+        // Base64 '=' and '+' are later encoded, so a '+' is not read as a space; '/' is left raw
+        // in the URL.
         string encodedLoginInfo = Convert.ToBase64String(Encoding.ASCII.GetBytes(loginInfo.ToString()));
         StringBuilder url = new StringBuilder();
         url.Append(@"https://forum.example/forum.php?mod=forumdisplay");
@@ -52,11 +52,12 @@ public static class Forum
     }
 
     // Url encode of C#
-    // It can convert the '=' to '%3D' only, for simple and escaping
+    // It converts only '=' and '+' to '%3D' and '%2B', for simple and escaping
     private static string UrlEncodeSpecifiedCharactersOnly(string param)
     {
         StringBuilder SpecifiedEncodedUrl = new StringBuilder(param);
         SpecifiedEncodedUrl.Replace("=", "%3D");
+        SpecifiedEncodedUrl.Replace("+", "%2B");
         return SpecifiedEncodedUrl.ToString();
     }
 }
