@@ -92,6 +92,7 @@ public class FriendPrivateRoom : MonoBehaviour
     UILabel currentFlush;
     private float rankingVolume; // The number of items a page of ranking can show.
     private int nextRankInMiddle;
+    private int requestedStartIndex;
 
     public GameObject loadingPrefab;
     GameObject loadingSign;
@@ -487,6 +488,7 @@ public class FriendPrivateRoom : MonoBehaviour
         }
 
         Logger.Log("Ranking, should flush: REQUEST FLUSH RANKING tsdk request, startIndex={0}.", startIndex);
+        requestedStartIndex = startIndex;
         // The handler gives up after 15 (a time limit) and calls OnReceiveRankingDataFailed.
         TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<CRspFetchDateList>(TSDKToUnity.OnNotifyFriendTogetherList, OnReceiveRankingData, OnReceiveRankingDataFailed, 15);
         TSDKWrapper.Instance.GetFriendTogetherList(startIndex, 30);
@@ -503,6 +505,7 @@ public class FriendPrivateRoom : MonoBehaviour
             }
 
             ResetStateDisplay();
+            LocalStorage.FriendPrivateRoomMeta.nRankingStart = requestedStartIndex;
             Adapter.ParseTSDKRankingExtended(message, ref LocalStorage.FriendPrivateRoomList, ref LocalStorage.FriendPrivateRoomMeta);
             // Dedupe must happen before ReloadRanking, because its dictionary Add throws on a
             // repeated RoomID.
@@ -649,15 +652,14 @@ public class FriendPrivateRoom : MonoBehaviour
     {
         public static void ParseTSDKRankingExtended(CRspFetchDateList Msg, ref List<Item> List, ref MetaData Meta)
         {
-            // The server total is both the node count and the end rank, so the start is taken to
-            // be 0.
-            Meta.nRankingEnd = Msg.nDateListTotal;
-            Meta.nNodeNum = Msg.nDateListTotal;
+            // The caller sets the start (the index requested); this reply's entries run from it to
+            // the end rank.
+            Meta.nRankingEnd = Meta.nRankingStart + Msg.nDateNumThisTime;
+            Meta.nNodeNum = Msg.nDateNumThisTime;
             Logger.Log("CRspFetchDateList, parsing:nDateListTotal======>>{0}-{1}-{2}<<", Msg.shResultID, Msg.nDateListTotal, Msg.nDateNumThisTime);
             List.Clear();
-            // Loops over nDateListTotal rather than nDateNumThisTime, so DateInfoEx must hold that
-            // many entries.
-            for (int i = 0; i < Msg.nDateListTotal; i++)
+            // Loops over nDateNumThisTime, the number of entries DateInfoEx holds in this reply.
+            for (int i = 0; i < Msg.nDateNumThisTime; i++)
             {
                 PrivateRoomInfo node = Msg.DateInfoEx[i];
                 Item item;

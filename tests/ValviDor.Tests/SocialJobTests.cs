@@ -68,6 +68,16 @@ public class SocialJobTests : LobbyJobTest
         Assert.Equal(2243u, LocalStorage.SceneId);
     }
 
+    // The server holds 40 rooms and sends the first one in this reply: the list shows it.
+    [Fact]
+    public void FriendsToPlayListsTheRoomsOfAReplyThatHoldsPartOfTheList()
+    {
+        LobbyJobRun.Lobby(JobRun.Rules("{ \"rules\": [ { \"on\": \"ReqFriendTogetherList\", \"reply\": [ { \"code\": \"OnNotifyFriendTogetherList\", \"type\": \"CRspFetchDateList\", \"fields\": { \"shResultID\": 0, \"nDateListTotal\": 40, \"nDateNumThisTime\": 1, \"DateInfoEx\": ["
+            + " { \"dwSceneID\": 2243, \"roomNumLen\": 7, \"szRoomNumber\": \"9123456\", \"privateKeyLen\": 3, \"szPrivateKey\": \"KEY\", \"nPlayerNum\": 2, \"nFriendNum\": 1 } ] } } ] } ], \"then\": \"lobby.json\" }"));
+        JobRun.Run("push " + LobbyJobRun.RulesFile("friend-room-up.json"), "wait 0.1", "tap \"UI Root/Activities/ActBtn0\"", "wait 2");
+        Assert.Contains("NO. label \"123456\"", Host.Dump("UI Root/FriendToPlayRoot/FriendPrivateRoom/Ranking Scroll/ViewUIGrid"));
+    }
+
     [Fact]
     public void AFriendsRoomInvitationOpensTheInviteBoxWhoseYesEntersTheRoom()
     {
