@@ -407,13 +407,14 @@ public class GiveBean : MonoBehaviour
 	public void OnGetFetchRelationChainFaild()
 	{
 		Logger.Log("GiveBean OnGetFetchRelationChainFaild");
+		Loading = false;
 	}
 	private void OnGetFetchRelationChainSuccess(int iLen, TSDKMessage.T2UMsgResponseFetchRelationChain info)
 	{
 		Logger.Log("GiveBean OnGetFetchRelationChainSuccess info.count:" + info.count);
-		// With no relation chain, the bean list is not queried, and Loading stays as it was.
+		// With no relation chain, the bean list is not queried, and Loading is cleared.
 		if(info.count == 0)
-		{return;}
+		{Loading = false; return;}
 
 		TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgQueryBeanList>(
 			TSDKMessage.TSDKToUnity.OnNotifyQuertBeanList,
@@ -496,9 +497,14 @@ public class GiveBean : MonoBehaviour
 
 					ResetBean();
 				}
+				else
+				{
+					Loading = false;
+				}
 			},
 			() =>
 			{
+				Loading = false;
 			},
 			5
 		);
