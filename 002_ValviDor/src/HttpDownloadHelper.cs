@@ -157,6 +157,11 @@ public class HttpDownloadHelper
             }
             else
             {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+
                 errorDesp = "（0xFDF0）";
 
                 if (DownloadFailedEvent != null)
@@ -231,7 +236,10 @@ public class HttpDownloadHelper
                 fs.Close();
             }
 
-            waitHandle.Unregister(autoResetEvent);
+            if (waitHandle != null)
+            {
+                waitHandle.Unregister(autoResetEvent);
+            }
 
             Logger.Log("HttpDownloadHelper E:" + ex.ToString());
             errorDesp = "（0xFDFA）";
