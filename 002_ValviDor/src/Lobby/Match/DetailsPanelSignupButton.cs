@@ -53,6 +53,7 @@ namespace Lobby.Match
             UpdateAppearance();
 
             // 报名赛的状态改变时，刷新UI
+            Olympic.VolatileProvider.OnUpdated -= UpdateAppearance;
             if (item.Type == MatchType.Olympic)
             {
                 Olympic.VolatileProvider.OnUpdated += UpdateAppearance;
