@@ -151,4 +151,14 @@ public class OlympicJobTests : LobbyJobTest
         Assert.Contains("Score label \"90\"", page);
         Assert.Contains("PromptLabel label \"\"", page);
     }
+
+    [Fact]
+    public void TheRankingTabOfAMatchWithoutServerStatusSaysItCannotShowTheRanking()
+    {
+        LobbyJobRun.Lobby(JobRun.With(Server.Replace("\"iId\": 1001,", "\"iId\": 1009,")));
+        JobRun.Run("send \"UI Root/ModeSelectButtons\" EnterMatch", "wait 2");
+        JobRun.Run("send \"" + Rows + "/MatchListItem\" ShowDetails", "wait 1");
+        JobRun.Run("tap \"UI Root/MatchDetails/MatchDetailsSprite/OlympicRankingPage/ToggleTabButton\"", "wait 1");
+        Assert.Contains("PromptLabel label \"暂时不能显示排行榜\"", Host.Dump("UI Root/MatchDetails/MatchDetailsSprite/OlympicRankingPage"));
+    }
 }

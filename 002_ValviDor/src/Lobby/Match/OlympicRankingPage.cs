@@ -79,9 +79,13 @@ namespace Lobby.Match {
                 // the new prompt.
                 DestroyExistingListZone();
                 if (item != null && item.Type == MatchType.OLYMPIC_MATCH) {
-                    // This result is used without a null check; rankings are requested only when
+                    // A missing result shows the failure prompt; rankings are requested only when
                     // the status is Running or End.
                     var v = Olympic.VolatileProvider.Get(item.SeriesId.Value);
+                    if (v == null) {
+                        OnFailure(Error.NOT_SPECIFIED);
+                        return;
+                    }
                     switch (v.Status) {
                         case Olympic.Status.Running:
                         case Olympic.Status.End:
