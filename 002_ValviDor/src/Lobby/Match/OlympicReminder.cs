@@ -115,16 +115,19 @@ namespace Lobby.Match {
                 message += "是否立刻进入比赛房间？";
 
                 // Show special alert (Confirm, Cancel)
+                IEnumerator forceEnter = null;
                 if (isLast) {
                     // If isLast is true, enter room right before match start (see below)
                     var seconds = (int)(v.StartTime - DateTime.Now).TotalSeconds;
                     // Forced entry is scheduled at half of the time left to the start, so it
                     // happens before the match begins.
-                    StartCoroutine(OnForceEnterJustBeforeStarting(item, v, seconds / 2));
+                    forceEnter = OnForceEnterJustBeforeStarting(item, v, seconds / 2);
+                    StartCoroutine(forceEnter);
                 }
 
                 Alert.ShowAlert(message, () => {
                     // ON CONFIRM
+                    if (forceEnter != null) StopCoroutine(forceEnter);
                     DoEnter(item, v);
                 }, () => {
                     // ON CANCEL
