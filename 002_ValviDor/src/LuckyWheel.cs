@@ -274,9 +274,9 @@ public class LuckyWheel : MonoBehaviour
 
     void StartLuckyWheel()
     {
-        // The balance check runs only when a diamond balance is cached. iDiamondCost is the
-        // configured pay price and is the same value sent with the spin request.
-        if (LocalStorage.Diamond != null)
+        // The balance check runs only on the pay wheel and when a diamond balance is cached.
+        // iDiamondCost is the configured pay price and is the same value sent with the spin request.
+        if (luckyWheelType == LUCKY_WHEEL_TYPE.PAY && LocalStorage.Diamond != null)
         {
             if (LocalStorage.Diamond.Value < iDiamondCost)
             {

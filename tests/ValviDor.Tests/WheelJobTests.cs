@@ -26,6 +26,16 @@ public class WheelJobTests : LobbyJobTest
         Assert.Contains("LuckyReward\n    Label label \"钻石×2\"", prize);
         Assert.Contains("LoginReward\n    Label label \"欢乐豆×1000\"", prize);
     }
+
+    [Fact]
+    public void AFreeSpinNeedsNoDiamonds()
+    {
+        Lobby();
+        JobRun.Push(@"[ { ""code"": ""OnGetBeanAndDiamond"", ""type"": ""T2UMsgNotifyBeanDiamond"", ""fields"": { ""beanNumber"": 52000, ""diamondNumber"": 1 } } ]");
+        JobRun.Run("tap \"UI Root/Activities/ActBtn1\"", "wait 1", "tap \"UI Root/LuckyWheel/LuckyWheel/wheel/go\"", "wait 10");
+        Assert.Null(JobRun.AlertText());
+        Assert.Contains(Native.Received, l => l.StartsWith("ReqLLuckyWheelResult"));
+    }
 }
 
 public class ReturnBonusJobTests : LobbyJobTest
