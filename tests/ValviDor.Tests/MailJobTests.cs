@@ -37,6 +37,16 @@ public class MailJobTests : LobbyJobTest
     }
 
     [Fact]
+    public void AnEmptyFriendChainForTheBeanScreenLeavesTheMailsReceivable()
+    {
+        LobbyJobRun.Lobby(JobRun.Rules(@"{ ""rules"": [ { ""on"": ""ReqFetchRelationChain"", ""reply"": [
+          { ""code"": ""OnNotifyFetchRelationChain"", ""type"": ""T2UMsgResponseFetchRelationChain"", ""fields"": { ""result"": 0, ""count"": 0 } } ] } ], ""then"": ""lobby.json"" }"));
+        JobRun.Run("send \"UI Root\" ShowMail", "wait 1", "send \"UI Root/MailPanel\" ShowPresentBeanUI", "wait 1");
+        JobRun.Run("send \"UI Root/MailPanel\" OnClick_SystemMailTab", "wait 1", "send \"UI Root/MailPanel/MailListGrid/MailItem\" OnClick_ReceiveButton", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("SendSMailReaded"));
+    }
+
+    [Fact]
     public void TooFewBeansForAGiftLeadsToAskingFriendsForBeans()
     {
         LobbyJobRun.Lobby();

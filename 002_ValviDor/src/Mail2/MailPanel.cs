@@ -517,7 +517,7 @@ namespace Mail2
             {
 				Loading = true;
 				TSDKMessage.U2TMsgCommon msg;
-				// Loading is never reset on the failure or timeout paths, so the lock stays on if
+				// Loading is also reset on the failure and timeout paths, so the lock clears if
 				// the fetch fails.
 				msg.cmdId = (int)TSDKMessage.CmdId.FETCH_RELATION_CHAIN;
 				TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgResponseFetchRelationChain>(
@@ -531,12 +531,13 @@ namespace Mail2
         public void OnGetFetchRelationChainFaild()
         {
 			Logger.Log("ShowPresentBeanUI OnGetFetchRelationChainFaild");
+			Loading = false;
         }
 
         private void OnGetFetchRelationChainSuccess(int iLen, TSDKMessage.T2UMsgResponseFetchRelationChain info)
         {
             Logger.Log("ShowPresentBeanUI OnGetFetchRelationChainSuccess info.count:" + info.count);
-            if (info.count == 0) { return; }
+            if (info.count == 0) { Loading = false; return; }
             
 			TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<TSDKMessage.T2UMsgQueryBeanList>(
 				TSDKMessage.TSDKToUnity.OnNotifyQuertBeanList,
@@ -544,6 +545,7 @@ namespace Mail2
 					  (_, result) => 
 					{
 						Logger.Log("mailpanel givebean:" + result.result);
+						Loading = false;
 						if (result.result == 0) {
 							// Only friends who appear in both the present list and the relation
 							// chain are added, matched by uin.
@@ -590,7 +592,7 @@ namespace Mail2
 						}
 						
 					}), 
-					() => {}, 
+					() => { Loading = false; }, 
 					5);
 			
 			TSDKMessage.U2TMsgQueryPresentList msg = new TSDKMessage.U2TMsgQueryPresentList();
