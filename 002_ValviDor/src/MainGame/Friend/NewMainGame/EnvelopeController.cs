@@ -95,6 +95,10 @@ namespace MainGame.Friend.NewMainGame
 
 		void OnReceive(uint from)
 		{
+			if (!initializeOK) {
+				return;
+			}
+
 			// Only senders seated in the current game have an avatar; anyone else gets no
 			// envelope.
 			var fromWidget = MatchObjectByUin(from);
@@ -127,6 +131,10 @@ namespace MainGame.Friend.NewMainGame
 
 		void OnSent(uint to)
 		{
+			if (!initializeOK) {
+				return;
+			}
+
 			var toWidget = MatchObjectByUin(to);
 			if (toWidget == null) {
 				// oh, somebody not in game send request. There is no such widget..
