@@ -19,9 +19,9 @@ public partial class MainGameViewController : MonoBehaviour {
 		// state nothing is drawn.
 		if (psd.GameStatus >= HuanLeGameSo.GAME_STATUS.GS_DEAL && psd.GameStatus <= HuanLeGameSo.GAME_STATUS.GS_TELL_OVER) {
 			int orderer = psd.whoIsOrderer;
-			// Seats run 0 to 3, so the caller index must be below 4 before it is used to pick a
-			// seat or a banker icon.
-			if (orderer >= 4) {
+			// Seats run 0 to 3 and 4 means nobody called; then the trump is drawn beside the banker,
+			// but only once calling is over.
+			if (orderer > 4 || (orderer == 4 && psd.GameStatus <= HuanLeGameSo.GAME_STATUS.GS_ORDER)) {
 				return;
 			}
 			int orderCardNum = psd.m_OrderCardNum;

@@ -82,6 +82,15 @@ public class TableJobTests : IDisposable
     }
 
     // The right-hand opponent calls clubs with one 2: our single 2s can't outbid a single call.
+    // Nobody calls: we are banker and take the bottom; the trump card shows beside our banker icon.
+    [Fact]
+    public void WithNoCallTheTrumpShowsBesideTheBanker()
+    {
+        ToTable(rules => rules.Replace("\"iWhoIsOrderer\": 1", "\"iWhoIsOrderer\": 4"));
+        Run("wait 12");
+        Assert.Contains("S_Card001 sprite", Host.Dump("S_CardPool"));
+    }
+
     [Fact]
     public void AnOpponentsCallTakesAwayTheSingleCallsWeCouldMake()
     {
