@@ -31,6 +31,8 @@ public sealed class AwardButton : MissionCommonButton	// [备注:奖励按钮]
 	{
 		base.Show();
 
+		CancelInvoke("ResetButton");
+
 		IsEnabled = false;
 		Button.isEnabled = false;
 		// Both sprites get the same name.
@@ -64,6 +66,7 @@ public class MissionCommonButton : MonoBehaviour	// [备注:混编缺陷--也就
 {
 	public UIButton Button;
 	public System.Action Clicked;
+	private EventDelegate mClickDelegate;
 
 	public MissionCommonButton()
 	{;}
@@ -86,8 +89,8 @@ public class MissionCommonButton : MonoBehaviour	// [备注:混编缺陷--也就
 			IsEnabled = false;
 			Button.isEnabled = false;
 
-			// Blocks repeat clicks. ResetButton re-enables the button after 5 seconds, whatever
-			// the click led to.
+			// Blocks repeat clicks. ResetButton re-enables the button after 5 seconds unless
+			// the button is shown as done meanwhile.
 			Invoke("ResetButton",5.0f);
 			Clicked();
 		}
@@ -108,11 +111,15 @@ public class MissionCommonButton : MonoBehaviour	// [备注:混编缺陷--也就
 	//响应submit方法，默认处理按钮
 	void OnEnable()
 	{
-		// Adds the handler only when onClick is empty. OnDisable clears every onClick entry,
-		// including ones added elsewhere.
-		if( Button.onClick.Count <= 0 )
+		// Adds this component's handler unless it is already in onClick. OnDisable removes
+		// only that handler.
+		if( mClickDelegate == null )
 		{
-			Button.onClick.Add( new EventDelegate( this, "OnButtonClicked" ) );
+			mClickDelegate = new EventDelegate( this, "OnButtonClicked" );
+		}
+		if( !Button.onClick.Contains( mClickDelegate ) )
+		{
+			Button.onClick.Add( mClickDelegate );
 		}
 
 		IsEnabled = Button.isEnabled;
@@ -120,9 +127,9 @@ public class MissionCommonButton : MonoBehaviour	// [备注:混编缺陷--也就
 
 	void OnDisable()
 	{
-		if( Button.onClick.Count > 0 )
+		if( Button.onClick.Count > 0 && mClickDelegate != null )
 		{
-			Button.onClick.Clear();
+			Button.onClick.Remove( mClickDelegate );
 		}
 	}
 

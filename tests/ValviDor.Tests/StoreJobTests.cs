@@ -63,6 +63,16 @@ public class StoreJobTests : LobbyJobTest
         Assert.DoesNotContain("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
     }
 
+    // The claimed card's button stays disabled: five seconds on, a tap asks for no second award.
+    [Fact]
+    public void AClaimedMissionsButtonStaysDisabled()
+    {
+        const string Button = "UI Root/MissionSystemGUI/MissionListScrollView/Grid/MissionItem/MissionCommonButtonGo";
+        LobbyJobRun.Lobby();
+        JobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1", "tap \"" + Button + "\"", "wait 6", "tap \"" + Button + "\"", "wait 1");
+        Assert.Single(Native.Received, l => l.StartsWith("ReqMissionAward"));
+    }
+
     [Fact]
     public void TheFirstChargeIconOpensItsOfferWhosePaymentStaysUnpaid()
     {
