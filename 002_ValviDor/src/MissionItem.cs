@@ -32,6 +32,7 @@ public class MissionItem:MonoBehaviour{
 			UpdateItem();
 			// Redraws only on status changes. Progress-only updates are not drawn until the status
 			// changes too.
+			mission.NotityStatusChanged -= UpdateItem;
 			mission.NotityStatusChanged += UpdateItem;
 		}
 	}
@@ -66,6 +67,16 @@ public class MissionItem:MonoBehaviour{
 					MissionCommonButtonGo = transform.Find("MissionCommonButton").gameObject;
 			}
   }
+	void OnEnable()
+	{
+		if( mission != null )
+		{
+			Init();
+			UpdateItem();
+			mission.NotityStatusChanged -= UpdateItem;
+			mission.NotityStatusChanged += UpdateItem;
+		}
+	}
 	void OnDisable()
 	{
 		if( mission != null )
