@@ -242,7 +242,7 @@ public class MissionSystemController
 		}
 
 
-		// A non-zero result leaves the list empty and both flags unchanged.
+		// A non-zero result leaves the list empty and sets the timeout flag.
 		if( all.result == 0 )
 		{
 			LocalStorage.LastGetMissionTime = DateTime.Now;
@@ -325,8 +325,8 @@ public class MissionSystemController
 				}
 				MissionList.Add(m);
 			}
-			// With zero missions no status query is sent, so ShowView keeps waiting until a
-			// timeout flag is set.
+			// With zero missions no status query is sent, so the round is marked complete with an
+			// empty list.
 			if( missionCnt > 0 )
 			{
 				//通知外部做进一步处理，就是调TSDK里的函数
@@ -334,8 +334,12 @@ public class MissionSystemController
 			}
 			else
 			{
-				isMissionsAndStatusCompleted = false;
+				isMissionsAndStatusCompleted = true;
 			}
+		}
+		else
+		{
+			isTimeOut = true;
 		}
 	}
 
