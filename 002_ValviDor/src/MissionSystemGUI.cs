@@ -295,6 +295,7 @@ public class MissionSystemGUI : MonoBehaviour
     {
         GameObject rePre = Resources.Load("Prefabs/Receive") as GameObject;
         GameObject reGo = NGUITools.AddChild(this.gameObject, rePre);
+        StartCoroutine(Animation_Receive_Destroy(reGo));
 
         GameObject itemBean = reGo.transform.Find("Item_bean").gameObject;
         GameObject itemDiamond = reGo.transform.Find("Item_diamond").gameObject;

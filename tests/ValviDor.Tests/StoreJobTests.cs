@@ -63,6 +63,15 @@ public class StoreJobTests : LobbyJobTest
         Assert.DoesNotContain("\n  RedDot", Host.Dump("UI Root/bottomBar/Mission"));
     }
 
+    // The reward pop-up of a claim goes away by itself.
+    [Fact]
+    public void AMissionsRewardPopupGoesAway()
+    {
+        LobbyJobRun.Lobby();
+        JobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1", "tap \"UI Root/MissionSystemGUI/MissionListScrollView/Grid/MissionItem/MissionCommonButtonGo\"", "wait 3");
+        Assert.Null(Host.Find("UI Root/MissionSystemGUI/Receive"));
+    }
+
     // The claimed card's button stays disabled: five seconds on, a tap asks for no second award.
     [Fact]
     public void AClaimedMissionsButtonStaysDisabled()
