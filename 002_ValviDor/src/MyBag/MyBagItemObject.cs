@@ -143,9 +143,10 @@ namespace MyBag
 			this.ToolStyleElem.Whole.SetActive(true);
 
 
-			// The indexer throws if the item ID is missing from the available-item table; the null
-			// check below only covers a null entry.
-			var tool = allTools[item.ID];
+			// An item ID missing from the available-item table leaves tool null, which the null
+			// checks below cover.
+			CfgAvailableItem tool;
+			allTools.TryGetValue(item.ID, out tool);
 			{
 				if (tool != null && tool.RememberCard != null)
 				{
@@ -211,7 +212,8 @@ namespace MyBag
 		{
 			this.TicketStyleElem.Whole.SetActive(true);
 
-			var ticket = allTickets[item.ID];
+			CfgAvailableItem ticket;
+			allTickets.TryGetValue(item.ID, out ticket);
 			{
 				if (ticket != null)
 				{
@@ -226,9 +228,9 @@ namespace MyBag
 			UpdateTicketVolatileElements();
 
 			var iconName = "icon_ticket_1";
-			// Unlike the name above, this reads ticket without a null check. Unknown icon keys
+			// Like the name above, this checks ticket for null. Unknown icon keys
 			// keep the default sprite.
-			if (ticket.Icon != null)
+			if (ticket != null && ticket.Icon != null)
 			{
 				switch (ticket.Icon)
 				{
