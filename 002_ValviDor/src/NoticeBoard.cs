@@ -90,7 +90,7 @@ public class NoticeBoard : MonoBehaviour {
 		int enter_onset_index = content.LastIndexOf("\r\n");
 		// Steps back over trailing CRLF pairs until a line with text is found. The loop body only
 		// logs.
-		for (; content_end_index - enter_onset_index == enter_size * 2; content_end_index = enter_onset_index, enter_onset_index = content.LastIndexOf("\r\n", enter_onset_index - 1)) {
+		for (; enter_onset_index > -1 && content_end_index - enter_onset_index == enter_size * 2; content_end_index = enter_onset_index, enter_onset_index = enter_onset_index > 0 ? content.LastIndexOf("\r\n", enter_onset_index - 1) : -1) {
 			Logger.Log("TruncationTail pinPointMeta = " + enter_onset_index);
 		}
 		if (enter_onset_index > -1) {
@@ -98,7 +98,7 @@ public class NoticeBoard : MonoBehaviour {
 				if (content[i].Equals(' ')) {
 					++start_index; //in unicode = 20;
 				} else if (content[i].Equals('\t')) {
-					start_index += 4; //in unicode =  9; 
+					++start_index; //in unicode =  9; 
 				} else {
 					break;
 				}

@@ -150,6 +150,17 @@ public class LobbyPopupJobTests : IDisposable
         Assert.DoesNotContain("过期公告", JobRun.Output.ToString());
     }
 
+    // A notice whose last line is indented with a tab shows that line whole.
+    [Fact]
+    public void ATextNoticesTabIndentedLastLineShowsWhole()
+    {
+        JobRun.Reset(JobRun.With("[ { \"on\": \"GameLoginBegin\", \"reply\": [ { \"code\": \"NotifyLoginUin\", \"type\": \"T2UMsgSetLoginUin\", \"fields\": { \"loginUin\": 20001 } }, { \"code\": \"RspGameLoginEnd\" } ] } ]"));
+        Apollo.StandIn.NoticesFile = JobRun.Rules("[ { \"ContentType\": \"APO_CONTENTTYPE_TEXT\", \"MsgScene\": \"2\", \"StartTime\": \"0\", \"EndTime\": \"4102444800\", \"MsgTitle\": \"维护公告\", \"MsgContent\": \"今晚两点停机维护。\\r\\n\\t运营团队\", \"MsgUrl\": \"\" } ]");
+        JobRun.Lobby();
+        Host.Wait(1);
+        Assert.EndsWith("运营团队", Host.Find("UI Root/Notice_Board").GetComponent<NoticeBoard>().ContentLabel.text);
+    }
+
     [Fact]
     public void ANoticesQuickPlayLinkEntersTheRecommendedRoomOfItsMode()
     {
