@@ -85,9 +85,9 @@ public class Store : MonoBehaviour
 				parent = toolsGrid;
 				break;
 			default:
-				// Any type outside diamond, coin and tools ends SetItems here, so the items after
-				// it in the set are not built either.
-				return;
+				// Any type outside diamond, coin and tools is skipped, and the items after it in
+				// the set are still built.
+				continue;
 			}
 
 			GameObject storeItem = null;
