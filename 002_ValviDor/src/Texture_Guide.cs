@@ -38,11 +38,11 @@ public class Texture_Guide : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Steps Tip1 to Tip2 to Tip3; at index 4 or above it does nothing, so extra taps are ignored.
+	/// Steps Tip1 to Tip2 to Tip3; at index 3 or above it does nothing, so extra taps are ignored.
 	/// </summary>
 	public void NextFrame()
 	{
-		if(index<4&&index>0)
+		if(index<3&&index>0)
 		{
 			string frameName2=string.Format("BG_Board/BG2_WhiteSheet/Tip{0}", index);
 			Transform frameTran2 = transform.Find(frameName2);
