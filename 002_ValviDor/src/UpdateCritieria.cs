@@ -128,7 +128,7 @@ public static class UpdateCritieria {
 			if (cfg != null) {
 				Logger.Log ("UpdateApp LogConfig is valid");
 				try {
-                    Ver0 currentVer = new Ver0 ("2.9.23");
+                    Ver0 currentVer = Ver0.Current;
 					foreach(string s in cfg.compelledUpdateList) {
                         Ver0 ver = new Ver0 (s);
 						if (ver == currentVer) {
@@ -184,7 +184,7 @@ public static class UpdateCritieria {
 
 	private static void SetUpdateInfo(UpdateCfg cfg, bool isCompelled, ref UpdateInfo info) {
 		try {
-            Ver0 currentVer = new Ver0 ("2.9.23");
+            Ver0 currentVer = Ver0.Current;
 			info.isValid = true;
 			if (isCompelled) {
 				info.way = UpdateWay.Compelled;
