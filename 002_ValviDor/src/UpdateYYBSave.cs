@@ -174,8 +174,8 @@ public class UpdateYYBSave : MonoBehaviour
         Logger.Log("Tester Text Url  11111= " + Url);
         popupObj = null;
         // An optional prompt shows once per user; a new Uin resets the flag, and a popup from the
-        // store-install path skips this check.
-        if(ifFromYYBInstall == false)
+        // store-install path or a forced update skips this check.
+        if(ifFromYYBInstall == false && type != UpdateCritieria.UpdateWay.Compelled)
         {
             if(userID != LocalStorage.Uin)
             {
