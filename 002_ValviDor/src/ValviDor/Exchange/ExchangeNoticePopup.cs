@@ -48,6 +48,7 @@ namespace ValviDor.Exchange
                     if (this == null || this.gameObject == null) return;   // Maybe closed already
                     ContentLabel.alpha = 1f;
                 });
+            else ContentLabel.alpha = 1f;
         }
         /// <summary>
         /// 【关闭】按钮事件
