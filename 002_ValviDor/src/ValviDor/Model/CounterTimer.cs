@@ -33,7 +33,7 @@ namespace ValviDor.Model
             Logger.Log("++++++CounterTimer  Destory++++++");
             // Setting the stop flag keeps a pending vp_Timer tick from running after destruction.
             m_TimerStop = true;
-            instance = null;
+            if (instance == this) instance = null;
             
         }
 
