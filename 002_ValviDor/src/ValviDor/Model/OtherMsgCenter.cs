@@ -185,12 +185,12 @@ namespace ValviDor.Model
             TSDKWrapper.Instance.RegisterMessageHandler<TSDKMessage.T2UNotifyLogoutReason>(TSDKMessage.TSDKToUnity.NotifyLogoutReason, false, (msgId, logoutReason) =>
             {
                 // Reason 8 opens the punish alert instead of being passed on. Every other reason
-                // goes to PlaySceneData.
+                // goes to PlaySceneData when it exists.
                 if (logoutReason.nReason == 8)
                 {
                     Alert.ShowPunishAlert();
                 }
-                else
+                else if (PlaySceneData.Instance != null)
                 {
                     PlaySceneData.Instance.NotifyLogoutReason(logoutReason.nReason);
                 }
