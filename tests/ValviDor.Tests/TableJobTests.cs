@@ -479,4 +479,30 @@ public class TableJobTests : IDisposable
         Assert.Contains("iCardnum: 8, m_beneath_cards: [22, 20, ", bury);
         Assert.EndsWith(", 54, 52, 51]}", bury);
     }
+
+    // Back at the table mid-hand: the snapshot (CMD_NOTIFY_REPLAY_INFO) holds a whole trick led by the
+    // left opponent and a big-joker trump (shape 0, sent as 36). The trick's winner is rebuilt once.
+    [Fact]
+    public void AReconnectWithAWholeTrickAndAJokerTrumpRebuildsTheWinnerAndTheTrump()
+    {
+        ToTable();
+        string snapshot = "[" + Game("CMD_NOTIFY_REPLAY_INFO", "\"dwGame_status\": 7, \"iWhoisonturn\": 2, \"iWhoisbanker\": 2, \"iWhoisfirst\": 2, \"iTrumpNumber\": 2," +
+            " \"iTrumpshape\": 0, \"iNOrderCardNum\": 2, \"iTrump\": 36, \"iNTimeLeft\": 20, \"iNOnturnStatus\": 2, \"m_playercards\": [17, 18, 19], \"iM_playercardslenth\": 3," +
+            " \"astCurRoundCards\": [{\"nCardsLength\": 1, \"Cards\": [25]}, {\"nCardsLength\": 1, \"Cards\": [26]}, {\"nCardsLength\": 1, \"Cards\": [27]}, {\"nCardsLength\": 1, \"Cards\": [28]}]") + "]";
+        Assert.True(System.Threading.Tasks.Task.Run(() => { Table.Push(snapshot); Run("wait 1"); }).Wait(TimeSpan.FromSeconds(20)), "the snapshot is still being handled");
+        Assert.Equal(3, Data.BigLocalSeatID);
+        Assert.Equal(15, Data.m_OrderValue);
+    }
+
+    // Back at the table with one card left, the left opponent leads one card: it is played for us, once.
+    [Fact]
+    public void FollowingWithTheWholeHandPlaysItForUsOnce()
+    {
+        ToTable();
+        Table.Push("[" + Game("CMD_NOTIFY_REPLAY_INFO", "\"dwGame_status\": 7, \"iWhoisonturn\": 2, \"iWhoisbanker\": 2, \"iWhoisfirst\": 2, \"iTrumpNumber\": 2," +
+            " \"iTrumpshape\": 3, \"iNOrderCardNum\": 1, \"iTrump\": 50, \"iNTimeLeft\": 20, \"iNOnturnStatus\": 2, \"m_playercards\": [17], \"iM_playercardslenth\": 1") + "," +
+            Game("CMD_NOTIFY_GIVE_CARDS", "\"iCardnum\": 1, \"m_cards\": [25], \"m_realcards\": [25], \"iM_realcardsnum\": 1, \"iWhoisonturn\": 1, \"iWhogivethiscards\": 2") + "]");
+        Run("wait 1");
+        Assert.Single(Native.Received, l => l.StartsWith("SendGameMessage CMD_REQUEST_TRUST_ON_GIVE_CARDS"));
+    }
 }

@@ -706,9 +706,9 @@ namespace ValviDor.Model
             m_CardsType = info.astM_CurCardType;
             m_OrderShape = info.iTrumpshape;
             m_OrderCardNum = info.iNOrderCardNum;
-            // Only the low nibble of the trump card value is the rank. NotifyShowBeneath takes the
-            // shape from the high nibble.
-            m_OrderValue = info.iTrump & 0x0f;
+            // For a suit trump only the low nibble of the trump card value is the rank.
+            // NotifyShowBeneath takes the shape from the high nibble.
+            m_OrderValue = m_OrderShape == 0 ? info.iTrump : info.iTrump & 0x0f;
             Beneath_BeneathCardsNum = info.iM_beneathcardslen;
             Beneath_BeneathCards = info.m_beneathcards;
             CurrLastRoundCards = info.astLastRoundCards;
@@ -1167,12 +1167,12 @@ namespace ValviDor.Model
             }
             bool onlyOneChoice = false;
             // Only checked when this player is following, not trusted, and the trick is still
-            // open. An auto-play has already been sent if the hand size equals the lead size.
+            // open. An auto-play is sent from CalcUnableToChoose if the hand size equals the lead size.
             if (whoisOnTurn == 1
                 && whoIsFirst != 1
                 && myTrustState == TrustState.TRUST_OFF
                 && !IsFinishThisLound
-                && !AutoGiveCardEndRound())
+                && !IsForcedToGiveAll())
             {
                 try
                 {
@@ -1235,7 +1235,7 @@ namespace ValviDor.Model
             {
                 Logger.Log("PlaySceneData.cs UNIsFinishThisLound");
                 int _timerValue = _playTimeout ?? (int)GamingTimerTypeValue.PLAY_CARD_TIME_Value;
-                if (!AutoGiveCardEndRound())
+                if (!IsForcedToGiveAll())
                 {
                     CounterTimer.Instance.StartTimer(1, 1, _timerValue, GamingTimerType.PLAY_CARD_TIME, CounterTimerCallBack);
                 }    
@@ -2025,6 +2025,15 @@ namespace ValviDor.Model
             }
             return false;
         }
+
+        private bool IsForcedToGiveAll()
+        {
+            return whoisOnTurn == 1
+                && myTrustState == TrustState.TRUST_OFF
+                && whoIsFirst != 1
+                && m_MySelfCards != null
+                && m_MySelfCards.Length == m_GetBigRealCards[whoIsFirst].Length;
+        }
         #endregion
         #region Common Execute
 
@@ -2711,8 +2720,8 @@ namespace ValviDor.Model
                 }
                 // Replays the trick the other way round from the winner, through each seat that
                 // has played, to rebuild the winner and kill marks. The loop stops at the first
-                // seat with no cards.
-                for (int i = ((BigLocalSeatID + 3) % 4); (m_GetBigRealCards[BigLocalSeatID] != null && m_GetBigRealCards[i] != null); i = ((i + 3) % 4))
+                // seat with no cards or on reaching the leader again.
+                for (int i = ((BigLocalSeatID + 3) % 4); (i != whoIsFirst && m_GetBigRealCards[BigLocalSeatID] != null && m_GetBigRealCards[i] != null); i = ((i + 3) % 4))
                 {
                     DaPaiMarkCalc(m_GetBigRealCards[BigLocalSeatID], m_GetBigRealCards[i], i);
                 }
