@@ -42,7 +42,7 @@ namespace ValviDor.Victory
 
         public void Remove()
         {
-            GameObject victoryRoot = GameObject.Find("VictoryRoot").gameObject;
+            GameObject victoryRoot = GameObject.Find("VictoryRoot");
             if (victoryRoot != null)
             {
                 GameObject.Destroy(victoryRoot);
@@ -93,7 +93,7 @@ namespace ValviDor.Victory
             UIButton back = gameObject.transform.Find("VictoryPanel/back_btn").GetComponent<UIButton>();
             // In an Olympic room, back leaves the game and loads the XuanChang scene. Otherwise it
             // only closes this screen and refreshes the rank UI.
-            if(psd.isOlympicRoom)
+            if(psd != null && psd.isOlympicRoom)
             {
                 UILabel winTip = gameObject.transform.Find("VictoryPanel/winTip").GetComponent<UILabel>();
                 winTip.text = "奖励已发放到邮件，请查收";
@@ -119,7 +119,7 @@ namespace ValviDor.Victory
             UIButton signUpNext = gameObject.transform.Find("VictoryPanel/signUp_btn").GetComponent<UIButton>();
             // Entering again works the same way: Olympic rooms leave the scene, other rooms close
             // this screen and request enrollment.
-            if(psd.isOlympicRoom)
+            if(psd != null && psd.isOlympicRoom)
             {
                 signUpNext.GetComponent<UIButton>().onClick.Add(new EventDelegate(() =>
                 {
@@ -151,7 +151,7 @@ namespace ValviDor.Victory
                 signUpNext.transform.Find("btn_lab").gameObject.SetActive(false);
                 UIButton signUpNext_mid = gameObject.transform.Find("VictoryPanel/signUp_btn_mid").GetComponent<UIButton>();
                 signUpNext_mid.gameObject.SetActive(true);
-                if(psd.isOlympicRoom)
+                if(psd != null && psd.isOlympicRoom)
                 {
                     signUpNext_mid.GetComponent<UIButton>().onClick.Add(new EventDelegate(() =>
                     {
