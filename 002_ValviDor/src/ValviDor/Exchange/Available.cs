@@ -5,7 +5,7 @@ namespace ValviDor.Exchange
     public static class Available
     {
         /// <summary>
-        /// Exchange is offered only when the fixed client version "2.9.23" falls inside the
+        /// Exchange is offered only when the running client version falls inside the
         /// configured version ranges; a missing config or an unparsable range counts as
         /// unavailable.
         /// </summary>
@@ -16,7 +16,7 @@ namespace ValviDor.Exchange
                 var storeConfig = ConfigProvider.Instance.GetConfig<StoreConfig>();
                 var versionRangeString = storeConfig.Exchange.Available.VersionsText.Text;
                 var versionRange = new Ver.Ranges(versionRangeString);
-                var currentVersion = new Ver.Ver("2.9.23");
+                var currentVersion = new Ver.Ver(CurrentBundleVersion.VERSION);
                 if (!versionRange.In(currentVersion))
                 {
                     return false;
