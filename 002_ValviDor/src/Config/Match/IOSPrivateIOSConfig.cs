@@ -300,16 +300,14 @@ namespace Config.Match
         }
 
         /// <summary>
-        /// Replaces Match with the subset whose Android version range contains the fixed client
+        /// Replaces Match with the subset whose Android version range contains the running client
         /// version and that is enabled for the current login platform. Match must be non-null. Run
         /// this before DispatchMatchesByType so the typed arrays hold only filtered matches.
         /// </summary>
         public void FilterMatches()
         {
             List<MatchItem> filtered = new List<MatchItem>();
-            // Every range is tested against this one fixed version, not the running client's
-            // version.
-            Ver.Ver xiuxian = new Ver.Ver("2.9.23");
+            Ver.Ver xiuxian = new Ver.Ver(CurrentBundleVersion.VERSION);
 
             for (int i = 0; i < this.Match.Length; i++)
             {
