@@ -42,7 +42,7 @@ namespace ValviDor.Model
             Logger.Log("++++++TutorialCounterTimer  Destory++++++");
 
             m_TimerStop = true;
-            instance = null;
+            if (instance == this) instance = null;
             vp_Timer.CancelAll();
             vp_Timer.DestroyAll();
         }
