@@ -33,7 +33,7 @@ namespace ValviDor.Eliminate
 
             // In an Olympic room the back button leaves the match and loads the room-selection
             // scene instead of closing the pop-up.
-            if (psd.isOlympicRoom)
+            if (psd != null && psd.isOlympicRoom)
             {
                 back_btn.GetComponent<UIButton>().onClick.Add(new EventDelegate(delegate ()
                 {
@@ -58,7 +58,7 @@ namespace ValviDor.Eliminate
             UIButton signUp_btn = transform.Find("eliminatePanel/signUp_btn").GetComponent<UIButton>();
             // In an Olympic room the sign-up button is relabelled and exits the match, the same as
             // the back button.
-            if (psd.isOlympicRoom)
+            if (psd != null && psd.isOlympicRoom)
             {
                 UILabel signUp_lab = signUp_btn.transform.Find("btn_lab").GetComponent<UILabel>();
                 signUp_lab.text = "我知道了";
