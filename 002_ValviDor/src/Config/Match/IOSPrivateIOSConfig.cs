@@ -300,16 +300,14 @@ namespace Config.Match
         }
 
         /// <summary>
-        /// Replaces Match with the subset whose Android version range contains the fixed client
+        /// Replaces Match with the subset whose Android version range contains the running client
         /// version and that is enabled for the current login platform. Match must be non-null. Run
         /// this before DispatchMatchesByType so the typed arrays hold only filtered matches.
         /// </summary>
         public void FilterMatches()
         {
             List<MatchItem> filtered = new List<MatchItem>();
-            // Every range is tested against this one fixed version, not the running client's
-            // version.
-            Ver.Ver xiuxian = new Ver.Ver("2.9.23");
+            Ver.Ver xiuxian = new Ver.Ver(CurrentBundleVersion.VERSION);
 
             for (int i = 0; i < this.Match.Length; i++)
             {
@@ -761,10 +759,10 @@ public class StorePlatformConfig
         // item at 10:00 and shows it at 10:00:01.
         return this.ItemSet.Where(
             item => (type == "all" || item.Type == type) &&
-            (item.Platform == string.Empty || item.Platform == activePlatform) &&
-            (item.Version == string.Empty || new Ver0(item.Version) <= Ver0.Current) &&
-            (item.OnShelf == string.Empty || DateTime.Parse(item.OnShelf) < serverTime) &&
-            (item.OffShelf == string.Empty || DateTime.Parse(item.OffShelf) > serverTime)
+            (string.IsNullOrEmpty(item.Platform) || item.Platform == activePlatform) &&
+            (string.IsNullOrEmpty(item.Version) || new Ver0(item.Version) <= Ver0.Current) &&
+            (string.IsNullOrEmpty(item.OnShelf) || DateTime.Parse(item.OnShelf) < serverTime) &&
+            (string.IsNullOrEmpty(item.OffShelf) || DateTime.Parse(item.OffShelf) > serverTime)
         );
     }
 }
