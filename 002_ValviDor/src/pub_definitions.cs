@@ -17,7 +17,7 @@ public enum pub_cmd_scoket_list
 }
 
 /// <summary>
-/// Continuous-game events (nEventID). Fixed by the code: 3 is "beans exhausted" (MainGameViewController.4),
+/// Continuous-game events (nEventID). Fixed by the code: 3 is "beans exhausted" (MainGameViewController.DataLayer),
 /// and the flee and cooperation events are the two that carry a coin amount (2 and 4).
 /// </summary>
 public enum pub_game_definition

@@ -6,7 +6,7 @@ namespace HuanLeGameSo
     /// <summary>
     /// Table status, cast from dwGame_status / iGameStatus. Fixed by the code: GS_NOSTART = 0 and a
     /// started game is (int) &gt; 0. Chosen to fit the comparisons:
-    /// GS_ORDER_GETBENEATH = 3 (MainGameViewController.2 lays out hands for "(int)status &gt;= 3" where the
+    /// GS_ORDER_GETBENEATH = 3 (MainGameViewController.Cards lays out hands for "(int)status &gt;= 3" where the
     /// tutorial writes "&gt;= GS_ORDER_GETBENEATH"); DEAL &lt; ORDER &lt; ORDER_GETBENEATH &lt;= TELL_OVER (the
     /// called card shows in [DEAL..TELL_OVER], in the tutorial [ORDER..ORDER_GETBENEATH]); every play phase
     /// lies in (0..GS_ANTIBENEATH] or is GS_CROSS (PlaySceneData counts a reconnect as "in game" there);
@@ -119,7 +119,7 @@ namespace HuanLeGameSo
         STAGE_CROSS_QUIT = 4,
     }
 
-    /// <summary>Why the cross is skipped; MainGameViewController.2's tip reads 101 and 102 as "nobody crossed".</summary>
+    /// <summary>Why the cross is skipped; MainGameViewController.Cards's tip reads 101 and 102 as "nobody crossed".</summary>
     public enum CROSS_SKIP_REASON : short
     {
         NONE = 0,
