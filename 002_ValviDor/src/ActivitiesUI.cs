@@ -121,15 +121,12 @@ public class ActivitiesUI : MonoBehaviour
         }
         int TsdkPlatform = (int)Helper.ToTSDKPlatform(LoginManager.CurrentPlatform);
         
-        int nClientType = 64;
-        
-        
-        nClientType = 64;
+        int nClientType = ValviDorPublicDefine.CLIENTTYPE;
         
         string strToken = string.Format(
             "uin={0}&gameid={1}&accounttype={2}&clienttype={3}&cmd={4}&openid={5}&openkey={6}&pf={7}&pfkey={8}&paytoken={9}&source={10}",
             LocalStorage.Uin,
-            243,
+            ValviDorPublicDefine.GAMEID,
             TsdkPlatform,
             nClientType,
             cmd,

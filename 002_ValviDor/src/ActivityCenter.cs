@@ -61,12 +61,12 @@ public class ActivityCenter : MonoBehaviour
     /// </summary>
     private void ruquestActivityBuble(int comdID)
     {
-        int clientTag = 64;
+        int clientTag = ValviDorPublicDefine.CLIENTTYPE;
         
         int pltform = (int)Helper.ToTSDKPlatform(LoginManager.CurrentPlatform);
         
         string arguments = string.Format("uin={0}&gameid={1}&accounttype={2}&clienttype={3}&cmd={4}&needsettipid={5}",
-                                 LocalStorage.Uin, 243, pltform, clientTag, comdID, LocalStorage.activityTipID);
+                                 LocalStorage.Uin, ValviDorPublicDefine.GAMEID, pltform, clientTag, comdID, LocalStorage.activityTipID);
         
         Logger.Log("==============arguments===========>>>>>>>>>>>>>" + arguments);
         
@@ -247,9 +247,9 @@ public class ActivityCenter : MonoBehaviour
                                        accountInfo.Pf, 
                                        accountInfo.PfKey, 
                                        Helper.GetPayToken(accountInfo), 
-                                       (short)64, 
+                                       ValviDorPublicDefine.CLIENTTYPE, 
                                        clientIp, 
-                                       (short)243, 
+                                       ValviDorPublicDefine.GAMEID, 
                                        appID, 
                                        1, 
                                        "2.9.23");
@@ -339,9 +339,9 @@ public class ActivityCenter : MonoBehaviour
                                        accountInfo.Pf, 
                                        accountInfo.PfKey, 
                                        Helper.GetPayToken(accountInfo), 
-                                       (short)64, 
+                                       ValviDorPublicDefine.CLIENTTYPE, 
                                        clientIp, 
-                                       (short)243, 
+                                       ValviDorPublicDefine.GAMEID, 
                                        appID, 
                                        1, 
                                        "2.9.23");

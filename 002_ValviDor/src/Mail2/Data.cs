@@ -528,8 +528,8 @@ namespace Mail2
 	                // client-type placeholder are replaced.
 	                q = q.Replace("$UIN$", LocalStorage.Uin.ToString());
 	                q = q.Replace("$ACCOUNTTYPE$", AccountType().ToString());
-	                q = q.Replace("$CLIENTTYPE$", "64");
-	                q = q.Replace("$CLINETTYPE$", "64"); // 有bug2用clinettype
+	                q = q.Replace("$CLIENTTYPE$", ValviDorPublicDefine.CLIENTTYPE.ToString());
+	                q = q.Replace("$CLINETTYPE$", ValviDorPublicDefine.CLIENTTYPE.ToString()); // 有bug2用clinettype
 	                q = q.Replace("$MSGID$", msgId.ToString());
 
 	                // The host is dropped here, so the URL is later used as a path on the server

@@ -54,15 +54,14 @@ namespace Lobby.Tutorial {
           break;
       }
 
-      int clientType = -1;
-      clientType = 64;
+      int clientType = ValviDorPublicDefine.CLIENTTYPE;
 
       string msg = string.Format("cmd={0}&uin={1}&accounttype={2}&clienttype={3}&gameid={4}&missionid={5}&sendgoods={6}",
           "finish",
           LocalStorage.Uin.ToString(),
           logInType.ToString(),
           clientType.ToString(),
-          "243",
+          ValviDorPublicDefine.GAMEID.ToString(),
           "81",
           "1"
         );
