@@ -166,7 +166,7 @@ public class ActivitiesUI : MonoBehaviour
                 m_firstChargeInfo = new FirstChargeInfo();
                 // The Status key read here is cast to long, so the JSON must hold a whole number;
                 // a fractional value fails the cast.
-                m_firstChargeInfo.Status = Convert.ToInt32((long)Status);
+                m_firstChargeInfo.Status = Convert.ToInt32(Status);
                 m_firstChargeInfo.MoneyNum = Convert.ToInt32(Arguments["MoneyNum"]);
                 m_firstChargeInfo.BackgroundUrl = (string)Arguments["BackgroundUrl"];
                 

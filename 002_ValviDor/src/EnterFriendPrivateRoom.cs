@@ -82,7 +82,7 @@ public static class EnterFriendPrivateRoom
 			//签名无效
 			Alert.ShowAlertCreateRoom("哎呀，这个房间已经关闭啦，\n您也可以开设自己的私人房邀请好友来玩哦！",
 			()=>{
-				CreatePrivateRoom.Enter((uint)18243, 0);
+				CreatePrivateRoom.Enter(18243, 0);
 			},()=>{
 				return;
 			},AlertType.NORMAL);
@@ -208,7 +208,7 @@ public static class EnterFriendPrivateRoom
 		}else if(msg.iResultID==(int)TSDKMessage.QUERY_DATA_RESULT.ROOM_CERTIFICATION_INVALID){
 			Alert.ShowAlertCreateRoom("哎呀，这个房间已经关闭啦，\n您也可以开设自己的私人房邀请好友来玩哦！",
 			()=>{
-				CreatePrivateRoom.Enter((uint)18243, 0);
+				CreatePrivateRoom.Enter(18243, 0);
 			},()=>{
 				return;
 			},AlertType.NORMAL);

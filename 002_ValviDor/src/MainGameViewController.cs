@@ -250,7 +250,7 @@ public partial class MainGameViewController : MonoBehaviour {
             {
 				// The button index is sent as the call type. It must match the order that
 				// SetCallTpyeUI uses with GetCanCall.
-				psd.GameExecuteOrder((int)indexCall, PlayerDataMgr.Instance.PlayerMe.seatId);
+				psd.GameExecuteOrder(indexCall, PlayerDataMgr.Instance.PlayerMe.seatId);
             }));
         }
 

@@ -111,7 +111,7 @@ public class MissionSystemController
 	// The GUI is created once and reused on later calls.
 	if( UI == null )
 		{
-			UI = CreateMissionSystemGUI().GetComponent<MissionSystemGUI>() as MissionSystemGUI;
+			UI = CreateMissionSystemGUI().GetComponent<MissionSystemGUI>();
 		}
 		// Restarts the fetch and clears both flags, so the wait below sees only this round's
 		// replies.

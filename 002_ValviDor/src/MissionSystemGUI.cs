@@ -214,16 +214,16 @@ public class MissionSystemGUI : MonoBehaviour
 
     void InsertMissionItem(int index)
     {
-        GameObject item = NGUITools.AddChild(grid.gameObject, itemPrefab) as GameObject;
+        GameObject item = NGUITools.AddChild(grid.gameObject, itemPrefab);
         item.GetComponent<MissionItem>().mission = MissionSystemController.Instance.MissionList[index];
 
         // Each card starts at column x = cellWidth * index; for example, index 2 with 227-unit
         // cells starts at x = 454.
-        item.transform.localPosition = new Vector3(grid.cellWidth * (float)index, -1400, 0);
+        item.transform.localPosition = new Vector3(grid.cellWidth * index, -1400, 0);
 
         TweenPosition tp = item.gameObject.GetComponent<TweenPosition>();
-        tp.from = new Vector3(grid.cellWidth * (float)index, -1400, 0);
-        tp.to = new Vector3(grid.cellWidth * (float)index, 0, 0);
+        tp.from = new Vector3(grid.cellWidth * index, -1400, 0);
+        tp.to = new Vector3(grid.cellWidth * index, 0, 0);
         tp.duration = 0.4f;
         tp.ResetToBeginning();
         // The prefab's tween may carry old callbacks, so they are cleared before the
@@ -231,7 +231,7 @@ public class MissionSystemGUI : MonoBehaviour
         tp.onFinished.Clear();
         EventDelegate.Add(tp.onFinished, delegate()
         {
-            item.transform.localPosition = new Vector3(grid.cellWidth * (float)index, 0, 0);
+            item.transform.localPosition = new Vector3(grid.cellWidth * index, 0, 0);
         });
         tp.enabled = true;
         tp.PlayForward();
@@ -247,8 +247,8 @@ public class MissionSystemGUI : MonoBehaviour
         });
 
         TweenPosition tp = mi.gameObject.GetComponent<TweenPosition>();
-        tp.from = new Vector3(grid.cellWidth * (float)index, 0, 0);
-        tp.to = new Vector3(grid.cellWidth * (float)index, 1400, 0);
+        tp.from = new Vector3(grid.cellWidth * index, 0, 0);
+        tp.to = new Vector3(grid.cellWidth * index, 1400, 0);
         tp.duration = 0.4f;
         tp.ResetToBeginning();
         tp.onFinished.Clear();

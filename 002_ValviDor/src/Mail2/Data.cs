@@ -339,7 +339,7 @@ namespace Mail2
 	    {
 	        // msgNum sets both the capacity and the loop bound, so msg must hold at least msgNum
 	        // entries.
-	        var mails = new List<Mail>((int)message.msgNum);
+	        var mails = new List<Mail>(message.msgNum);
 	        for (int i = 0; i < message.msgNum; i++)
 	        {
 	            var item = message.msg[i];

@@ -101,7 +101,7 @@ namespace Mail2 {
         static List<Mail> T2UMessage_To_MailList(TSDKMessage.T2UMsgMailInfo message)
         {
             // The capacity is only a size hint; skipped mails leave the list shorter than msgNum.
-            var list = new List<Mail>((int)message.msgNum);
+            var list = new List<Mail>(message.msgNum);
             for (var i = 0; i < message.msgNum; i++) {
                 try {
                     Logger.Log(LOG_PREFIX + "#{0} @ {1}, {2}: {3}. ({4})", i, 

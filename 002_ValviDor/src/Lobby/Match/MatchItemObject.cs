@@ -476,8 +476,8 @@ namespace Lobby.Match
 			// Converts large counts to short Chinese text, largest unit first. Examples: 150000
 			// gives "15万", 123456 gives "12万" (the remainder is dropped), 12000 gives "1万2千", 1500
 			// gives "1千5百", 1234 gives "1234".
-			if (num >= 1e8) { return string.Format("{0}亿", (int)num / 100000000); }
-			else if (num >= 1e5) { return string.Format("{0}万", (int)num / 10000); }
+			if (num >= 1e8) { return string.Format("{0}亿", num / 100000000); }
+			else if (num >= 1e5) { return string.Format("{0}万", num / 10000); }
 
 			else if (num >= 1e4 && num % 1e3 == 0)
 			{
