@@ -31,8 +31,7 @@ public class AddQQorWXFriend : MonoBehaviour {
     {
         IApolloSnsService SnsService = IApollo.Instance.GetService(ApolloServiceType.ApolloServiceType_Sns) as IApolloSnsService;
         string iconURL = DirectoryTool.LocalPathToStreamingAssetsPath("icon.png");
-        string from = string.Empty;
-        from = "androidqq";
+        string from = "androidqq";
         IApolloAccountService AccountService = IApollo.Instance.GetAccountService();
         ApolloAccountInfo Info = new ApolloAccountInfo();
         IApollo.Instance.GetAccountService().GetRecord(ref Info);

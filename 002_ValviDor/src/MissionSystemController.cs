@@ -132,10 +132,8 @@ public class MissionSystemController
 		UI.HideLoading();
 
 		//创建GUI需要的数据结构
-		List<MissionModel> filteredList = new List<MissionModel>();
-
 		//查找所有isDataComplete()%==%true Remove其它
-		filteredList = MissionList.FindAll(
+		List<MissionModel> filteredList = MissionList.FindAll(
             delegate( MissionModel m )
             {
                 // Drops models missing any of the nine fields (no config row, empty title, no

@@ -349,8 +349,7 @@ namespace Config.Match
                 }
                 catch
                 {
-                    string rangeString = string.Empty;
-                    rangeString = match.AndroidClientVersionString;
+                    string rangeString = match.AndroidClientVersionString;
                     Logger.Log("Match Lobby: Match {0} contains invalid version range value ({1})", match.ID, rangeString);
                 }
             }
