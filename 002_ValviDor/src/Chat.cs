@@ -453,17 +453,17 @@ public class Chat : MonoBehaviour {
             return;
         lastVoice = now;
 
-        TSoundKindType filePath = TSoundKindType.kSoundKind_Game;
+        TSoundKindType soundKind = TSoundKindType.kSoundKind_Game;
         if (isLocalVoice)
         {
             // Gender 70 selects the female voice and any other value the male one.
-            filePath = LocalStorage.Gender == 70 ? TSoundKindType.kSoundKind_Female : TSoundKindType.kSoundKind_Male;
+            soundKind = LocalStorage.Gender == 70 ? TSoundKindType.kSoundKind_Female : TSoundKindType.kSoundKind_Male;
         }
         else
         {
-            filePath = GetComponent<MainGameViewController>().GetFilePathByGender(localSeatId);
+            soundKind = GetComponent<MainGameViewController>().GetFilePathByGender(localSeatId);
         }
         // 前缀48为常用聊天语音的音效编号
-        GameTools.PlaySound(filePath, (TSoundType)(48 + talkId));
+        GameTools.PlaySound(soundKind, (TSoundType)(48 + talkId));
     }
 }

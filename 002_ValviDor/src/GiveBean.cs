@@ -431,10 +431,10 @@ public class GiveBean : MonoBehaviour
 					// server's request order.
 					for(int i = 0; i < y.FriendNumber; i++)
 					{
-						uint otpenId = y.FriendList[i];
+						uint friendUin = y.FriendList[i];
 						for(int k = 0; k < info.count; k++)
 						{
-							if(info.items[k].uin == otpenId)
+							if(info.items[k].uin == friendUin)
 							{
 								GiveBeanInfo item = new GiveBeanInfo();
 								{

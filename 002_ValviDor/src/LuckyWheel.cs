@@ -425,12 +425,12 @@ public class LuckyWheel : MonoBehaviour
     /// </summary>
     float CalculateAnimRotateAngle()
     {
-        float str = 0;
+        float angle = 0;
         for (float i = 1f / deltaTime * smoothTime, k = 0; k < i; k++)
         {
-            str += Mathf.Lerp(rotateSpeed, 0, k / i);
+            angle += Mathf.Lerp(rotateSpeed, 0, k / i);
         }
-        return str;
+        return angle;
     }
 
     void ShowLuckyWheelResultUI()
