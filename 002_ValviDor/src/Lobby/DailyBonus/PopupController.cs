@@ -54,7 +54,7 @@ namespace Lobby.DailyBonus
                 }, 10);
 
             TSDKMessage.U2TMsgCommon request = new TSDKMessage.U2TMsgCommon();
-            request.cmdId = 232;
+            request.cmdId = (int)TSDKMessage.UnityToTSDK.ReqLuckyWheelStatus;
             TSDKWrapper.Instance.OnTSDKMessage(request);
         }
     }
