@@ -45,7 +45,7 @@ public class NetTests
         // What LoginManager's PC login does with the typed id and password.
         LocalStorage.Reset();
         TSDKWrapper.Instance.PrepareLoginHandler();
-        TSDKWrapper.Instance.OnTSDKMessage(new TSDKMessage.U2TMsgCtLogin { cmdId = 4, uin = TSDKWrapper.GetBytes("10002", 20), pwd = TSDKWrapper.GetBytes("pw", 20) });
+        TSDKWrapper.Instance.OnTSDKMessage(new TSDKMessage.U2TMsgCtLogin { cmdId = (int)TSDKMessage.UnityToTSDK.CtLogin, uin = TSDKWrapper.GetBytes("10002", 20), pwd = TSDKWrapper.GetBytes("pw", 20) });
         Host.Wait(3);
 
         Assert.Equal(1, Application.loadedLevel);
