@@ -235,7 +235,7 @@ namespace UnityEngine
             {
                 Type ft = f.FieldType;
                 object value = f.GetValue(target);
-                if ((object)value != null)
+                if (value != null)
                 {
                     if (IsSerializableClass(ft) && depth < 4 && !(value is Object))
                         Fill(value, go, depth + 1);

@@ -6,7 +6,7 @@ public static class NGUITools
 {
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		GameObject go = Object.Instantiate(prefab);
 		if (go != null)
 		{
 			go.name = prefab.name;

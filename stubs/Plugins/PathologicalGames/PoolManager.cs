@@ -80,7 +80,7 @@ namespace PathologicalGames
 
 		internal Transform NewInstance()
 		{
-			Transform inst = ((GameObject)Object.Instantiate(prefab.gameObject)).transform;
+			Transform inst = Object.Instantiate(prefab.gameObject).transform;
 			inst.name = prefab.name + (++total).ToString("000");
 			inst.parent = spawnPool.transform;
 			return inst;
