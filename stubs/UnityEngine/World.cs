@@ -379,7 +379,7 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                if (c is Behaviour b && c.enabledNotified)
+                if (c is Behaviour && c.enabledNotified)
                 {
                     c.enabledNotified = false;
                     Message(c, "OnDisable");
