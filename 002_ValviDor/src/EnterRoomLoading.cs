@@ -18,7 +18,7 @@ public class EnterRoomLoading : MonoBehaviour
         if (!loading)
         {
             var prefab = Resources.Load("Prefabs/Prefabs_effects/EnterRoomLoading") as GameObject;
-            var obj = NGUITools.AddChild(uiRoot.transform.gameObject, prefab);
+            var obj = NGUITools.AddChild(uiRoot.gameObject, prefab);
 
             // Zero offsets on every side stretch the mask over the whole UIRoot.
             var mask = obj.transform.Find("Mask").gameObject.GetComponent<UISprite>();
