@@ -29,22 +29,22 @@ public partial class MainGameViewController : MonoBehaviour {
 			upCard.m_Shape = (byte)psd.m_OrderShape;
 			upCard.m_Number = (byte)psd.m_OrderValue;
 			upCard.m_Kind = (byte)1;
-			int num = 0;
-			int num2 = 0;
+			int offset = 0;
+			int height = 0;
 			bool bigCard = false;
 			if (psd.GameStatus == HuanLeGameSo.GAME_STATUS.GS_ORDER) {
-				num = (int)GetPlayerElementCenter(orderer).x;
-				num2 = (int)GetPlayerElementCenter(orderer).y;
+				offset = (int)GetPlayerElementCenter(orderer).x;
+				height = (int)GetPlayerElementCenter(orderer).y;
 				bigCard = true;
 				if (psd.whoIsOrderer == 1) {
-					num2 += 100;
+					height += 100;
 					for (int i = 0; i < orderCardNum; i++) {
 						// Centres the row of cards on the seat. With cardMargin 30 and two cards,
 						// 30 / -2 = -15, so the cards sit at -15 and +15. Integer division means
 						// an odd margin is truncated toward zero.
-						num = this.cardMargin / -2 * (orderCardNum - 1) + this.cardMargin * i;
-						num += (int)GetPlayerElementCenter(orderer).x;
-						this.DrawCard(bigCard, upCard, num, num2);
+						offset = this.cardMargin / -2 * (orderCardNum - 1) + this.cardMargin * i;
+						offset += (int)GetPlayerElementCenter(orderer).x;
+						this.DrawCard(bigCard, upCard, offset, height);
 					}
 				}
 				else if (orderer == 0) {
@@ -52,24 +52,24 @@ public partial class MainGameViewController : MonoBehaviour {
 						// Seat 0's cards fan leftward from the seat. With j = 0 the card sits one
 						// card width plus 40 left of centre, and each further card moves one
 						// margin further left.
-						num = -1 * OutCardGameObject.cardWidth - this.cardMargin * (j - 1) - 40;
-						num += (int)GetPlayerElementCenter(orderer).x;
-						this.DrawCard(bigCard, upCard, num, num2);
+						offset = -1 * OutCardGameObject.cardWidth - this.cardMargin * (j - 1) - 40;
+						offset += (int)GetPlayerElementCenter(orderer).x;
+						this.DrawCard(bigCard, upCard, offset, height);
 					}
 				}
 				else if (orderer == 2) {
 					for (int k = 0; k < orderCardNum; k++) {
 						// Seat 2 mirrors seat 0 and fans rightward.
-						num = this.cardMargin * (k - 1) + OutCardGameObject.cardWidth + 40;
-						num += (int)GetPlayerElementCenter(orderer).x;
-						this.DrawCard(bigCard, upCard, num, num2);
+						offset = this.cardMargin * (k - 1) + OutCardGameObject.cardWidth + 40;
+						offset += (int)GetPlayerElementCenter(orderer).x;
+						this.DrawCard(bigCard, upCard, offset, height);
 					}
 				}
 				else if (orderer == 3) {
 					for (int l = 0; l < orderCardNum; l++) {
-						num = this.cardMargin / -2 * (orderCardNum - 1) + this.cardMargin * l;
-						num += (int)GetPlayerElementCenter(orderer).x;
-						this.DrawCard(bigCard, upCard, num, num2);
+						offset = this.cardMargin / -2 * (orderCardNum - 1) + this.cardMargin * l;
+						offset += (int)GetPlayerElementCenter(orderer).x;
+						this.DrawCard(bigCard, upCard, offset, height);
 					}
 				}
 			}
@@ -80,33 +80,33 @@ public partial class MainGameViewController : MonoBehaviour {
 					// Once calling is over, the small trump cards sit next to the banker icon.
 					// Seat 3 is shifted 105 left and seat 1 is placed higher (57 down instead of
 					// 83).
-					num = (int)bankerIconObjs[whoIsBanker].transform.localPosition.x;
+					offset = (int)bankerIconObjs[whoIsBanker].transform.localPosition.x;
 					if (whoIsBanker == 3) {
-						num = (int)bankerIconObjs[whoIsBanker].transform.localPosition.x - 105;
+						offset = (int)bankerIconObjs[whoIsBanker].transform.localPosition.x - 105;
 					}
-					num2 = (int)bankerIconObjs[whoIsBanker].transform.localPosition.y - 83;
+					height = (int)bankerIconObjs[whoIsBanker].transform.localPosition.y - 83;
 					if (whoIsBanker == 1) {
-						num2 = (int)bankerIconObjs[whoIsBanker].transform.localPosition.y - 57;
+						height = (int)bankerIconObjs[whoIsBanker].transform.localPosition.y - 57;
 					}
 				}
 				else if (orderer >= 0 && orderer <= 3) {
-					num = (int)bankerIconObjs[orderer].transform.localPosition.x;
+					offset = (int)bankerIconObjs[orderer].transform.localPosition.x;
 					if (orderer == 3) {
-						num = (int)bankerIconObjs[orderer].transform.localPosition.x - 105;
+						offset = (int)bankerIconObjs[orderer].transform.localPosition.x - 105;
 					}
-					num2 = (int)bankerIconObjs[orderer].transform.localPosition.y - 83;
+					height = (int)bankerIconObjs[orderer].transform.localPosition.y - 83;
 					if (orderer == 1) {
-						num2 = (int)bankerIconObjs[orderer].transform.localPosition.y - 57;
+						height = (int)bankerIconObjs[orderer].transform.localPosition.y - 57;
 					}
 				}
 				// A second called card overlaps the first by half a small card's width.
-				int num3 = (int)(SmallCardGameObject.cardWidth / 2);
+				int smallCardPadding = (int)(SmallCardGameObject.cardWidth / 2);
 				if (orderCardNum > 0) {
-					this.DrawCard(bigCard, upCard, num, num2);
+					this.DrawCard(bigCard, upCard, offset, height);
 				}
 				// The banker case never draws a second card, even when two cards were called.
 				if (orderCardNum == 2 && orderer != 4) {
-					this.DrawCard(bigCard, upCard, num + num3, num2);
+					this.DrawCard(bigCard, upCard, offset + smallCardPadding, height);
 				}
 			}
 		}
@@ -130,15 +130,15 @@ public partial class MainGameViewController : MonoBehaviour {
 		card.offsetX = 0;
 		if (bigCard) {
 			GameObject outCard = this.sjPoolManager.GetOutCard();
-			OutCardGameObject component = outCard.GetComponent<OutCardGameObject>();
-			component.Card = card;
-			component.DrawCard(card);
+			OutCardGameObject outCardGameObject = outCard.GetComponent<OutCardGameObject>();
+			outCardGameObject.Card = card;
+			outCardGameObject.DrawCard(card);
 		}
 		else {
 			GameObject smallCard = this.sjPoolManager.GetSmallCard();
-			SmallCardGameObject component2 = smallCard.GetComponent<SmallCardGameObject>();
-			component2.Card = card;
-			component2.DrawCard(card);
+			SmallCardGameObject smallCardGameObj = smallCard.GetComponent<SmallCardGameObject>();
+			smallCardGameObj.Card = card;
+			smallCardGameObj.DrawCard(card);
 		}
 	}
 
@@ -152,43 +152,43 @@ public partial class MainGameViewController : MonoBehaviour {
 		if (pf_name == "chaodi") {
 			GameTools.PlaySound(tskType, TSoundType.kGenderSound_Chaodi);
 		}
-		int num = (int)GetPlayerElementCenter(_antiChair).x;
-		int num2 = (int)GetPlayerElementCenter(_antiChair).y;
+		int posX = (int)GetPlayerElementCenter(_antiChair).x;
+		int posY = (int)GetPlayerElementCenter(_antiChair).y;
 		GameObject original = null;
 		UIRoot uiroot = UnityEngine.Object.FindObjectOfType<UIRoot>();
-		float num3;
+		float distance;
 		if (pf_name == "buchaodi") {
-			num3 = (float)OutCardGameObject.cardWidth * 0.5f;
+			distance = (float)OutCardGameObject.cardWidth * 0.5f;
 		}
 		else {
 			// The "chaodi" effect is wider, so it sits further from the seat than "buchaodi".
-			num3 = (float)OutCardGameObject.cardWidth * 1.4f + 15f;
+			distance = (float)OutCardGameObject.cardWidth * 1.4f + 15f;
 		}
 		if (_antiChair == 1) {
-			num2 += OutCardGameObject.cardHeight / -3;
+			posY += OutCardGameObject.cardHeight / -3;
 		}
 		if (_antiChair == 0) {
-			num += (int)(-num3);
+			posX += (int)(-distance);
 		}
 		if (_antiChair == 2) {
-			num += (int)num3;
+			posX += (int)distance;
 		}
 		if (_antiChair == 3) {
-			num += (int)((pf_name == "buchaodi") ? ((float)OutCardGameObject.cardWidth * 0.7f) - 15f : ((float)OutCardGameObject.cardWidth * -0.35f) - 15f);
+			posX += (int)((pf_name == "buchaodi") ? ((float)OutCardGameObject.cardWidth * 0.7f) - 15f : ((float)OutCardGameObject.cardWidth * -0.35f) - 15f);
 		}
 		original = (Resources.Load("Prefabs/Prefabs_effects/" + pf_name) as GameObject);
 		GameObject gameObject = NGUITools.AddChild(uiroot.transform.gameObject, original);
-		gameObject.transform.localPosition = new Vector3((float)num, (float)num2, 0f);
+		gameObject.transform.localPosition = new Vector3((float)posX, (float)posY, 0f);
 		// Frees the effect prefab asset once it has been instantiated.
 		Resources.UnloadUnusedAssets();
 	}
 
 	private void DrawPoAnimation() {
-		bool flag = LocalSeatHelper.IsOurSide(psd.whoIsBanker);
+		bool isOurSeatBanker = LocalSeatHelper.IsOurSide(psd.whoIsBanker);
 		// The banner is chosen from whether the banker is on our side: our banker gets po_lose,
 		// otherwise po_win.
-		GameObject original = flag ? Resources.Load<GameObject>("Prefabs/Prefabs_effects/po_lose") : Resources.Load<GameObject>("Prefabs/Prefabs_effects/po_win");
-		GameTools.PlaySound(TSoundKindType.kSoundKind_Game, flag ? TSoundType.kGameSound_PoSolved : TSoundType.kGameSound_PoBanker);
+		GameObject original = isOurSeatBanker ? Resources.Load<GameObject>("Prefabs/Prefabs_effects/po_lose") : Resources.Load<GameObject>("Prefabs/Prefabs_effects/po_win");
+		GameTools.PlaySound(TSoundKindType.kSoundKind_Game, isOurSeatBanker ? TSoundType.kGameSound_PoSolved : TSoundType.kGameSound_PoBanker);
 		GameObject gameObject = NGUITools.AddChild(base.gameObject, original);
 		gameObject.transform.localPosition = new Vector3(0f, 70f, 0f);
 	}
@@ -196,13 +196,13 @@ public partial class MainGameViewController : MonoBehaviour {
 	private void DrawKillAnimation(bool singleKill, int lastBiggest) {
 		TSoundKindType tskType = this.GetFilePathByGender(psd.WhoIsGiveThisCards);
 		GameTools.PlaySound(tskType, singleKill ? TSoundType.kGenderSound_SingleKill : TSoundType.kGenderSound_ReKill);
-		GameObject original = Resources.Load<GameObject>("Prefabs/Prefabs_effects/bile");
-		GameObject original2 = Resources.Load<GameObject>("Prefabs/Prefabs_effects/feibiao");
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, original);
-		GameObject gameObject2 = NGUITools.AddChild(base.gameObject, original2);
+		GameObject bileObj = Resources.Load<GameObject>("Prefabs/Prefabs_effects/bile");
+		GameObject feibiaoObj = Resources.Load<GameObject>("Prefabs/Prefabs_effects/feibiao");
+		GameObject bileGameObject = NGUITools.AddChild(base.gameObject, bileObj);
+		GameObject feibiaoGameObject = NGUITools.AddChild(base.gameObject, feibiaoObj);
 		// killOffsets is indexed by seat, so it needs an entry for each of the four seats.
-		gameObject.transform.localPosition = GetPlayerElementCenter(psd.WhoIsGiveThisCards) + killOffsets[psd.WhoIsGiveThisCards];
-		gameObject2.transform.localPosition = GetPlayerElementCenter(lastBiggest);
+		bileGameObject.transform.localPosition = GetPlayerElementCenter(psd.WhoIsGiveThisCards) + killOffsets[psd.WhoIsGiveThisCards];
+		feibiaoGameObject.transform.localPosition = GetPlayerElementCenter(lastBiggest);
 	}
 
 	private void DrawShuaiPaiAnimation() {
@@ -277,15 +277,15 @@ public partial class MainGameViewController : MonoBehaviour {
 
 	private void PlayOutCardsSound() {
 		bool bFinishThisLound = psd.IsFinishThisLound;
-		int num = psd.WhoIsGiveThisCards;
-		ValviDor.Model.UpCard[] array = new ValviDor.Model.UpCard[psd.RealGiveCardsNum];
+		int talkWho = psd.WhoIsGiveThisCards;
+		ValviDor.Model.UpCard[] cards = new ValviDor.Model.UpCard[psd.RealGiveCardsNum];
 		for (int i = 0; i < psd.RealGiveCardsNum; i++) {
-			array[i] = UpCardTools.ByteToCard((byte)psd.GetRealGiveCards()[i]);
+			cards[i] = UpCardTools.ByteToCard((byte)psd.GetRealGiveCards()[i]);
 		}
-		array = UpCardTools.SortCards(psd.Get_LVL(), array);
-		bool isPlayed = PlayPeopleSound(array, num, bFinishThisLound);
+		cards = UpCardTools.SortCards(psd.Get_LVL(), cards);
+		bool isPlayed = PlayPeopleSound(cards, talkWho, bFinishThisLound);
 		if (!isPlayed) {
-			TSoundKindType tskType = this.GetFilePathByGender(num);
+			TSoundKindType tskType = this.GetFilePathByGender(talkWho);
 			// Roughly an even chance between the two "follow" lines.
 			if (UnityEngine.Random.value * 10f > 5f) {
 				GameTools.PlaySound(tskType, TSoundType.kGenderSound_Wogen);
@@ -297,7 +297,7 @@ public partial class MainGameViewController : MonoBehaviour {
 	}
 
 	private bool PlayPeopleSound(ValviDor.Model.UpCard[] temp, int talkWho, bool bFinishThisLound) {
-		int num = psd.whoIsFirst;
+		int whoIsFirst = psd.whoIsFirst;
 		TSoundKindType tskType = this.GetFilePathByGender(talkWho);
 		TSoundType soundClipIndex = this.GetSoundFileNameByCards(temp);
 		// This relies on enum order. Single-card and pair clips lie below kGenderSound_Shuaipai.
@@ -305,7 +305,7 @@ public partial class MainGameViewController : MonoBehaviour {
 		if (soundClipIndex < TSoundType.kGenderSound_Shuaipai) {
 			// When the leader plays kind 0 cards (other than a multi-pair) and the round is not
 			// finished, the "DiaoOrder" line plays instead of the card's own clip.
-			if (num == talkWho && temp[0].m_Kind == 0 && soundClipIndex != TSoundType.kGenderSound_Card2_More) {
+			if (whoIsFirst == talkWho && temp[0].m_Kind == 0 && soundClipIndex != TSoundType.kGenderSound_Card2_More) {
 				if (!bFinishThisLound) {
 					GameTools.PlaySound(tskType, TSoundType.kGenderSound_DiaoOrder);
 				}
@@ -318,7 +318,7 @@ public partial class MainGameViewController : MonoBehaviour {
 			}
 			return true;
 		}
-		if (talkWho == num && !bFinishThisLound) {
+		if (talkWho == whoIsFirst && !bFinishThisLound) {
 			GameTools.PlaySound(tskType, TSoundType.kGenderSound_ShuaiPai);
 			return true;
 		}
@@ -587,8 +587,8 @@ public partial class MainGameViewController : MonoBehaviour {
 		}
 		CheckRemeberCardVaild();
 		// Trump number 14 is shown as 1 in the start tip.
-		int num = (psd.bankerTrumpNumber == 14) ? 1 : psd.bankerTrumpNumber;
-		string value = NumberToCard(num);
+		int trump = (psd.bankerTrumpNumber == 14) ? 1 : psd.bankerTrumpNumber;
+		string value = NumberToCard(trump);
 		GameStartTips(string.Format("本局打{0}", new object[] {
 			value
 		}));
