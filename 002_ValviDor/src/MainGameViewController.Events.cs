@@ -28,7 +28,7 @@ public partial class MainGameViewController : MonoBehaviour {
 			ValviDor.Model.UpCard upCard = new ValviDor.Model.UpCard();
 			upCard.m_Shape = (byte)psd.m_OrderShape;
 			upCard.m_Number = (byte)psd.m_OrderValue;
-			upCard.m_Kind = (byte)1;
+			upCard.m_Kind = 1;
 			int offset = 0;
 			int height = 0;
 			bool bigCard = false;
@@ -100,7 +100,7 @@ public partial class MainGameViewController : MonoBehaviour {
 					}
 				}
 				// A second called card overlaps the first by half a small card's width.
-				int smallCardPadding = (int)(SmallCardGameObject.cardWidth / 2);
+				int smallCardPadding = SmallCardGameObject.cardWidth / 2;
 				if (orderCardNum > 0) {
 					this.DrawCard(bigCard, upCard, offset, height);
 				}
@@ -158,11 +158,11 @@ public partial class MainGameViewController : MonoBehaviour {
 		UIRoot uiroot = UnityEngine.Object.FindObjectOfType<UIRoot>();
 		float distance;
 		if (pf_name == "buchaodi") {
-			distance = (float)OutCardGameObject.cardWidth * 0.5f;
+			distance = OutCardGameObject.cardWidth * 0.5f;
 		}
 		else {
 			// The "chaodi" effect is wider, so it sits further from the seat than "buchaodi".
-			distance = (float)OutCardGameObject.cardWidth * 1.4f + 15f;
+			distance = OutCardGameObject.cardWidth * 1.4f + 15f;
 		}
 		if (_antiChair == 1) {
 			posY += OutCardGameObject.cardHeight / -3;
@@ -174,11 +174,11 @@ public partial class MainGameViewController : MonoBehaviour {
 			posX += (int)distance;
 		}
 		if (_antiChair == 3) {
-			posX += (int)((pf_name == "buchaodi") ? ((float)OutCardGameObject.cardWidth * 0.7f) - 15f : ((float)OutCardGameObject.cardWidth * -0.35f) - 15f);
+			posX += (int)((pf_name == "buchaodi") ? (OutCardGameObject.cardWidth * 0.7f) - 15f : (OutCardGameObject.cardWidth * -0.35f) - 15f);
 		}
 		original = (Resources.Load("Prefabs/Prefabs_effects/" + pf_name) as GameObject);
 		GameObject gameObject = NGUITools.AddChild(uiroot.transform.gameObject, original);
-		gameObject.transform.localPosition = new Vector3((float)posX, (float)posY, 0f);
+		gameObject.transform.localPosition = new Vector3(posX, posY, 0f);
 		// Frees the effect prefab asset once it has been instantiated.
 		Resources.UnloadUnusedAssets();
 	}
@@ -365,7 +365,7 @@ public partial class MainGameViewController : MonoBehaviour {
 			return TSoundType.kSound_Count;
 		}
 		TSoundType result = TSoundType.kGenderSound_CallOrder;
-		int num = (int)temp[0].m_Number;
+		int num = temp[0].m_Number;
 		if (temp.Length == 1) {
 			if (temp[0].m_Number == 14) {
 				result = TSoundType.kGenderSound_Card_SJ;
