@@ -347,7 +347,7 @@ public partial class MainGameViewController : MonoBehaviour {
 		int shantangContainer_From = psd.whoIsFirst;
 		int shantangContainer_Choose = psd.m_OrderShape;
 		int talk_who = psd.WhoIsGiveThisCards;
-		DealType dealType = (DealType)0;
+		DealType dealType = DealType.Error;
 
 		try {
 			DealsInfo deals = Facade.Table.Deals(PackRealOutCard(), (byte)psd.m_OrderShape, (byte)psd.bankerTrumpNumber);
@@ -392,9 +392,8 @@ public partial class MainGameViewController : MonoBehaviour {
 			}
 		}
 		else if (temp.Length % 2 == 0) {
-			DealType dealType2 = dealType;
 			// The tractor effect and sound fire here, as a side effect of choosing the clip.
-			if (dealType2 == DealType.Deal_TwoPairs) {
+			if (dealType == DealType.Deal_TwoPairs) {
 				result = TSoundType.kGenderSound_Card2_More;
 				GameObject original = Resources.Load("Prefabs/Game/tuolaji") as GameObject;
 				GameObject gameObject = NGUITools.AddChild(base.gameObject, original);
