@@ -84,36 +84,36 @@ public class PlayerDataMgr
         }
 
         // Each slot gets a fresh object, so references handed out earlier keep their old values.
-        PlayerDataVO gdd = new PlayerDataVO();
-        gdd.playerId = playerData.playerId;
-        gdd.playerUin = playerData.playerUin;
-        gdd.playerStatus = playerData.playerStatus;
-        gdd.tableId = playerData.tableId;
-        gdd.seatId = playerData.seatId;
+        PlayerDataVO playerDataVO = new PlayerDataVO();
+        playerDataVO.playerId = playerData.playerId;
+        playerDataVO.playerUin = playerData.playerUin;
+        playerDataVO.playerStatus = playerData.playerStatus;
+        playerDataVO.tableId = playerData.tableId;
+        playerDataVO.seatId = playerData.seatId;
 
 		if(uin == playerData.playerUin && LoginManager.IsGuest)//游客登录且是自己
 		{
-			gdd.nickString  = "V"+uin;
+			playerDataVO.nickString  = "V"+uin;
 		}
 		else
 		{
-			gdd.nickString  = TSDKWrapper.GetString(playerData.Nick, 0);
+			playerDataVO.nickString  = TSDKWrapper.GetString(playerData.Nick, 0);
 		}
-        gdd.genderbyte = playerData.gender;
-        gdd.avatarUrl = TSDKWrapper.GetString(playerData.HeadUrl, 0);
-        gdd.money = playerData.llMoney;
-        gdd.isvip = playerData.isVip;
-        gdd.issvip = playerData.isSVip;
-        gdd.nAccountType = playerData.nAccountType;
-        gdd.nClientType = playerData.nClientType;
-        gdd.localSeatId = localSeatId;
-		gdd.score = playerData.llscore;
-		gdd.addUserInfoType = PlayerDataVO.AddUserInfoType.USER_ENTER;
-        m_playerData[localSeatId] = gdd;
-		Logger.Log("Uin： "+gdd.playerUin+ " playerDataVO.seatId:" + gdd.seatId + " playerDataVO.localSeatId:" + gdd.localSeatId);
+        playerDataVO.genderbyte = playerData.gender;
+        playerDataVO.avatarUrl = TSDKWrapper.GetString(playerData.HeadUrl, 0);
+        playerDataVO.money = playerData.llMoney;
+        playerDataVO.isvip = playerData.isVip;
+        playerDataVO.issvip = playerData.isSVip;
+        playerDataVO.nAccountType = playerData.nAccountType;
+        playerDataVO.nClientType = playerData.nClientType;
+        playerDataVO.localSeatId = localSeatId;
+		playerDataVO.score = playerData.llscore;
+		playerDataVO.addUserInfoType = PlayerDataVO.AddUserInfoType.USER_ENTER;
+        m_playerData[localSeatId] = playerDataVO;
+		Logger.Log("Uin： "+playerDataVO.playerUin+ " playerDataVO.seatId:" + playerDataVO.seatId + " playerDataVO.localSeatId:" + playerDataVO.localSeatId);
 		// AllReady is read after storing, so it already counts this player.
 		if(UserEnterEvent!=null)
-			UserEnterEvent(gdd, AllReady);
+			UserEnterEvent(playerDataVO, AllReady);
 	}
 
 	//只负责数据
@@ -157,29 +157,29 @@ public class PlayerDataMgr
                 localSeatId = GetLocalSeatFrom(userList.userItem[index].seatId);
             }
 
-            PlayerDataVO gdd = new PlayerDataVO();
-            gdd.playerId = userList.userItem[index].playerId;
-            gdd.playerUin = userList.userItem[index].playerUin;
-            gdd.playerStatus = userList.userItem[index].playerStatus;
-            gdd.tableId = userList.userItem[index].tableId;
-            gdd.seatId = userList.userItem[index].seatId;
-            gdd.nickString = TSDKWrapper.GetString(userList.userItem[index].Nick, 0);
-            gdd.genderbyte = userList.userItem[index].gender;
-            gdd.avatarUrl = TSDKWrapper.GetString(userList.userItem[index].HeadUrl, 0);
-            gdd.money = userList.userItem[index].llMoney;
-            gdd.isvip = userList.userItem[index].isVip;
-            gdd.issvip = userList.userItem[index].isSVip;
-            gdd.nAccountType = userList.userItem[index].nAccountType;
-            gdd.localSeatId = localSeatId;
-            gdd.score = userList.userItem[index].llscore;
+            PlayerDataVO playerDataVO = new PlayerDataVO();
+            playerDataVO.playerId = userList.userItem[index].playerId;
+            playerDataVO.playerUin = userList.userItem[index].playerUin;
+            playerDataVO.playerStatus = userList.userItem[index].playerStatus;
+            playerDataVO.tableId = userList.userItem[index].tableId;
+            playerDataVO.seatId = userList.userItem[index].seatId;
+            playerDataVO.nickString = TSDKWrapper.GetString(userList.userItem[index].Nick, 0);
+            playerDataVO.genderbyte = userList.userItem[index].gender;
+            playerDataVO.avatarUrl = TSDKWrapper.GetString(userList.userItem[index].HeadUrl, 0);
+            playerDataVO.money = userList.userItem[index].llMoney;
+            playerDataVO.isvip = userList.userItem[index].isVip;
+            playerDataVO.issvip = userList.userItem[index].isSVip;
+            playerDataVO.nAccountType = userList.userItem[index].nAccountType;
+            playerDataVO.localSeatId = localSeatId;
+            playerDataVO.score = userList.userItem[index].llscore;
 
-			gdd.addUserInfoType = PlayerDataVO.AddUserInfoType.USER_LIST;
-            m_playerData[localSeatId] = gdd;
+			playerDataVO.addUserInfoType = PlayerDataVO.AddUserInfoType.USER_LIST;
+            m_playerData[localSeatId] = playerDataVO;
 
-			Logger.Log("Uin： "+gdd.playerUin + " playerDataVO.seatId:" + gdd.seatId + " playerDataVO.localSeatId:" + gdd.localSeatId);
+			Logger.Log("Uin： "+playerDataVO.playerUin + " playerDataVO.seatId:" + playerDataVO.seatId + " playerDataVO.localSeatId:" + playerDataVO.localSeatId);
 
 			if(UserEnterEvent!=null)
-				UserEnterEvent(gdd, AllReady);
+				UserEnterEvent(playerDataVO, AllReady);
         }
 
 		// Raised once, after one UserEnterEvent per listed player.
