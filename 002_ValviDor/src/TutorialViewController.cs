@@ -2602,8 +2602,8 @@ public class TutorialViewController : MonoBehaviour
     {
         GameObject go = sjPoolManager.GetLCard(card);
         go.transform.parent = myCardObj.transform;
-        UpCardGameObject urm = go.GetComponent<UpCardGameObject>();
-        urm.DrawCard(card);
+        UpCardGameObject upCardGameObject = go.GetComponent<UpCardGameObject>();
+        upCardGameObject.DrawCard(card);
     }
 
     private void DrawCard(bool bigCard, ValviDor.Model.UpCard card, int x, int y)
