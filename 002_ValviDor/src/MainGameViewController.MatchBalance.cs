@@ -255,15 +255,15 @@ public partial class MainGameViewController : MonoBehaviour {
       }
       result.text = Helper.GetDeltaString(psd.GetResultScoreOrMoneyByLocalSeatID(i));
 
-      string rea = string.Empty;
+      string reasonText = string.Empty;
       Debug.Log("atr >> settle reasons = " + psd.SettleReason[0] + ", " + psd.SettleReason[1] + ", " + psd.SettleReason[2] + ", " + psd.SettleReason[3]);
       // Settle reason 2 means the bean limit: a winner won more than they carried, a loser ran
       // short. Reason 3 means the cap was hit. Other values show no reason.
       if (psd.SettleReason[i] == 2) { 
-        rea = psd.IsWinner(i) ? "赢取超过携带" : "豆子不足"; 
+        reasonText = psd.IsWinner(i) ? "赢取超过携带" : "豆子不足"; 
       }
-      else if (psd.SettleReason[i] == 3) { rea = "封顶"; }
-      reason.text = rea;
+      else if (psd.SettleReason[i] == 3) { reasonText = "封顶"; }
+      reason.text = reasonText;
     }
     gameBalancePanel.transform.FindChild("resultDetailTips").gameObject.SetActive(false); ;
   }
