@@ -232,8 +232,8 @@ public static class RequestBean
         TSDKWrapper.Instance.OnTSDKMessage(info);
         string param = "uin=" + LocalStorage.Uin
             + "&accounttype=" + (int)(Helper.ToTSDKPlatform(LoginManager.CurrentPlatform))
-            + "&clienttype=" + ((short)64)
-            + "&gameid=" + ((short)243)
+            + "&clienttype=" + ValviDorPublicDefine.CLIENTTYPE
+            + "&gameid=" + ValviDorPublicDefine.GAMEID
             + "&count=1&snstype=27&snssubtype=0";
 
         CGIManager.ExecuteRequestCgi(CGIType.Normal, "/cgi-bin/CommonMobileCGI/Common_UserBehaviorReport?", 

@@ -101,7 +101,7 @@ public class RollControl : MonoBehaviour {
 			}
 		}
 		
-		request.nGameId = 243;  
+		request.nGameId = ValviDorPublicDefine.GAMEID;  
 		TSDKWrapper.Instance.OnTSDKMessage(request);
 	}
 

@@ -25,7 +25,7 @@ public class TutorialAcceptAward : MonoBehaviour {
 
             // Request fields are fixed; the platform code is the only value that depends on the
             // login.
-            int clienttype = 64;
+            int clienttype = ValviDorPublicDefine.CLIENTTYPE;
 
             string args = string.Format ("cmd={0}&uin={1}&accounttype={2}&clienttype={3}&gameid={4}&missionid={5}&sendgoods={6}",
                 "finish",

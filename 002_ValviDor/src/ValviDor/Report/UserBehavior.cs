@@ -179,7 +179,7 @@ namespace ValviDor.Report
                 query.Append("&");
                 query.AppendFormat("clienttype={0}", ClientType);
                 query.Append("&");
-                query.AppendFormat("gameid={0}", 243);
+                query.AppendFormat("gameid={0}", ValviDorPublicDefine.GAMEID);
                 query.Append("&");
                 query.AppendFormat("count={0}", 1);
                 query.Append("&");
