@@ -2825,11 +2825,11 @@ public class TutorialViewController : MonoBehaviour
         // This indexes by local seat. A talkWho outside 0 to 3 fails here, even though the server
         // seat above is clamped.
         byte gender = playerDataMgr.M_PlayerData[talkWho].genderbyte;
-        if (gender.Equals((byte)77))
+        if (gender.Equals(77))
         {
             soundFile = TSoundKindType.kSoundKind_Male;
         }
-        else if (gender.Equals((byte)70))
+        else if (gender.Equals(70))
         {
             soundFile = TSoundKindType.kSoundKind_Female;
         }

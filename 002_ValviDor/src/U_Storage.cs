@@ -112,15 +112,15 @@ public static class LocalStorage
 
 
 
-        Uin = (uint)0;
+        Uin = 0;
 
 		SysReliefNoticeType = 0;
 		SysReliefMsg = null;
 
         FirstEnteringLobbyOfToday = false;
 
-        SceneId = (uint)0;
-        PlayerId = (uint)0;
+        SceneId = 0;
+        PlayerId = 0;
 
         CanShowQuickStatrtButton = true;
         CanAlternativeUpdateDisplay = true;

@@ -97,10 +97,10 @@ namespace ValviDor.Model
 
         public bool OnTable;
 
-        private int ourLevel = (int)2;
-        private int otherLevel = (int)2;
-        private int ourLastLevel = (int)2;
-        private int otherLastLevel = (int)2;
+        private int ourLevel = 2;
+        private int otherLevel = 2;
+        private int ourLastLevel = 2;
+        private int otherLastLevel = 2;
         public int bankerTrumpNumber { get; private set; }
         public int otherTrumpNumber { get; private set; }
 
