@@ -110,7 +110,7 @@ public class ShareCommon : MonoBehaviour {
             apolloSns.SendToWeixinWithPhoto(scene,
                                             "MSG_SHARE_WIN",
                                             data,
-                                            (int)data.Length,
+                                            data.Length,
                                             string.Empty,
                                             "WECHAT_SNS_JUMP_APP");
         }

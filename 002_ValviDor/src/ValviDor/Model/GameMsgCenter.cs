@@ -209,7 +209,7 @@ namespace ValviDor.Model
 				TCMD_REQUEST_GIVE_CARDS GiveCard = new TCMD_REQUEST_GIVE_CARDS();
 				// The count comes from the array length, so dCards must not be null. Example:
 				// three cards give iCardnum 3.
-				GiveCard.iCardnum = (int)dCards.Length;
+				GiveCard.iCardnum = dCards.Length;
 				GiveCard.iNRemainCardNum = remainCardNum;
 				GiveCard.m_cards = dCards;
 				GiveCard.nTLVNum = 0;
