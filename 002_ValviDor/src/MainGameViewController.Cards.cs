@@ -1317,18 +1317,18 @@ public partial class MainGameViewController : MonoBehaviour
             int m_end = Mathf.Max(index_touch_start, index_touch_end);
             // A range that was all selected is deselected; otherwise every enabled card in it is
             // selected.
-            bool flag = true;
+            bool allSelected = true;
             for (int j = m_start; j <= m_end; j++)
             {
                 if (!myCards[j].bSelect)
                 {
-                    flag = false;
+                    allSelected = false;
                 }
             }
             for (int j = m_start; j <= m_end; j++)
             {
                 myCards[j].bHover = myCards[j].Disabled;
-                myCards[j].bSelect = (!flag && !myCards[j].Disabled);
+                myCards[j].bSelect = (!allSelected && !myCards[j].Disabled);
             }
             index_touch_start = -1;
             index_touch_end = -1;

@@ -2366,22 +2366,22 @@ public class TutorialViewController : MonoBehaviour
             {
                 int m_start = Mathf.Min(index_touch_start, index_touch_end);
                 int m_end = Mathf.Max(index_touch_start, index_touch_end);
-                // The flag stays true only if every card in the dragged range was already
+                // allSelected stays true only if every card in the dragged range was already
                 // selected. In that case the release deselects the whole range; otherwise it
                 // selects every enabled card in it.
-                bool flag = true;
+                bool allSelected = true;
                 for (int j = m_start; j <= m_end; j++)
                 {
                     if (!myCards[j].bSelect)
                     {
-                        flag = false;
+                        allSelected = false;
                     }
                 }
                 bool bSelect = false;
                 for (int j = m_start; j <= m_end; j++)
                 {
                     myCards[j].bHover = myCards[j].Disabled;
-                    myCards[j].bSelect = (!flag && !myCards[j].Disabled);
+                    myCards[j].bSelect = (!allSelected && !myCards[j].Disabled);
                     if (myCards[j].bSelect)
                     {
                         bSelect = true;
