@@ -280,17 +280,17 @@ namespace ValviDor.Model
             {
                 return -1;
             }
-            int num = 0;
+            int kindCount = 0;
             int result = -1;
             for (int i = 0; i < 5; i++)
             {
                 if (cards.levelsingle[i] > 0 || cards.levelpair[i] > 0)
                 {
                     result = i;
-                    num++;
+                    kindCount++;
                 }
             }
-            if (num != 1)
+            if (kindCount != 1)
             {
                 return -1;
             }
