@@ -335,7 +335,7 @@ namespace ValviDor.Model
                             num6 = num7;
                             if ((i & num3) > 0)
                             {
-                                num = (long)i;
+                                num = i;
                             }
                         }
                     }
@@ -354,7 +354,7 @@ namespace ValviDor.Model
                     {
                         if ((num3 & i) > 0)
                         {
-                            num = (long)i;
+                            num = i;
                             num8 = i;
                         }
                     }
@@ -363,9 +363,9 @@ namespace ValviDor.Model
                 {
                     for (int i = 1; i <= kLevelJokerBig; i <<= 1)
                     {
-                        if ((num4 & i) > 0 && num < (long)i)
+                        if ((num4 & i) > 0 && num < i)
                         {
-                            num = (long)i;
+                            num = i;
                             num9 = i;
                             num8 = 0;
                         }
@@ -470,7 +470,7 @@ namespace ValviDor.Model
                     break;
                 }
                 int num = cardbyIndex.m_Shape;
-                int num2 = kLevelMap[(int)cardbyIndex.m_Number];
+                int num2 = kLevelMap[cardbyIndex.m_Number];
                 int num3 = num2;
                 // A trump-rank card goes into the trump kind under its suit flag, so each suit's
                 // trump-rank card stays distinct.
