@@ -724,8 +724,7 @@ public partial class MainGameViewController : MonoBehaviour {
            UILabel resultRank=gameBalancePanel.transform.Find("tiaofuSprite/ScoreLabel").GetComponent<UILabel>();
            resultRank.text = "名次：" + GetComponent<CompetitionGameUI>().resultRank +"/"+GetComponent<CompetitionGameUI>().totalPeople;
 		 UILabel matchMoneyScoreObject = gameBalancePanel.transform.Find("tiaofuSprite/matchScoreLabel").GetComponent<UILabel>();
-         string matchScoreTemp = psd.MatchScore[1] >= 0 ? "+ " + psd.MatchScore[1].ToString() : "- "+Math.Abs(psd.MatchScore[1]).ToString() ;
-		  matchMoneyScoreObject.text = matchScoreTemp; 
+		  matchMoneyScoreObject.text = psd.MatchScore[1] >= 0 ? "+ " + psd.MatchScore[1].ToString() : "- "+Math.Abs(psd.MatchScore[1]).ToString();
 		  UILabel costBeanLabel = gameBalancePanel.transform.Find("costBean").GetComponent<UILabel>();
 		  costBeanLabel.text = "本次消耗" + psd.MatchTicket + "豆";
 	    }
@@ -743,8 +742,7 @@ public partial class MainGameViewController : MonoBehaviour {
 		    UILabel resultRank=gameBalancePanel.transform.Find("tiaofuSprite/ScoreLabel").GetComponent<UILabel>();
             resultRank.text="名次："+ GetComponent<CompetitionGameUI>().resultRank +"/"+GetComponent<CompetitionGameUI>().totalPeople;
             UILabel OlypicmatchMoneyScoreObject =gameBalancePanel.transform.Find("tiaofuSprite/OlypicmatchScoreLabel").GetComponent<UILabel>();
-			string OlypicmatchScoreTemp = psd.MatchScore[1] >= 0 ? "+ " + psd.MatchScore[1].ToString() : "- "+Math.Abs(psd.MatchScore[1]).ToString() ;
-			OlypicmatchMoneyScoreObject.text = OlypicmatchScoreTemp; 
+			OlypicmatchMoneyScoreObject.text = psd.MatchScore[1] >= 0 ? "+ " + psd.MatchScore[1].ToString() : "- "+Math.Abs(psd.MatchScore[1]).ToString();
 		 }
         //显示玩家头像及名字
         PlayerDataVO[] playerData = PlayerDataMgr.Instance.M_PlayerData;

@@ -113,8 +113,7 @@ public class RollControl : MonoBehaviour {
 		// centre, so the text leaves fully.
 		RollText.transform.localPosition = new Vector2 (402, 0);
 		if (RollQueue != null && RollQueue.Count > 0) {
-			string RollStr = RollQueue.Dequeue();
-			RollText.text = RollStr;
+			RollText.text = RollQueue.Dequeue();
 			int MoveRange = - (RollText.width + 400);
 			RollText.gameObject.SetActive (true);
 			iTween.MoveTo(RollText.gameObject, iTween.Hash(
