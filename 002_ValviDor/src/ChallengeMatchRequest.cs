@@ -13,7 +13,7 @@ public class ChallengeMatchRequest {
     public static void ReqMatchIntroduction() {
         // cmdId 412 asks for the match introduction.
         U2TChallengeMatchIntroductionReq data = new U2TChallengeMatchIntroductionReq();
-        data.cmdId = 412;
+        data.cmdId = (int)UnityToTSDK.ReqMatchIntroduction;
         Logger.Log("*****ReqMatchIntroduction*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
     }
@@ -26,7 +26,7 @@ public class ChallengeMatchRequest {
     {
         // cmdId 413 asks for the player's own details, but logs as ReqMatchRank.
         U2TChallengeMatchPlayerDeatilReq data = new U2TChallengeMatchPlayerDeatilReq();
-        data.cmdId = 413;
+        data.cmdId = (int)UnityToTSDK.ReqMatchPlayerDeatil;
         Logger.Log("*****ReqMatchRank*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
  
@@ -39,7 +39,7 @@ public class ChallengeMatchRequest {
     public static void ReqJoinGame() {
         // 414 joins the match and 415 cancels sign-up.
         U2TChallengeJoinReq data = new U2TChallengeJoinReq();
-        data.cmdId = 414;
+        data.cmdId = (int)UnityToTSDK.ReqMatchSignup;
         Logger.Log("*****ReqJoinGame*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
     }
@@ -50,7 +50,7 @@ public class ChallengeMatchRequest {
     /// </summary>
     public static void ReqCancelGame() {
         U2TChallengeUnJoinReq data = new U2TChallengeUnJoinReq();
-        data.cmdId = 415;
+        data.cmdId = (int)UnityToTSDK.ReqMatchQuit;
         Logger.Log("*****ReqCancelGame*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
     }
@@ -62,7 +62,7 @@ public class ChallengeMatchRequest {
     public static void ReqMacthInfo() {
         // 416 asks for match ranking info and 417 for player ranks.
         U2TChallengeMatchInfoReq data = new U2TChallengeMatchInfoReq();
-        data.cmdId = 416;
+        data.cmdId = (int)UnityToTSDK.ReqMatchInfo;
         Logger.Log("****ReqMacthInfo*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
     }
@@ -73,7 +73,7 @@ public class ChallengeMatchRequest {
     /// </summary>
     public static void ReqMatchRank() {
         U2TChallengeMatchRankReq data = new U2TChallengeMatchRankReq();
-        data.cmdId = 417;
+        data.cmdId = (int)UnityToTSDK.ReqMatchRank;
         Logger.Log("*****ReqMatchRank*****");
         TSDKWrapper.Instance.OnTSDKMessage(data);
     }

@@ -289,7 +289,7 @@ namespace Lobby.Match
             foreach (Config.Match.MatchItem match in matches)
             {
                 var OnlineNumberMesssge = new TSDKMessage.U2TMsgOnlineNumber();
-                OnlineNumberMesssge.cmdId = 34;
+                OnlineNumberMesssge.cmdId = (int)TSDKMessage.UnityToTSDK.RequestOnlineNumber;
                 OnlineNumberMesssge.shGameID = (short)match.ID;
                 TSDKWrapper.Instance.OnTSDKMessage(OnlineNumberMesssge);
             }

@@ -313,7 +313,7 @@ namespace Lobby.Match {
                 });
 
                 var request = new TSDKMessage.ReqFetchSeriesList {
-                    cmdId = 422,
+                    cmdId = (int)TSDKMessage.UnityToTSDK.ReqFetchMatchSeriesConfig,
                     iSeriesId = 0,
                     nMatchId = matchId
                 };
@@ -338,7 +338,7 @@ namespace Lobby.Match {
                     failure(Error.TIMEOUT, null);
                 }, 5);
                 var request = new TSDKMessage.ReqStartGame {
-                    cmdId = 428,
+                    cmdId = (int)TSDKMessage.UnityToTSDK.ReqStartMatchGame,
                     nSeriesId = seriesId,
                     nGameId = gameId
                 };
@@ -357,7 +357,7 @@ namespace Lobby.Match {
 
                 // The ids are narrowed to short, so values outside the short range wrap around.
                 var request = new TSDKMessage.U2TMsgEnterRoom {
-                    cmdId = 36,              
+                    cmdId = (int)TSDKMessage.UnityToTSDK.EnterRoom,              
                     shSvrID = (short)server.iServerId,       
                     shRoomID = (short)server.iRoomId,        
                     unSceneID = (uint)server.iSceneId,	

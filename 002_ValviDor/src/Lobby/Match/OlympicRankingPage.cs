@@ -134,7 +134,7 @@ namespace Lobby.Match {
             var seriesId = item.SeriesId.Value;
 
             var request = new TSDKMessage.ReqGameRank {
-                cmdId = 424,
+                cmdId = (int)TSDKMessage.UnityToTSDK.ReqGameRank,
                 nSeriesId = seriesId,
                 nGameId = v.GameID,
                 nStart = 0,
