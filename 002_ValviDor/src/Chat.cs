@@ -113,7 +113,7 @@ public class Chat : MonoBehaviour {
         PlayerDataVO vo = PlayerDataMgr.Instance.PlayerMe;
         TSDKMessage.U2TMsgChat message = new TSDKMessage.U2TMsgChat
         {
-            cmdId = 205,
+            cmdId = (int)TSDKMessage.UnityToTSDK.ReqChat,
             playerId = (short)vo.playerId,
             tableId = (short)vo.tableId,
             type = 1,
@@ -301,7 +301,7 @@ public class Chat : MonoBehaviour {
         PlayerDataVO vo = PlayerDataMgr.Instance.PlayerMe;
         TSDKMessage.U2TMsgChat message = new TSDKMessage.U2TMsgChat
         {
-            cmdId = 205,
+            cmdId = (int)TSDKMessage.UnityToTSDK.ReqChat,
             playerId = (short)vo.playerId,
             tableId = (short)vo.tableId,
             type = (short)type,

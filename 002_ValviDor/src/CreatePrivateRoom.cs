@@ -83,20 +83,20 @@ public static class CreatePrivateRoom
 		if (requestSign == 0) {
 			// 快速开始
 			U2TMsgQuickEnterGame quickEnterGameMsg;
-			quickEnterGameMsg.cmdId = 401;
+			quickEnterGameMsg.cmdId = (int)TSDKMessage.UnityToTSDK.SendEnterPrivateGame;
 			quickEnterGameMsg.sceneId = unSceneId;
 			quickEnterGameMsg.isQuery = false;
 			TSDKWrapper.Instance.OnTSDKMessage(quickEnterGameMsg); 
 		} else if (requestSign == -1) {
 			// 快速邀请
 			U2TMsgQuickEnterGame acceptAndEnterRoom;
-			acceptAndEnterRoom.cmdId = 9;
+			acceptAndEnterRoom.cmdId = (int)TSDKMessage.UnityToTSDK.QuickEnterGame;
 			acceptAndEnterRoom.sceneId = (uint)requestSign;
 			acceptAndEnterRoom.isQuery = false;
 			TSDKWrapper.Instance.OnTSDKMessage(acceptAndEnterRoom); 
 		} else if (requestSign == 2) {
 			U2TMsgQuickEnterGame acceptAndEnterRoom;
-			acceptAndEnterRoom.cmdId = 9;
+			acceptAndEnterRoom.cmdId = (int)TSDKMessage.UnityToTSDK.QuickEnterGame;
 			acceptAndEnterRoom.sceneId = unSceneId;
 			acceptAndEnterRoom.isQuery = false;
 			TSDKWrapper.Instance.OnTSDKMessage(acceptAndEnterRoom); 

@@ -113,7 +113,7 @@ public class Feedback : MonoBehaviour
     {
         TSDKMessage.U2TMsgCommon uploadMsg;
         // Command 35 is what this code sends to start the log upload.
-        uploadMsg.cmdId = 35;
+        uploadMsg.cmdId = (int)TSDKMessage.UnityToTSDK.UploadLog;
         TSDKWrapper.Instance.OnTSDKMessage(uploadMsg);
     }
 

@@ -501,7 +501,7 @@ public class LoginManager : MonoBehaviour
         isPressed = true;
         Logger.Log("onCtLoginHanlder_Called");
         var msg = new U2TMsgCtLogin();
-        msg.cmdId = 4;
+        msg.cmdId = (int)UnityToTSDK.CtLogin;
         // Both fields are packed into fixed 20-byte buffers for the message.
         msg.uin = TSDKWrapper.GetBytes(id, 20);
         msg.pwd = TSDKWrapper.GetBytes(password, 20);

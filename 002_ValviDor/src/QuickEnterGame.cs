@@ -74,7 +74,7 @@ public static class QuickEnterGame
 
         // ----
         TSDKMessage.U2TMsgQuickEnterGame msg;
-        msg.cmdId = 9;
+        msg.cmdId = (int)TSDKMessage.UnityToTSDK.QuickEnterGame;
         msg.sceneId = unSceneId;
         // A sceneId of -1 marks the request as a query rather than a join.
         msg.isQuery = sceneId == -1;
