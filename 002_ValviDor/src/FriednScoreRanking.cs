@@ -671,7 +671,7 @@ public class FriednScoreRanking : MonoBehaviour
 
         {
             TSDKMessage.RankCompetitionInfoReq req = new TSDKMessage.RankCompetitionInfoReq();
-            req.cmdId = 405;
+            req.cmdId = (int)TSDKMessage.UnityToTSDK.RankCompetitionInfoReq;
             req.rankId = 24301;
             req.startIndex = startIndex;
             req.itemNumber = 30;

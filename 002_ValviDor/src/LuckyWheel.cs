@@ -144,7 +144,7 @@ public class LuckyWheel : MonoBehaviour
             LoadLuckyWheelFail, 10);
 
         TSDKMessage.U2TMsgCommon info = new TSDKMessage.U2TMsgCommon();
-        info.cmdId = 232;
+        info.cmdId = (int)TSDKMessage.UnityToTSDK.ReqLuckyWheelStatus;
         TSDKWrapper.Instance.OnTSDKMessage(info);
         Logger.Log("******RequestLuckyWheelStatus!******");
     }
@@ -206,7 +206,7 @@ public class LuckyWheel : MonoBehaviour
         luckyWheelConfig = null;
         loginRewardsConfig = null;
         TSDKMessage.U2TMsgCustomizeConfig info = new TSDKMessage.U2TMsgCustomizeConfig();
-        info.cmdId = 217;
+        info.cmdId = (int)TSDKMessage.UnityToTSDK.ReqCustomizeConfig;
         info.iConfigNum = iConfigIDs.Length;
         // The message carries a fixed 10-slot array. CopyTo throws if more than 10 IDs are passed.
         info.iConfigIDs = new int[10];
@@ -255,7 +255,7 @@ public class LuckyWheel : MonoBehaviour
             LoadLuckyWheelFail, 5);
 
         TSDKMessage.U2TMsgLuckyWheelResult info = new TSDKMessage.U2TMsgLuckyWheelResult();
-        info.cmdId = 233;
+        info.cmdId = (int)TSDKMessage.UnityToTSDK.ReqLLuckyWheelResult;
         info.iConfigID = luckyWheelConfigID;
         info.iDiamondCost = iDiamondCost;
         // iReserver flags QQ or WeChat membership to the server. userPrivilegeType is set in

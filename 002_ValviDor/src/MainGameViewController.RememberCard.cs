@@ -475,7 +475,7 @@ public partial class MainGameViewController : MonoBehaviour
         // failure callback fires if nothing arrives within the time limit of 5.
         TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<T2UMsgResponseItemInfos>(TSDKToUnity.RspGetItemInfo, OnGetRemeberCardInfoSuccess, OnGetRemeberCardInfoFaild, 5);
         U2TMsgRequestItemInfo msgRequstInfo = new U2TMsgRequestItemInfo();
-        msgRequstInfo.cmdId = 199;
+        msgRequstInfo.cmdId = (int)TSDKMessage.UnityToTSDK.ReqGetItemInfo;
         msgRequstInfo.uin = LocalStorage.Uin;
         Logger.Log("IfRemeberCardVaild OnTSDKMessage beyond ID:" + TSDKMessage.UnityToTSDK.ReqGetItemInfo);
         TSDKWrapper.Instance.OnTSDKMessage(msgRequstInfo);

@@ -21,7 +21,7 @@ public static class RequestBean
     public static void ShowRequestBean()
     {
         U2TMsgCommon info = new U2TMsgCommon();
-        info.cmdId = 227;
+        info.cmdId = (int)UnityToTSDK.ReqFetchRelationChain;
         // The handler is registered before the request is sent, so the reply already has a
         // receiver when it comes back.
         TSDKWrapper.Instance.RegisterMessageHandlerWithTimeLimit<T2UMsgResponseFetchRelationChain>(TSDKToUnity.OnNotifyFetchRelationChain, new TSDKWrapper.TSDKHandler<T2UMsgResponseFetchRelationChain>(OnGetFetchRelationChainSuccess), new System.Action(OnGetFetchRelationChainFaild),5);
@@ -193,7 +193,7 @@ public static class RequestBean
 
         U2TMsgAskForBean info;
         info = new U2TMsgAskForBean();
-        info.cmdId = 234;
+        info.cmdId = (int)UnityToTSDK.ReqAskForBean;
         info.Sequence = 0;
         info.FriendNumber = 0;
         info.FriendList = new uint[30];

@@ -98,7 +98,7 @@ namespace MyBag
             }
             TSDKMessage.U2TMsgRequestItemInfo message;
             message = new TSDKMessage.U2TMsgRequestItemInfo();
-            message.cmdId = 199;
+            message.cmdId = (int)TSDKMessage.UnityToTSDK.ReqGetItemInfo;
             message.uin = LocalStorage.Uin;
             TSDKWrapper.Instance.OnTSDKMessage(message);
         }
