@@ -2012,11 +2012,7 @@ namespace ValviDor.Model
             else
             {
                 // m_MySelfCards is before shuaipai result, and m_GetBigRealCards is after shauipai result
-                if (whoisOnTurn == 1
-                    && myTrustState == TrustState.TRUST_OFF
-                    && whoIsFirst != 1
-                    && m_MySelfCards != null 
-                    && m_MySelfCards.Length == m_GetBigRealCards[whoIsFirst].Length)
+                if (IsForcedToGiveAll())
                 {
                     GameExecuteAutoPlay();
                     continueTimeOutNums = 0;
