@@ -576,7 +576,6 @@ namespace Mail2
 							}
 							
 							LocalStorage.PresentDonerCount = result.PresentDonerCount;
-							Loading = false;
 							// The panel is destroyed once the bean screen opens, so nothing in
 							// this method may touch the panel afterwards.
 							if (LocalStorage.GiveBeanInfoList.Count > 0) {
