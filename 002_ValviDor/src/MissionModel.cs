@@ -154,12 +154,12 @@ public class MissionModel
 
 		set
 		{
-			// Assigning the current value neither sets bit 8 nor raises NotityStatusChanged. A
-			// model left at its initial Received therefore never counts as complete.
+			// Every assignment sets bit 8, so a model that stays Received counts as complete;
+			// only a change raises NotityStatusChanged.
+			Complete |= (1 << 8);
 			if( status != value )
 			{
 				status = value;
-				Complete |= (1 << 8);
 
 				UpdateStatus();
 			}

@@ -266,8 +266,6 @@ public class MissionSystemController
 				// status reply replaces it.
 				switch( all.missionInfo[i].missionStat )
 				{
-				// Received equals the model's initial status, so the setter does nothing here and
-				// the status bit stays unset until a later reply changes it.
 				case 1: m.Status = TaskLinkStatus.Received; // 收到一次服务器数据
 					break;
 				case 5: m.Status = TaskLinkStatus.Over; // 任务过期

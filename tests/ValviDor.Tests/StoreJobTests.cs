@@ -82,6 +82,16 @@ public class StoreJobTests : LobbyJobTest
         Assert.Single(Native.Received, l => l.StartsWith("ReqMissionAward"));
     }
 
+    // A mission whose status reply says accepted (1) still shows its card.
+    [Fact]
+    public void AnAcceptedMissionShowsItsCard()
+    {
+        LobbyJobRun.Lobby(JobRun.Rules("{ \"rules\": [ { \"on\": \"ReqMissionStatus\", \"match\": \"vecMissionID: [1, 2]\", \"reply\": [ { \"code\": \"OnNotifyMissionStatus\", \"type\": \"T2UMsgMissionStatusMgr\", \"fields\": { \"resultID\": 0, \"missionNum\": 2, \"missionStatus\": ["
+            + " { \"missionID\": 1, \"missionStatus\": 3 }, { \"missionID\": 2, \"missionStatus\": 1 } ] } } ] } ], \"then\": \"lobby.json\" }"));
+        JobRun.Run("send \"UI Root\" ShowMissionSystemGUI", "wait 1");
+        Assert.Contains("missionTitleLable label \"每日胜利\"", Host.Dump("UI Root/MissionSystemGUI/MissionListScrollView/Grid"));
+    }
+
     [Fact]
     public void TheFirstChargeIconOpensItsOfferWhosePaymentStaysUnpaid()
     {
