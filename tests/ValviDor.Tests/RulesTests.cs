@@ -255,5 +255,14 @@ namespace ValviDor.Tests
             follow = HintAdapter.Hint_Follow_Multiple(Codes("H4 H4 H7 C3 C6"), Heart, Two, Codes("S5 S5"));
             Assert.Equal(new[] { "24 24", "33 36" }, follow.Solution.Select(s => string.Join(" ", s)));
         }
+
+        // The two jokers keep their codes, 53 and 54, through a decode and an encode.
+        [Fact]
+        public void JokerCodesSurviveADecodeAndEncode()
+        {
+            CARD card = new CARD();
+            Assert.Equal((char)53, card.CARD2char(card.char2CARD((char)53)));
+            Assert.Equal((char)54, card.CARD2char(card.char2CARD((char)54)));
+        }
     }
 }

@@ -162,12 +162,10 @@ namespace ValviDor.Model
                 return (char)0;
             if (card.shape == 0)
             {
-                // The inverse of the joker mapping does not match char2CARD: 54 decodes to 15, but
-                // 14 encodes to 54.
                 if (card.number == 14)
-                    return (char)54;
-                if (card.number == 15)
                     return (char)53;
+                if (card.number == 15)
+                    return (char)54;
             }
             return (char)((card.shape - 1) * 13 + card.number);
         }
