@@ -739,7 +739,7 @@ public class FriednScoreRanking : MonoBehaviour
     {
         /// <summary>
         /// Every other entry that shares a Uin with an in-game-friend entry is collected for
-        /// removal.
+        /// removal, once; the first such in-game-friend entry stays.
         /// </summary>
         public static void RemoveDuplicate(ref List<Item> List)
         {
@@ -750,7 +750,7 @@ public class FriednScoreRanking : MonoBehaviour
                 {
                     for (int j = 0; j < List.Count; ++j)
                     {
-                        if (List[j].Uin == List[i].Uin && i != j)
+                        if (List[j].Uin == List[i].Uin && i != j && !DelIndexList.Contains(i) && !DelIndexList.Contains(j))
                         {
                             DelIndexList.Add(j);
                         }

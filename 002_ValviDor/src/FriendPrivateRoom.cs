@@ -725,7 +725,7 @@ public class FriendPrivateRoom : MonoBehaviour
     {
         /// <summary>
         /// Only items whose Type is InGameFriend start a search; other items sharing their RoomID
-        /// are removed. Type is never set in ParseTSDKRankingExtended, so this depends on the
+        /// are removed, and the first such InGameFriend item stays. Type is never set in ParseTSDKRankingExtended, so this depends on the
         /// default value of PlayerType.
         /// </summary>
         public static void RemoveDuplicate(ref List<Item> List)
@@ -737,7 +737,7 @@ public class FriendPrivateRoom : MonoBehaviour
                 {
                     for (int j = 0; j < List.Count; ++j)
                     {
-                        if (List[j].RoomID == List[i].RoomID && i != j)
+                        if (List[j].RoomID == List[i].RoomID && i != j && !duplicate.Contains(i) && !duplicate.Contains(j))
                         {
                             duplicate.Add(j);
                         }
@@ -750,8 +750,7 @@ public class FriendPrivateRoom : MonoBehaviour
                 Logger.Log("Ranking, hotfix: removing {0} duplicate items.", duplicate.Count);
                 duplicate.Sort();
                 // Removal goes from the highest index down, so earlier removals do not shift
-                // indices still to be removed. An index appearing twice would remove an extra
-                // item.
+                // indices still to be removed. Each index is collected once.
                 for (int i = duplicate.Count - 1; i >= 0; --i)
                 {
                     Logger.Log("Ranking, hotfix: removing No.{0}.", duplicate[i]);

@@ -753,14 +753,6 @@ public class Ranking : MonoBehaviour
                 break;
         }
         ValviDor.Report.UserBehavior.GiveBean();
-        
-        // When the last gift is used, the alert shows and the present-bean message is skipped. The
-        // CGI report above has already been sent.
-        if (LocalStorage.DonnerInfo.Value.leftNum == 0)
-        {
-            Alert.ShowAlert("今天已经送过很多豆子了，明天再来吧", delegate() { }, null, AlertType.NORMAL);
-            return;
-        }
 
         uint[] outUin = new uint[30];
         outUin[0] = (uint)targetUin;
@@ -945,7 +937,7 @@ public class Ranking : MonoBehaviour
                 {
                     for (int j = 0; j < List.Count; j++)
                     {
-                        if (List[j].Uin == List[i].Uin && i != j)
+                        if (List[j].Uin == List[i].Uin && i != j && !toRemoves.Contains(i) && !toRemoves.Contains(j))
                         {
                             toRemoves.Add(j);
                         }
@@ -956,8 +948,8 @@ public class Ranking : MonoBehaviour
             {
                 Logger.Log(String.Format("Ranking, hotfix: removing {0} duplicate items.", toRemoves.Count));
                 // Indices are sorted and removed from the highest down, so earlier indices stay
-                // valid. One index can be collected twice when several InGameFriend rows share a
-                // Uin. A second RemoveAt then drops whatever row moved into that slot.
+                // valid. Each index is collected once, and the first InGameFriend row of a Uin
+                // stays.
                 toRemoves.Sort();
                 for (int j = toRemoves.Count - 1; j >= 0; j--)
                 {

@@ -21,6 +21,25 @@ public class SocialJobTests : LobbyJobTest
         Assert.NotNull(Host.Find("UI Root/Alert Sns/AlertBox/ConfirmButton"));
     }
 
+    // With one gift left for the day, the gift still goes out.
+    [Fact]
+    public void TheLastGiftOfTheDayIsSent()
+    {
+        LobbyJobRun.Lobby(JobRun.Rules("{ \"rules\": [ { \"on\": \"ReqIsGivenDonner\", \"reply\": [ { \"code\": \"OnNotifyIsGivenDonner\", \"type\": \"T2UIsGivenDonner\", \"fields\": { \"result\": 0, \"leftNum\": 1, \"nodeNum\": 1, \"donnerInfo\": [ { \"uin\": 20002, \"canGive\": 1 } ] } } ] } ], \"then\": \"lobby.json\" }"));
+        JobRun.Run("tap \"" + Rows + "/Ranking Row/Background/GiveButton\"", "wait 1");
+        Assert.Contains(Native.Received, l => l.StartsWith("OnUnity_GiveDonerForAsk") && l.Contains("PresentFriendList: [20002]"));
+    }
+
+    // A game friend sent twice keeps one row.
+    [Fact]
+    public void AGameFriendListedTwiceKeepsOneRankingRow()
+    {
+        const string Friend = "{ \"uin\": 20003, \"accountType\": 2, \"isGameFriend\": 1, \"rank\": 1, \"rankValue\": 0, \"nickname\": \"小刚\", \"nicknameLen\": 6, \"openId\": \"OPENID-20003\" }";
+        LobbyJobRun.Lobby(JobRun.Rules("{ \"rules\": [ { \"on\": \"ReqRankList\", \"reply\": [ { \"code\": \"OnNotifyRankingExtended\", \"type\": \"T2UMsgRankingListExtended\", \"fields\": { \"result\": 0, \"count\": 2, \"nNodeNum\": 2, \"nMyRank\": 0, \"nRankingStart\": 1, \"nRankingEnd\": 2, \"items\": [ "
+            + Friend + ", " + Friend + " ] } } ] } ], \"then\": \"lobby.json\" }"));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(Host.Dump(Rows), "NickName label \"小刚\""));
+    }
+
     [Fact]
     public void ARankingFaceOpensTheFriendsProfileWhereAGiftIsSent()
     {
