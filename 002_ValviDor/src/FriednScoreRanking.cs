@@ -746,11 +746,11 @@ public class FriednScoreRanking : MonoBehaviour
             var DelIndexList = new List<int>(List.Count);
             for (int i = 0; i < List.Count; ++i)
             {
-                if (List[i].Type == PlayerType.InGameFriend)
+                if (List[i].Type == PlayerType.InGameFriend && !DelIndexList.Contains(i))
                 {
                     for (int j = 0; j < List.Count; ++j)
                     {
-                        if (List[j].Uin == List[i].Uin && i != j && !DelIndexList.Contains(i) && !DelIndexList.Contains(j))
+                        if (List[j].Uin == List[i].Uin && i != j && !DelIndexList.Contains(j))
                         {
                             DelIndexList.Add(j);
                         }

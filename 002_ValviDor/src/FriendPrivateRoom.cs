@@ -725,19 +725,19 @@ public class FriendPrivateRoom : MonoBehaviour
     {
         /// <summary>
         /// Only items whose Type is InGameFriend start a search; other items sharing their RoomID
-        /// are removed, and the first such InGameFriend item stays. Type is never set in ParseTSDKRankingExtended, so this depends on the
-        /// default value of PlayerType.
+        /// are removed, and the first such InGameFriend item stays. Type is never set in
+        /// ParseTSDKRankingExtended, so this depends on the default value of PlayerType.
         /// </summary>
         public static void RemoveDuplicate(ref List<Item> List)
         {
             List<int> duplicate = new List<int>(List.Count);
             for (int i = 0; i < List.Count; i++)
             {
-                if (List[i].Type == PlayerType.InGameFriend)
+                if (List[i].Type == PlayerType.InGameFriend && !duplicate.Contains(i))
                 {
                     for (int j = 0; j < List.Count; ++j)
                     {
-                        if (List[j].RoomID == List[i].RoomID && i != j && !duplicate.Contains(i) && !duplicate.Contains(j))
+                        if (List[j].RoomID == List[i].RoomID && i != j && !duplicate.Contains(j))
                         {
                             duplicate.Add(j);
                         }

@@ -933,11 +933,11 @@ public class Ranking : MonoBehaviour
             // afterwards, so removals never shift an index still being examined.
             for (int i = 0; i < List.Count; i++)
             {
-                if (List[i].Type == PlayerType.InGameFriend)
+                if (List[i].Type == PlayerType.InGameFriend && !toRemoves.Contains(i))
                 {
                     for (int j = 0; j < List.Count; j++)
                     {
-                        if (List[j].Uin == List[i].Uin && i != j && !toRemoves.Contains(i) && !toRemoves.Contains(j))
+                        if (List[j].Uin == List[i].Uin && i != j && !toRemoves.Contains(j))
                         {
                             toRemoves.Add(j);
                         }
